@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface ITouchAttackHandler
+{
+    void DamageForTouch(Vector3 damagePosition);
+}

@@ -1,0 +1,76 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI.Extensions;
+using LorsaRio.AssetBundles;
+
+public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
+{
+    [SerializeField] private TextMeshProUGUI _title;
+    [SerializeField] private TextMeshProUGUI _description;
+    [SerializeField] private UIPolygon _backgroundGraph;
+    [SerializeField] private UIPolygon _statGraph;
+
+    private bool _backgroundInitialzed;
+    
+    private BodyInformation _bodyInfo;
+
+    public void UpdateGraph(int bodyId)
+    {
+        _bodyInfo = app.model.GameData.GetBodyInfo(bodyId);
+
+        if (_bodyInfo == null)
+        {
+            return;
+        }
+
+        _title.text = _bodyInfo.Name;
+        _description.text = _bodyInfo.Description;
+
+        StopAllCoroutines();         
+        StartCoroutine(AnimateGraph());
+    }
+
+    private IEnumerator AnimateGraph()
+    {
+        if (!_backgroundInitialzed)
+        {
+            _backgroundGraph.DrawPolygon(6, new float[7], 270);
+            _backgroundGraph.SetAllDirty();
+            _backgroundGraph.Rebuild(UnityEngine.UI.CanvasUpdate.PreRender);
+            yield return null;
+
+            _backgroundGraph.DrawPolygon(6, new float[] {1f, 1f, 1f, 1f, 1f, 1f, 1f}, 270);
+            _backgroundGraph.SetAllDirty();
+            _backgroundGraph.Rebuild(UnityEngine.UI.CanvasUpdate.PreRender);
+            
+            _backgroundInitialzed = true;
+        }
+
+        var _originalValues = _statGraph.VerticesDistances;
+        float[] _targetValues = new float[7];
+
+        _targetValues[0] = _bodyInfo.GraphAttackPower;
+        _targetValues[1] = _bodyInfo.GraphAttackRange;
+        _targetValues[2] = _bodyInfo.GraphAttackSpeed;
+        _targetValues[3] = _bodyInfo.GraphAttackExtent;
+        _targetValues[4] = _bodyInfo.GraphKnockback;
+        _targetValues[5] = _bodyInfo.GraphCollisionSize;
+        _targetValues[6] = _targetValues[0];
+
+
+        float duration = 0.5f;
+        for (float t = 0f; t < duration; t += Time.deltaTime)
+        {
+            for (int i = 0; i < _targetValues.Length; i++)
+            {
+                _statGraph.VerticesDistances[i] = Mathf.Lerp(_originalValues[i], _targetValues[i], t / duration);
+            }
+
+            _statGraph.SetAllDirty();
+            _statGraph.Rebuild(UnityEngine.UI.CanvasUpdate.PreRender);
+            yield return null;
+        }
+    }
+}

@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using DG.Tweening;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Chapter map showing passed, current and future route lines, a marker for the player's position,
+/// and overall level progress.
+/// </summary>
+public class UIMapPanelView : MonoBehaviour
+{
+	[SerializeField]
+	private CanvasGroup[] _linesGraphics;
+
+	[SerializeField]
+	private List<TextMeshProUGUI> _bossChapterTexts;
+
+	[SerializeField]
+	private RectTransform[] _elementPositions;
+
+	[SerializeField]
+	private RectTransform _currentPositionMarker;
+
+	[SerializeField]
+	private TextMeshProUGUI _currentChapterText;
+
+	[SerializeField]
+	private Image _progressGauge;
+
+	[SerializeField]
+	private TextMeshProUGUI _progressText;
+
+	/// <summary>
+	/// Editor Reset fills the references from the expected child hierarchy. It throws if a path is
+	/// missing.
+	/// </summary>
+	private void Reset()
+	{
+		Transform transform = base.transform.Find("Background/LineImages");
+		_linesGraphics = new CanvasGroup[transform.childCount];
+		for (int i = 0; i < _linesGraphics.Length; i++)
+		{
+			_linesGraphics[i] = transform.GetChild(i).GetComponent<CanvasGroup>();
+		}
+		Transform transform2 = base.transform.Find("Background/BossElements");
+		_bossChapterTexts = (_bossChapterTexts = new List<TextMeshProUGUI>());
+		_elementPositions = new RectTransform[transform2.childCount];
+		for (int j = 0; j < transform2.childCount; j++)
+		{
+			Transform transform3 = transform2.GetChild(j);
+			Transform transform4 = transform3.Find("Description");
+			if (transform4 != null)
+			{
+				_bossChapterTexts.Add(transform4.GetComponent<TextMeshProUGUI>());
+			}
+			_elementPositions[j] = transform3.Find("StartPoint") as RectTransform;
+		}
+		_currentPositionMarker = (base.transform.Find("Background/CurrentPosition") as RectTransform);
+		_currentChapterText = base.transform.Find("ProgressInfoPanel/CurrentChapterText").GetComponent<TextMeshProUGUI>();
+		_progressGauge = base.transform.Find("ProgressInfoPanel/ProgressCircle/ProgressGauge").GetComponent<Image>();
+		_progressText = base.transform.Find("ProgressInfoPanel/ProgressCircle/ProgressText").GetComponent<TextMeshProUGUI>();
+	}
+
+	private void Start()
+	{
+		// Index 0 is skipped, so the first boss label keeps its authored text. Numbers are padded
+		// to two digits, for example "Chapter 03".
+		for (int i = 1; i < _bossChapterTexts.Count; i++)
+		{
+			_bossChapterTexts[i].text = "Chapter\n<size=1.5em>" + i.ToString("00");
+		}
+	}
+
+	private void OnEnable()
+	{
+		UpdatePanel();
+	}
+
+	private void UpdatePanel()
+	{
+		int chapter = User.Instance.Chapter;
+		float level = User.Instance.Level;
+		ClassNameInfo classNameInfo = GameData.Instance.GetClassNameInfo(7);
+		int maxLevel = classNameInfo.maxLevel;
+		// Index of the line being travelled now, clamped so chapter 0 or a chapter past the map
+		// end still has a valid line.
+		int num = Mathf.Clamp(chapter - 1, 0, _linesGraphics.Length - 1);
+		int num2 = chapter;
+		// Overall progress is measured against the max level of class info 7. For example, level
+		// 35 with a max of 70 gives 0.5, shown as "50.00%".
+		float num3 = level / (float)maxLevel;
+		_progressGauge.fillAmount = num3;
+		_progressText.text = (num3 * 100f).ToString("F2") + "<size=0.5em>%";
+		_currentChapterText.text = OMTUtility.GetGameStringFormat(101000041u, chapter);
+		for (int i = 0; i < _linesGraphics.Length; i++)
+		{
+			if (i == num)
+			{
+				_linesGraphics[i].alpha = 1f;
+				_linesGraphics[i].DORewind();
+				// Only the current line pulses. It is rewound first so re-enabling does not stack
+				// tweens.
+				_linesGraphics[i].DOFade(0.5f, 0.5f).SetLoops(-1).SetAutoKill();
+			}
+			else if (i < num)
+			{
+				_linesGraphics[i].DOKill();
+				_linesGraphics[i].alpha = 1f;
+			}
+			else
+			{
+				_linesGraphics[i].DOKill();
+				_linesGraphics[i].alpha = 0.5f;
+			}
+		}
+		ClassNameInfo classNameInfo2 = GameData.Instance.GetClassNameInfo(chapter - 1);
+		ClassNameInfo classNameInfo3 = GameData.Instance.GetClassNameInfo(chapter);
+		int num4 = 0;
+		// Chapter 1 starts at level 0, and later chapters start at the previous chapter's max
+		// level.
+		if (chapter > 1)
+		{
+			num4 = classNameInfo2.maxLevel;
+		}
+		int num5 = classNameInfo3.maxLevel;
+		Vector2 vector = (_elementPositions[num].parent as RectTransform).anchoredPosition + _elementPositions[num].anchoredPosition;
+		// num2 is not clamped, so _elementPositions needs an entry at index chapter.
+		Vector2 vector2 = (_elementPositions[num2].parent as RectTransform).anchoredPosition + _elementPositions[num2].anchoredPosition;
+		// This is the fraction of the way through the current chapter's level range. For example,
+		// a range of 20 to 40 at level 30 gives 0.5, halfway between the two start points.
+		float t = (level - (float)num4) / (float)(num5 - num4);
+		_currentPositionMarker.anchoredPosition = Vector2.Lerp(vector, vector2, t);
+	}
+}
