@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using LorsaRio.Utility;
-using LorsaRio.Utility.OMT;
 using LorsaRio.Utility.Extensions;
-using User;
+using static User;
 
 
 public class GameData
@@ -340,7 +339,7 @@ public class GameData
 		get
 		{
 			// This indexes by BodyId into a 4-entry table, so a BodyId outside 0 to 3 throws.
-			return _attackRanges[User.User.Instance.BodyId];
+			return _attackRanges[User.Instance.BodyId];
 		}
 	}
     /// <summary>
@@ -393,7 +392,7 @@ public class GameData
 
 		if(DummyServer.Instance.IsSameDayWithCurrent() == false){
 			DummyServer.Instance.DailyLogoutTime = DummyServer.Instance.CheckTime;
-			User.User.Instance.AttendanceCount++;
+			User.Instance.AttendanceCount++;
 			
 		}
 	}
@@ -499,11 +498,11 @@ public class GameData
 	/// </summary>
 	public CommonWeapon GetMainGameEquippedWeapon() {
 		IWeapon result;
-		Weapons.TryGetValue(User.User.Instance.EquippedMainGameWeaponId, out result);
+		Weapons.TryGetValue(User.Instance.EquippedMainGameWeaponId, out result);
 		if ( result == null) {			
-			Weapons.TryGetValue(DefaultEquippedMainGameWeaponIds[User.User.Instance.BodyId], out result);
+			Weapons.TryGetValue(DefaultEquippedMainGameWeaponIds[User.Instance.BodyId], out result);
 			if( result != null ) {
-				User.User.Instance.EquippedMainGameWeaponId = DefaultEquippedMainGameWeaponIds[User.User.Instance.BodyId];
+				User.Instance.EquippedMainGameWeaponId = DefaultEquippedMainGameWeaponIds[User.Instance.BodyId];
 			}
 		}
 		return (CommonWeapon)result;
@@ -534,7 +533,7 @@ public class GameData
 	public T GetLastWeapon<T>(IWeapon targetWeapon) where T : class, IWeapon
 	{
 
-		if(DefaultEquippedMainGameWeaponIds[User.User.Instance.BodyId] == targetWeapon.Id) return null;
+		if(DefaultEquippedMainGameWeaponIds[User.Instance.BodyId] == targetWeapon.Id) return null;
 
 		int index = WeaponIdList.IndexOf(targetWeapon.Id);
 		
@@ -558,7 +557,7 @@ public class GameData
 	public ulong AutoTargetCommonWeaponId {
 		get {
 
-			var startIndex = WeaponIdList.FindIndex(id => { return id == DefaultEquippedMainGameWeaponIds[User.User.Instance.BodyId]; } );
+			var startIndex = WeaponIdList.FindIndex(id => { return id == DefaultEquippedMainGameWeaponIds[User.Instance.BodyId]; } );
 			for(int i = startIndex; i < WeaponIdList.Count; ++i) {
 				CommonWeapon weapon = GetWeapon(WeaponIdList[i]) as CommonWeapon;
 				if(weapon.Level >= 5) { 
@@ -697,7 +696,7 @@ public class GameData
 	
 	public Costume GetEquippedCostume()
 	{
-		return GetEquippedCostume(User.User.Instance.BodyId);
+		return GetEquippedCostume(User.Instance.BodyId);
 	}
 	/// <summary>
 	/// An unknown equipped costume falls back to the class default and saves that choice. An
@@ -706,7 +705,7 @@ public class GameData
 	public Costume GetEquippedCostume(int bodyId)
 	{
 		Costume result;
-		Costumes.TryGetValue(User.User.Instance.GetEquippedCostumeId(bodyId), out result);
+		Costumes.TryGetValue(User.Instance.GetEquippedCostumeId(bodyId), out result);
 
 		if(result == null) {
 
@@ -730,7 +729,7 @@ public class GameData
 			Costumes.TryGetValue(defaultCostumeId, out result);
 
 			if( result != null ) {
-				User.User.Instance.EquippedCostumeIds[bodyId] = defaultCostumeId;
+				User.Instance.EquippedCostumeIds[bodyId] = defaultCostumeId;
 			}
 		}
 
@@ -746,7 +745,7 @@ public class GameData
 
 	public Pet GetEquippedPet(Pet.PetType type) { 
 		Pet result;
-		Pets.TryGetValue(User.User.Instance.EquippedPetArray[(int)type], out result);
+		Pets.TryGetValue(User.Instance.EquippedPetArray[(int)type], out result);
 		return result;
 	}
 
@@ -790,7 +789,7 @@ public class GameData
 	{
 		foreach( var mission in MissionContainer ) {
 			if(mission.Value.LifeCycleType == LifeCycleType.Daily ) {
-				User.User.Instance.ClearUserMission(mission.Value.Id);
+				User.Instance.ClearUserMission(mission.Value.Id);
 			}
 		}
 	}
@@ -799,7 +798,7 @@ public class GameData
 	{
 		foreach( var mission in MissionContainer ) {
 			if(mission.Value.LifeCycleType == LifeCycleType.Weekly ) {
-				User.User.Instance.ClearUserMission(mission.Value.Id);
+				User.Instance.ClearUserMission(mission.Value.Id);
 			}
 		}
 	}
@@ -808,7 +807,7 @@ public class GameData
 	{
 		foreach( var mission in MissionContainer ) {
 			if(mission.Value.LifeCycleType == LifeCycleType.Monthly ) {
-				User.User.Instance.ClearUserMission(mission.Value.Id);
+				User.Instance.ClearUserMission(mission.Value.Id);
 			}
 		}
 	}
@@ -1131,7 +1130,7 @@ public class GameData
 				Debug.LogError("Cannot Find Mission ::" + id);
 			}
 
-			if(MissionContainer[id].Type == MissionType.Basic )
+			if(MissionContainer[id].Type == MissionType.AllClear )
 			{
 				BasicMissions.Add(id);
 			}			

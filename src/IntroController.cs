@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using thelab.mvc;
-using WelmeNia.Security;
 using System.Collections.Generic;
 using LorsaRio.AssetBundles;
 using System;

@@ -1,8 +1,6 @@
-using thelab.uiframework;
 using UnityEngine;
 using System;
 using LitJson;
-using OMT;
 using thelab.mvc;
 using UnityEngine.Events;
 

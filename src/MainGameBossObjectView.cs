@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using DG.Tweening;
+using thelab.mvc;
 
 /// <summary>
 /// Attack object spawned by the boss; the serialized object type picks one Init path, and the

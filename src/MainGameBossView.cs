@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
+using thelab.mvc;
 
 /// <summary>
 /// Boss actor: walks toward the team, attacks the first member in range, and relays animation

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using WelrivikAWS.core;
 using LorsaRio.AssetBundles;
 
-using CRFramework;
 using DG.Tweening;
 
 using thelab.mvc;
@@ -525,7 +523,7 @@ public class MainGameController : GameController<MainGameApplication>
         double patternInStep = app.model.StepCount - 1;
         // This turns step and group into one index within the chapter. Example: 10 per group and 2
         // per step gives 5 steps per group, so group 3, step 2 gives 1 + 5 * 2 = 11.
-        double patternInChapter = patternInStep + Math.Floor(app.model.CurrentSpawnSettings.spawnCountPerGroup / app.model.CurrentSpawnSettings.spawnCountPerStep) * patternInGroup;
+        double patternInChapter = patternInStep + Math.Floor((double)(app.model.CurrentSpawnSettings.spawnCountPerGroup / app.model.CurrentSpawnSettings.spawnCountPerStep)) * patternInGroup;
 
         // The chapter factor grows by the per-group rate once per chapter past the first. Event
         // stages always use chapter 1, so this factor is 1 there.

@@ -4,11 +4,9 @@
 
 using System;
 using System.Collections.Generic;
-using OMT;
 using UnityEngine;
 using UnityEngine.Events;
 using thelab.mvc;
-using CodeStage.AntiCheat.ObscuredTypes;
 using LorsaRio.Utility;
 
 public class MainGameModel : GameModel<MainGameApplication>
@@ -654,7 +652,7 @@ public class MainGameModel : GameModel<MainGameApplication>
 			}
 
 			// Each monster prefab gets a pool of two, keyed by its ten-digit prefab path.
-			CRObjectPoolManager.CreateObjectPool(poolSize: 2, resourcePath: string.Format("Monsters/{0:D10}", monster.prefabId), parent: app.view.MonsterGroupTransform);
+			CRObjectPoolManager.CreateObjectPool(objectCount: 2, path: string.Format("Monsters/{0:D10}", monster.prefabId), parent: app.view.MonsterGroupTransform);
 		}
 	}
 

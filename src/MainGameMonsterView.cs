@@ -3,7 +3,6 @@
 #pragma warning disable 0414
 
 using System;
-using OMT;
 using UnityEngine;
 using thelab.mvc;
 

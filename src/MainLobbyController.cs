@@ -13,9 +13,6 @@ using TMPro;
 using LorsaRio.AssetBundles;
 using LorsaRio.Utility;
 using thelab.mvc;
-using Amazon.Lambda.Model;
-using Amazon.CognitoSync.SyncManager;
-using Amazon.CognitoIdentity;
 using Facebook.Unity;
 
 public class MainLobbyController : GameController<MainLobbyApplication>
@@ -1228,7 +1225,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 		{
 			StringBuilder systemMessageBuilder = new StringBuilder();
 
-			if (reward.itemPackage.ItemType != ItemPackage.SpecialItemType.None)
+			if (reward.itemPackage.ItemType != ItemPackage.SpecialItemType.NormalItem)
 			{
 				switch (reward.itemPackage.ItemType)
 				{

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LorsaRio.Utility;
-using OMT;
 
 /// <summary>
 /// 보스미션 유형

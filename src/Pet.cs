@@ -180,7 +180,7 @@ public class Pet
 			switch (costType)
 			{
 				case CostType.PetCoin:
-					return this.Cost <= User.Instance.GetQuantityOfItem((ulong)User.SpecialItemId.PetCoin);					
+					return this.Cost <= User.Instance.GetQuantityOfItem(Item.PetCoinId);					
 				default:
 					return this.Cost <= User.Instance.Gem;
 			}			

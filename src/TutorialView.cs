@@ -1,4 +1,3 @@
-using LorsaRio.API.Aws;
 using LorsaRio.AssetBundles;
 using DG.Tweening;
 using System;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using thelab.mvc;
 using UnityEngine.UI;
-using solnofen.tables;
 using UnityEngine.Advertisements;
 
 /// <summary>

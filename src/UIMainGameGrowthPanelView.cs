@@ -262,7 +262,7 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 		{
 			case GrowthPanelType.Stat:
 				if (!(data is Stat)) return false;
-				if ((data as Stat).categoryType != Stat.StatCategoryType.Crystal) return false;
+				if ((data as Stat).categoryType != Stat.CategoryType.MainGame) return false;
 				break;
 			case GrowthPanelType.Quest:
 				if (!(data is Quest)) return false;
@@ -443,7 +443,7 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 			stat.Id,
 			stat.Name + " Lv. " + stat.Level,
 			string.Format(stat.Description, statValue),
-			isBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.PurchaseMainWeapon,
+			isBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.Buy,
 			stat.Cost,
 			requireType,
 			state);
@@ -478,7 +478,7 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 			quest.Id,
 			quest.Name + " " + OMTUtility.GetGameStringFormat(101000016, level, quest.Level, _questAwakeLevel),
 			OMTUtility.GetGameStringFormat(101000017, DoubleToString.ToSuffixString(quest.Reward, 2)),
-			quest.IsBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.PurchaseMainWeapon,
+			quest.IsBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.Buy,
             !quest.IsBought ? quest.BaseCost : quest.LevelupCost,
 			UIMainGamePanelElement.RequireType.Money,
 			state);
@@ -519,7 +519,7 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 			weapon.Id,
 			(isEquipped ? OMTUtility.GetGameString(100010019) : string.Empty) + weapon.Name + "\n" + OMTUtility.GetGameStringFormat(101000016, level, weapon.Level, _weaponAwakeLevel),
 			OMTUtility.GetGameStringFormat(101000018, DoubleToString.ToSuffixString(weapon.AttackPower, 2)),
-			weapon.IsBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.PurchaseMainWeapon,
+			weapon.IsBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.Buy,
 			!weapon.IsBought ? weapon.BaseCost : weapon.LevelUpCost,
 			UIMainGamePanelElement.RequireType.Money,
 			state);

@@ -108,7 +108,7 @@ public class UIMainLobbyPostElementView : View<MainLobbyApplication>
             var sb = new StringBuilder();
             for (int i = 0; i < _post.itemPackages.Length; i++)
             {
-                if (_post.itemPackages[i].ItemType != ItemPackage.SpecialItemType.None)
+                if (_post.itemPackages[i].ItemType != ItemPackage.SpecialItemType.NormalItem)
                 {
                     switch (_post.itemPackages[i].ItemType)
                     {

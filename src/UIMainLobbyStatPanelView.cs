@@ -35,7 +35,7 @@ public class UIMainLobbyStatPanelView : View
 		Dictionary<ulong, Stat> stats = GameData.Instance.Stats;
 		foreach (var stat in stats)
 		{
-			if (stat.Value.categoryType != Stat.CategoryType.Character) continue;
+			if (stat.Value.categoryType != Stat.CategoryType.MainGame) continue;
 
 			UIMainLobbyGrowthElement statElement = null;
 			statElement = SpawnStatElement(_statContentPanel);

@@ -2,7 +2,6 @@ using LorsaRio.AssetBundles;
 using System.Collections.Generic;
 using thelab.mvc;
 using TMPro;
-using UniRx;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

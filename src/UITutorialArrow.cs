@@ -1,6 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
-using TutorialView;
+using static TutorialView;
 
 public class UITutorialArrow : MonoBehaviour 
 {

@@ -815,7 +815,7 @@ public class User
         foreach (var p in new List<KeyValuePair<ulong, UserShopPackageItem>>(_userShopPackageItem))
         {
             var data = GameData.Instance.GetShopPackage(p.Key);
-            if (data.purchaseLimitResetType == ShopPackageItem.PurchaseLimitResetType.None)
+            if (data.purchaseLimitResetType == ShopPackageItem.PurchaseLimitResetType.NoReset)
             {
             }
             else
@@ -870,7 +870,7 @@ public class User
 
     public void DeliverItemPackage(ItemPackage itemPackage, ulong shopPackageId = 0)
     {
-        if(itemPackage.ItemType == ItemPackage.SpecialItemType.None)
+        if(itemPackage.ItemType == ItemPackage.SpecialItemType.NormalItem)
         {
             AddQuantityOfItem(itemPackage.itemId, itemPackage.quantity);
             if ( (int)(itemPackage.itemId/100000000) == 4 || (int)(itemPackage.itemId / 100000000) == 8 || (int)(itemPackage.itemId / 100000000) == 11 || (int)(itemPackage.itemId / 100000000) == 12 || (int)(itemPackage.itemId / 100000000) == 13)
@@ -1291,7 +1291,7 @@ public class User
             return null;
         }
 
-        SendPostForSystem(UserPost.Category.System, UserPost.SystemSenderId.AttendanceReward,
+        SendPostForSystem(UserPost.Category.Normal, UserPost.SystemSenderId.AttendanceReward,
             OMTUtility.GetGameStringFormat(105000006, attendanceReward.attendanceCount), new ulong[] { attendanceReward.itemPackage.itemId }, new int[] { attendanceReward.itemPackage.quantity }, DateTime.Now.AddDays(60));
 
         if (_receivedAttendanceRewards == null)

@@ -3,8 +3,6 @@ namespace GooglePlayGames
     using System;
     using GooglePlayGames.BasicApi;
     using GooglePlayGames.BasicApi.Multiplayer;
-    using GooglePlayGames.BasicApi.SavedGame;
-    using GooglePlayGames.Native.PInvoke;
 
     /// <summary>
     /// The IntPtr passed to GetPlayerStats and SetGravityForPopups is the native API client. The

@@ -266,7 +266,7 @@ namespace LorsaRio.AssetBundles
         /// <summary>
         /// Releases one reference on the bundle and, by default, one on each of its dependencies.
         /// </summary>
-        public static void UnloadAssetBundle(string bundleName, bool unloadAllLoadedObjects, bool unloadDependencies = true)
+        public static void UnloadAssetBundle(string bundleName, bool unloadAllLoadedObjects = false, bool unloadDependencies = true)
         {
             bundleName = ReplaceBundleNameSeperator(bundleName);
             UnloadAssetBundleInternal(bundleName, unloadAllLoadedObjects);
@@ -416,7 +416,7 @@ namespace LorsaRio.AssetBundles
             }
         }
 
-        public static CRLoadSceneOperation LoadSceneAsync(string bundleName, string sceneName, LoadSceneMode loadSceneMode, bool allowSceneActivation)
+        public static CRLoadSceneOperation LoadSceneAsync(string bundleName, string sceneName, LoadSceneMode loadSceneMode = LoadSceneMode.Single, bool allowSceneActivation = true)
         {
             bundleName = ReplaceBundleNameSeperator(bundleName);
             return StartOperation<CRLoadSceneOperation>(new CRLoadSceneOperation(bundleName, loadSceneMode, allowSceneActivation));
