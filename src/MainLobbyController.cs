@@ -12,6 +12,7 @@ using UnityEngine.Advertisements;
 using TMPro;
 using LorsaRio.AssetBundles;
 using LorsaRio.Utility;
+using LorsaRio.Utility.Extensions;
 using thelab.mvc;
 using Facebook.Unity;
 

@@ -1,0 +1,170 @@
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The scenes, registered by name with the real components that each scene's own code expects to
+/// exist at load. What the code finds by path and is not set here comes from the placeholders.
+/// </summary>
+public static class Scenes
+{
+    public static void Register()
+    {
+        EngineHost.RegisterScene("Intro", Intro);
+        EngineHost.RegisterScene("Loading", Loading);
+        EngineHost.RegisterScene("MainLobby", MainLobby);
+        EngineHost.RegisterScene("MainGameMode", MainGameMode);
+        EngineHost.RegisterScene("TestLoader", TestLoader);
+    }
+
+    static void Intro()
+    {
+        Common();
+        var app = Object("IntroApplication", null, typeof(IntroApplication));
+        Object("Model", app, typeof(IntroModel));
+        var view = Object("View", app).AddComponent<IntroView>();
+        var controller = Object("Controller", app).AddComponent<IntroController>();
+
+        var canvas = Object("Canvas", view.gameObject, typeof(Canvas));
+        view.PolicyPanel = Object("PolicyPanel", canvas).transform;
+        Button(Object("AgreeButton", view.PolicyPanel.gameObject), controller.OnClickPolicyAgree);
+        view.PolicyPanel.gameObject.SetActive(false);
+
+        view.SelectLoginPanel = Object("SelectLogin", canvas).transform;
+        var login = Object("LoginView", view.SelectLoginPanel.gameObject).AddComponent<IntroLoginView>();
+        Set(login, "_titleTextID", 1900030016ul);
+        Set(login, "_googleTextID", 1900030017ul);
+        Set(login, "_guesTextID", 1900030018ul);
+        Set(login, "_facebookTextID", 1900030019ul);
+        view.SelectLoginPanel.gameObject.SetActive(false);
+
+        var loading = Object("AssetLoading", view.gameObject).AddComponent<IntroAssetLoadingView>();
+        loading.scenarioElements = new IntroAssetLoadingView.IntroScenarioElement[3];
+        for (int i = 0; i < loading.scenarioElements.Length; i++)
+        {
+            loading.scenarioElements[i].image = Blank<Sprite>("Scenario" + i);
+            loading.scenarioElements[i].textId = 1900030020ul + (ulong)i;
+        }
+        Button(Object("SkipButton", Object("ScenarioImage", loading.gameObject, typeof(Image))), loading.SkipScenario);
+    }
+
+    static void Loading()
+    {
+        Common();
+        var manager = Object("LoadingManager", null).AddComponent<LoadingManager>();
+        Set(manager, "_backgroundUI", Object("Background", manager.gameObject).AddComponent<Image>());
+        Set(manager, "_loadingText", Object("LoadingText", manager.gameObject).AddComponent<TextMeshProUGUI>());
+        Set(manager, "_subLoadingText", Object("SubLoadingText", manager.gameObject).AddComponent<TextMeshProUGUI>());
+        Set(manager, "_loadingBackgrounds", new[] { Blank<Sprite>("Loading0"), Blank<Sprite>("Loading1"), Blank<Sprite>("Loading2") });
+    }
+
+    static void MainLobby()
+    {
+        Common();
+        var app = Object("MainLobbyApplication", null, typeof(MainLobbyApplication));
+        Object("Model", app, typeof(MainLobbyModel));
+        var view = Object("View", app, typeof(MainLobbyView));
+        Object("Controller", app, typeof(MainLobbyController));
+        var canvas = Object("UI Canvas", view, typeof(Canvas));
+        Object("UIUserInfoHud", canvas, typeof(UIUserInfoHudView));
+        Object("UIUserInfoPost", canvas, typeof(UIUserInfoPostView));
+    }
+
+    static void MainGameMode()
+    {
+        Common();
+        var app = Object("MainGameApplication", null, typeof(MainGameApplication));
+        var model = Object("Model", app).AddComponent<MainGameModel>();
+        Set(model, "spawnSettings", new MainGameSpawnSetting
+        {
+            spawnPositionLeftFront = new Vector3(-3, 0, 10),
+            spawnPositionRightBack = new Vector3(3, 0, 14),
+            spawnTimePerMonster = 0.5f,
+            spawnTimePerStep = 2,
+            spawnTimePerGroup = 4,
+            spawnCountPerStep = 5,
+            spawnCountPerGroup = 20,
+            uncommonSpawnCondition = 10,
+        });
+        model.warpStageSpawnSettings = new MainGameWarpStageSpawnSetting
+        {
+            spawnPositionLeftFront = new Vector3(-3, 0, 10),
+            spawnPositionRightBack = new Vector3(3, 0, 14),
+            MaxObjects = 10,
+        };
+        Object("Combo", app, typeof(ComboModel));
+        var view = Object("View", app, typeof(MainGameView));
+        Object("Controller", app, typeof(MainGameController));
+
+        var uiCamera = Object("UI Camera", view, typeof(Camera), typeof(Animator));
+        var canvas = Object("UI Canvas", view, typeof(Canvas));
+        Object("TouchFeverEffect", canvas, typeof(Animator), typeof(AudioSource));
+        Object("UIUserInfoHud", canvas, typeof(UIUserInfoHudView));
+        Object("UIGrowthPanel", canvas, typeof(UIMainGameGrowthPanelView));
+        Object("ToggleGroupGrowthTab", canvas, typeof(ToggleGroup));
+        Object("UICrossHair", canvas, typeof(UICrossHair));
+        Object("UIAutoButton", canvas, typeof(UIAutoButtonView));
+        Object("MonsterSpawner", view, typeof(MainGameSpawnerView));
+        Object("BulletEffect", view, typeof(TouchBulletEffect));
+    }
+
+    static void TestLoader()
+    {
+        Common();
+        var loader = Object("TestLoader", null).AddComponent<global::TestLoader>();
+        Set(loader, "_progressBar", Object("ProgressBar", loader.gameObject).AddComponent<Image>());
+        Set(loader, "_progressText", Object("ProgressText", loader.gameObject).AddComponent<Text>());
+    }
+
+    /// <summary>
+    /// What every scene holds: a main camera and an EventSystem.
+    /// </summary>
+    static void Common()
+    {
+        var camera = Object("Main Camera", null, typeof(Camera), typeof(AudioListener));
+        camera.tag = "MainCamera";
+        Object("EventSystem", null, typeof(EventSystem));
+    }
+
+    static GameObject Object(string name, GameObject parent, params Type[] components)
+    {
+        var gameObject = new GameObject(name, components);
+        if (parent != null)
+        {
+            gameObject.transform.SetParent(parent.transform, false);
+        }
+        return gameObject;
+    }
+
+    static void Button(GameObject gameObject, UnityEngine.Events.UnityAction onClick)
+    {
+        gameObject.AddComponent<Button>().onClick.AddListener(onClick);
+    }
+
+    static T Blank<T>(string name) where T : UnityEngine.Object
+    {
+        var blank = Activator.CreateInstance<T>();
+        blank.name = name;
+        return blank;
+    }
+
+    /// <summary>
+    /// Sets a serialized field, as the scene file would, whatever its access.
+    /// </summary>
+    static void Set(object target, string field, object value)
+    {
+        for (var type = target.GetType(); type != null; type = type.BaseType)
+        {
+            var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (info != null)
+            {
+                info.SetValue(target, value);
+                return;
+            }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+}

@@ -1,0 +1,465 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Reflection;
+using Amazon.DynamoDBv2.DataModel;
+using Amazon.DynamoDBv2.Model;
+using AwsBackend;
+using UnityEngine;
+
+/// <summary>
+/// The cloud side of the game: the Cognito identity of the signed-in account (UserID), the user's
+/// records loaded into User, and the Lambda calls. Every request runs on a later frame on the main
+/// thread, in the order made, and its callback runs there too. One instance lives for the whole
+/// run: a scene may hold it, otherwise Instance creates it. While a reconnect runs, and when the
+/// sign-in has expired, Lambda calls go to the reconnect window's queue and are replayed after it.
+/// </summary>
+public class AwsManager : MonoBehaviour
+{
+    /// <summary>
+    /// Lambda reply callback; result is the function's reply text ("1", "-1", JSON...).
+    /// </summary>
+    public delegate void AmazonLambdaCallBack(string result);
+
+    const string GoogleProvider = "accounts.google.com";
+    const string FacebookProvider = "graph.facebook.com";
+
+    /// <summary>
+    /// Setting (environment variable) holding the notice folder URL, e.g. file:///srv/omt/Notice/.
+    /// Without it the notices are looked up in the "Notice" folder of the bundle download URL.
+    /// </summary>
+    public const string NoticeUrlSetting = "OMT_NOTICE_URL";
+
+    const string TutorialTable = "OneMoreTimeUserTutorial";
+    const string MissionTable = "OneMoreTimeUserMission";
+    const string PetTable = "OneMoreTimeUserPet";
+    const string StatTable = "OneMoreTimeUserStat";
+    const string ShopPackageTable = "OneMoreTimeUserShopPackage";
+    const string CostumeTable = "OneMoreTimeUserCostume";
+    const string VipRewardTable = "OneMoreTimeUserVipReward";
+    const string ItemTable = "OneMoreTimeUserItem";
+
+    /// <summary>
+    /// One request waiting for its frame: a Lambda call, or a sign-in or record load (Load set).
+    /// </summary>
+    class Request
+    {
+        public string FunctionName;
+        public string Payload;
+        public Action Callback;
+        public AmazonLambdaCallBack LambdaCallback;
+        public Action Load;
+    }
+
+    static AwsManager _instance;
+
+    readonly Dictionary<string, string> _logins = new Dictionary<string, string>();
+    readonly List<Request> _requests = new List<Request>();
+    bool _hasIdentity;
+
+    public static AwsManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = FindObjectOfType<AwsManager>();
+                if (_instance == null)
+                {
+                    _instance = new GameObject("AwsManager").AddComponent<AwsManager>();
+                }
+            }
+            return _instance;
+        }
+    }
+
+    /// <summary>
+    /// The Cognito identity id; sent as AccountId in every Lambda payload. Null before sign-in.
+    /// </summary>
+    public string UserID { get; private set; }
+
+    /// <summary>
+    /// True once signed in and no sign-in or user-record load is pending.
+    /// </summary>
+    public bool Initialized
+    {
+        get { return _hasIdentity && !_requests.Exists((request) => request.Load != null); }
+    }
+
+    /// <summary>
+    /// Folder URL of the notice files (notice_{locale}.txt); null when there is none.
+    /// </summary>
+    public string NoticeURL
+    {
+        get
+        {
+            string url = Environment.GetEnvironmentVariable(NoticeUrlSetting);
+            if (!string.IsNullOrEmpty(url))
+            {
+                return url;
+            }
+            string baseUrl = LorsaRio.AssetBundles.CRAssetBundleManager.BaseDownloadURL;
+            return string.IsNullOrEmpty(baseUrl) ? null : baseUrl.TrimEnd('/') + "/Notice/";
+        }
+    }
+
+    private void Awake()
+    {
+        if (_instance != null && _instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+        _instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+    #region Sign-in
+
+    /// <summary>
+    /// Takes the token of the current login mode (Google id token or Facebook access token) as the
+    /// login of the next sign-in; guests have none.
+    /// </summary>
+    public void UpdateLoginProviders()
+    {
+        _logins.Clear();
+        switch (GameData.CurrentLoginMode)
+        {
+            case GameData.LoginMode.Google:
+                AddLogin(GoogleProvider, GoogleLoginView.Instance.IdToken);
+                break;
+            case GameData.LoginMode.Facebook:
+                AddLogin(FacebookProvider, FacebookLoginHelper.AccessTokenString);
+                break;
+        }
+    }
+
+    void AddLogin(string provider, string token)
+    {
+        if (!string.IsNullOrEmpty(token))
+        {
+            _logins[provider] = token;
+        }
+    }
+
+    /// <summary>
+    /// Signs in on a later frame and then loads the user's records; Initialized turns true when
+    /// both are done. A failed sign-in hands over to the reconnect window.
+    /// </summary>
+    public void Initialize()
+    {
+        _hasIdentity = false;
+        UpdateLoginProviders();
+        Enqueue(new Request
+        {
+            Load = () =>
+            {
+                if (SignIn())
+                {
+                    LoadUserInfoFromDB();
+                    InitializeUserTable();
+                }
+                else
+                {
+                    UIReconnectWindow.RequestReconnectInvokeAction(OnInitializedInReconnect);
+                }
+            }
+        });
+    }
+
+    void OnInitializedInReconnect()
+    {
+        Debug.Log("AwsManager : signed in through the reconnect.");
+    }
+
+    /// <summary>
+    /// Signs in again with the current logins on a later frame; complete gets the result. The
+    /// caller reloads the records.
+    /// </summary>
+    public void InitializeInReconnect(Action<bool> complete)
+    {
+        Enqueue(new Request
+        {
+            Load = () =>
+            {
+                bool success = SignIn();
+                if (complete != null)
+                {
+                    complete(success);
+                }
+            }
+        });
+    }
+
+    /// <summary>
+    /// Gets the identity of the current logins. A guest keeps the identity saved on the device
+    /// (GameData.GuestAccountId), or gets a new one that is saved.
+    /// </summary>
+    bool SignIn()
+    {
+        try
+        {
+            string identityId;
+            if (GameData.CurrentLoginMode == GameData.LoginMode.Guest)
+            {
+                GameData.LoadGuestAccountId();
+                identityId = GameData.GuestAccountId;
+                if (string.IsNullOrEmpty(identityId))
+                {
+                    identityId = CognitoIdentity.GetIdentityId(new Dictionary<string, string>());
+                    GameData.GuestAccountId = identityId;
+                    GameData.SaveGuestAccountId();
+                }
+            }
+            else
+            {
+                identityId = CognitoIdentity.GetIdentityId(new Dictionary<string, string>(_logins));
+            }
+
+            UserID = identityId;
+            _hasIdentity = true;
+            Debug.Log("AwsManager : signed in as " + UserID);
+            return true;
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("AwsManager : sign-in failed : " + e.Message);
+            _hasIdentity = false;
+            return false;
+        }
+    }
+
+    #endregion
+
+    #region User records
+
+    /// <summary>
+    /// Loads the UserInfo record into User on a later frame. A new account first gets its starting
+    /// records.
+    /// </summary>
+    public void LoadUserInfoFromDB()
+    {
+        EnqueueLoad(() =>
+        {
+            UserInfo info = UserTables.LoadUserInfo<UserInfo>(UserID);
+            if (info == null)
+            {
+                CreateNewAccount();
+                info = UserTables.LoadUserInfo<UserInfo>(UserID);
+            }
+            User.Instance.UserInfoUpdate(info);
+            User.Instance.UserName = info.UserName;
+        });
+    }
+
+    /// <summary>
+    /// Loads the per-user tables (tutorials, missions, pets, stats, shop packages, costumes, VIP
+    /// rewards, items) into User on later frames.
+    /// </summary>
+    public void InitializeUserTable()
+    {
+        EnqueueLoad(() => User.Instance.UpdateUserTutorialList(UserTables.Query(TutorialTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserMissionList(UserTables.Query(MissionTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserPetList(UserTables.Query(PetTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserStatList(UserTables.Query(StatTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserPackageList(UserTables.Query(ShopPackageTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserCostumeList(UserTables.Query(CostumeTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserVipRewardList(UserTables.Query(VipRewardTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserItemList(UserTables.Query(ItemTable, UserID)));
+    }
+
+    /// <summary>
+    /// Starting records of a new account: chapter 1, level 1, Siyeon with every class's default
+    /// costume, and one not-cleared row per tutorial (ids 0 up to the highest tutorial type, so
+    /// User.IsTutorialClear covers every type).
+    /// </summary>
+    void CreateNewAccount()
+    {
+        UserInfo info = new UserInfo();
+        info.AccountId = UserID;
+        info.UserName = "Player" + UserID.Substring(Math.Max(0, UserID.Length - 4)).ToUpperInvariant();
+        info.BodyId = (int)User.ClassType.Siyeon;
+        info.Chapter = 1;
+        info.UserLevel = 1;
+        info.EquippedKevineCostume = GameData.DefaultKevineCostumeId.ToString("0000000000");
+        info.EquippedSiyeonCostume = GameData.DefaultSiyeonCostumeId.ToString("0000000000");
+        info.EquippedWilliamCostume = GameData.DefaultWilliamCostumeId.ToString("0000000000");
+        info.EquippedMarcoCostume = GameData.DefaultMarcoCostumeId.ToString("0000000000");
+        info.EquippedAtypePet = info.EquippedBtypePet = info.EquippedCtypePet = info.EquippedDtypePet = "0";
+        info.EquippedKevineForceMetal = info.EquippedSiyeonForceMetal = info.EquippedWilliamForceMetal = info.EquippedMarcoForceMetal = "0";
+        UserTables.SaveUserInfo(info);
+
+        int lastTutorial = 0;
+        foreach (int type in Enum.GetValues(typeof(TutorialView.TutorialEvent.Type)))
+        {
+            lastTutorial = Math.Max(lastTutorial, type);
+        }
+        for (int id = 0; id <= lastTutorial; id++)
+        {
+            UserTables.Put(TutorialTable, new Dictionary<string, AttributeValue>
+            {
+                { "AccountId", new AttributeValue { S = UserID } },
+                { "Id", new AttributeValue { N = id.ToString(CultureInfo.InvariantCulture) } },
+                { "IsClear", new AttributeValue { BOOL = false } },
+            });
+        }
+        Debug.Log("AwsManager : new account " + UserID + " in " + typeof(UserInfo).GetCustomAttribute<DynamoDBTableAttribute>().TableName);
+    }
+
+    void EnqueueLoad(Action load)
+    {
+        Enqueue(new Request
+        {
+            Load = () =>
+            {
+                try
+                {
+                    load();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError("AwsManager : loading user records failed : " + e);
+                }
+            }
+        });
+    }
+
+    /// <summary>
+    /// Drops the record loads not yet run and detaches the callbacks of Lambda calls not yet
+    /// answered (they belong to the scene being left); the calls themselves are still sent.
+    /// </summary>
+    public void ClearAsyncData()
+    {
+        _requests.RemoveAll((request) => request.Load != null);
+        foreach (Request request in _requests)
+        {
+            request.Callback = null;
+            request.LambdaCallback = null;
+        }
+    }
+
+    #endregion
+
+    #region Lambda
+
+    public void InvokeLambda(LambdaRequestData requestData)
+    {
+        InvokeLambda(requestData.FunctionName, requestData.Payload, requestData.Callback);
+    }
+
+    /// <summary>
+    /// Calls the function with the JSON payload; callback runs after the reply.
+    /// </summary>
+    public void InvokeLambda(string functionName, string payload, Action callback)
+    {
+        RequestLambda(new Request { FunctionName = functionName, Payload = payload, Callback = callback });
+    }
+
+    /// <summary>
+    /// Calls the function with the JSON payload; callback gets the reply. tieBreak only makes
+    /// `delegate { }` arguments pick the Action overload.
+    /// </summary>
+    public void InvokeLambda(string functionName, string payload, AmazonLambdaCallBack callback, bool tieBreak = false)
+    {
+        RequestLambda(new Request { FunctionName = functionName, Payload = payload, LambdaCallback = callback });
+    }
+
+    void RequestLambda(Request request)
+    {
+        if (UIReconnectWindow.InReconnectProcess)
+        {
+            QueueForReconnect(request);
+            return;
+        }
+        Enqueue(request);
+    }
+
+    void QueueForReconnect(Request request)
+    {
+        UIReconnectWindow.RequestReconnectInvokeLambda(request.FunctionName, request.Payload, request.Callback, request.LambdaCallback);
+    }
+
+    /// <summary>
+    /// The sign-in is no longer valid when its provider token has expired.
+    /// </summary>
+    bool IsSessionExpired()
+    {
+        switch (GameData.CurrentLoginMode)
+        {
+            case GameData.LoginMode.Google:
+                return GoogleLoginView.IsTokenExpired();
+            case GameData.LoginMode.Facebook:
+                return FacebookLoginHelper.IsTokenExpired();
+            default:
+                return false;
+        }
+    }
+
+    void RunLambda(Request request)
+    {
+        if (UIReconnectWindow.InReconnectProcess || IsSessionExpired())
+        {
+            QueueForReconnect(request);
+            return;
+        }
+
+        string reply;
+        try
+        {
+            reply = LambdaService.Invoke(request.FunctionName, request.Payload);
+        }
+        catch (UnauthorizedAccessException e)
+        {
+            Debug.LogWarning("AwsManager : " + request.FunctionName + " refused (" + e.Message + "), reconnecting.");
+            QueueForReconnect(request);
+            return;
+        }
+        catch (Exception e)
+        {
+            Debug.LogError("AwsManager : " + request.FunctionName + " failed : " + e);
+            return;
+        }
+
+        if (request.Callback != null)
+        {
+            request.Callback();
+        }
+        else if (request.LambdaCallback != null)
+        {
+            request.LambdaCallback(reply);
+        }
+    }
+
+    #endregion
+
+    void Enqueue(Request request)
+    {
+        _requests.Add(request);
+    }
+
+    /// <summary>
+    /// Runs the requests made before this frame, oldest first; requests made meanwhile wait for
+    /// the next frame. A request stays queued while it runs, so Initialized stays false until the
+    /// last load has finished.
+    /// </summary>
+    private void Update()
+    {
+        Request[] batch = _requests.ToArray();
+        foreach (Request request in batch)
+        {
+            if (!_requests.Contains(request))
+            {
+                continue;
+            }
+            if (request.Load != null)
+            {
+                request.Load();
+            }
+            else
+            {
+                RunLambda(request);
+            }
+            _requests.Remove(request);
+        }
+    }
+}

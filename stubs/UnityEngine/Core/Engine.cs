@@ -1,0 +1,798 @@
+// Stand-in for UnityEngine (Unity engine core): the object lifecycle of the player loop (messages, activation, deferred Awake, placeholders, cloning, destruction).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    /// <summary>The engine messages a component type declares (any visibility), looked up once per type.</summary>
+    internal sealed class MessageSet
+    {
+        private static readonly Dictionary<Type, MessageSet> s_Cache = new Dictionary<Type, MessageSet>();
+
+        public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy, OnGUI;
+        public bool Ticks;
+
+        public static MessageSet For(Type type)
+        {
+            MessageSet set;
+            if (!s_Cache.TryGetValue(type, out set))
+            {
+                set = new MessageSet
+                {
+                    Awake = Find(type, "Awake"),
+                    OnEnable = Find(type, "OnEnable"),
+                    Start = Find(type, "Start"),
+                    Update = Find(type, "Update"),
+                    FixedUpdate = Find(type, "FixedUpdate"),
+                    LateUpdate = Find(type, "LateUpdate"),
+                    OnDisable = Find(type, "OnDisable"),
+                    OnDestroy = Find(type, "OnDestroy"),
+                    OnGUI = Find(type, "OnGUI"),
+                };
+                set.Ticks = set.Update != null || set.FixedUpdate != null || set.LateUpdate != null || set.OnGUI != null;
+                s_Cache[type] = set;
+            }
+            return set;
+        }
+
+        /// <summary>The most derived method of that name, with the given parameter types, below the engine's base classes.</summary>
+        public static MethodInfo Find(Type type, string name, params Type[] parameters)
+        {
+            for (Type t = type; t != null && !Engine.IsEngineBase(t); t = t.BaseType)
+            {
+                MethodInfo method = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
+                if (method != null && !method.IsAbstract)
+                {
+                    return method;
+                }
+            }
+            return null;
+        }
+    }
+
+    /// <summary>The engine's object lifecycle; the frame loop is EngineHost.Step.</summary>
+    internal static partial class Engine
+    {
+        internal static readonly List<Component> s_Tickers = new List<Component>();
+        internal static readonly List<Component> s_StartQueue = new List<Component>();
+        internal static readonly List<Component> s_Deferred = new List<Component>();
+        internal static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
+        internal static int s_DeferDepth;
+        private const int MaxBlankDepth = 4;
+
+        private static readonly Dictionary<Type, FieldInfo[]> s_SerializedFields = new Dictionary<Type, FieldInfo[]>();
+        private static readonly Dictionary<Type, FieldInfo[]> s_CopyFields = new Dictionary<Type, FieldInfo[]>();
+
+        internal static bool IsEngineBase(Type t)
+        {
+            return t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)
+                || t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject);
+        }
+
+        /// <summary>A new instance through the parameterless constructor (any visibility), else uninitialised.</summary>
+        internal static object New(Type type)
+        {
+            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type);
+        }
+
+        internal static string DecodeText(byte[] bytes)
+        {
+            string text = Encoding.UTF8.GetString(bytes ?? new byte[0]);
+            return text.Length > 0 && text[0] == '\uFEFF' ? text.Substring(1) : text;
+        }
+
+        /// <summary>Invokes a game method; an exception is reported (Unity logs it and keeps running).</summary>
+        internal static object Call(object target, MethodInfo method, object[] args = null)
+        {
+            try
+            {
+                return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
+            }
+            catch (Exception e)
+            {
+                EngineHost.ReportException(e);
+                return null;
+            }
+        }
+
+        // ---- Activation ----
+
+        internal static void BeginDefer()
+        {
+            s_DeferDepth++;
+        }
+
+        /// <summary>Ends a deferral; the outermost one runs the held Awake/OnEnable in creation order.</summary>
+        internal static void EndDefer()
+        {
+            if (--s_DeferDepth > 0)
+            {
+                return;
+            }
+            while (s_Deferred.Count > 0)
+            {
+                Component[] batch = s_Deferred.ToArray();
+                s_Deferred.Clear();
+                foreach (Component c in batch)
+                {
+                    c.m_PendingAwake = false;
+                }
+                foreach (Component c in batch)
+                {
+                    if (c.IsAlive && c.m_GameObject.activeInHierarchy)
+                    {
+                        Wake(c);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Puts a new component on the object; Awake/OnEnable run now or when the deferral ends.</summary>
+        internal static void Attach(GameObject go, Component c)
+        {
+            c.m_GameObject = go;
+            c.m_Messages = MessageSet.For(c.GetType());
+            go.m_Components.Add(c);
+            if (c.m_Messages.Ticks)
+            {
+                s_Tickers.Add(c);
+            }
+            if (s_DeferDepth > 0)
+            {
+                c.m_PendingAwake = true;
+                s_Deferred.Add(c);
+            }
+            else if (go.activeInHierarchy)
+            {
+                Wake(c);
+            }
+        }
+
+        internal static void Wake(Component c)
+        {
+            if (!c.m_Awoken)
+            {
+                c.m_Awoken = true;
+                if (c.m_Messages.Awake != null)
+                {
+                    Call(c, c.m_Messages.Awake);
+                }
+            }
+            if (!c.m_Enabled && c.EnabledFlag && c.IsAlive && c.m_GameObject.activeInHierarchy)
+            {
+                c.m_Enabled = true;
+                if (!c.m_Started && !c.m_StartQueued)
+                {
+                    c.m_StartQueued = true;
+                    s_StartQueue.Add(c);
+                }
+                if (c.m_Messages.OnEnable != null)
+                {
+                    Call(c, c.m_Messages.OnEnable);
+                }
+            }
+        }
+
+        internal static void Disable(Component c)
+        {
+            c.m_Enabled = false;
+            if (c.m_Messages.OnDisable != null)
+            {
+                Call(c, c.m_Messages.OnDisable);
+            }
+        }
+
+        /// <summary>The object just became active in the hierarchy: wake its components, then its active children.</summary>
+        internal static void Activate(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (!go.activeInHierarchy)
+                {
+                    return;
+                }
+                if (!c.m_PendingAwake && !c.m_Destroyed)
+                {
+                    Wake(c);
+                }
+            }
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+            {
+                if (child.m_GameObject.m_ActiveSelf && child.m_GameObject.activeInHierarchy)
+                {
+                    Activate(child.m_GameObject);
+                }
+            }
+        }
+
+        /// <summary>The object just stopped being active: OnDisable and coroutines stopped, down the hierarchy.</summary>
+        internal static void Deactivate(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (c.m_Enabled)
+                {
+                    Disable(c);
+                }
+                if (c is MonoBehaviour mb)
+                {
+                    mb.StopAllCoroutines();
+                }
+            }
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+            {
+                if (child.m_GameObject.m_ActiveSelf)
+                {
+                    Deactivate(child.m_GameObject);
+                }
+            }
+        }
+
+        /// <summary>Start for components enabled since the last call (Start may be a coroutine).</summary>
+        internal static void RunStarts()
+        {
+            while (s_StartQueue.Count > 0)
+            {
+                Component[] batch = s_StartQueue.ToArray();
+                s_StartQueue.Clear();
+                foreach (Component c in batch)
+                {
+                    c.m_StartQueued = false;
+                    if (!c.IsAlive || !c.m_Enabled || c.m_Started)
+                    {
+                        continue;
+                    }
+                    c.m_Started = true;
+                    if (c.m_Messages.Start != null && Call(c, c.m_Messages.Start) is IEnumerator routine && c is MonoBehaviour mb)
+                    {
+                        StartCoroutine(mb, routine);
+                    }
+                }
+            }
+        }
+
+        /// <summary>One Update-type message to every started, active and enabled component that has it.</summary>
+        internal static void Tick(Func<MessageSet, MethodInfo> message)
+        {
+            foreach (Component c in s_Tickers.ToArray())
+            {
+                MethodInfo method = message(c.m_Messages);
+                if (method != null && c.m_Enabled && c.m_Started && !c.m_Destroyed)
+                {
+                    Call(c, method);
+                }
+            }
+        }
+
+        /// <summary>Calls OnGUI on every active and enabled component that has it.</summary>
+        internal static void CallOnGUI()
+        {
+            foreach (Component c in s_Tickers.ToArray())
+            {
+                if (c.m_Messages.OnGUI != null && c.m_Enabled && !c.m_Destroyed)
+                {
+                    Call(c, c.m_Messages.OnGUI);
+                }
+            }
+        }
+
+        internal static void SendMessage(GameObject go, string methodName, object value, bool hasValue)
+        {
+            bool received = false;
+            if (go.activeInHierarchy)
+            {
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (!(c is MonoBehaviour) || c.m_Destroyed)
+                    {
+                        continue;
+                    }
+                    Type type = c.GetType();
+                    MethodInfo method = hasValue && value != null ? MessageSet.Find(type, methodName, value.GetType()) : null;
+                    if (method == null)
+                    {
+                        foreach (MethodInfo candidate in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        {
+                            ParameterInfo[] parameters = candidate.GetParameters();
+                            if (candidate.Name == methodName && (parameters.Length == 0 || (parameters.Length == 1 && (value == null ? !parameters[0].ParameterType.IsValueType : parameters[0].ParameterType.IsInstanceOfType(value)))))
+                            {
+                                method = candidate;
+                                break;
+                            }
+                        }
+                    }
+                    if (method != null)
+                    {
+                        received = true;
+                        Call(c, method, method.GetParameters().Length == 1 ? new[] { value } : null);
+                    }
+                }
+            }
+            if (!received)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
+        // ---- Destruction ----
+
+        /// <summary>Destroys what is due (Destroy with a delay waits for game time).</summary>
+        internal static void ProcessDestroys()
+        {
+            if (s_DestroyQueue.Count == 0)
+            {
+                return;
+            }
+            var due = new List<Object>();
+            s_DestroyQueue.RemoveAll(entry =>
+            {
+                if (entry.Value <= Time.s_Time + 1e-6)
+                {
+                    due.Add(entry.Key);
+                    return true;
+                }
+                return false;
+            });
+            foreach (Object obj in due)
+            {
+                if (obj)
+                {
+                    DestroyNow(obj);
+                }
+            }
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj is GameObject go)
+            {
+                DestroyGameObject(go);
+            }
+            else if (obj is Transform t)
+            {
+                Debug.LogError("Can't destroy Transform component of '" + t.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+            }
+            else if (obj is Component c)
+            {
+                if (c.m_Enabled)
+                {
+                    Disable(c);
+                }
+                (c as MonoBehaviour)?.StopAllCoroutines();
+                if (c.m_Awoken && c.m_Messages.OnDestroy != null)
+                {
+                    Call(c, c.m_Messages.OnDestroy);
+                }
+                c.m_GameObject.m_Components.Remove(c);
+                c.m_Destroyed = true;
+            }
+            else
+            {
+                obj.m_Destroyed = true;
+            }
+        }
+
+        /// <summary>OnDisable (if active) and OnDestroy down the hierarchy, then the objects are gone.</summary>
+        internal static void DestroyGameObject(GameObject go)
+        {
+            if (go.m_Destroying)
+            {
+                return;
+            }
+            MarkDestroying(go);
+            if (go.activeInHierarchy)
+            {
+                Deactivate(go);
+            }
+            SendDestroy(go);
+            Transform t = go.m_Transform;
+            if (t.m_Parent != null)
+            {
+                t.m_Parent.m_Children.Remove(t);
+            }
+            else if (go.m_Scene != null)
+            {
+                go.m_Scene.Roots.Remove(go);
+            }
+            MarkDestroyed(go);
+        }
+
+        private static void MarkDestroying(GameObject go)
+        {
+            go.m_Destroying = true;
+            foreach (Transform child in go.m_Transform.m_Children)
+            {
+                MarkDestroying(child.m_GameObject);
+            }
+        }
+
+        private static void SendDestroy(GameObject go)
+        {
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                if (c.m_Awoken && c.m_Messages?.OnDestroy != null)
+                {
+                    Call(c, c.m_Messages.OnDestroy);
+                }
+            }
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+            {
+                SendDestroy(child.m_GameObject);
+            }
+        }
+
+        private static void MarkDestroyed(GameObject go)
+        {
+            go.m_Destroyed = true;
+            foreach (Component c in go.m_Components)
+            {
+                c.m_Destroyed = true;
+            }
+            foreach (Transform child in go.m_Transform.m_Children)
+            {
+                MarkDestroyed(child.m_GameObject);
+            }
+        }
+
+        // ---- Finding ----
+
+        internal static IEnumerable<Object> FindAll(Type type)
+        {
+            foreach (GameObject go in EngineHost.AllObjects())
+            {
+                if (!go.activeInHierarchy)
+                {
+                    continue;
+                }
+                if (type.IsInstanceOfType(go))
+                {
+                    yield return go;
+                }
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    if (type.IsInstanceOfType(c) && !c.m_Destroyed)
+                    {
+                        yield return c;
+                    }
+                }
+            }
+        }
+
+        // ---- Serialized fields ----
+
+        /// <summary>Unity's rule: an instance field that is public or [SerializeField], not [NonSerialized], readonly or a delegate.</summary>
+        internal static bool IsSerialized(FieldInfo f)
+        {
+            return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0
+                && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType, true);
+        }
+
+        /// <summary>A type Unity serializes: primitives, strings, enums, engine objects, its value types, [Serializable] types, arrays and lists of those.</summary>
+        internal static bool IsSerializableType(Type t, bool allowCollection)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
+            {
+                return true;
+            }
+            if (t.IsArray)
+            {
+                return allowCollection && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), false);
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return allowCollection && IsSerializableType(t.GetGenericArguments()[0], false);
+            }
+            if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.ContainsGenericParameters
+                || (t.IsGenericType && !t.IsDefined(typeof(SerializableAttribute), false)))
+            {
+                return false;
+            }
+            return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine");
+        }
+
+        /// <summary>Serialized fields of the type and its bases, base first, below the engine's base classes.</summary>
+        internal static FieldInfo[] SerializedFields(Type type)
+        {
+            FieldInfo[] fields;
+            if (!s_SerializedFields.TryGetValue(type, out fields))
+            {
+                fields = GatherFields(type, f => IsSerialized(f));
+                s_SerializedFields[type] = fields;
+            }
+            return fields;
+        }
+
+        /// <summary>
+        /// Fields Instantiate copies: serialized ones, and for the engine's and libraries' own
+        /// classes (this assembly) every data field of any visibility (not readonly), since their
+        /// state stands for what Unity serializes natively.
+        /// </summary>
+        private static FieldInfo[] CopyFieldsOf(Type type)
+        {
+            FieldInfo[] fields;
+            if (!s_CopyFields.TryGetValue(type, out fields))
+            {
+                fields = GatherFields(type, f => IsSerialized(f)
+                    || (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsStatic && !f.IsInitOnly && !f.IsLiteral
+                        && (IsSerializableType(f.FieldType, true) || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>)))));
+                s_CopyFields[type] = fields;
+            }
+            return fields;
+        }
+
+        private static FieldInfo[] GatherFields(Type type, Func<FieldInfo, bool> keep)
+        {
+            var chain = new List<Type>();
+            for (Type t = type; t != null && t != typeof(object) && !IsEngineBase(t); t = t.BaseType)
+            {
+                chain.Insert(0, t);
+            }
+            var fields = new List<FieldInfo>();
+            foreach (Type t in chain)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (keep(f))
+                    {
+                        fields.Add(f);
+                    }
+                }
+            }
+            return fields.ToArray();
+        }
+
+        // ---- Placeholders ----
+
+        /// <summary>A component type a placeholder can make blank: concrete, not a Transform.</summary>
+        internal static bool CanBlank(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
+                && !typeof(Transform).IsAssignableFrom(type) && type != typeof(Component);
+        }
+
+        /// <summary>Adds a blank component to a placeholder, its serialized references filled first, then Awake/OnEnable.</summary>
+        internal static Component AddBlankComponent(GameObject go, Type type)
+        {
+            BeginDefer();
+            Component c = go.AddComponent(type);
+            FillPlaceholders(new List<Component> { c });
+            EndDefer();
+            return c;
+        }
+
+        /// <summary>
+        /// Gives null serialized fields of placeholder components blank values, as a deserialised
+        /// scene or prefab would have: engine objects a blank of their type (components and
+        /// GameObjects as placeholder children named after the field), arrays and lists empty,
+        /// strings "", [Serializable] classes a new instance.
+        /// </summary>
+        internal static void FillPlaceholders(List<Component> components)
+        {
+            for (int i = 0; i < components.Count; i++)
+            {
+                Component c = components[i];
+                if (c.m_Destroyed || !c.m_GameObject.m_IsPlaceholder || c.m_GameObject.m_BlankDepth >= MaxBlankDepth)
+                {
+                    continue;
+                }
+                FillObject(c, c.GetType(), c.m_GameObject, components, 0);
+            }
+        }
+
+        private static void FillObject(object target, Type type, GameObject owner, List<Component> components, int depth)
+        {
+            foreach (FieldInfo f in SerializedFields(type))
+            {
+                object value = f.GetValue(target);
+                if (value != null)
+                {
+                    continue;
+                }
+                value = Blank(f.FieldType, f.Name, owner, components, depth);
+                if (value != null)
+                {
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
+        private static object Blank(Type t, string name, GameObject owner, List<Component> components, int depth)
+        {
+            if (t == typeof(string))
+            {
+                return string.Empty;
+            }
+            if (t.IsArray)
+            {
+                return Array.CreateInstance(t.GetElementType(), 0);
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(t);
+            }
+            if (typeof(Object).IsAssignableFrom(t))
+            {
+                if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+                {
+                    if (t != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(t) && !CanBlank(t))
+                    {
+                        return null;
+                    }
+                    GameObject child = GameObject.CreatePlaceholderChild(name, owner.m_Transform);
+                    child.m_BlankDepth = owner.m_BlankDepth + 1;
+                    if (t == typeof(GameObject))
+                    {
+                        return child;
+                    }
+                    if (typeof(Transform).IsAssignableFrom(t))
+                    {
+                        return child.m_Transform;
+                    }
+                    Component c = child.AddComponent(t);
+                    components.Add(c);
+                    return c;
+                }
+                return t.IsAbstract || t == typeof(Object) ? null : Resources.MakeBlank(t, name);
+            }
+            if (depth < 8 && !t.IsValueType && IsSerializableType(t, false))
+            {
+                object instance = New(t);
+                FillObject(instance, t, owner, components, depth + 1);
+                return instance;
+            }
+            return null;
+        }
+
+        // ---- Instantiate ----
+
+        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, KeyValuePair<Vector3, Quaternion>? place)
+        {
+            if (!original)
+            {
+                throw new ArgumentException("The Object you want to instantiate is null.");
+            }
+            GameObject source = original as GameObject ?? (original as Component)?.m_GameObject;
+            if (source == null)
+            {
+                Object asset = original.CloneAsset();
+                asset.name = original.name + "(Clone)";
+                return asset;
+            }
+            if (!parent)
+            {
+                parent = null;
+            }
+            Transform sourceTransform = source.m_Transform;
+            Vector3 worldPosition = place?.Key ?? sourceTransform.position;
+            Quaternion worldRotation = place?.Value ?? sourceTransform.rotation;
+            var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            var pairs = new List<KeyValuePair<Component, Component>>();
+            BeginDefer();
+            GameObject clone = CloneHierarchy(source, map, pairs);
+            foreach (KeyValuePair<Component, Component> pair in pairs)
+            {
+                CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map, true);
+            }
+            clone.m_Name = source.m_Name + "(Clone)";
+            Transform t = clone.m_Transform;
+            if (parent != null)
+            {
+                t.m_Parent = parent;
+                parent.m_Children.Add(t);
+                if (worldPositionStays || place != null)
+                {
+                    t.position = worldPosition;
+                    t.rotation = worldRotation;
+                }
+            }
+            else
+            {
+                SceneManager.AddRoot(clone, SceneManager.ActiveData);
+                t.position = worldPosition;
+                t.rotation = worldRotation;
+            }
+            EndDefer();
+            return map[original] as Object;
+        }
+
+        private static GameObject CloneHierarchy(GameObject source, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
+        {
+            Transform st = source.m_Transform;
+            var clone = new GameObject(source.m_Name, st is RectTransform, source.m_IsPlaceholder);
+            clone.m_ActiveSelf = source.m_ActiveSelf;
+            clone.m_BlankDepth = source.m_BlankDepth;
+            clone.layer = source.layer;
+            clone.tag = source.tag;
+            map[source] = clone;
+            map[st] = clone.m_Transform;
+            clone.m_Transform.CopyPlace(st);
+            foreach (Component c in source.m_Components.ToArray())
+            {
+                if (c is Transform || c.m_Destroyed)
+                {
+                    continue;
+                }
+                var copy = (Component)New(c.GetType());
+                if (c is Behaviour b)
+                {
+                    ((Behaviour)copy).enabled = b.enabled;
+                }
+                map[c] = copy;
+                pairs.Add(new KeyValuePair<Component, Component>(c, copy));
+                Attach(clone, copy);
+            }
+            foreach (Transform child in st.m_Children.ToArray())
+            {
+                GameObject childClone = CloneHierarchy(child.m_GameObject, map, pairs);
+                childClone.m_Transform.m_Parent = clone.m_Transform;
+                clone.m_Transform.m_Children.Add(childClone.m_Transform);
+            }
+            return clone;
+        }
+
+        /// <summary>Copies the fields Instantiate keeps, deep for arrays, lists and [Serializable] data, references remapped into the clone.</summary>
+        internal static void CopyFields(object source, object target, Type type, Dictionary<object, object> map, bool topLevel)
+        {
+            foreach (FieldInfo f in topLevel ? CopyFieldsOf(type) : SerializedFields(type))
+            {
+                f.SetValue(target, CloneValue(f.GetValue(source), map, 0));
+            }
+        }
+
+        private static object CloneValue(object value, Dictionary<object, object> map, int depth)
+        {
+            if (value == null)
+            {
+                return null;
+            }
+            object mapped;
+            if (map.TryGetValue(value, out mapped))
+            {
+                return mapped;
+            }
+            Type t = value.GetType();
+            if (value is Object || value is string || t.IsPrimitive || t.IsEnum)
+            {
+                return value;
+            }
+            if (value is Array array)
+            {
+                Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
+                for (int i = 0; i < array.Length; i++)
+                {
+                    copy.SetValue(CloneValue(array.GetValue(i), map, depth), i);
+                }
+                return copy;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var copy = (IList)Activator.CreateInstance(t);
+                foreach (object item in (IList)value)
+                {
+                    copy.Add(CloneValue(item, map, depth));
+                }
+                return copy;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                return Activator.CreateInstance(t, value);
+            }
+            if (!t.IsValueType && depth < 8 && t.IsDefined(typeof(SerializableAttribute), false))
+            {
+                object copy = New(t);
+                foreach (FieldInfo f in SerializedFields(t))
+                {
+                    f.SetValue(copy, CloneValue(f.GetValue(value), map, depth + 1));
+                }
+                return copy;
+            }
+            return value;
+        }
+    }
+}

@@ -1,0 +1,395 @@
+// Stand-in for UnityEngine (Unity engine core): Transform hierarchy and RectTransform layout values.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    /// <summary>Place, rotation and scale of a GameObject, and its parent and children.</summary>
+    public class Transform : Component, IEnumerable
+    {
+        internal Transform m_Parent;
+        internal readonly List<Transform> m_Children = new List<Transform>();
+        internal Vector3 m_LocalPosition;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
+        internal Vector3 m_LocalScale = Vector3.one;
+
+        public Transform parent
+        {
+            get { return m_Parent; }
+            set { SetParent(value, true); }
+        }
+
+        public void SetParent(Transform parent)
+        {
+            SetParent(parent, true);
+        }
+
+        /// <summary>Moves the transform under parent (null: to its scene's roots), keeping its world place if worldPositionStays.</summary>
+        public void SetParent(Transform parent, bool worldPositionStays)
+        {
+            if (!parent)
+            {
+                parent = null;
+            }
+            if (parent == m_Parent)
+            {
+                return;
+            }
+            for (Transform t = parent; t != null; t = t.m_Parent)
+            {
+                if (t == this)
+                {
+                    Debug.LogError("Can't make a transform a child of itself or of one of its children.");
+                    return;
+                }
+            }
+            GameObject go = m_GameObject;
+            bool wasActive = go.activeInHierarchy;
+            Vector3 worldPosition = position;
+            Quaternion worldRotation = rotation;
+            Vector3 worldScale = lossyScale;
+            SceneData scene = go.Root.m_Scene;
+            if (m_Parent != null)
+            {
+                m_Parent.m_Children.Remove(this);
+            }
+            else if (go.m_Scene != null)
+            {
+                go.m_Scene.Roots.Remove(go);
+                go.m_Scene = null;
+            }
+            m_Parent = parent;
+            if (parent != null)
+            {
+                parent.m_Children.Add(this);
+            }
+            else
+            {
+                SceneManager.AddRoot(go, scene ?? SceneManager.ActiveData);
+            }
+            if (worldPositionStays)
+            {
+                Vector3 parentScale = parent != null ? parent.lossyScale : Vector3.one;
+                position = worldPosition;
+                rotation = worldRotation;
+                m_LocalScale = new Vector3(Div(worldScale.x, parentScale.x), Div(worldScale.y, parentScale.y), Div(worldScale.z, parentScale.z));
+            }
+            bool nowActive = go.activeInHierarchy;
+            if (wasActive && !nowActive)
+            {
+                Engine.Deactivate(go);
+            }
+            else if (!wasActive && nowActive)
+            {
+                Engine.Activate(go);
+            }
+        }
+
+        private static Vector3 Mul(Vector3 a, Vector3 b)
+        {
+            return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        }
+
+        private static float Div(float a, float b)
+        {
+            return b == 0f ? 0f : a / b;
+        }
+
+        public int childCount { get { return m_Children.Count; } }
+
+        public Transform GetChild(int index)
+        {
+            return m_Children[index];
+        }
+
+        public int GetSiblingIndex()
+        {
+            return m_Parent != null ? m_Parent.m_Children.IndexOf(this) : Math.Max(0, m_GameObject.m_Scene?.Roots.IndexOf(m_GameObject) ?? 0);
+        }
+
+        public void SetSiblingIndex(int index)
+        {
+            if (m_Parent != null)
+            {
+                List<Transform> siblings = m_Parent.m_Children;
+                siblings.Remove(this);
+                siblings.Insert(Math.Max(0, Math.Min(index, siblings.Count)), this);
+            }
+            else if (m_GameObject.m_Scene != null)
+            {
+                List<GameObject> roots = m_GameObject.m_Scene.Roots;
+                roots.Remove(m_GameObject);
+                roots.Insert(Math.Max(0, Math.Min(index, roots.Count)), m_GameObject);
+            }
+        }
+
+        /// <summary>
+        /// The child at the path ("A/B"), inactive ones included; null if missing. On a placeholder
+        /// the missing part of the path is made as empty active placeholder children.
+        /// </summary>
+        public Transform Find(string n)
+        {
+            return FindRaw(n, true);
+        }
+
+        internal Transform FindRaw(string path, bool makeOnPlaceholder)
+        {
+            Transform current = this;
+            foreach (string part in path.Split('/'))
+            {
+                if (part.Length == 0)
+                {
+                    continue;
+                }
+                Transform next = null;
+                foreach (Transform child in current.m_Children)
+                {
+                    if (child.m_GameObject.m_Name == part)
+                    {
+                        next = child;
+                        break;
+                    }
+                }
+                if (next == null)
+                {
+                    if (!makeOnPlaceholder || !current.m_GameObject.m_IsPlaceholder || current.m_Destroyed)
+                    {
+                        return null;
+                    }
+                    next = GameObject.CreatePlaceholderChild(part, current).m_Transform;
+                }
+                current = next;
+            }
+            return current;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return m_Children.ToArray().GetEnumerator();
+        }
+
+        /// <summary>Takes over another transform's local values (Instantiate).</summary>
+        internal virtual void CopyPlace(Transform source)
+        {
+            m_LocalPosition = source.m_LocalPosition;
+            m_LocalRotation = source.m_LocalRotation;
+            m_LocalScale = source.m_LocalScale;
+        }
+
+        internal virtual Vector3 GetLocalPosition()
+        {
+            return m_LocalPosition;
+        }
+
+        internal virtual void SetLocalPosition(Vector3 value)
+        {
+            m_LocalPosition = value;
+        }
+
+        public Vector3 localPosition
+        {
+            get { return GetLocalPosition(); }
+            set { SetLocalPosition(value); }
+        }
+
+        public Vector3 position
+        {
+            get { return m_Parent != null ? m_Parent.TransformPoint(GetLocalPosition()) : GetLocalPosition(); }
+            set { SetLocalPosition(m_Parent != null ? m_Parent.InverseTransformPoint(value) : value); }
+        }
+
+        public Quaternion localRotation
+        {
+            get { return m_LocalRotation; }
+            set { m_LocalRotation = value; }
+        }
+
+        public Quaternion rotation
+        {
+            get { return m_Parent != null ? m_Parent.rotation * m_LocalRotation : m_LocalRotation; }
+            set { m_LocalRotation = m_Parent != null ? Quaternion.Inverse(m_Parent.rotation) * value : value; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return m_LocalRotation.eulerAngles; }
+            set { m_LocalRotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Vector3 localScale
+        {
+            get { return m_LocalScale; }
+            set { m_LocalScale = value; }
+        }
+
+        /// <summary>World scale: the product of the local scales up the hierarchy.</summary>
+        public Vector3 lossyScale
+        {
+            get { return m_Parent != null ? Mul(m_Parent.lossyScale, m_LocalScale) : m_LocalScale; }
+        }
+
+        /// <summary>A local point of this transform in world space.</summary>
+        public Vector3 TransformPoint(Vector3 point)
+        {
+            Vector3 p = GetLocalPosition() + m_LocalRotation * Mul(m_LocalScale, point);
+            return m_Parent != null ? m_Parent.TransformPoint(p) : p;
+        }
+
+        /// <summary>A world point in this transform's local space.</summary>
+        public Vector3 InverseTransformPoint(Vector3 point)
+        {
+            Vector3 p = (m_Parent != null ? m_Parent.InverseTransformPoint(point) : point) - GetLocalPosition();
+            p = Quaternion.Inverse(m_LocalRotation) * p;
+            return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
+        }
+
+        /// <summary>Moves along the transform's own axes.</summary>
+        public void Translate(Vector3 translation)
+        {
+            position = position + rotation * translation;
+        }
+
+        /// <summary>Turns the forward axis toward the point, world up kept up.</summary>
+        public void LookAt(Vector3 worldPosition)
+        {
+            Vector3 forward = worldPosition - position;
+            if (forward.sqrMagnitude > 0f)
+            {
+                rotation = Quaternion.LookRotation(forward, Vector3.up);
+            }
+        }
+    }
+
+    /// <summary>
+    /// UI layout rectangle: anchors, pivot, size and anchored position, with Unity's relations between
+    /// them and localPosition. Nothing is laid out beyond that.
+    /// </summary>
+    public sealed class RectTransform : Transform
+    {
+        private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
+        private Vector2 m_AnchoredPosition;
+        private Vector2 m_SizeDelta = new Vector2(100f, 100f);
+        private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
+
+        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
+        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
+        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
+        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
+        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
+
+        public Vector3 anchoredPosition3D
+        {
+            get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); }
+            set
+            {
+                m_AnchoredPosition = new Vector2(value.x, value.y);
+                m_LocalPosition.z = value.z;
+            }
+        }
+
+        /// <summary>Lower left corner relative to the anchors.</summary>
+        public Vector2 offsetMin
+        {
+            get { return new Vector2(m_AnchoredPosition.x - m_SizeDelta.x * m_Pivot.x, m_AnchoredPosition.y - m_SizeDelta.y * m_Pivot.y); }
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                m_SizeDelta -= offset;
+                m_AnchoredPosition += new Vector2(offset.x * (1f - m_Pivot.x), offset.y * (1f - m_Pivot.y));
+            }
+        }
+
+        /// <summary>Upper right corner relative to the anchors.</summary>
+        public Vector2 offsetMax
+        {
+            get { return new Vector2(m_AnchoredPosition.x + m_SizeDelta.x * (1f - m_Pivot.x), m_AnchoredPosition.y + m_SizeDelta.y * (1f - m_Pivot.y)); }
+            set
+            {
+                Vector2 offset = value - offsetMax;
+                m_SizeDelta += offset;
+                m_AnchoredPosition += new Vector2(offset.x * m_Pivot.x, offset.y * m_Pivot.y);
+            }
+        }
+
+        private Vector2 Size
+        {
+            get
+            {
+                Vector2 parentSize = m_Parent is RectTransform p ? p.Size : Vector2.zero;
+                return new Vector2(parentSize.x * (m_AnchorMax.x - m_AnchorMin.x) + m_SizeDelta.x, parentSize.y * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y);
+            }
+        }
+
+        /// <summary>The rectangle in local space, its origin at the pivot.</summary>
+        public Rect rect
+        {
+            get
+            {
+                Vector2 size = Size;
+                return new Rect(new Vector2(-m_Pivot.x * size.x, -m_Pivot.y * size.y), size);
+            }
+        }
+
+        /// <summary>Where the anchors put the pivot in the parent's local space (zero under a plain Transform).</summary>
+        private Vector2 AnchorReference
+        {
+            get
+            {
+                RectTransform p = m_Parent as RectTransform;
+                if (p == null)
+                {
+                    return Vector2.zero;
+                }
+                Rect r = p.rect;
+                return new Vector2(
+                    r.x + r.width * (m_AnchorMin.x + (m_AnchorMax.x - m_AnchorMin.x) * m_Pivot.x),
+                    r.y + r.height * (m_AnchorMin.y + (m_AnchorMax.y - m_AnchorMin.y) * m_Pivot.y));
+            }
+        }
+
+        internal override void CopyPlace(Transform source)
+        {
+            base.CopyPlace(source);
+            if (source is RectTransform r)
+            {
+                m_AnchorMin = r.m_AnchorMin;
+                m_AnchorMax = r.m_AnchorMax;
+                m_AnchoredPosition = r.m_AnchoredPosition;
+                m_SizeDelta = r.m_SizeDelta;
+                m_Pivot = r.m_Pivot;
+            }
+        }
+
+        internal override Vector3 GetLocalPosition()
+        {
+            Vector2 reference = AnchorReference;
+            return new Vector3(reference.x + m_AnchoredPosition.x, reference.y + m_AnchoredPosition.y, m_LocalPosition.z);
+        }
+
+        internal override void SetLocalPosition(Vector3 value)
+        {
+            Vector2 reference = AnchorReference;
+            m_AnchoredPosition = new Vector2(value.x - reference.x, value.y - reference.y);
+            m_LocalPosition.z = value.z;
+        }
+
+        /// <summary>The rectangle's corners in world space: bottom left, top left, top right, bottom right.</summary>
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            Rect r = rect;
+            fourCornersArray[0] = TransformPoint(new Vector3(r.x, r.y, 0f));
+            fourCornersArray[1] = TransformPoint(new Vector3(r.x, r.y + r.height, 0f));
+            fourCornersArray[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0f));
+            fourCornersArray[3] = TransformPoint(new Vector3(r.x + r.width, r.y, 0f));
+        }
+    }
+}
