@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// The scenes, registered by name with the real components that each scene's own code expects to
 /// exist at load. What the code finds by path and is not set here comes from the placeholders.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
     public static void Register()
     {
@@ -59,56 +59,6 @@ public static class Scenes
         Set(manager, "_loadingText", Object("LoadingText", manager.gameObject).AddComponent<TextMeshProUGUI>());
         Set(manager, "_subLoadingText", Object("SubLoadingText", manager.gameObject).AddComponent<TextMeshProUGUI>());
         Set(manager, "_loadingBackgrounds", new[] { Blank<Sprite>("Loading0"), Blank<Sprite>("Loading1"), Blank<Sprite>("Loading2") });
-    }
-
-    static void MainLobby()
-    {
-        Common();
-        var app = Object("MainLobbyApplication", null, typeof(MainLobbyApplication));
-        Object("Model", app, typeof(MainLobbyModel));
-        var view = Object("View", app, typeof(MainLobbyView));
-        Object("Controller", app, typeof(MainLobbyController));
-        var canvas = Object("UI Canvas", view, typeof(Canvas));
-        Object("UIUserInfoHud", canvas, typeof(UIUserInfoHudView));
-        Object("UIUserInfoPost", canvas, typeof(UIUserInfoPostView));
-    }
-
-    static void MainGameMode()
-    {
-        Common();
-        var app = Object("MainGameApplication", null, typeof(MainGameApplication));
-        var model = Object("Model", app).AddComponent<MainGameModel>();
-        Set(model, "spawnSettings", new MainGameSpawnSetting
-        {
-            spawnPositionLeftFront = new Vector3(-3, 0, 10),
-            spawnPositionRightBack = new Vector3(3, 0, 14),
-            spawnTimePerMonster = 0.5f,
-            spawnTimePerStep = 2,
-            spawnTimePerGroup = 4,
-            spawnCountPerStep = 5,
-            spawnCountPerGroup = 20,
-            uncommonSpawnCondition = 10,
-        });
-        model.warpStageSpawnSettings = new MainGameWarpStageSpawnSetting
-        {
-            spawnPositionLeftFront = new Vector3(-3, 0, 10),
-            spawnPositionRightBack = new Vector3(3, 0, 14),
-            MaxObjects = 10,
-        };
-        Object("Combo", app, typeof(ComboModel));
-        var view = Object("View", app, typeof(MainGameView));
-        Object("Controller", app, typeof(MainGameController));
-
-        var uiCamera = Object("UI Camera", view, typeof(Camera), typeof(Animator));
-        var canvas = Object("UI Canvas", view, typeof(Canvas));
-        Object("TouchFeverEffect", canvas, typeof(Animator), typeof(AudioSource));
-        Object("UIUserInfoHud", canvas, typeof(UIUserInfoHudView));
-        Object("UIGrowthPanel", canvas, typeof(UIMainGameGrowthPanelView));
-        Object("ToggleGroupGrowthTab", canvas, typeof(ToggleGroup));
-        Object("UICrossHair", canvas, typeof(UICrossHair));
-        Object("UIAutoButton", canvas, typeof(UIAutoButtonView));
-        Object("MonsterSpawner", view, typeof(MainGameSpawnerView));
-        Object("BulletEffect", view, typeof(TouchBulletEffect));
     }
 
     static void TestLoader()

@@ -28,16 +28,16 @@ public class AwsManager : MonoBehaviour
     /// Setting (environment variable) holding the notice folder URL, e.g. file:///srv/omt/Notice/.
     /// Without it the notices are looked up in the "Notice" folder of the bundle download URL.
     /// </summary>
-    public const string NoticeUrlSetting = "OMT_NOTICE_URL";
+    public const string NoticeUrlSetting = "GAME_NOTICE_URL";
 
-    const string TutorialTable = "OneMoreTimeUserTutorial";
-    const string MissionTable = "OneMoreTimeUserMission";
-    const string PetTable = "OneMoreTimeUserPet";
-    const string StatTable = "OneMoreTimeUserStat";
-    const string ShopPackageTable = "OneMoreTimeUserShopPackage";
-    const string CostumeTable = "OneMoreTimeUserCostume";
-    const string VipRewardTable = "OneMoreTimeUserVipReward";
-    const string ItemTable = "OneMoreTimeUserItem";
+    const string TutorialTable = "UserTutorial";
+    const string MissionTable = "UserMission";
+    const string PetTable = "UserPet";
+    const string StatTable = "UserStat";
+    const string ShopPackageTable = "UserShopPackage";
+    const string CostumeTable = "UserCostume";
+    const string VipRewardTable = "UserVipReward";
+    const string ItemTable = "UserItem";
 
     /// <summary>
     /// One request waiting for its frame: a Lambda call, or a sign-in or record load (Load set).
@@ -439,15 +439,15 @@ public class AwsManager : MonoBehaviour
 
     /// <summary>
     /// Runs the requests made before this frame, oldest first; requests made meanwhile wait for
-    /// the next frame. A request stays queued while it runs, so Initialized stays false until the
-    /// last load has finished.
+    /// the next frame. A request leaves the queue before it runs, so a callback that throws is not
+    /// run again, and the requests after it wait for the next frame.
     /// </summary>
     private void Update()
     {
         Request[] batch = _requests.ToArray();
         foreach (Request request in batch)
         {
-            if (!_requests.Contains(request))
+            if (!_requests.Remove(request))
             {
                 continue;
             }
@@ -459,7 +459,6 @@ public class AwsManager : MonoBehaviour
             {
                 RunLambda(request);
             }
-            _requests.Remove(request);
         }
     }
 }

@@ -28,15 +28,17 @@ public static class DoubleToString
             return sign + Math.Floor(abs).ToString("0", CultureInfo.InvariantCulture);
         }
 
-        int step = 0;
-        while (abs >= 1000)
+        int step = (int)Math.Floor(Math.Log10(abs) / 3);
+        double scaled = abs / Math.Pow(1000, step);
+        if (scaled >= 1000)
         {
-            abs /= 1000;
+            scaled /= 1000;
             ++step;
         }
 
+        // The small epsilon keeps values such as 2.3 (2.2999999...) from truncating to 2.29.
         double scale = Math.Pow(10, Math.Max(decimals, 0));
-        abs = Math.Floor(abs * scale) / scale;
+        abs = Math.Floor(scaled * scale + 1e-6) / scale;
         string format = decimals > 0 ? "0." + new string('#', decimals) : "0";
 
         return sign + abs.ToString(format, CultureInfo.InvariantCulture) + GetSuffix(step);

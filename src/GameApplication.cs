@@ -56,9 +56,8 @@ public class GameApplication : BaseApplication
 	}
 
 	/// <summary>
-	/// Called by the IAP view after the store receipt passed validation. The server records the
-	/// transaction; only its reply "1" delivers the package. Either way the busy overlay and the
-	/// time scale that OnCompletePurchase froze are restored.
+	/// Called by the IAP view after the store receipt passed validation: delivers the package and
+	/// restores the busy overlay and the time scale that OnCompletePurchase froze.
 	/// </summary>
 	public void RequestPurchase(string productId, string transactionId)
 	{
@@ -66,22 +65,18 @@ public class GameApplication : BaseApplication
 		ulong.TryParse(productId, out packageId);
 		ShopPackageItem package = GameData.Instance.GetShopPackage(packageId);
 
-		AwsManager.Instance.InvokeLambda("PurchaseShopPackage",
-			string.Format("{{\"AccountId\":\"{0}\", \"Id\":\"{1}\", \"TransactionId\":\"{2}\"}}", AwsManager.Instance.UserID, packageId.ToString("0000000000"), transactionId),
-			(string result) =>
-			{
-				Time.timeScale = 1;
-				Notify("lobby.loadingPanel@hide", this);
+		Debug.Log("Purchase " + productId + " : " + transactionId);
+		Time.timeScale = 1;
+		Notify("lobby.loadingPanel@hide", this);
 
-				if (package != null && result == "1")
-				{
-					DeliverShopPackage(package);
-				}
-				else
-				{
-					OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000172), OMTUtility.GetGameString(105000174), null);
-				}
-			});
+		if (package != null)
+		{
+			DeliverShopPackage(package);
+		}
+		else
+		{
+			OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000172), OMTUtility.GetGameString(105000174), null);
+		}
 	}
 
 	/// <summary>

@@ -142,21 +142,29 @@ public static class OMTUtility
     #region Messages and windows
 
     /// <summary>
-    /// Alert with an OK button running onOk, plus a Cancel button running onCancel when it is
-    /// given. Either button closes the alert.
+    /// Alert with an OK button that only closes it.
     /// </summary>
-    public static void ShowAlertWindow(string title, string message, UnityAction onOk = null, UnityAction onCancel = null)
+    public static void ShowAlertWindow(string title, string message)
     {
-        string okText = GameData.GetStringWithoutAssetBundle(1900030014);
-        if (onCancel == null)
-        {
-            UIAlertWindow.Show(title, message, new[] { okText }, new[] { onOk });
-        }
-        else
-        {
-            string cancelText = GameData.GetStringWithoutAssetBundle(1900030015);
-            UIAlertWindow.Show(title, message, new[] { okText, cancelText }, new[] { onOk, onCancel });
-        }
+        ShowAlertWindow(title, message, null);
+    }
+
+    /// <summary>
+    /// Alert with one OK button running onOk (may be null) as it closes.
+    /// </summary>
+    public static void ShowAlertWindow(string title, string message, UnityAction onOk)
+    {
+        UIAlertWindow.Show(title, message, new[] { GameData.GetStringWithoutAssetBundle(1900030014) }, new[] { onOk });
+    }
+
+    /// <summary>
+    /// Confirmation with OK (onOk) and Cancel (onCancel); either may be null and only closes.
+    /// </summary>
+    public static void ShowAlertWindow(string title, string message, UnityAction onOk, UnityAction onCancel)
+    {
+        UIAlertWindow.Show(title, message,
+            new[] { GameData.GetStringWithoutAssetBundle(1900030014), GameData.GetStringWithoutAssetBundle(1900030015) },
+            new[] { onOk, onCancel });
     }
 
     public static void ShowToastMessage(string message, Sprite icon = null)

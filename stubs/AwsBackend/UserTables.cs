@@ -17,15 +17,15 @@ namespace AwsBackend
     /// </summary>
     public static class UserTables
     {
-        public const string UserInfoTable = "OneMoreTimeUserInfo";
-        public const string TutorialTable = "OneMoreTimeUserTutorial";
-        public const string MissionTable = "OneMoreTimeUserMission";
-        public const string PetTable = "OneMoreTimeUserPet";
-        public const string StatTable = "OneMoreTimeUserStat";
-        public const string ShopPackageTable = "OneMoreTimeUserShopPackage";
-        public const string CostumeTable = "OneMoreTimeUserCostume";
-        public const string VipRewardTable = "OneMoreTimeUserVipReward";
-        public const string ItemTable = "OneMoreTimeUserItem";
+        public const string UserInfoTable = "UserInfo";
+        public const string TutorialTable = "UserTutorial";
+        public const string MissionTable = "UserMission";
+        public const string PetTable = "UserPet";
+        public const string StatTable = "UserStat";
+        public const string ShopPackageTable = "UserShopPackage";
+        public const string CostumeTable = "UserCostume";
+        public const string VipRewardTable = "UserVipReward";
+        public const string ItemTable = "UserItem";
 
         // Each table's sort key; the UserInfo table has one row per account.
         private static readonly Dictionary<string, string> SortKeys = new Dictionary<string, string>

@@ -25,16 +25,9 @@ namespace DG.Tweening
             return new TweenerCore<Color>(target, getter, setter, endValue, duration, Color.LerpUnclamped);
         }
 
-        private static T Snapping<T>(T tweener, bool snapping) where T : Tween
+        private static Tweener Snapping<T>(TweenerCore<T> tweener, bool snapping)
         {
-            if (tweener is TweenerCore<float> f)
-            {
-                f.plugOptions.snapping = snapping;
-            }
-            else if (tweener is TweenerCore<Vector3> v)
-            {
-                v.plugOptions.snapping = snapping;
-            }
+            tweener.snapping = snapping;
             return tweener;
         }
 
@@ -106,7 +99,7 @@ namespace DG.Tweening
             var tween = new TweenerCore<Vector3>(target, () => target.position, v => target.position = v, Vector3.zero, duration,
                 (start, end, t) => start + FollowPoints(points, t, false));
             tween.easeType = Ease.Linear;
-            tween.plugOptions.snapping = snapping;
+            tween.snapping = snapping;
             return tween;
         }
 

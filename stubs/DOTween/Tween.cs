@@ -1,6 +1,5 @@
 // Replacement for DOTween (Demigiant): Tween and Tweener, their playback, settings and controls.
 using System;
-using DG.Tweening.Plugins.Options;
 using UnityEngine;
 
 namespace DG.Tweening
@@ -11,10 +10,10 @@ namespace DG.Tweening
     /// </summary>
     public abstract class Tween
     {
-        public object id;
-        public object target;
-        public bool isIndependentUpdate;
-        public TweenCallback onComplete;
+        internal object id;
+        internal object target;
+        internal bool isIndependentUpdate;
+        internal TweenCallback onComplete;
 
         internal float duration;
         internal float delay;
@@ -251,16 +250,17 @@ namespace DG.Tweening.Core
         private readonly Func<T> _getter;
         private readonly Action<T> _setter;
         private readonly Func<T, T, float, T> _lerp;
+        private readonly T _endValue;
         private T _startValue;
-        public T endValue;
-        public VectorOptions plugOptions;
+        /// <summary>Rounds float and vector values to whole numbers.</summary>
+        internal bool snapping;
 
         public TweenerCore(object target, Func<T> getter, Action<T> setter, T endValue, float duration, Func<T, T, float, T> lerp)
             : base(target, duration)
         {
             _getter = getter;
             _setter = setter;
-            this.endValue = endValue;
+            _endValue = endValue;
             _lerp = lerp;
         }
 
@@ -271,34 +271,16 @@ namespace DG.Tweening.Core
 
         protected override void Apply(float t)
         {
-            T value = _lerp(_startValue, endValue, t);
-            if (plugOptions.snapping)
+            T value = _lerp(_startValue, _endValue, t);
+            if (snapping && value is float f)
             {
-                value = plugOptions.Snap(value);
+                value = (T)(object)Mathf.Round(f);
+            }
+            else if (snapping && value is Vector3 v)
+            {
+                value = (T)(object)new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z));
             }
             _setter(value);
-        }
-    }
-}
-
-namespace DG.Tweening.Plugins.Options
-{
-    /// <summary>Options of float and vector tweens: snapping rounds the values to whole numbers.</summary>
-    public struct VectorOptions
-    {
-        public bool snapping;
-
-        internal T Snap<T>(T value)
-        {
-            if (value is float f)
-            {
-                return (T)(object)Mathf.Round(f);
-            }
-            if (value is Vector3 v)
-            {
-                return (T)(object)new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z));
-            }
-            return value;
         }
     }
 }

@@ -570,7 +570,8 @@ namespace UnityEngine
         /// Gives null serialized fields of placeholder components blank values, as a deserialised
         /// scene or prefab would have: engine objects a blank of their type (components and
         /// GameObjects as placeholder children named after the field), arrays and lists empty,
-        /// strings "", [Serializable] classes a new instance.
+        /// strings "", [Serializable] classes a new instance. A component type already on the
+        /// owner or the chain of blanks above it stays null, so blanks do not recurse.
         /// </summary>
         internal static void FillPlaceholders(List<Component> components)
         {
@@ -602,6 +603,23 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Whether the owner or the placeholder it is a blank of already has such a component (a cycle is left null).</summary>
+        private static bool InBlankChain(GameObject owner, Type t)
+        {
+            for (Transform tr = owner.m_Transform; tr != null; tr = tr.m_Parent)
+            {
+                if (tr.m_GameObject.GetComponentRaw(t) != null)
+                {
+                    return true;
+                }
+                if (tr.m_GameObject.m_BlankDepth == 0)
+                {
+                    return false;
+                }
+            }
+            return false;
+        }
+
         private static object Blank(Type t, string name, GameObject owner, List<Component> components, int depth)
         {
             if (t == typeof(string))
@@ -620,7 +638,7 @@ namespace UnityEngine
             {
                 if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
                 {
-                    if (t != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(t) && !CanBlank(t))
+                    if (t != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(t) && (!CanBlank(t) || InBlankChain(owner, t)))
                     {
                         return null;
                     }

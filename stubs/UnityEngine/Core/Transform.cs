@@ -99,8 +99,13 @@ namespace UnityEngine
 
         public int childCount { get { return m_Children.Count; } }
 
+        /// <summary>The child at the index; on a placeholder, missing children up to the index are made empty.</summary>
         public Transform GetChild(int index)
         {
+            while (index >= m_Children.Count && index >= 0 && m_GameObject.m_IsPlaceholder && !m_Destroyed)
+            {
+                GameObject.CreatePlaceholderChild("Child" + m_Children.Count, this);
+            }
             return m_Children[index];
         }
 
