@@ -87,7 +87,7 @@ public class UIReconnectWindow : MonoBehaviour
     /// </summary>
     public static void RequestReconnectInvokeAction(System.Action callback)
     {
-        Debug.Log("Requested Enqueue Action : " + callback.Method.Name);
+        Debug.Log("Requested Enqueue Action : " + callback?.Method.Name);
         _functionQueue.Enqueue(new FunctionInfo(string.Empty, string.Empty, callback));
         StartReconnect();
     }

@@ -1,11 +1,11 @@
 // Stand-in for UnityEngine (Unity engine audio): AudioClip, AudioSource and AudioListener keep their settings; nothing is heard.
 namespace UnityEngine
 {
-    /// <summary>Sound asset; a blank placeholder clip is silent and has zero length.</summary>
+    /// <summary>Sound asset; a blank placeholder clip is one second of silence.</summary>
     public sealed class AudioClip : Object
     {
         /// <summary>Length in seconds.</summary>
-        public float length { get; private set; }
+        public float length { get; private set; } = 1f;
     }
 
     /// <summary>Global listener settings.</summary>

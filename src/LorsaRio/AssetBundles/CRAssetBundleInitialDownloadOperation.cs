@@ -38,7 +38,7 @@ namespace LorsaRio.AssetBundles
                 var operation           = CRAssetBundleManager.LoadAssetBundleAsync(version.bundleName, false);
                 currentBundleName       = version.bundleName;
                 
-                while(!operation.IsDone)
+                while(!operation.IsDone && !operation.IsError)
                 {
                     yield return null;
                     Progress            = operation.Progress;

@@ -186,6 +186,7 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         private const int FramesToLoad = 2;
+        private readonly string m_Url;
         private readonly int m_StartFrame;
         private byte[] m_Bytes;
         private string m_Error;
@@ -195,14 +196,14 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
+            m_Url = url;
             m_StartFrame = EngineHost.Frame;
             m_Bytes = Read(url, out m_Error);
         }
 
         private WWW(string url, int version)
         {
-            this.url = url;
+            m_Url = url;
             m_StartFrame = EngineHost.Frame;
             string cacheFile = Path.Combine(Caching.CachePath, CacheName(url), version.ToString());
             if (File.Exists(cacheFile))
@@ -227,11 +228,6 @@ namespace UnityEngine
 
         /// <summary>Loads a bundle from the cache when this version is cached, else downloads and caches it.</summary>
         public static WWW LoadFromCacheOrDownload(string url, int version)
-        {
-            return new WWW(url, version);
-        }
-
-        public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
         {
             return new WWW(url, version);
         }
@@ -264,8 +260,6 @@ namespace UnityEngine
             return File.ReadAllBytes(path);
         }
 
-        public string url { get; private set; }
-
         public bool isDone { get { return EngineHost.Frame - m_StartFrame >= FramesToLoad; } }
 
         public float progress { get { return isDone ? 1f : (float)(EngineHost.Frame - m_StartFrame) / FramesToLoad; } }
@@ -273,9 +267,7 @@ namespace UnityEngine
         /// <summary>Null while loading or on success.</summary>
         public string error { get { return isDone ? m_Error : null; } }
 
-        public byte[] bytes { get { return isDone && m_Bytes != null ? m_Bytes : new byte[0]; } }
-
-        public string text { get { return Engine.DecodeText(bytes); } }
+        public string text { get { return isDone ? Engine.DecodeText(m_Bytes) : string.Empty; } }
 
         /// <summary>The downloaded bundle (the same one on every read); null if the data is not a bundle.</summary>
         public AssetBundle assetBundle
@@ -285,7 +277,7 @@ namespace UnityEngine
                 if (!m_BundleMade && isDone && m_Bytes != null)
                 {
                     m_BundleMade = true;
-                    m_Bundle = AssetBundle.FromBytes(Path.GetFileName(url.Split('?')[0]), m_Bytes);
+                    m_Bundle = AssetBundle.FromBytes(Path.GetFileName(m_Url.Split('?')[0]), m_Bytes);
                     if (m_Bundle != null)
                     {
                         m_Bundle.m_FromCache = m_FromCache;

@@ -25,12 +25,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_GameObject.m_Transform; } }
 
-        public string tag
-        {
-            get { return m_GameObject.tag; }
-            set { m_GameObject.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return m_GameObject.CompareTag(tag);

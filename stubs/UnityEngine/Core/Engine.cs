@@ -19,28 +19,22 @@ namespace UnityEngine
 
         public static MessageSet For(Type type)
         {
-            MessageSet set;
-            if (!s_Cache.TryGetValue(type, out set))
+            MessageSet s;
+            if (!s_Cache.TryGetValue(type, out s))
             {
-                set = new MessageSet
+                s = new MessageSet
                 {
-                    Awake = Find(type, "Awake"),
-                    OnEnable = Find(type, "OnEnable"),
-                    Start = Find(type, "Start"),
-                    Update = Find(type, "Update"),
-                    FixedUpdate = Find(type, "FixedUpdate"),
-                    LateUpdate = Find(type, "LateUpdate"),
-                    OnDisable = Find(type, "OnDisable"),
-                    OnDestroy = Find(type, "OnDestroy"),
-                    OnGUI = Find(type, "OnGUI"),
+                    Awake = Find(type, "Awake"), OnEnable = Find(type, "OnEnable"), Start = Find(type, "Start"),
+                    Update = Find(type, "Update"), FixedUpdate = Find(type, "FixedUpdate"), LateUpdate = Find(type, "LateUpdate"),
+                    OnDisable = Find(type, "OnDisable"), OnDestroy = Find(type, "OnDestroy"), OnGUI = Find(type, "OnGUI"),
                 };
-                set.Ticks = set.Update != null || set.FixedUpdate != null || set.LateUpdate != null || set.OnGUI != null;
-                s_Cache[type] = set;
+                s.Ticks = s.Update != null || s.FixedUpdate != null || s.LateUpdate != null || s.OnGUI != null;
+                s_Cache[type] = s;
             }
-            return set;
+            return s;
         }
 
-        /// <summary>The most derived method of that name, with the given parameter types, below the engine's base classes.</summary>
+        /// <summary>The most derived method of that name and parameter types, below the engine's base classes.</summary>
         public static MethodInfo Find(Type type, string name, params Type[] parameters)
         {
             for (Type t = type; t != null && !Engine.IsEngineBase(t); t = t.BaseType)
@@ -64,7 +58,7 @@ namespace UnityEngine
         internal static readonly List<KeyValuePair<Object, double>> s_DestroyQueue = new List<KeyValuePair<Object, double>>();
         internal static int s_DeferDepth;
         private const int MaxBlankDepth = 4;
-
+        private const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         private static readonly Dictionary<Type, FieldInfo[]> s_SerializedFields = new Dictionary<Type, FieldInfo[]>();
         private static readonly Dictionary<Type, FieldInfo[]> s_CopyFields = new Dictionary<Type, FieldInfo[]>();
 
@@ -77,7 +71,7 @@ namespace UnityEngine
         /// <summary>A new instance through the parameterless constructor (any visibility), else uninitialised.</summary>
         internal static object New(Type type)
         {
-            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            ConstructorInfo ctor = type.GetConstructor(AnyInstance, null, Type.EmptyTypes, null);
             return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type);
         }
 
@@ -90,6 +84,10 @@ namespace UnityEngine
         /// <summary>Invokes a game method; an exception is reported (Unity logs it and keeps running).</summary>
         internal static object Call(object target, MethodInfo method, object[] args = null)
         {
+            if (method == null)
+            {
+                return null;
+            }
             try
             {
                 return method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
@@ -98,6 +96,15 @@ namespace UnityEngine
             {
                 EngineHost.ReportException(e);
                 return null;
+            }
+        }
+
+        private static void ForHierarchy(GameObject go, Action<GameObject> action)
+        {
+            action(go);
+            foreach (Transform child in go.m_Transform.m_Children.ToArray())
+            {
+                ForHierarchy(child.m_GameObject, action);
             }
         }
 
@@ -119,10 +126,7 @@ namespace UnityEngine
             {
                 Component[] batch = s_Deferred.ToArray();
                 s_Deferred.Clear();
-                foreach (Component c in batch)
-                {
-                    c.m_PendingAwake = false;
-                }
+                Array.ForEach(batch, c => c.m_PendingAwake = false);
                 foreach (Component c in batch)
                 {
                     if (c.IsAlive && c.m_GameObject.activeInHierarchy)
@@ -154,15 +158,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Awake once, then OnEnable if enabled on an active object (Start is queued for its first frame).</summary>
         internal static void Wake(Component c)
         {
             if (!c.m_Awoken)
             {
                 c.m_Awoken = true;
-                if (c.m_Messages.Awake != null)
-                {
-                    Call(c, c.m_Messages.Awake);
-                }
+                Call(c, c.m_Messages.Awake);
             }
             if (!c.m_Enabled && c.EnabledFlag && c.IsAlive && c.m_GameObject.activeInHierarchy)
             {
@@ -172,20 +174,14 @@ namespace UnityEngine
                     c.m_StartQueued = true;
                     s_StartQueue.Add(c);
                 }
-                if (c.m_Messages.OnEnable != null)
-                {
-                    Call(c, c.m_Messages.OnEnable);
-                }
+                Call(c, c.m_Messages.OnEnable);
             }
         }
 
         internal static void Disable(Component c)
         {
             c.m_Enabled = false;
-            if (c.m_Messages.OnDisable != null)
-            {
-                Call(c, c.m_Messages.OnDisable);
-            }
+            Call(c, c.m_Messages.OnDisable);
         }
 
         /// <summary>The object just became active in the hierarchy: wake its components, then its active children.</summary>
@@ -204,14 +200,14 @@ namespace UnityEngine
             }
             foreach (Transform child in go.m_Transform.m_Children.ToArray())
             {
-                if (child.m_GameObject.m_ActiveSelf && child.m_GameObject.activeInHierarchy)
+                if (child.m_GameObject.activeInHierarchy)
                 {
                     Activate(child.m_GameObject);
                 }
             }
         }
 
-        /// <summary>The object just stopped being active: OnDisable and coroutines stopped, down the hierarchy.</summary>
+        /// <summary>The object just stopped being active: OnDisable and its coroutines stopped, down the hierarchy.</summary>
         internal static void Deactivate(GameObject go)
         {
             foreach (Component c in go.m_Components.ToArray())
@@ -220,10 +216,7 @@ namespace UnityEngine
                 {
                     Disable(c);
                 }
-                if (c is MonoBehaviour mb)
-                {
-                    mb.StopAllCoroutines();
-                }
+                (c as MonoBehaviour)?.StopAllCoroutines();
             }
             foreach (Transform child in go.m_Transform.m_Children.ToArray())
             {
@@ -244,73 +237,48 @@ namespace UnityEngine
                 foreach (Component c in batch)
                 {
                     c.m_StartQueued = false;
-                    if (!c.IsAlive || !c.m_Enabled || c.m_Started)
+                    if (c.IsAlive && c.m_Enabled && !c.m_Started)
                     {
-                        continue;
-                    }
-                    c.m_Started = true;
-                    if (c.m_Messages.Start != null && Call(c, c.m_Messages.Start) is IEnumerator routine && c is MonoBehaviour mb)
-                    {
-                        StartCoroutine(mb, routine);
-                    }
-                }
-            }
-        }
-
-        /// <summary>One Update-type message to every started, active and enabled component that has it.</summary>
-        internal static void Tick(Func<MessageSet, MethodInfo> message)
-        {
-            foreach (Component c in s_Tickers.ToArray())
-            {
-                MethodInfo method = message(c.m_Messages);
-                if (method != null && c.m_Enabled && c.m_Started && !c.m_Destroyed)
-                {
-                    Call(c, method);
-                }
-            }
-        }
-
-        /// <summary>Calls OnGUI on every active and enabled component that has it.</summary>
-        internal static void CallOnGUI()
-        {
-            foreach (Component c in s_Tickers.ToArray())
-            {
-                if (c.m_Messages.OnGUI != null && c.m_Enabled && !c.m_Destroyed)
-                {
-                    Call(c, c.m_Messages.OnGUI);
-                }
-            }
-        }
-
-        internal static void SendMessage(GameObject go, string methodName, object value, bool hasValue)
-        {
-            bool received = false;
-            if (go.activeInHierarchy)
-            {
-                foreach (Component c in go.m_Components.ToArray())
-                {
-                    if (!(c is MonoBehaviour) || c.m_Destroyed)
-                    {
-                        continue;
-                    }
-                    Type type = c.GetType();
-                    MethodInfo method = hasValue && value != null ? MessageSet.Find(type, methodName, value.GetType()) : null;
-                    if (method == null)
-                    {
-                        foreach (MethodInfo candidate in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                        c.m_Started = true;
+                        if (Call(c, c.m_Messages.Start) is IEnumerator routine && c is MonoBehaviour mb)
                         {
-                            ParameterInfo[] parameters = candidate.GetParameters();
-                            if (candidate.Name == methodName && (parameters.Length == 0 || (parameters.Length == 1 && (value == null ? !parameters[0].ParameterType.IsValueType : parameters[0].ParameterType.IsInstanceOfType(value)))))
-                            {
-                                method = candidate;
-                                break;
-                            }
+                            StartCoroutine(mb, routine);
                         }
                     }
-                    if (method != null)
+                }
+            }
+        }
+
+        /// <summary>One Update-type message to every active and enabled component that has it (started ones unless OnGUI).</summary>
+        internal static void Tick(Func<MessageSet, MethodInfo> message, bool needsStart = true)
+        {
+            foreach (Component c in s_Tickers.ToArray())
+            {
+                if (c.m_Enabled && (c.m_Started || !needsStart) && !c.m_Destroyed)
+                {
+                    Call(c, message(c.m_Messages));
+                }
+            }
+        }
+
+        /// <summary>Calls the method (no parameter, or one taking the value) on every MonoBehaviour of the active object.</summary>
+        internal static void SendMessage(GameObject go, string methodName, object value)
+        {
+            bool received = false;
+            foreach (Component c in go.activeInHierarchy ? go.m_Components.ToArray() : new Component[0])
+            {
+                if (!(c is MonoBehaviour) || c.m_Destroyed)
+                {
+                    continue;
+                }
+                foreach (MethodInfo method in c.GetType().GetMethods(AnyInstance))
+                {
+                    ParameterInfo[] p = method.GetParameters();
+                    if (method.Name == methodName && (p.Length == 0 || (p.Length == 1 && (value == null ? !p[0].ParameterType.IsValueType : p[0].ParameterType.IsInstanceOfType(value)))))
                     {
                         received = true;
-                        Call(c, method, method.GetParameters().Length == 1 ? new[] { value } : null);
+                        Call(c, method, p.Length == 1 ? new[] { value } : null);
+                        break;
                     }
                 }
             }
@@ -325,20 +293,8 @@ namespace UnityEngine
         /// <summary>Destroys what is due (Destroy with a delay waits for game time).</summary>
         internal static void ProcessDestroys()
         {
-            if (s_DestroyQueue.Count == 0)
-            {
-                return;
-            }
             var due = new List<Object>();
-            s_DestroyQueue.RemoveAll(entry =>
-            {
-                if (entry.Value <= Time.s_Time + 1e-6)
-                {
-                    due.Add(entry.Key);
-                    return true;
-                }
-                return false;
-            });
+            s_DestroyQueue.RemoveAll(entry => entry.Value <= Time.s_Time + 1e-6 && Add(due, entry.Key));
             foreach (Object obj in due)
             {
                 if (obj)
@@ -348,15 +304,21 @@ namespace UnityEngine
             }
         }
 
+        private static bool Add<T>(List<T> list, T item)
+        {
+            list.Add(item);
+            return true;
+        }
+
         internal static void DestroyNow(Object obj)
         {
             if (obj is GameObject go)
             {
                 DestroyGameObject(go);
             }
-            else if (obj is Transform t)
+            else if (obj is Transform)
             {
-                Debug.LogError("Can't destroy Transform component of '" + t.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+                Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
             }
             else if (obj is Component c)
             {
@@ -365,7 +327,7 @@ namespace UnityEngine
                     Disable(c);
                 }
                 (c as MonoBehaviour)?.StopAllCoroutines();
-                if (c.m_Awoken && c.m_Messages.OnDestroy != null)
+                if (c.m_Awoken)
                 {
                     Call(c, c.m_Messages.OnDestroy);
                 }
@@ -385,62 +347,23 @@ namespace UnityEngine
             {
                 return;
             }
-            MarkDestroying(go);
+            ForHierarchy(go, g => g.m_Destroying = true);
             if (go.activeInHierarchy)
             {
                 Deactivate(go);
             }
-            SendDestroy(go);
+            ForHierarchy(go, g => Array.ForEach(g.m_Components.ToArray(), c => Call(c, c.m_Awoken ? c.m_Messages.OnDestroy : null)));
             Transform t = go.m_Transform;
             if (t.m_Parent != null)
             {
                 t.m_Parent.m_Children.Remove(t);
             }
-            else if (go.m_Scene != null)
+            else
             {
-                go.m_Scene.Roots.Remove(go);
+                go.m_Scene?.Roots.Remove(go);
             }
-            MarkDestroyed(go);
+            ForHierarchy(go, g => g.m_Components.ForEach(c => c.m_Destroyed = g.m_Destroyed = true));
         }
-
-        private static void MarkDestroying(GameObject go)
-        {
-            go.m_Destroying = true;
-            foreach (Transform child in go.m_Transform.m_Children)
-            {
-                MarkDestroying(child.m_GameObject);
-            }
-        }
-
-        private static void SendDestroy(GameObject go)
-        {
-            foreach (Component c in go.m_Components.ToArray())
-            {
-                if (c.m_Awoken && c.m_Messages?.OnDestroy != null)
-                {
-                    Call(c, c.m_Messages.OnDestroy);
-                }
-            }
-            foreach (Transform child in go.m_Transform.m_Children.ToArray())
-            {
-                SendDestroy(child.m_GameObject);
-            }
-        }
-
-        private static void MarkDestroyed(GameObject go)
-        {
-            go.m_Destroyed = true;
-            foreach (Component c in go.m_Components)
-            {
-                c.m_Destroyed = true;
-            }
-            foreach (Transform child in go.m_Transform.m_Children)
-            {
-                MarkDestroyed(child.m_GameObject);
-            }
-        }
-
-        // ---- Finding ----
 
         internal static IEnumerable<Object> FindAll(Type type)
         {
@@ -466,85 +389,69 @@ namespace UnityEngine
 
         // ---- Serialized fields ----
 
-        /// <summary>Unity's rule: an instance field that is public or [SerializeField], not [NonSerialized], readonly or a delegate.</summary>
+        /// <summary>Unity's rule: an instance field that is public or [SerializeField], not [NonSerialized] or readonly, of a serializable type.</summary>
         internal static bool IsSerialized(FieldInfo f)
         {
             return !f.IsStatic && !f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0
                 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && IsSerializableType(f.FieldType, true);
         }
 
-        /// <summary>A type Unity serializes: primitives, strings, enums, engine objects, its value types, [Serializable] types, arrays and lists of those.</summary>
+        /// <summary>Primitives, strings, enums, engine objects and value types, [Serializable] types, and arrays and lists of those.</summary>
         internal static bool IsSerializableType(Type t, bool allowCollection)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
             {
                 return true;
             }
-            if (t.IsArray)
+            if (t.IsArray || IsList(t))
             {
-                return allowCollection && t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), false);
+                return allowCollection && (!t.IsArray || t.GetArrayRank() == 1) && IsSerializableType(ElementType(t), false);
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                return allowCollection && IsSerializableType(t.GetGenericArguments()[0], false);
-            }
-            if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.ContainsGenericParameters
-                || (t.IsGenericType && !t.IsDefined(typeof(SerializableAttribute), false)))
-            {
-                return false;
-            }
-            return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine");
+            bool serializable = t.IsDefined(typeof(SerializableAttribute), false) && t.Namespace?.StartsWith("System") != true;
+            return !typeof(Delegate).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters
+                && (serializable || (t.IsValueType && t.Namespace == "UnityEngine"));
+        }
+
+        internal static bool IsList(Type t)
+        {
+            return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        }
+
+        internal static Type ElementType(Type t)
+        {
+            return t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
         }
 
         /// <summary>Serialized fields of the type and its bases, base first, below the engine's base classes.</summary>
         internal static FieldInfo[] SerializedFields(Type type)
         {
-            FieldInfo[] fields;
-            if (!s_SerializedFields.TryGetValue(type, out fields))
-            {
-                fields = GatherFields(type, f => IsSerialized(f));
-                s_SerializedFields[type] = fields;
-            }
-            return fields;
+            return GatherFields(s_SerializedFields, type, IsSerialized);
         }
 
         /// <summary>
-        /// Fields Instantiate copies: serialized ones, and for the engine's and libraries' own
-        /// classes (this assembly) every data field of any visibility (not readonly), since their
-        /// state stands for what Unity serializes natively.
+        /// Fields Instantiate copies: serialized ones, and for the engine's and libraries' own classes
+        /// (this assembly) every data field, since their state stands for what Unity serializes natively.
         /// </summary>
         private static FieldInfo[] CopyFieldsOf(Type type)
         {
-            FieldInfo[] fields;
-            if (!s_CopyFields.TryGetValue(type, out fields))
-            {
-                fields = GatherFields(type, f => IsSerialized(f)
-                    || (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsStatic && !f.IsInitOnly && !f.IsLiteral
-                        && (IsSerializableType(f.FieldType, true) || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>)))));
-                s_CopyFields[type] = fields;
-            }
-            return fields;
+            return GatherFields(s_CopyFields, type, f => IsSerialized(f)
+                || (f.DeclaringType.Assembly == typeof(Object).Assembly && !f.IsStatic && !f.IsInitOnly && !f.IsLiteral
+                    && (IsSerializableType(f.FieldType, true) || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>)))));
         }
 
-        private static FieldInfo[] GatherFields(Type type, Func<FieldInfo, bool> keep)
+        private static FieldInfo[] GatherFields(Dictionary<Type, FieldInfo[]> cache, Type type, Func<FieldInfo, bool> keep)
         {
-            var chain = new List<Type>();
-            for (Type t = type; t != null && t != typeof(object) && !IsEngineBase(t); t = t.BaseType)
+            FieldInfo[] result;
+            if (cache.TryGetValue(type, out result))
             {
-                chain.Insert(0, t);
+                return result;
             }
             var fields = new List<FieldInfo>();
-            foreach (Type t in chain)
+            for (Type t = type; t != null && t != typeof(object) && !IsEngineBase(t); t = t.BaseType)
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (keep(f))
-                    {
-                        fields.Add(f);
-                    }
-                }
+                fields.InsertRange(0, Array.FindAll(t.GetFields(AnyInstance | BindingFlags.DeclaredOnly), f => keep(f)));
             }
-            return fields.ToArray();
+            return cache[type] = fields.ToArray();
         }
 
         // ---- Placeholders ----
@@ -567,22 +474,51 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Gives null serialized fields of placeholder components blank values, as a deserialised
-        /// scene or prefab would have: engine objects a blank of their type (components and
+        /// Gives placeholder components what a deserialised scene or prefab would: first their
+        /// editor-time Reset (whose Find/GetComponent calls make the parts it wires), then blanks
+        /// for null serialized fields — engine objects a blank of their type (components and
         /// GameObjects as placeholder children named after the field), arrays and lists empty,
-        /// strings "", [Serializable] classes a new instance. A component type already on the
-        /// owner or the chain of blanks above it stays null, so blanks do not recurse.
+        /// strings "", [Serializable] classes a new instance. A component type already on the owner
+        /// or the chain of blanks above it stays null, so blanks do not recurse.
         /// </summary>
         internal static void FillPlaceholders(List<Component> components)
         {
             for (int i = 0; i < components.Count; i++)
             {
                 Component c = components[i];
-                if (c.m_Destroyed || !c.m_GameObject.m_IsPlaceholder || c.m_GameObject.m_BlankDepth >= MaxBlankDepth)
+                if (!c.m_Destroyed && c.m_GameObject.m_IsPlaceholder && c.m_GameObject.m_BlankDepth < MaxBlankDepth)
                 {
-                    continue;
+                    RunReset(c);
+                    FillObject(c, c.GetType(), c.m_GameObject, components, 0);
                 }
-                FillObject(c, c.GetType(), c.m_GameObject, components, 0);
+            }
+        }
+
+        /// <summary>Calls Reset (never run by a Unity player, so a failure is only skipped); fields set before keep their values.</summary>
+        private static void RunReset(Component c)
+        {
+            MethodInfo reset = MessageSet.Find(c.GetType(), "Reset");
+            if (reset == null)
+            {
+                return;
+            }
+            FieldInfo[] fields = SerializedFields(c.GetType());
+            object[] before = Array.ConvertAll(fields, f => f.GetValue(c));
+            try
+            {
+                reset.Invoke(c, BindingFlags.DoNotWrapExceptions, null, null, null);
+            }
+            catch (Exception)
+            {
+                // What Reset could not wire is left to the blanks.
+            }
+            for (int i = 0; i < fields.Length; i++)
+            {
+                Type t = fields[i].FieldType;
+                if (before[i] != null && (!t.IsValueType || !before[i].Equals(Activator.CreateInstance(t))))
+                {
+                    fields[i].SetValue(c, before[i]);
+                }
             }
         }
 
@@ -590,34 +526,12 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(type))
             {
-                object value = f.GetValue(target);
-                if (value != null)
-                {
-                    continue;
-                }
-                value = Blank(f.FieldType, f.Name, owner, components, depth);
+                object value = f.GetValue(target) ?? Blank(f.FieldType, f.Name, owner, components, depth);
                 if (value != null)
                 {
                     f.SetValue(target, value);
                 }
             }
-        }
-
-        /// <summary>Whether the owner or the placeholder it is a blank of already has such a component (a cycle is left null).</summary>
-        private static bool InBlankChain(GameObject owner, Type t)
-        {
-            for (Transform tr = owner.m_Transform; tr != null; tr = tr.m_Parent)
-            {
-                if (tr.m_GameObject.GetComponentRaw(t) != null)
-                {
-                    return true;
-                }
-                if (tr.m_GameObject.m_BlankDepth == 0)
-                {
-                    return false;
-                }
-            }
-            return false;
         }
 
         private static object Blank(Type t, string name, GameObject owner, List<Component> components, int depth)
@@ -626,37 +540,26 @@ namespace UnityEngine
             {
                 return string.Empty;
             }
-            if (t.IsArray)
+            if (t.IsArray || IsList(t))
             {
-                return Array.CreateInstance(t.GetElementType(), 0);
+                return t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Activator.CreateInstance(t);
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            bool isTransform = typeof(Transform).IsAssignableFrom(t);
+            if (t == typeof(GameObject) || isTransform || (CanBlank(t) && !InBlankChain(owner, t)))
             {
-                return Activator.CreateInstance(t);
+                GameObject child = GameObject.CreatePlaceholderChild(name, owner.m_Transform);
+                child.m_BlankDepth = owner.m_BlankDepth + 1;
+                if (t == typeof(GameObject) || isTransform)
+                {
+                    return t == typeof(GameObject) ? (object)child : child.m_Transform;
+                }
+                Component c = child.AddComponent(t);
+                components.Add(c);
+                return c;
             }
             if (typeof(Object).IsAssignableFrom(t))
             {
-                if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
-                {
-                    if (t != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(t) && (!CanBlank(t) || InBlankChain(owner, t)))
-                    {
-                        return null;
-                    }
-                    GameObject child = GameObject.CreatePlaceholderChild(name, owner.m_Transform);
-                    child.m_BlankDepth = owner.m_BlankDepth + 1;
-                    if (t == typeof(GameObject))
-                    {
-                        return child;
-                    }
-                    if (typeof(Transform).IsAssignableFrom(t))
-                    {
-                        return child.m_Transform;
-                    }
-                    Component c = child.AddComponent(t);
-                    components.Add(c);
-                    return c;
-                }
-                return t.IsAbstract || t == typeof(Object) ? null : Resources.MakeBlank(t, name);
+                return t.IsAbstract || t == typeof(Object) || typeof(Component).IsAssignableFrom(t) ? null : Resources.MakeBlank(t, name);
             }
             if (depth < 8 && !t.IsValueType && IsSerializableType(t, false))
             {
@@ -667,9 +570,26 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Whether the owner, or the placeholder it is a blank of, already has such a component.</summary>
+        private static bool InBlankChain(GameObject owner, Type t)
+        {
+            for (Transform tr = owner.m_Transform; tr != null; tr = tr.m_Parent)
+            {
+                if (tr.m_GameObject.GetComponentRaw(t) != null)
+                {
+                    return true;
+                }
+                if (tr.m_GameObject.m_BlankDepth == 0)
+                {
+                    break;
+                }
+            }
+            return false;
+        }
+
         // ---- Instantiate ----
 
-        internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, KeyValuePair<Vector3, Quaternion>? place)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (!original)
             {
@@ -678,17 +598,13 @@ namespace UnityEngine
             GameObject source = original as GameObject ?? (original as Component)?.m_GameObject;
             if (source == null)
             {
-                Object asset = original.CloneAsset();
+                Object asset = (Object)New(original.GetType());
+                CopyFields(original, asset, original.GetType(), new Dictionary<object, object>(ReferenceEqualityComparer.Instance), true);
                 asset.name = original.name + "(Clone)";
                 return asset;
             }
-            if (!parent)
-            {
-                parent = null;
-            }
-            Transform sourceTransform = source.m_Transform;
-            Vector3 worldPosition = place?.Key ?? sourceTransform.position;
-            Quaternion worldRotation = place?.Value ?? sourceTransform.rotation;
+            Vector3 worldPosition = source.m_Transform.position;
+            Quaternion worldRotation = source.m_Transform.rotation;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<KeyValuePair<Component, Component>>();
             BeginDefer();
@@ -699,15 +615,10 @@ namespace UnityEngine
             }
             clone.m_Name = source.m_Name + "(Clone)";
             Transform t = clone.m_Transform;
-            if (parent != null)
+            if (parent)
             {
                 t.m_Parent = parent;
                 parent.m_Children.Add(t);
-                if (worldPositionStays || place != null)
-                {
-                    t.position = worldPosition;
-                    t.rotation = worldRotation;
-                }
             }
             else
             {
@@ -716,7 +627,7 @@ namespace UnityEngine
                 t.rotation = worldRotation;
             }
             EndDefer();
-            return map[original] as Object;
+            return (Object)map[original];
         }
 
         private static GameObject CloneHierarchy(GameObject source, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
@@ -727,29 +638,28 @@ namespace UnityEngine
             clone.m_BlankDepth = source.m_BlankDepth;
             clone.layer = source.layer;
             clone.tag = source.tag;
+            clone.m_Transform.CopyPlace(st);
             map[source] = clone;
             map[st] = clone.m_Transform;
-            clone.m_Transform.CopyPlace(st);
             foreach (Component c in source.m_Components.ToArray())
             {
-                if (c is Transform || c.m_Destroyed)
+                if (!(c is Transform) && !c.m_Destroyed)
                 {
-                    continue;
+                    var copy = (Component)New(c.GetType());
+                    if (c is Behaviour b)
+                    {
+                        ((Behaviour)copy).enabled = b.enabled;
+                    }
+                    map[c] = copy;
+                    pairs.Add(new KeyValuePair<Component, Component>(c, copy));
+                    Attach(clone, copy);
                 }
-                var copy = (Component)New(c.GetType());
-                if (c is Behaviour b)
-                {
-                    ((Behaviour)copy).enabled = b.enabled;
-                }
-                map[c] = copy;
-                pairs.Add(new KeyValuePair<Component, Component>(c, copy));
-                Attach(clone, copy);
             }
             foreach (Transform child in st.m_Children.ToArray())
             {
-                GameObject childClone = CloneHierarchy(child.m_GameObject, map, pairs);
-                childClone.m_Transform.m_Parent = clone.m_Transform;
-                clone.m_Transform.m_Children.Add(childClone.m_Transform);
+                Transform childClone = CloneHierarchy(child.m_GameObject, map, pairs).m_Transform;
+                childClone.m_Parent = clone.m_Transform;
+                clone.m_Transform.m_Children.Add(childClone);
             }
             return clone;
         }
@@ -759,41 +669,37 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in topLevel ? CopyFieldsOf(type) : SerializedFields(type))
             {
-                f.SetValue(target, CloneValue(f.GetValue(source), map, 0));
+                f.SetValue(target, CloneValue(f.GetValue(source), map));
             }
         }
 
-        private static object CloneValue(object value, Dictionary<object, object> map, int depth)
+        private static object CloneValue(object value, Dictionary<object, object> map)
         {
-            if (value == null)
-            {
-                return null;
-            }
             object mapped;
+            if (value == null || value is string)
+            {
+                return value;
+            }
             if (map.TryGetValue(value, out mapped))
             {
                 return mapped;
             }
             Type t = value.GetType();
-            if (value is Object || value is string || t.IsPrimitive || t.IsEnum)
-            {
-                return value;
-            }
             if (value is Array array)
             {
                 Array copy = Array.CreateInstance(t.GetElementType(), array.Length);
                 for (int i = 0; i < array.Length; i++)
                 {
-                    copy.SetValue(CloneValue(array.GetValue(i), map, depth), i);
+                    copy.SetValue(CloneValue(array.GetValue(i), map), i);
                 }
                 return copy;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (IsList(t))
             {
                 var copy = (IList)Activator.CreateInstance(t);
                 foreach (object item in (IList)value)
                 {
-                    copy.Add(CloneValue(item, map, depth));
+                    copy.Add(CloneValue(item, map));
                 }
                 return copy;
             }
@@ -801,13 +707,10 @@ namespace UnityEngine
             {
                 return Activator.CreateInstance(t, value);
             }
-            if (!t.IsValueType && depth < 8 && t.IsDefined(typeof(SerializableAttribute), false))
+            if (!(value is Object) && !t.IsValueType && IsSerializableType(t, false))
             {
-                object copy = New(t);
-                foreach (FieldInfo f in SerializedFields(t))
-                {
-                    f.SetValue(copy, CloneValue(f.GetValue(value), map, depth + 1));
-                }
+                object copy = map[value] = New(t);
+                CopyFields(value, copy, t, map, false);
                 return copy;
             }
             return value;

@@ -48,9 +48,6 @@ namespace UnityEngine
         /// <summary>Every Debug message; without a handler messages go to the console as "[Log] ...", "[Warning] ...", "[Error] ...".</summary>
         public static event Action<LogType, string> Log;
 
-        /// <summary>Raised once a frame after LateUpdate (the GUI pass calls CallOnGUI).</summary>
-        public static event Action OnGUIPass;
-
         internal static void Write(LogType type, string message)
         {
             Action<LogType, string> handler = Log;
@@ -72,13 +69,7 @@ namespace UnityEngine
         /// <summary>Registers a scene: build creates its objects (new GameObject, AddComponent, fields set) when it loads.</summary>
         public static void RegisterScene(string name, Action build)
         {
-            SceneManager.Register(name, build);
-        }
-
-        /// <summary>Calls OnGUI on every active and enabled component that has it.</summary>
-        public static void CallOnGUI()
-        {
-            Engine.CallOnGUI();
+            SceneManager.s_Registered[name] = build;
         }
 
         /// <summary>Every live object of the loaded scenes (then DontDestroyOnLoad ones), roots in order, each followed by its children.</summary>
@@ -111,7 +102,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: input, due destroys, scene loads and async operations, Start, FixedUpdate,
-        /// Update, coroutines, Invoke, LateUpdate, the GUI pass, end-of-frame coroutines, destroys.
+        /// Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines, destroys.
         /// </summary>
         public static void Step()
         {
@@ -135,7 +126,8 @@ namespace UnityEngine
             Engine.RunCoroutines(false);
             Engine.RunInvokes();
             Engine.Tick(m => m.LateUpdate);
-            OnGUIPass?.Invoke();
+            Engine.Tick(m => m.OnGUI, false);
+            Engine.Tick(m => m.OnGUI, false);
             Engine.RunCoroutines(true);
             Engine.ProcessDestroys();
             Engine.s_Tickers.RemoveAll(c => c.m_Destroyed);
@@ -174,8 +166,8 @@ namespace UnityEngine
         /// <summary>
         /// Starts over for the next run or test: destroys every object (with OnDisable/OnDestroy),
         /// unloads the scenes, and clears time, frame count, pending destroys, coroutines, Invoke
-        /// calls, loaded assets and bundles, the PlayerPrefs cache, URLs and exceptions. Scene
-        /// registrations and Log handlers stay.
+        /// calls, loaded assets and bundles, the PlayerPrefs cache, URLs, exceptions and input
+        /// (ResetInput). Scene registrations and Log handlers stay.
         /// </summary>
         public static void Reset()
         {
@@ -207,6 +199,7 @@ namespace UnityEngine
             QuitRequested = false;
             OpenedURLs.Clear();
             Exceptions.Clear();
+            ResetInput();
         }
     }
 }

@@ -5,10 +5,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// An object in a scene: a Transform plus components. Placeholder objects (scene builds, missing
-    /// prefabs, their clones) make a missing component asked for by GetComponent.
-    /// </summary>
+    /// <summary>An object in a scene: a Transform plus components.</summary>
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
@@ -19,7 +16,6 @@ namespace UnityEngine
         internal bool m_Destroying;
         internal int m_BlankDepth;
         internal SceneData m_Scene;
-        private string m_Tag = "Untagged";
 
         public GameObject() : this("New Game Object")
         {
@@ -62,23 +58,17 @@ namespace UnityEngine
             return go;
         }
 
-        internal override bool IsAlive { get { return !m_Destroyed; } }
-
         public Transform transform { get { return m_Transform; } }
 
         public GameObject gameObject { get { return this; } }
 
         public int layer { get; set; }
 
-        public string tag
-        {
-            get { return m_Tag; }
-            set { m_Tag = value; }
-        }
+        public string tag { get; set; } = "Untagged";
 
         public bool CompareTag(string tag)
         {
-            return m_Tag == tag;
+            return this.tag == tag;
         }
 
         /// <summary>The scene of the object's root (invalid for assets such as prefabs).</summary>
@@ -241,7 +231,7 @@ namespace UnityEngine
         {
             var list = new List<T>();
             Collect(typeof(T), list, true, includeInactive, true);
-            return list.Count > 0 ? list[0] : default(T);
+            return list.Find(c => true);
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -326,13 +316,13 @@ namespace UnityEngine
 
         public void SendMessage(string methodName)
         {
-            Engine.SendMessage(this, methodName, null, false);
+            Engine.SendMessage(this, methodName, null);
         }
 
         /// <summary>Calls the method (any visibility, no parameter or one) on every MonoBehaviour of this active object.</summary>
         public void SendMessage(string methodName, object value)
         {
-            Engine.SendMessage(this, methodName, value, true);
+            Engine.SendMessage(this, methodName, value);
         }
     }
 }

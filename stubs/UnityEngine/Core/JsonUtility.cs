@@ -11,9 +11,8 @@ using System.Text.Json;
 namespace UnityEngine
 {
     /// <summary>
-    /// JSON of the fields Unity serializes (public or [SerializeField]; primitives, strings, enums as
-    /// numbers, arrays, lists, nested [Serializable] classes and structs). Engine object references
-    /// are left out. Missing keys keep the field's value, unknown keys are ignored.
+    /// JSON of the fields Unity serializes (enums as numbers; engine object references left out).
+    /// Missing keys keep the field's value, unknown keys are ignored.
     /// </summary>
     public static class JsonUtility
     {
@@ -165,11 +164,11 @@ namespace UnityEngine
             }
             if (type == typeof(string))
             {
-                return element.ValueKind == JsonValueKind.String ? element.GetString() : element.GetRawText();
+                return element.GetString();
             }
             if (type == typeof(bool))
             {
-                return element.ValueKind == JsonValueKind.True || (element.ValueKind == JsonValueKind.Number && element.GetDouble() != 0);
+                return element.GetBoolean();
             }
             if (type.IsEnum)
             {

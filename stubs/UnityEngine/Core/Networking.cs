@@ -9,8 +9,6 @@ namespace UnityEngine.Networking
     {
         internal byte[] m_Data;
 
-        public byte[] data { get { return m_Data; } }
-
         public string text { get { return m_Data != null ? Engine.DecodeText(m_Data) : null; } }
     }
 
@@ -45,21 +43,14 @@ namespace UnityEngine.Networking
 
         private bool m_Sent;
 
-        public UnityWebRequest(string url)
-        {
-            this.url = url;
-        }
+        private string m_Url;
 
         public static UnityWebRequest Get(string uri)
         {
-            return new UnityWebRequest(uri) { downloadHandler = new DownloadHandler() };
+            return new UnityWebRequest { m_Url = uri, downloadHandler = new DownloadHandler() };
         }
 
-        public string url { get; set; }
-
-        public DownloadHandler downloadHandler { get; set; }
-
-        public bool isDone { get; private set; }
+        public DownloadHandler downloadHandler { get; private set; }
 
         /// <summary>A system error (host unreachable); HTTP errors show in responseCode instead.</summary>
         public bool isError { get; private set; }
@@ -81,12 +72,12 @@ namespace UnityEngine.Networking
 
         private void Complete()
         {
-            string path = url;
-            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
+            string path = m_Url;
+            if (m_Url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
             {
-                path = Uri.UnescapeDataString(url.Substring(7));
+                path = Uri.UnescapeDataString(m_Url.Substring(7));
             }
-            else if (url.Contains("://"))
+            else if (m_Url.Contains("://"))
             {
                 isError = true;
                 error = "Cannot resolve destination host";
@@ -99,7 +90,6 @@ namespace UnityEngine.Networking
                     downloadHandler.m_Data = File.ReadAllBytes(path);
                 }
             }
-            isDone = true;
         }
 
         public void Dispose()

@@ -92,31 +92,16 @@ namespace UnityEngine
             return name + " (" + GetType().FullName + ")";
         }
 
-        /// <summary>Copy of a non-GameObject asset: a fresh instance with the same serialized state.</summary>
-        internal Object CloneAsset()
-        {
-            Object copy = (Object)Engine.New(GetType());
-            Engine.CopyFields(this, copy, GetType(), new Dictionary<object, object>(ReferenceEqualityComparer.Instance), true);
-            copy.m_Name = m_Name;
-            return copy;
-        }
-
         /// <summary>Clones the object (a GameObject or component with its whole hierarchy) as a scene root at the original's place.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Engine.Instantiate(original, null, false, null);
+            return (T)Engine.Instantiate(original, null);
         }
 
         /// <summary>Clones the object under the parent, keeping the original's local position, rotation and scale.</summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Engine.Instantiate(original, parent, false, null);
-        }
-
-        /// <summary>Clones the object as a scene root at the given world position and rotation.</summary>
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Engine.Instantiate(original, null, false, new KeyValuePair<Vector3, Quaternion>(position, rotation));
+            return (T)Engine.Instantiate(original, parent);
         }
 
         /// <summary>Destroys the object at the end of the frame (a GameObject with its children and components).</summary>
@@ -131,15 +116,6 @@ namespace UnityEngine
             if (obj)
             {
                 Engine.s_DestroyQueue.Add(new KeyValuePair<Object, double>(obj, Time.s_Time + t));
-            }
-        }
-
-        /// <summary>Destroys the object at once.</summary>
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-            {
-                Engine.DestroyNow(obj);
             }
         }
 
@@ -162,14 +138,9 @@ namespace UnityEngine
         /// <summary>The first live component (or GameObject) of the type on an active object; null if none.</summary>
         public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object found in Engine.FindAll(type))
+            foreach (Object found in Engine.FindAll(typeof(T)))
             {
-                return found;
+                return (T)found;
             }
             return null;
         }

@@ -17,13 +17,11 @@ namespace UnityEngine.SceneManagement
     internal sealed class SceneData
     {
         public string Name;
-        public int BuildIndex;
-        public bool Loaded = true;
         public readonly List<GameObject> Roots = new List<GameObject>();
     }
 
     /// <summary>Handle of a scene.</summary>
-    public struct Scene : IEquatable<Scene>
+    public struct Scene
     {
         private readonly SceneData m_Data;
 
@@ -34,36 +32,9 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_Data?.Name; } }
 
-        public int buildIndex { get { return m_Data != null ? m_Data.BuildIndex : -1; } }
-
         public bool IsValid()
         {
             return m_Data != null;
-        }
-
-        public bool Equals(Scene other)
-        {
-            return m_Data == other.m_Data;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is Scene other && Equals(other);
-        }
-
-        public override int GetHashCode()
-        {
-            return m_Data != null ? m_Data.GetHashCode() : 0;
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.Equals(b);
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return !a.Equals(b);
         }
     }
 
@@ -100,7 +71,6 @@ namespace UnityEngine.SceneManagement
         }
 
         internal static readonly Dictionary<string, Action> s_Registered = new Dictionary<string, Action>();
-        private static readonly List<string> s_Order = new List<string>();
         internal static readonly List<SceneData> s_Loaded = new List<SceneData>();
         private static readonly List<KeyValuePair<string, LoadSceneMode>> s_Pending = new List<KeyValuePair<string, LoadSceneMode>>();
         private static SceneData s_Active;
@@ -120,7 +90,7 @@ namespace UnityEngine.SceneManagement
             {
                 if (s_Active == null)
                 {
-                    s_Active = new SceneData { Name = string.Empty, BuildIndex = -1 };
+                    s_Active = new SceneData { Name = string.Empty };
                     s_Loaded.Add(s_Active);
                 }
                 return s_Active;
@@ -129,7 +99,7 @@ namespace UnityEngine.SceneManagement
 
         internal static SceneData DontDestroyScene
         {
-            get { return s_DontDestroy ?? (s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad", BuildIndex = -1 }); }
+            get { return s_DontDestroy ?? (s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad" }); }
         }
 
         /// <summary>Loaded scenes in load order, then the DontDestroyOnLoad scene.</summary>
@@ -158,15 +128,6 @@ namespace UnityEngine.SceneManagement
         {
             go.m_Scene?.Roots.Remove(go);
             AddRoot(go, scene);
-        }
-
-        internal static void Register(string name, Action build)
-        {
-            if (!s_Registered.ContainsKey(name))
-            {
-                s_Order.Add(name);
-            }
-            s_Registered[name] = build;
         }
 
         internal static void ResetState()
@@ -202,12 +163,12 @@ namespace UnityEngine.SceneManagement
         private static string Resolve(string sceneName)
         {
             string name = sceneName.EndsWith(".unity", StringComparison.OrdinalIgnoreCase) ? Path.GetFileNameWithoutExtension(sceneName) : sceneName;
-            string found = s_Registered.ContainsKey(name) ? name : s_Order.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
-            if (found == null)
+            if (!s_Registered.ContainsKey(name))
             {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
+                return null;
             }
-            return found;
+            return name;
         }
 
         /// <summary>Runs the loads LoadScene queued (frame start).</summary>
@@ -231,7 +192,6 @@ namespace UnityEngine.SceneManagement
                     {
                         Engine.DestroyGameObject(root);
                     }
-                    old.Loaded = false;
                     s_Loaded.Remove(old);
                     try
                     {
@@ -243,7 +203,7 @@ namespace UnityEngine.SceneManagement
                     }
                 }
             }
-            var scene = new SceneData { Name = name, BuildIndex = s_Order.IndexOf(name) };
+            var scene = new SceneData { Name = name };
             s_Loaded.Add(scene);
             if (mode == LoadSceneMode.Single)
             {

@@ -1,13 +1,12 @@
 // Stand-in for UnityEngine (Unity engine core): Transform hierarchy and RectTransform layout values.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
     /// <summary>Place, rotation and scale of a GameObject, and its parent and children.</summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> m_Children = new List<Transform>();
@@ -37,14 +36,6 @@ namespace UnityEngine
             {
                 return;
             }
-            for (Transform t = parent; t != null; t = t.m_Parent)
-            {
-                if (t == this)
-                {
-                    Debug.LogError("Can't make a transform a child of itself or of one of its children.");
-                    return;
-                }
-            }
             GameObject go = m_GameObject;
             bool wasActive = go.activeInHierarchy;
             Vector3 worldPosition = position;
@@ -55,11 +46,8 @@ namespace UnityEngine
             {
                 m_Parent.m_Children.Remove(this);
             }
-            else if (go.m_Scene != null)
-            {
-                go.m_Scene.Roots.Remove(go);
-                go.m_Scene = null;
-            }
+            go.m_Scene?.Roots.Remove(go);
+            go.m_Scene = null;
             m_Parent = parent;
             if (parent != null)
             {
@@ -71,10 +59,9 @@ namespace UnityEngine
             }
             if (worldPositionStays)
             {
-                Vector3 parentScale = parent != null ? parent.lossyScale : Vector3.one;
                 position = worldPosition;
                 rotation = worldRotation;
-                m_LocalScale = new Vector3(Div(worldScale.x, parentScale.x), Div(worldScale.y, parentScale.y), Div(worldScale.z, parentScale.z));
+                m_LocalScale = parent != null ? Div(worldScale, parent.lossyScale) : worldScale;
             }
             bool nowActive = go.activeInHierarchy;
             if (wasActive && !nowActive)
@@ -92,9 +79,9 @@ namespace UnityEngine
             return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         }
 
-        private static float Div(float a, float b)
+        private static Vector3 Div(Vector3 a, Vector3 b)
         {
-            return b == 0f ? 0f : a / b;
+            return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
         }
 
         public int childCount { get { return m_Children.Count; } }
@@ -118,22 +105,12 @@ namespace UnityEngine
         {
             if (m_Parent != null)
             {
-                List<Transform> siblings = m_Parent.m_Children;
-                siblings.Remove(this);
-                siblings.Insert(Math.Max(0, Math.Min(index, siblings.Count)), this);
-            }
-            else if (m_GameObject.m_Scene != null)
-            {
-                List<GameObject> roots = m_GameObject.m_Scene.Roots;
-                roots.Remove(m_GameObject);
-                roots.Insert(Math.Max(0, Math.Min(index, roots.Count)), m_GameObject);
+                m_Parent.m_Children.Remove(this);
+                m_Parent.m_Children.Insert(Math.Max(0, Math.Min(index, m_Parent.m_Children.Count)), this);
             }
         }
 
-        /// <summary>
-        /// The child at the path ("A/B"), inactive ones included; null if missing. On a placeholder
-        /// the missing part of the path is made as empty active placeholder children.
-        /// </summary>
+        /// <summary>The child at the path ("A/B"), inactive ones too; on a placeholder a missing path is made as empty children.</summary>
         public Transform Find(string n)
         {
             return FindRaw(n, true);
@@ -168,11 +145,6 @@ namespace UnityEngine
                 current = next;
             }
             return current;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return m_Children.ToArray().GetEnumerator();
         }
 
         /// <summary>Takes over another transform's local values (Instantiate).</summary>
@@ -252,8 +224,7 @@ namespace UnityEngine
         public Vector3 InverseTransformPoint(Vector3 point)
         {
             Vector3 p = (m_Parent != null ? m_Parent.InverseTransformPoint(point) : point) - GetLocalPosition();
-            p = Quaternion.Inverse(m_LocalRotation) * p;
-            return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
+            return Div(Quaternion.Inverse(m_LocalRotation) * p, m_LocalScale);
         }
 
         /// <summary>Moves along the transform's own axes.</summary>
@@ -273,30 +244,21 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// UI layout rectangle: anchors, pivot, size and anchored position, with Unity's relations between
-    /// them and localPosition. Nothing is laid out beyond that.
-    /// </summary>
+    /// <summary>UI layout rectangle: anchors, pivot, size and anchored position, related to localPosition as in Unity (no layout beyond that).</summary>
     public sealed class RectTransform : Transform
     {
-        private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-        private Vector2 m_AnchoredPosition;
-        private Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
-
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-        public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 anchoredPosition { get { return m_AnchoredPosition; } set { m_AnchoredPosition = value; } }
+        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        public Vector2 anchoredPosition { get; set; }
 
         public Vector3 anchoredPosition3D
         {
-            get { return new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_LocalPosition.z); }
+            get { return new Vector3(anchoredPosition.x, anchoredPosition.y, m_LocalPosition.z); }
             set
             {
-                m_AnchoredPosition = new Vector2(value.x, value.y);
+                anchoredPosition = value;
                 m_LocalPosition.z = value.z;
             }
         }
@@ -304,44 +266,42 @@ namespace UnityEngine
         /// <summary>Lower left corner relative to the anchors.</summary>
         public Vector2 offsetMin
         {
-            get { return new Vector2(m_AnchoredPosition.x - m_SizeDelta.x * m_Pivot.x, m_AnchoredPosition.y - m_SizeDelta.y * m_Pivot.y); }
+            get { return anchoredPosition - Scale(sizeDelta, pivot); }
             set
             {
                 Vector2 offset = value - offsetMin;
-                m_SizeDelta -= offset;
-                m_AnchoredPosition += new Vector2(offset.x * (1f - m_Pivot.x), offset.y * (1f - m_Pivot.y));
+                sizeDelta -= offset;
+                anchoredPosition += Scale(offset, Vector2.one - pivot);
             }
         }
 
         /// <summary>Upper right corner relative to the anchors.</summary>
         public Vector2 offsetMax
         {
-            get { return new Vector2(m_AnchoredPosition.x + m_SizeDelta.x * (1f - m_Pivot.x), m_AnchoredPosition.y + m_SizeDelta.y * (1f - m_Pivot.y)); }
+            get { return anchoredPosition + Scale(sizeDelta, Vector2.one - pivot); }
             set
             {
                 Vector2 offset = value - offsetMax;
-                m_SizeDelta += offset;
-                m_AnchoredPosition += new Vector2(offset.x * m_Pivot.x, offset.y * m_Pivot.y);
+                sizeDelta += offset;
+                anchoredPosition += Scale(offset, pivot);
             }
         }
 
+        private static Vector2 Scale(Vector2 a, Vector2 b)
+        {
+            return new Vector2(a.x * b.x, a.y * b.y);
+        }
+
+        /// <summary>Size: the parent's size between the anchors plus sizeDelta.</summary>
         private Vector2 Size
         {
-            get
-            {
-                Vector2 parentSize = m_Parent is RectTransform p ? p.Size : Vector2.zero;
-                return new Vector2(parentSize.x * (m_AnchorMax.x - m_AnchorMin.x) + m_SizeDelta.x, parentSize.y * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y);
-            }
+            get { return Scale(m_Parent is RectTransform p ? p.Size : Vector2.zero, anchorMax - anchorMin) + sizeDelta; }
         }
 
         /// <summary>The rectangle in local space, its origin at the pivot.</summary>
         public Rect rect
         {
-            get
-            {
-                Vector2 size = Size;
-                return new Rect(new Vector2(-m_Pivot.x * size.x, -m_Pivot.y * size.y), size);
-            }
+            get { return new Rect(-Scale(pivot, Size), Size); }
         }
 
         /// <summary>Where the anchors put the pivot in the parent's local space (zero under a plain Transform).</summary>
@@ -350,14 +310,7 @@ namespace UnityEngine
             get
             {
                 RectTransform p = m_Parent as RectTransform;
-                if (p == null)
-                {
-                    return Vector2.zero;
-                }
-                Rect r = p.rect;
-                return new Vector2(
-                    r.x + r.width * (m_AnchorMin.x + (m_AnchorMax.x - m_AnchorMin.x) * m_Pivot.x),
-                    r.y + r.height * (m_AnchorMin.y + (m_AnchorMax.y - m_AnchorMin.y) * m_Pivot.y));
+                return p == null ? Vector2.zero : Scale(p.Size, anchorMin + Scale(anchorMax - anchorMin, pivot) - p.pivot);
             }
         }
 
@@ -366,24 +319,23 @@ namespace UnityEngine
             base.CopyPlace(source);
             if (source is RectTransform r)
             {
-                m_AnchorMin = r.m_AnchorMin;
-                m_AnchorMax = r.m_AnchorMax;
-                m_AnchoredPosition = r.m_AnchoredPosition;
-                m_SizeDelta = r.m_SizeDelta;
-                m_Pivot = r.m_Pivot;
+                anchorMin = r.anchorMin;
+                anchorMax = r.anchorMax;
+                pivot = r.pivot;
+                sizeDelta = r.sizeDelta;
+                anchoredPosition = r.anchoredPosition;
             }
         }
 
         internal override Vector3 GetLocalPosition()
         {
-            Vector2 reference = AnchorReference;
-            return new Vector3(reference.x + m_AnchoredPosition.x, reference.y + m_AnchoredPosition.y, m_LocalPosition.z);
+            Vector2 p = AnchorReference + anchoredPosition;
+            return new Vector3(p.x, p.y, m_LocalPosition.z);
         }
 
         internal override void SetLocalPosition(Vector3 value)
         {
-            Vector2 reference = AnchorReference;
-            m_AnchoredPosition = new Vector2(value.x - reference.x, value.y - reference.y);
+            anchoredPosition = (Vector2)value - AnchorReference;
             m_LocalPosition.z = value.z;
         }
 
