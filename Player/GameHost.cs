@@ -73,7 +73,8 @@ public static class GameHost
     /// <summary>
     /// Builds the bundles from Assets/AssetBundles into {server}/{Platform}/ and writes the game's
     /// download manifest {server}/DownloadManifests/DownloadManifest-{Platform}.json, each bundle's
-    /// version taken from its content so a changed bundle is downloaded again.
+    /// version taken from its content so a changed bundle is downloaded again; copies the notice
+    /// pages from Assets/Notice.
     /// </summary>
     public static void BuildServer(string serverPath)
     {
@@ -89,33 +90,46 @@ public static class GameHost
         string manifestPath = Path.Combine(serverPath, "DownloadManifests", "DownloadManifest-" + Platform + ".json");
         Directory.CreateDirectory(Path.GetDirectoryName(manifestPath));
         File.WriteAllText(manifestPath, JsonUtility.ToJson(manifest, true));
+
+        // The notice page (AwsManager.NoticeURL) is served from the same folder.
+        Directory.CreateDirectory(Path.Combine(serverPath, "Notice"));
+        foreach (string notice in Directory.GetFiles(Path.Combine(EngineHost.AssetsPath, "Notice")))
+        {
+            File.Copy(notice, Path.Combine(serverPath, "Notice", Path.GetFileName(notice)), true);
+        }
     }
 
     /// <summary>
     /// Runs one typed command and prints what it shows. Returns false for quit.
-    /// notify EVENT [PATH] | send PATH METHOD [ARG] | click PATH | key NAME | gui LABEL |
-    /// field INDEX TEXT | wait SECONDS | screen | quit
+    /// notify EVENT [PATH [DATA...]] | send PATH METHOD [ARG] | click PATH (a button, or a toggle
+    /// it flips) | key NAME | gui LABEL | field INDEX TEXT | wait SECONDS | screen | quit
     /// </summary>
     public static bool Execute(string line, TextWriter output, bool realTime = false)
     {
-        string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0 || words[0].StartsWith("#"))
+        List<string> words = Split(line);
+        if (words.Count == 0 || words[0].StartsWith("#"))
         {
             return true;
         }
-        string rest = line.Trim().Substring(words[0].Length).Trim();
+        string rest = string.Join(" ", words.Skip(1));
         try
         {
             switch (words[0])
             {
                 case "notify":
                     var app = UnityEngine.Object.FindObjectOfType<thelab.mvc.BaseApplication>();
-                    app.Notify(words[1], words.Length > 2 ? Find(words[2]) : null);
+                    app.Notify(words[1], words.Count > 2 ? Target(Find(words[2])) : null, words.Skip(3).Select(ParseArgument).ToArray());
                     break;
                 case "send":
-                    Find(words[1]).SendMessage(words[2], words.Length > 3 ? ParseArgument(string.Join(" ", words.Skip(3))) : null);
+                    Find(words[1]).SendMessage(words[2], words.Count > 3 ? ParseArgument(words[3]) : null);
                     break;
                 case "click":
+                    var toggle = Find(rest).GetComponents<UnityEngine.UI.Toggle>().FirstOrDefault();
+                    if (toggle != null)
+                    {
+                        toggle.isOn = !toggle.isOn;
+                        break;
+                    }
                     Find(rest).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
                     break;
                 case "key":
@@ -142,12 +156,34 @@ public static class GameHost
                     break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is NullReferenceException)
+        catch (Exception e) when (e is ArgumentOutOfRangeException || e is FormatException || e is ArgumentException || e is NullReferenceException)
         {
             output.WriteLine("cannot " + line.Trim() + ": " + e.Message);
         }
         EngineHost.Step();
         return true;
+    }
+
+    /// <summary>
+    /// Words split at spaces; a "quoted path" stays one word.
+    /// </summary>
+    static List<string> Split(string line)
+    {
+        var words = new List<string>();
+        foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|(\\S+)"))
+        {
+            words.Add(match.Groups[1].Success ? match.Groups[1].Value : match.Groups[2].Value);
+        }
+        return words;
+    }
+
+    /// <summary>
+    /// What a scene's button or toggle passes as the notification's target: its view.
+    /// </summary>
+    static UnityEngine.Object Target(GameObject gameObject)
+    {
+        var view = gameObject.GetComponents<thelab.mvc.NotificationView>().FirstOrDefault();
+        return view != null ? view : gameObject;
     }
 
     static void Wait(float seconds, bool realTime)

@@ -127,7 +127,6 @@ namespace UnityEngine
             Engine.RunInvokes();
             Engine.Tick(m => m.LateUpdate);
             Engine.Tick(m => m.OnGUI, false);
-            Engine.Tick(m => m.OnGUI, false);
             Engine.RunCoroutines(true);
             Engine.ProcessDestroys();
             Engine.s_Tickers.RemoveAll(c => c.m_Destroyed);
