@@ -253,7 +253,7 @@ public class GameView : View
         textTransform.localPosition = OMTUtility.WorldToUIPosition(worldPosition, canvas);
         if (text != null)
         {
-            floatText.GetComponentInChildren<TMP_Text>().text = text;
+            floatText.GetComponentInChildren<TextMeshProUGUI>().text = text;
         }
         textTransform.DOLocalMoveY(textTransform.localPosition.y + FloatTextRise, FloatTextDuration).SetEase(Ease.OutCubic);
         CRObjectPoolManager.PushObject(floatText, FloatTextDuration);

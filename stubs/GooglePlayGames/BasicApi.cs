@@ -68,23 +68,3 @@ namespace GooglePlayGames.BasicApi.Multiplayer
     {
     }
 }
-
-namespace GooglePlayGames.BasicApi.SavedGame
-{
-    /// <summary>
-    /// Saved-game metadata. src only imports this namespace.
-    /// </summary>
-    public interface ISavedGameMetadata
-    {
-    }
-}
-
-namespace GooglePlayGames.Native.PInvoke
-{
-    /// <summary>
-    /// The native Play Games services handle. src only imports this namespace.
-    /// </summary>
-    internal sealed class GameServices
-    {
-    }
-}

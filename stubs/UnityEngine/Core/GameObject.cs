@@ -226,11 +226,18 @@ namespace UnityEngine
             return GetComponentInChildren<T>(false);
         }
 
-        /// <summary>The first component of the type on this object or its children, depth first.</summary>
+        /// <summary>
+        /// The first component of the type on this object or its children, depth first; on a
+        /// placeholder where none is found, a missing concrete component is added blank to it.
+        /// </summary>
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             var list = new List<T>();
             Collect(typeof(T), list, true, includeInactive, true);
+            if (list.Count == 0 && m_IsPlaceholder && !m_Destroyed && Engine.CanBlank(typeof(T)))
+            {
+                return (T)(object)Engine.AddBlankComponent(this, typeof(T));
+            }
             return list.Find(c => true);
         }
 
