@@ -58,16 +58,23 @@ public static class GameHost
         return string.IsNullOrEmpty(value) ? fallback : value;
     }
 
+    /// <summary>
+    /// The first folder holding Assets/AssetBundles, above the program or else above the working
+    /// folder.
+    /// </summary>
     static string FindRoot(string path)
     {
-        for (var dir = new DirectoryInfo(path); dir != null; dir = dir.Parent)
+        foreach (string start in new[] { path, Environment.CurrentDirectory })
         {
-            if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "AssetBundles")))
+            for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
             {
-                return dir.FullName;
+                if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "AssetBundles")))
+                {
+                    return dir.FullName;
+                }
             }
         }
-        throw new DirectoryNotFoundException("No Assets/AssetBundles above " + path);
+        throw new DirectoryNotFoundException("No Assets/AssetBundles above " + path + " or the working folder");
     }
 
     /// <summary>

@@ -135,6 +135,8 @@ public abstract class GameTest
 
     // The steps of a first start, as a player takes them.
 
+    protected const string Alert = "AlertWindow(Clone)";
+
     protected void StartIntro()
     {
         GameHost.LoadFirstScene("Intro");
@@ -154,9 +156,20 @@ public abstract class GameTest
 
     protected void DownloadBundles()
     {
-        RunUntil(() => Find("AlertWindow(Clone)") != null);
-        Run("click AlertWindow(Clone)/Window/Buttons/Button0");
+        RunUntil(() => Find(Alert) != null);
+        Run("click " + Alert + "/Window/Buttons/Button0");
         RunUntil(() => Shows(Text(1900030008)));
+    }
+
+    /// <summary>
+    /// A first start as a guest, up to the intro's first alert (the download prompt, or an error).
+    /// </summary>
+    protected void ToFirstAlert()
+    {
+        StartIntro();
+        AgreePolicy();
+        SignIn("Guest");
+        RunUntil(() => Find(Alert) != null);
     }
 
     protected void EnterLobby()

@@ -133,16 +133,13 @@ public class IntroTests : GameTest
     {
         if (Isolated())
             return;
-        StartIntro();
-        AgreePolicy();
-        SignIn("Guest");
-        RunUntil(() => Find("AlertWindow(Clone)") != null);
+        ToFirstAlert();
 
         Assert.Equal(new[] { "en-us", "hd" }, CRAssetBundleManager.ActiveVariants);
         long size = Directory.GetFiles(Path.Combine(GameHost.ServerPath, GameHost.Platform)).Sum(f => new FileInfo(f).Length)
             - new FileInfo(Path.Combine(GameHost.ServerPath, GameHost.Platform, GameHost.Platform)).Length;
         Assert.Equal(size, CRAssetBundleManager.InitialDownloadSize);
-        Assert.Contains("AlertWindow(Clone)/Window/TitleText: " + Text(1900030012), Screen);
+        Assert.Contains(Alert + "/Window/TitleText: " + Text(1900030012), Screen);
         Assert.Contains(string.Format(Text(1900030013), size / 1e6), Screen);
     }
 
@@ -151,10 +148,7 @@ public class IntroTests : GameTest
     {
         if (Isolated())
             return;
-        StartIntro();
-        AgreePolicy();
-        SignIn("Guest");
-        RunUntil(() => Find("AlertWindow(Clone)") != null);
+        ToFirstAlert();
 
         Run("click AlertWindow(Clone)/Window/Buttons/Button1");
 
@@ -180,7 +174,7 @@ public class IntroTests : GameTest
     {
         StartIntro();
         RunUntil(() => Shows(Text(1900030008)));
-        Assert.Null(Find("AlertWindow(Clone)"));
+        Assert.Null(Find(Alert));
     }
 
     [Fact]
@@ -189,14 +183,11 @@ public class IntroTests : GameTest
         if (Isolated())
             return;
         CRAssetBundleManager.BaseDownloadURL = new System.Uri(Path.Combine(DataPath, "nowhere")).AbsoluteUri;
-        StartIntro();
-        AgreePolicy();
-        SignIn("Guest");
-        RunUntil(() => Find("AlertWindow(Clone)") != null);
+        ToFirstAlert();
 
-        Assert.Contains("AlertWindow(Clone)/Window/TitleText: " + Text(1900030009), Screen);
-        Assert.Contains("AlertWindow(Clone)/Window/Buttons/Button0/Text: " + Text(1900030011), Screen);
-        Assert.Null(Find("AlertWindow(Clone)/Window/Buttons/Button1"));
+        Assert.Contains(Alert + "/Window/TitleText: " + Text(1900030009), Screen);
+        Assert.Contains(Alert + "/Window/Buttons/Button0/Text: " + Text(1900030011), Screen);
+        Assert.Null(Find(Alert + "/Window/Buttons/Button1"));
         Run("click AlertWindow(Clone)/Window/Buttons/Button0");
         Assert.True(EngineHost.QuitRequested);
     }
@@ -210,10 +201,7 @@ public class IntroTests : GameTest
         GameHost.BuildServer(server);
         File.Delete(Path.Combine(server, GameHost.Platform, "jsondata"));
         CRAssetBundleManager.BaseDownloadURL = new System.Uri(server).AbsoluteUri;
-        StartIntro();
-        AgreePolicy();
-        SignIn("Guest");
-        RunUntil(() => Find("AlertWindow(Clone)") != null);
+        ToFirstAlert();
         Run("click AlertWindow(Clone)/Window/Buttons/Button0");
 
         RunUntil(() => Shows(Text(1900030007)));
