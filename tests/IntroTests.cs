@@ -15,6 +15,15 @@ public class IntroTests : GameTest
     const string SelectLogin = "IntroApplication/View/Canvas/SelectLogin";
     const string Loading = "IntroApplication/View/AssetLoading/ScenarioImage";
 
+    /// <summary>
+    /// The bytes of every bundle a server folder holds, less its main manifest bundle.
+    /// </summary>
+    static long BundleBytes(string server)
+    {
+        string platform = Path.Combine(server, GameHost.Platform);
+        return Directory.GetFiles(platform).Sum(f => new FileInfo(f).Length) - new FileInfo(Path.Combine(platform, GameHost.Platform)).Length;
+    }
+
     [Fact]
     public void BootLoadsTheBuiltInStringsAndAsksForThePolicy()
     {
@@ -136,8 +145,7 @@ public class IntroTests : GameTest
         ToFirstAlert();
 
         Assert.Equal(new[] { "en-us", "hd" }, CRAssetBundleManager.ActiveVariants);
-        long size = Directory.GetFiles(Path.Combine(GameHost.ServerPath, GameHost.Platform)).Sum(f => new FileInfo(f).Length)
-            - new FileInfo(Path.Combine(GameHost.ServerPath, GameHost.Platform, GameHost.Platform)).Length;
+        long size = BundleBytes(GameHost.ServerPath);
         Assert.Equal(size, CRAssetBundleManager.InitialDownloadSize);
         Assert.Contains(Alert + "/Window/TitleText: " + Text(1900030012), Screen);
         Assert.Contains(string.Format(Text(1900030013), size / 1e6), Screen);
@@ -175,6 +183,33 @@ public class IntroTests : GameTest
         StartIntro();
         RunUntil(() => Shows(Text(1900030008)));
         Assert.Null(Find(Alert));
+    }
+
+    [Fact]
+    public void AHigherMajorVersionClearsTheCacheAndDownloadsAgain()
+    {
+        if (Isolated())
+            return;
+        string server = Path.Combine(DataPath, "server");
+        GameHost.BuildServer(server);
+        CRAssetBundleManager.BaseDownloadURL = new System.Uri(server).AbsoluteUri;
+        FirstStartAsGuest();
+        string manifest = Path.Combine(server, "DownloadManifests", "DownloadManifest-" + GameHost.Platform + ".json");
+        File.WriteAllText(manifest, File.ReadAllText(manifest).Replace("\"majorVersion\": 2", "\"majorVersion\": 3"));
+
+        Restart(nameof(AsksToDownloadEverything), server);
+    }
+
+    void AsksToDownloadEverything(string server)
+    {
+        CRAssetBundleManager.BaseDownloadURL = new System.Uri(server).AbsoluteUri;
+        StartIntro();
+        RunUntil(() => Find(Alert) != null);
+
+        Assert.Contains("Caching : True", Output.ToString());
+        Assert.Contains(Alert + "/Window/TitleText: " + Text(1900030012), Screen);
+        Assert.Equal(3, PlayerPrefs.GetInt("CRAssetBundleMajorVersion"));
+        Assert.Equal(BundleBytes(server), CRAssetBundleManager.InitialDownloadSize);
     }
 
     [Fact]
