@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
-using Amazon.DynamoDBv2.DataModel;
 using Amazon.DynamoDBv2.Model;
 using AwsBackend;
 using UnityEngine;
@@ -10,34 +8,16 @@ using UnityEngine;
 /// <summary>
 /// The cloud side of the game: the Cognito identity of the signed-in account (UserID), the user's
 /// records loaded into User, and the Lambda calls. Every request runs on a later frame on the main
-/// thread, in the order made, and its callback runs there too. One instance lives for the whole
-/// run: a scene may hold it, otherwise Instance creates it. While a reconnect runs, and when the
-/// sign-in has expired, Lambda calls go to the reconnect window's queue and are replayed after it.
+/// thread, in the order made, and its callback runs there too. While a reconnect runs, and when
+/// the sign-in has expired, Lambda calls go to the reconnect window's queue and are replayed after
+/// it.
 /// </summary>
-public class AwsManager : MonoBehaviour
+public class AwsManager : PersistentSingleton<AwsManager>
 {
     /// <summary>
     /// Lambda reply callback; result is the function's reply text ("1", "-1", JSON...).
     /// </summary>
     public delegate void AmazonLambdaCallBack(string result);
-
-    const string GoogleProvider = "accounts.google.com";
-    const string FacebookProvider = "graph.facebook.com";
-
-    /// <summary>
-    /// Setting (environment variable) holding the notice folder URL, e.g. file:///srv/omt/Notice/.
-    /// Without it the notices are looked up in the "Notice" folder of the bundle download URL.
-    /// </summary>
-    public const string NoticeUrlSetting = "GAME_NOTICE_URL";
-
-    const string TutorialTable = "UserTutorial";
-    const string MissionTable = "UserMission";
-    const string PetTable = "UserPet";
-    const string StatTable = "UserStat";
-    const string ShopPackageTable = "UserShopPackage";
-    const string CostumeTable = "UserCostume";
-    const string VipRewardTable = "UserVipReward";
-    const string ItemTable = "UserItem";
 
     /// <summary>
     /// One request waiting for its frame: a Lambda call, or a sign-in or record load (Load set).
@@ -51,27 +31,9 @@ public class AwsManager : MonoBehaviour
         public Action Load;
     }
 
-    static AwsManager _instance;
-
     readonly Dictionary<string, string> _logins = new Dictionary<string, string>();
     readonly List<Request> _requests = new List<Request>();
     bool _hasIdentity;
-
-    public static AwsManager Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = FindObjectOfType<AwsManager>();
-                if (_instance == null)
-                {
-                    _instance = new GameObject("AwsManager").AddComponent<AwsManager>();
-                }
-            }
-            return _instance;
-        }
-    }
 
     /// <summary>
     /// The Cognito identity id; sent as AccountId in every Lambda payload. Null before sign-in.
@@ -87,31 +49,16 @@ public class AwsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Folder URL of the notice files (notice_{locale}.txt); null when there is none.
+    /// Folder URL of the notice files (notice_{locale}.txt): the "Notice" folder beside the asset
+    /// bundles; null when there is no download URL.
     /// </summary>
     public string NoticeURL
     {
         get
         {
-            string url = Environment.GetEnvironmentVariable(NoticeUrlSetting);
-            if (!string.IsNullOrEmpty(url))
-            {
-                return url;
-            }
             string baseUrl = LorsaRio.AssetBundles.CRAssetBundleManager.BaseDownloadURL;
             return string.IsNullOrEmpty(baseUrl) ? null : baseUrl.TrimEnd('/') + "/Notice/";
         }
-    }
-
-    private void Awake()
-    {
-        if (_instance != null && _instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        _instance = this;
-        DontDestroyOnLoad(gameObject);
     }
 
     #region Sign-in
@@ -126,10 +73,10 @@ public class AwsManager : MonoBehaviour
         switch (GameData.CurrentLoginMode)
         {
             case GameData.LoginMode.Google:
-                AddLogin(GoogleProvider, GoogleLoginView.Instance.IdToken);
+                AddLogin(CognitoIdentity.GoogleProvider, GoogleLoginView.Instance.IdToken);
                 break;
             case GameData.LoginMode.Facebook:
-                AddLogin(FacebookProvider, FacebookLoginHelper.AccessTokenString);
+                AddLogin(CognitoIdentity.FacebookProvider, FacebookLoginHelper.AccessTokenString);
                 break;
         }
     }
@@ -258,14 +205,14 @@ public class AwsManager : MonoBehaviour
     /// </summary>
     public void InitializeUserTable()
     {
-        EnqueueLoad(() => User.Instance.UpdateUserTutorialList(UserTables.Query(TutorialTable, UserID)));
-        EnqueueLoad(() => User.Instance.UpdateUserMissionList(UserTables.Query(MissionTable, UserID)));
-        EnqueueLoad(() => User.Instance.UpdateUserPetList(UserTables.Query(PetTable, UserID)));
-        EnqueueLoad(() => User.Instance.UpdateUserStatList(UserTables.Query(StatTable, UserID)));
-        EnqueueLoad(() => User.Instance.UpdateUserPackageList(UserTables.Query(ShopPackageTable, UserID)));
-        EnqueueLoad(() => User.Instance.UpdateUserCostumeList(UserTables.Query(CostumeTable, UserID)));
-        EnqueueLoad(() => User.Instance.UpdateUserVipRewardList(UserTables.Query(VipRewardTable, UserID)));
-        EnqueueLoad(() => User.Instance.UpdateUserItemList(UserTables.Query(ItemTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserTutorialList(UserTables.Query(UserTables.TutorialTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserMissionList(UserTables.Query(UserTables.MissionTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserPetList(UserTables.Query(UserTables.PetTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserStatList(UserTables.Query(UserTables.StatTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserPackageList(UserTables.Query(UserTables.ShopPackageTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserCostumeList(UserTables.Query(UserTables.CostumeTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserVipRewardList(UserTables.Query(UserTables.VipRewardTable, UserID)));
+        EnqueueLoad(() => User.Instance.UpdateUserItemList(UserTables.Query(UserTables.ItemTable, UserID)));
     }
 
     /// <summary>
@@ -296,14 +243,14 @@ public class AwsManager : MonoBehaviour
         }
         for (int id = 0; id <= lastTutorial; id++)
         {
-            UserTables.Put(TutorialTable, new Dictionary<string, AttributeValue>
+            UserTables.Put(UserTables.TutorialTable, new Dictionary<string, AttributeValue>
             {
                 { "AccountId", new AttributeValue { S = UserID } },
                 { "Id", new AttributeValue { N = id.ToString(CultureInfo.InvariantCulture) } },
                 { "IsClear", new AttributeValue { BOOL = false } },
             });
         }
-        Debug.Log("AwsManager : new account " + UserID + " in " + typeof(UserInfo).GetCustomAttribute<DynamoDBTableAttribute>().TableName);
+        Debug.Log("AwsManager : new account " + UserID);
     }
 
     void EnqueueLoad(Action load)

@@ -52,7 +52,7 @@ public class DummyServer
     /// <summary>
     /// Bot players from the bot table, in table order.
     /// </summary>
-    public List<BotInfo> Bots { get; private set; } = new List<BotInfo>();
+    List<BotInfo> _bots = new List<BotInfo>();
 
     public bool IsSameDayWithCurrent()
     {
@@ -79,12 +79,12 @@ public class DummyServer
     }
 
     /// <summary>
-    /// Replaces Bots with the rows of the bot table (a JSON array of BotInfo objects). A missing
+    /// Replaces the bots with the rows of the bot table (a JSON array of BotInfo objects). A missing
     /// table leaves the list empty and logs an error.
     /// </summary>
     public void LoadBotJson()
     {
-        Bots = new List<BotInfo>();
+        _bots = new List<BotInfo>();
 
         JSONObject json = OMTUtility.LoadJsonAsset(BotBundleName, BotAssetName);
         if (json == null)
@@ -95,7 +95,7 @@ public class DummyServer
 
         for (int i = 0; i < json.Count; i++)
         {
-            Bots.Add(new BotInfo(json[i]));
+            _bots.Add(new BotInfo(json[i]));
         }
     }
 }

@@ -4,31 +4,12 @@ using Facebook.Unity;
 using UnityEngine;
 
 /// <summary>
-/// Facebook sign-in and its access token (the credential the cloud login uses). One instance lives
-/// for the whole run: a scene may hold it, otherwise Instance creates it. The static login API keeps
-/// the last error in Error, empty while a login runs or after it succeeded.
+/// Facebook sign-in and its access token (the credential the cloud login uses). The static login
+/// API keeps the last error in Error, empty while a login runs or after it succeeded.
 /// </summary>
-public class FacebookLoginHelper : MonoBehaviour
+public class FacebookLoginHelper : PersistentSingleton<FacebookLoginHelper>
 {
     static readonly string[] ReadPermissions = { "public_profile" };
-
-    static FacebookLoginHelper _instance;
-
-    public static FacebookLoginHelper Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = FindObjectOfType<FacebookLoginHelper>();
-                if (_instance == null)
-                {
-                    _instance = new GameObject("FacebookLoginHelper").AddComponent<FacebookLoginHelper>();
-                }
-            }
-            return _instance;
-        }
-    }
 
     public static string Error { get; private set; } = string.Empty;
 
@@ -51,17 +32,6 @@ public class FacebookLoginHelper : MonoBehaviour
     }
 
     public bool OnRefreshTokenPending { get; private set; }
-
-    private void Awake()
-    {
-        if (_instance != null && _instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        _instance = this;
-        DontDestroyOnLoad(gameObject);
-    }
 
     /// <summary>
     /// Starts a login (initializing the SDK first when needed); IsLoggedIn turns true on success,

@@ -56,8 +56,9 @@ public class GameApplication : BaseApplication
 	}
 
 	/// <summary>
-	/// Called by the IAP view after the store receipt passed validation: delivers the package and
-	/// restores the busy overlay and the time scale that OnCompletePurchase froze.
+	/// Called by the IAP view after the store receipt passed validation: delivers the package,
+	/// refreshes the UI, and restores the busy overlay and the time scale that OnCompletePurchase
+	/// froze.
 	/// </summary>
 	public void RequestPurchase(string productId, string transactionId)
 	{
@@ -69,19 +70,23 @@ public class GameApplication : BaseApplication
 		Time.timeScale = 1;
 		Notify("lobby.loadingPanel@hide", this);
 
-		if (package != null)
-		{
-			DeliverShopPackage(package);
-		}
-		else
+		if (package == null)
 		{
 			OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000172), OMTUtility.GetGameString(105000174), null);
+			return;
+		}
+		DeliverShopPackage(package);
+
+		GameController gameController = controller as GameController;
+		if (gameController != null)
+		{
+			gameController.UpdateUI();
 		}
 	}
 
 	/// <summary>
 	/// Gives every content of the package (daily contents get their first day now; User delivers
-	/// the rest from the next day on), counts the purchase and refreshes the UI.
+	/// the rest from the next day on) and counts the purchase.
 	/// </summary>
 	private void DeliverShopPackage(ShopPackageItem package)
 	{
@@ -95,12 +100,6 @@ public class GameApplication : BaseApplication
 		User.Instance.SetUserShopPackageItemPurchased(package.Id);
 
 		OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000172), OMTUtility.GetGameStringFormat(105000194, package.Name, 1));
-
-		GameController gameController = controller as GameController;
-		if (gameController != null)
-		{
-			gameController.UpdateUI();
-		}
 	}
 }
 

@@ -3,8 +3,7 @@ using thelab.mvc;
 
 /// <summary>
 /// The game's controller base: deferred UI refresh, the local save on leaving a scene, and the
-/// option changes (volume, environment, vibration, push, sleep) that the settings and pause
-/// windows send in every scene.
+/// option changes that the settings and pause windows send in every scene.
 /// </summary>
 public class GameController : Controller
 {
@@ -51,8 +50,10 @@ public class GameController : Controller
     }
 
     /// <summary>
-    /// The senders store the option in PlayerPrefs before notifying, so each case applies the
-    /// stored value and saves the prefs.
+    /// The senders store the option in PlayerPrefs before notifying, so the volume and sleep cases
+    /// apply the stored value; every option change saves the prefs. The environment applies itself
+    /// (EnvironmentEffectSelector.SetEnvironment), vibration is read where it is used
+    /// (OMTUtility.Vibrate) and push is only stored.
     /// </summary>
     public override void OnNotification(string p_event, Object p_target, params object[] p_data)
     {
@@ -64,19 +65,11 @@ public class GameController : Controller
             case CommonEventKey.SfxVolumeChange:
                 CRSoundManager.UpdateSfxVolume();
                 break;
-            case CommonEventKey.EnvironmentChange:
-                ((GameView)app.view).Environment.UpdateEnvironmentEffect();
-                break;
-            case CommonEventKey.VibrationChange:
-                // The lobby sends whether the toggle turned on; a short buzz confirms it.
-                if (p_data.Length > 0 && (bool)p_data[0])
-                {
-                    OMTUtility.Vibrate(100);
-                }
-                break;
             case CommonEventKey.PreventSleepChange:
-                Screen.sleepTimeout = PlayerPrefs.GetInt("PreventSleep", 1) == 1 ? SleepTimeout.NeverSleep : SleepTimeout.SystemSetting;
+                Screen.sleepTimeout = PlayerPrefs.GetInt(GameData.SettingKeyPreventSleep, 1) == 1 ? SleepTimeout.NeverSleep : SleepTimeout.SystemSetting;
                 break;
+            case CommonEventKey.EnvironmentChange:
+            case CommonEventKey.VibrationChange:
             case CommonEventKey.PushNotificationChange:
                 break;
             default:

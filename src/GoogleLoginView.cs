@@ -6,37 +6,18 @@ using GooglePlayGames.BasicApi;
 using UnityEngine;
 
 /// <summary>
-/// Google Play Games sign-in and its id token (the credential the cloud login uses). One instance
-/// lives for the whole run: a scene may hold it, otherwise Instance creates it. While
+/// Google Play Games sign-in and its id token (the credential the cloud login uses). While
 /// AutoFetchTokenOn is set, a token about to expire is renewed in the background and
 /// OnAutoFetchTokenSuccess runs after each renewal.
 /// </summary>
-public class GoogleLoginView : MonoBehaviour
+public class GoogleLoginView : PersistentSingleton<GoogleLoginView>
 {
     /// <summary>
     /// A token closer than this to its expiry is renewed by the automatic fetch.
     /// </summary>
     static readonly TimeSpan AutoFetchMargin = TimeSpan.FromMinutes(5);
 
-    static GoogleLoginView _instance;
-
     bool _isInitialized;
-
-    public static GoogleLoginView Instance
-    {
-        get
-        {
-            if (_instance == null)
-            {
-                _instance = FindObjectOfType<GoogleLoginView>();
-                if (_instance == null)
-                {
-                    _instance = new GameObject("GoogleLoginView").AddComponent<GoogleLoginView>();
-                }
-            }
-            return _instance;
-        }
-    }
 
     public bool AutoFetchTokenOn { get; set; }
 
@@ -60,17 +41,6 @@ public class GoogleLoginView : MonoBehaviour
     public string IdToken
     {
         get { return PlayGamesPlatform.Instance.GetIdToken(); }
-    }
-
-    private void Awake()
-    {
-        if (_instance != null && _instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
-        _instance = this;
-        DontDestroyOnLoad(gameObject);
     }
 
     /// <summary>
@@ -156,7 +126,6 @@ public class GoogleLoginView : MonoBehaviour
             return;
         }
 
-        FetchTokenPending = true;
         StartCoroutine(FetchTokenAsync((success) =>
         {
             if (success && OnAutoFetchTokenSuccess != null)

@@ -101,20 +101,16 @@ public class GrowthCutsceneView : thelab.mvc.View<MainGameApplication>
         switch (_info.TweenTypes[_page])
         {
             case GrowthModeCutsceneInfo.EntryTweenType.FromLeft:
-                imageTransform.localPosition = _imagePosition + Vector3.left * rect.width;
-                imageTransform.DOLocalMoveX(_imagePosition.x, duration);
+                SlideIn(Vector3.left * rect.width, duration);
                 break;
             case GrowthModeCutsceneInfo.EntryTweenType.FromRight:
-                imageTransform.localPosition = _imagePosition + Vector3.right * rect.width;
-                imageTransform.DOLocalMoveX(_imagePosition.x, duration);
+                SlideIn(Vector3.right * rect.width, duration);
                 break;
             case GrowthModeCutsceneInfo.EntryTweenType.FromUp:
-                imageTransform.localPosition = _imagePosition + Vector3.up * rect.height;
-                imageTransform.DOLocalMoveY(_imagePosition.y, duration);
+                SlideIn(Vector3.up * rect.height, duration);
                 break;
             case GrowthModeCutsceneInfo.EntryTweenType.FromDown:
-                imageTransform.localPosition = _imagePosition + Vector3.down * rect.height;
-                imageTransform.DOLocalMoveY(_imagePosition.y, duration);
+                SlideIn(Vector3.down * rect.height, duration);
                 break;
             case GrowthModeCutsceneInfo.EntryTweenType.FromCenterBig:
                 imageTransform.localScale = Vector3.one * 2f;
@@ -128,6 +124,23 @@ public class GrowthCutsceneView : thelab.mvc.View<MainGameApplication>
                 _image.color = Color.clear;
                 _image.DOColor(Color.white, duration);
                 break;
+        }
+    }
+
+    /// <summary>
+    /// Moves the image in from its place shifted by offset, along the offset's axis.
+    /// </summary>
+    private void SlideIn(Vector3 offset, float duration)
+    {
+        Transform imageTransform = _image.transform;
+        imageTransform.localPosition = _imagePosition + offset;
+        if (offset.x != 0f)
+        {
+            imageTransform.DOLocalMoveX(_imagePosition.x, duration);
+        }
+        else
+        {
+            imageTransform.DOLocalMoveY(_imagePosition.y, duration);
         }
     }
 }

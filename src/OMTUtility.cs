@@ -310,7 +310,7 @@ public static class OMTUtility
 
     /// <summary>
     /// Instantiates the monster's prefab (bundle "monsters") at the position and returns its view
-    /// component of the given type, added when the prefab lacks it. Null when the prefab is missing.
+    /// component of the given type. Null when the prefab is missing.
     /// </summary>
     public static MonoBehaviour SpawnMonster(Monster monster, Type viewType, Vector3 position)
     {
@@ -325,12 +325,7 @@ public static class OMTUtility
         GameObject instance = UnityEngine.Object.Instantiate(prefab);
         instance.transform.position = position;
 
-        Component view = instance.GetComponent(viewType);
-        if (view == null)
-        {
-            view = instance.AddComponent(viewType);
-        }
-        return view as MonoBehaviour;
+        return instance.GetComponent(viewType) as MonoBehaviour;
     }
 
     /// <summary>
@@ -349,11 +344,6 @@ public static class OMTUtility
         dispatcher.transform.position = position;
 
         T view = dispatcher.GetComponent<T>();
-        if (view == null)
-        {
-            view = dispatcher.gameObject.AddComponent<T>();
-        }
-
         IPoolableMonster poolable = view as IPoolableMonster;
         if (poolable != null)
         {
@@ -364,10 +354,10 @@ public static class OMTUtility
 
     /// <summary>
     /// Adds a flat fake shadow under the target: a child "Shadow" with a tinted SpriteRenderer
-    /// (showing the target's sprite, rotated by eulerAngles, drawn at sortingOrder) and a
-    /// ShadowSprite that keeps it in step.
+    /// (showing the target's sprite, rotated by eulerAngles, drawn sortingOffset orders from the
+    /// target's, e.g. -3 behind it) and a ShadowSprite that keeps it in step.
     /// </summary>
-    public static ShadowSprite AttachShadow(Transform target, Color color, Vector3 eulerAngles, int sortingOrder = 0)
+    public static ShadowSprite AttachShadow(Transform target, Color color, Vector3 eulerAngles, int sortingOffset = 0)
     {
         GameObject shadowObject = new GameObject("Shadow");
         shadowObject.transform.SetParent(target, false);
@@ -379,9 +369,10 @@ public static class OMTUtility
         if (source != null)
         {
             shadowRenderer.sprite = source.sprite;
+            shadowRenderer.sortingOrder = source.sortingOrder;
         }
         shadowRenderer.color = color;
-        shadowRenderer.sortingOrder = sortingOrder;
+        shadowRenderer.sortingOrder += sortingOffset;
 
         return shadowObject.AddComponent<ShadowSprite>();
     }

@@ -11,8 +11,7 @@ public class SpriteFlash : MonoBehaviour
     /// <summary>
     /// Flash amount lost per second.
     /// </summary>
-    [SerializeField]
-    private float _fadeSpeed = 5f;
+    private const float FadeSpeed = 5f;
 
     private float _flashAmount;
     private Material _material;
@@ -45,7 +44,7 @@ public class SpriteFlash : MonoBehaviour
     {
         if (_flashAmount > 0f)
         {
-            _flashAmount = Mathf.Max(0f, _flashAmount - _fadeSpeed * Time.deltaTime);
+            _flashAmount = Mathf.Max(0f, _flashAmount - FadeSpeed * Time.deltaTime);
             ApplyFlash();
         }
     }

@@ -4,14 +4,14 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 /// <summary>
-/// Modal alert with a title, a message and up to three buttons, built from the Resources prefab
+/// Modal alert with a title, a message and one or two buttons, built from the Resources prefab
 /// UI/Common/AlertWindow so it also works in the intro before any bundle is downloaded. Each Show
 /// opens its own window; any button closes it, then runs that button's action.
 /// </summary>
 public class UIAlertWindow : MonoBehaviour
 {
     const string PrefabPath = "UI/Common/AlertWindow";
-    const int MaxButtonCount = 3;
+    const int MaxButtonCount = 2;
 
     private TextMeshProUGUI _titleText;
     private TextMeshProUGUI _messageText;
@@ -23,31 +23,20 @@ public class UIAlertWindow : MonoBehaviour
     /// </summary>
     public static void Show(string title, string message)
     {
-        Show(title, message, null, null);
+        Show(title, message, new[] { GameData.GetStringWithoutAssetBundle(1900030014) }, null);
     }
 
     /// <summary>
-    /// One button per label (at most three); a null action only closes. With no labels a single OK
-    /// button is shown.
+    /// One button per label (at most two); a null action only closes.
     /// </summary>
     public static void Show(string title, string message, string[] buttonTexts, UnityAction[] buttonActions)
     {
-        if (buttonTexts == null || buttonTexts.Length == 0)
-        {
-            buttonTexts = new[] { GameData.GetStringWithoutAssetBundle(1900030014) };
-        }
-
         GameObject prefab = Resources.Load<GameObject>(PrefabPath);
         GameObject windowObject = Instantiate(prefab);
         windowObject.transform.localPosition = Vector3.zero;
         windowObject.transform.localScale = Vector3.one;
 
-        UIAlertWindow window = windowObject.GetComponent<UIAlertWindow>();
-        if (window == null)
-        {
-            window = windowObject.AddComponent<UIAlertWindow>();
-        }
-        window.Open(title, message, buttonTexts, buttonActions);
+        windowObject.GetComponent<UIAlertWindow>().Open(title, message, buttonTexts, buttonActions);
     }
 
     private void Awake()

@@ -1,72 +1,38 @@
 /// <summary>
-/// 주간미션 유형
+/// 주간미션 유형. A weekly mission keeps its definition and progress as a daily mission does, so it
+/// holds one and answers from it; what differs is the reward (a week's worth of the daily reward),
+/// the weekly AllClear it feeds and the WeeklyMission count that AllClear adds to.
 /// </summary>
 public class WeeklyMission : IMission
 {
-    private double _count;
-    private bool _isComplete;
-    private bool _isReward;
+    private const int DaysPerWeek = 7;
+
+    private readonly DailyMission _mission;
 
     public WeeklyMission(ulong id, int lifeCycleType, string name, string explain, int type, double completionCount, int rewardType, ulong rewardAmount)
     {
-        this.Id = id;
-        this.Name = name;
-        this.Explain = explain;
-        this.Type = (MissionType)type;
-        this.CompletionCount = completionCount;
-        this.RewardType = (RewardType)rewardType;
-        this.RewardAmount = rewardAmount;
-        this.LifeCycleType = (LifeCycleType)lifeCycleType;
+        _mission = new DailyMission(id, lifeCycleType, name, explain, type, completionCount, rewardType, rewardAmount);
     }
 
     public WeeklyMission()
     {
-
+        _mission = new DailyMission();
     }
 
-    public ulong Id { get; set; }
-    public string Name { get; set; }
-    public string Explain { get; set; }
-    public MissionType Type { get; set; }
-    public LifeCycleType LifeCycleType { get; set; }
-    public double CompletionCount { get; set; }
-    public RewardType RewardType { get; set; }
-    public ulong RewardAmount { get; set; }
+    public ulong Id { get { return _mission.Id; } }
+    public string Name { get { return _mission.Name; } }
+    public string Explain { get { return _mission.Explain; } }
+    public MissionType Type { get { return _mission.Type; } }
+    public LifeCycleType LifeCycleType { get { return _mission.LifeCycleType; } }
+    public double CompletionCount { get { return _mission.CompletionCount; } }
+    public RewardType RewardType { get { return _mission.RewardType; } }
+    public ulong RewardAmount { get { return _mission.RewardAmount; } }
+    public bool IsComplete { get { return _mission.IsComplete; } }
+    public bool IsReward { get { return _mission.IsReward; } }
 
     /// <summary>
-    /// 현재 완료율
-    /// </summary>
-    public double Count
-    {
-        get
-        {
-            this.GetMissionCount();
-            return this._count;
-        }
-    }
-
-    public bool IsComplete
-    {
-        get
-        {
-            this.GetMissionCount();
-            return this._isComplete;
-        }
-    }
-
-    public bool IsReward
-    {
-        get
-        {
-            this.GetMissionCount();
-            return this._isReward;
-        }
-    }
-
-    /// <summary>
-    /// The table's RewardAmount is the base, grown with the chapter like the daily and monthly
-    /// rewards: times (chapter + 1) squared for AllClear, times (chapter + 1) otherwise, then the
-    /// mission reward stat. Great force metal is a fixed item count.
+    /// Seven times the daily reward of the same mission type; great force metal is the table's
+    /// fixed item count, as for monthly missions.
     /// </summary>
     public double GetReward()
     {
@@ -74,35 +40,12 @@ public class WeeklyMission : IMission
         {
             return this.RewardAmount;
         }
-
-        double chapterFactor = User.Instance.Chapter + 1;
-        if (this.Type == MissionType.AllClear)
-        {
-            chapterFactor *= chapterFactor;
-        }
-        return this.RewardAmount * chapterFactor * (1 + GameData.Instance.GetStatValue(User.StatType.BaseMissionReward));
+        return DaysPerWeek * _mission.GetReward();
     }
 
     public ExecutionStatus GetExecutionStatus()
     {
-        switch (this.Type)
-        {
-            case MissionType.CommonCostumeCollection:
-            case MissionType.PremiumCostumeCollection:
-                return ExecutionStatus.GiftBox;
-
-            case MissionType.MonsterKill:
-            case MissionType.TimeSlip:
-            case MissionType.WeaponUpgrade:
-            case MissionType.QuestComplete:
-            case MissionType.QuestUpgrade:
-            case MissionType.AcquiredCostumeCoin:
-                return ExecutionStatus.Endless;
-
-            case MissionType.AllClear:
-            default:
-                return ExecutionStatus.Null;
-        }
+        return _mission.GetExecutionStatus();
     }
 
     public void MissionReward()
@@ -119,23 +62,23 @@ public class WeeklyMission : IMission
         User.Instance.SetMissionReward(this.Id, true);
     }
 
-    public bool CheckComplete()
+    /// <summary>
+    /// Finished non-AllClear weekly missions feed the weekly AllClear at BasicMissions index 1.
+    /// </summary>
+    private bool CheckComplete()
     {
         if (this.IsComplete)
         {
             return true;
         }
 
-        if (this.CompletionCount <= this.Count)
+        if (this.CompletionCount <= _mission.Count)
         {
             User.Instance.SetMissionComplete(this.Id, true);
             GameData.Instance.CompleteMissions.Add(this.Id);
-            // Finished non-AllClear weekly missions feed the weekly AllClear at BasicMissions
-            // index 1.
             if (this.Type != MissionType.AllClear)
             {
-                var temp = GameData.Instance.GetMission(GameData.Instance.BasicMissions[1]);
-                temp.AddCount(1);
+                GameData.Instance.GetMission(GameData.Instance.BasicMissions[1]).AddCount(1);
             }
             return true;
         }
@@ -144,7 +87,8 @@ public class WeeklyMission : IMission
     }
 
     /// <summary>
-    /// 미션 완료율 추가
+    /// 미션 완료율 추가. A finished weekly AllClear counts toward WeeklyMission missions, as the daily
+    /// one does toward DailyMission.
     /// </summary>
     public void AddCount(double num)
     {
@@ -153,27 +97,11 @@ public class WeeklyMission : IMission
             return;
         }
 
-        double inputVelue = this.Count + num;
-        if (inputVelue > this.CompletionCount)
-        {
-            inputVelue = this.CompletionCount;
-        }
+        User.Instance.SetMissionCount(this.Id, System.Math.Min(_mission.Count + num, this.CompletionCount));
 
-        User.Instance.SetMissionCount(this.Id, inputVelue);
-
-        // A finished weekly AllClear counts toward WeeklyMission missions, as the daily one does
-        // toward DailyMission.
         if (this.CheckComplete() && this.Type == MissionType.AllClear)
         {
             GameData.Instance.AddMissionCount(MissionType.WeeklyMission, 1);
         }
-    }
-
-    private void GetMissionCount()
-    {
-        UserMission temp = User.Instance.GetUserMission(this.Id);
-        this._count = temp.count;
-        this._isComplete = temp.isComplete;
-        this._isReward = temp.isReward;
     }
 }
