@@ -217,7 +217,7 @@ public class AwsManager : PersistentSingleton<AwsManager>
 
     /// <summary>
     /// Starting records of a new account: chapter 1, level 1, Siyeon with every class's default
-    /// costume, and one not-cleared row per tutorial (ids 0 up to the highest tutorial type, so
+    /// costume equipped and owned, and one not-cleared row per tutorial (ids 0 up to the highest tutorial type, so
     /// User.IsTutorialClear covers every type).
     /// </summary>
     void CreateNewAccount()
@@ -248,6 +248,16 @@ public class AwsManager : PersistentSingleton<AwsManager>
                 { "AccountId", new AttributeValue { S = UserID } },
                 { "Id", new AttributeValue { N = id.ToString(CultureInfo.InvariantCulture) } },
                 { "IsClear", new AttributeValue { BOOL = false } },
+            });
+        }
+        // The default costumes are owned from the start, at level 1.
+        foreach (ulong costume in new[] { GameData.DefaultKevineCostumeId, GameData.DefaultSiyeonCostumeId, GameData.DefaultWilliamCostumeId, GameData.DefaultMarcoCostumeId })
+        {
+            UserTables.Put(UserTables.CostumeTable, new Dictionary<string, AttributeValue>
+            {
+                { "AccountId", new AttributeValue { S = UserID } },
+                { "Id", new AttributeValue { S = costume.ToString("0000000000") } },
+                { "CostumeLevel", new AttributeValue { N = "1" } },
             });
         }
         Debug.Log("AwsManager : new account " + UserID);
