@@ -70,6 +70,7 @@ public static partial class Scenes
         Label(UI("UIRescueTimer", rightTop), 106060011ul);
         Label(UI("UIMoney", rightTop), 100010056ul);
         Label(UI("UIPetCoin", rightTop), 106080015ul);
+        Label(UI("UIMonsterKillCount", canvas), 106060055ul);
         var weapon = UI("CurrentWeaponElement", rightTop).AddComponent<UIMainGamePanelElement>();
         Set(weapon, "_elementType", UIMainGamePanelElement.ElementType.Weapon);
         Button(UI("RequireSlot", weapon.gameObject), () => weapon.OnRequireSlotClick(0));
