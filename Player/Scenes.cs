@@ -39,6 +39,12 @@ public static partial class Scenes
         Set(login, "_googleTextID", 1900030017ul);
         Set(login, "_guesTextID", 1900030018ul);
         Set(login, "_facebookTextID", 1900030019ul);
+        foreach (string mode in new[] { "Google", "Guest", "Facebook" })
+        {
+            var button = login.transform.Find("Layout/" + mode).gameObject;
+            button.AddComponent<Button>();
+            button.AddComponent<thelab.mvc.ButtonView>().notification = "SetLoginMode_" + mode;
+        }
         view.SelectLoginPanel.gameObject.SetActive(false);
 
         var loading = Object("AssetLoading", view.gameObject).AddComponent<IntroAssetLoadingView>();

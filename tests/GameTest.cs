@@ -150,7 +150,7 @@ public abstract class GameTest
 
     protected void SignIn(string mode)
     {
-        Run("notify SetLoginMode_" + mode + "@click");
+        Run("click IntroApplication/View/Canvas/SelectLogin/LoginView/Layout/" + mode);
         RunUntil(() => AwsManager.Instance.Initialized);
     }
 
