@@ -305,7 +305,8 @@ public class TestLoader : MonoBehaviour
 
     IEnumerator DownloadAssetBundleCoroutine()
     {
-        yield return CRAssetBundleManager.Initialize();
+        CRAssetBundleInitializeOperation initializeOperation = CRAssetBundleManager.Initialize();
+        yield return new WaitUntil(() => initializeOperation.IsDone || initializeOperation.IsError);
 
         // Bytes are turned into decimal megabytes. For example, 25,000,000 bytes shows as 25MB.
         Debug.LogFormat("총 다운로드 사이즈 : {0}MB", CRAssetBundleManager.InitialDownloadSize / Mathf.Pow(10, 6));
