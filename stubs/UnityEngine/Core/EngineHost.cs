@@ -72,6 +72,18 @@ namespace UnityEngine
             SceneManager.s_Registered[name] = build;
         }
 
+        internal static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Registers a prefab's content by its asset name (Resources or bundle, without folder or
+        /// extension): build gives the blank prefab the children and components its code reads, once
+        /// per load of the asset, before it is handed out.
+        /// </summary>
+        public static void RegisterPrefab(string name, Action<GameObject> build)
+        {
+            s_Prefabs[name] = build;
+        }
+
         /// <summary>Every live object of the loaded scenes (then DontDestroyOnLoad ones), roots in order, each followed by its children.</summary>
         public static IEnumerable<GameObject> AllObjects()
         {

@@ -111,6 +111,11 @@ namespace UnityEngine
             {
                 var prefab = new GameObject(name, true, true);
                 prefab.m_IsAsset = true;
+                Action<GameObject> build;
+                if (EngineHost.s_Prefabs.TryGetValue(name, out build))
+                {
+                    build(prefab);
+                }
                 return type == typeof(Object) || type == typeof(GameObject) ? prefab : (Object)prefab.GetComponent(type);
             }
             return type.IsAbstract ? null : MakeBlank(type, name);
