@@ -287,11 +287,10 @@ public class TestLoader : MonoBehaviour
                 yield break;
         }
 
-        CRLoadSceneOperation sceneOperation = CRAssetBundleManager.LoadSceneAsync("scenes/" + sceneName.ToLower(), sceneName, loadSceneMode, true);
+        CRLoadSceneOperation sceneOperation = CRAssetBundleManager.LoadSceneAsync("scenes/" + sceneName.ToLower(), sceneName, loadSceneMode, false);
 
-        // The operation starts with Progress -1, so this wait ends almost at once rather than
-        // after loading reaches 0.9.
-        yield return new WaitUntil(() => sceneOperation.Progress < 0.9f || sceneOperation.IsError);
+        // Loading holds at 0.9 while activation is not allowed.
+        yield return new WaitUntil(() => sceneOperation.Progress >= 0.9f || sceneOperation.IsError);
 
         if (sceneOperation.IsError)
             yield break;
