@@ -11,7 +11,8 @@ namespace UnityEngine
     /// <summary>
     /// A loaded bundle: the files of one Assets/AssetBundles folder. Assets are found by file name
     /// without extension (ignoring case) or by full path; text files give TextAssets, other asked
-    /// types a blank placeholder; a TextAsset that is not there is null.
+    /// types a blank placeholder; a TextAsset that is not there is null. A bundle whose files are
+    /// written (not an empty art folder) holds all its assets: a name not in it is null.
     /// </summary>
     public sealed class AssetBundle : Object
     {
@@ -91,6 +92,10 @@ namespace UnityEngine
         public Object LoadAsset(string name, Type type)
         {
             string entry = FindEntry(name);
+            if (entry == null && m_Entries.Count > 0)
+            {
+                return null;
+            }
             string key = (entry ?? name).ToLowerInvariant() + "|" + type.FullName;
             Object asset;
             if (!m_Assets.TryGetValue(key, out asset) || !asset)
