@@ -157,6 +157,7 @@ public static class GameHost
                     output.Write(Screen());
                     break;
                 case "quit":
+                    Application.Quit();
                     return false;
                 default:
                     output.WriteLine("unknown command: " + words[0]);

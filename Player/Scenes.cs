@@ -73,6 +73,7 @@ public static partial class Scenes
         var loader = Object("TestLoader", null).AddComponent<global::TestLoader>();
         Set(loader, "_progressBar", Object("ProgressBar", loader.gameObject).AddComponent<Image>());
         Set(loader, "_progressText", Object("ProgressText", loader.gameObject).AddComponent<Text>());
+        Set(loader, "_logMode", LorsaRio.AssetBundles.CRAssetBundleManager.LogMode.All);
     }
 
     /// <summary>
