@@ -27,14 +27,11 @@ public class Costume
 		}
 	}
 
-	/// <summary>
-	/// Uses the cached level from the last Level read, not a fresh lookup, so read Level first.
-	/// </summary>
 	public bool CanLevelup
 	{
 		get
 		{
-			if(_iLevel == 0)
+			if(Level == 0)
 			{
 				return false;
 			}

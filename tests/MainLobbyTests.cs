@@ -245,6 +245,8 @@ public class MainLobbyTests : GameTest
             return;
         EnterLobbyAsReturningAccount(150);
         Assert.True(IsOn(Lobby + "/InventoryButton/TutorialAlertIcon"));
+        // The default costumes of William and Marco can level up with these gems.
+        Assert.True(IsOn(Lobby + "/AlbumButton/AlertIcon"));
         Assert.False(IsOn(Lobby + "/PetButton/AlertIcon"));
         Assert.False(IsOn(Lobby + "/InventoryButton/AlertIcon"));
 
@@ -253,6 +255,14 @@ public class MainLobbyTests : GameTest
 
         Assert.True(IsOn(Lobby + "/PetButton/AlertIcon"));
         Assert.True(IsOn(Lobby + "/InventoryButton/AlertIcon"));
+
+        const string PostTabs = "MainLobbyApplication/View/UI Canvas/UIUserInfoPost/Window/ToggleGroupTab/";
+        Assert.False(IsOn(Lobby + "/MenuButton/AlertIcon"));
+        User.Instance.OnPostReceive(UserPost.Category.Guild, 0, "Guild", "Reward", new ulong[] { 2 }, new[] { 10 }, DateTime.Now.AddDays(1));
+        Run("notify lobby.alert.update");
+        Assert.True(IsOn(Lobby + "/MenuButton/AlertIcon"));
+        Assert.False(IsOn(PostTabs + "ToggleNormal/AlertIcon"));
+        Assert.True(IsOn(PostTabs + "ToggleGuild/AlertIcon"));
     }
 
     [Fact]
