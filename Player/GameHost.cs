@@ -109,7 +109,9 @@ public static class GameHost
     /// <summary>
     /// Runs one typed command and prints what it shows. Returns false for quit.
     /// notify EVENT [PATH [DATA...]] | send PATH METHOD [ARG] | click PATH (a button, or a toggle
-    /// it flips) | key NAME | gui LABEL | field INDEX TEXT | wait SECONDS | screen | quit
+    /// it flips) | set PATH VALUE (a slider's value, or the text typed into an input field) |
+    /// keyboard TEXT (what the next on-screen keyboard returns) | key NAME | gui LABEL |
+    /// field INDEX TEXT | wait SECONDS | screen | quit
     /// </summary>
     public static bool Execute(string line, TextWriter output, bool realTime = false)
     {
@@ -138,6 +140,18 @@ public static class GameHost
                         break;
                     }
                     Find(rest).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                    break;
+                case "set":
+                    var slider = Find(words[1]).GetComponents<UnityEngine.UI.Slider>().FirstOrDefault();
+                    if (slider != null)
+                    {
+                        slider.value = float.Parse(words[2], CultureInfo.InvariantCulture);
+                        break;
+                    }
+                    Find(words[1]).GetComponents<TMP_Text>().FirstOrDefault().text = string.Join(" ", words.Skip(2));
+                    break;
+                case "keyboard":
+                    EngineHost.SetKeyboardText(rest);
                     break;
                 case "key":
                     EngineHost.SetKey(Enum.Parse<KeyCode>(words[1]), true);
@@ -221,6 +235,10 @@ public static class GameHost
         {
             return f;
         }
+        if (bool.TryParse(text, out bool b))
+        {
+            return b;
+        }
         return text;
     }
 
@@ -244,7 +262,7 @@ public static class GameHost
 
     /// <summary>
     /// The scene's name, then every active text (alerts and toasts included) with its path, then
-    /// the labels drawn by OnGUI on the last frame.
+    /// the labels drawn by OnGUI on the last frame, then the pages opened in the browser.
     /// </summary>
     public static string Screen()
     {
@@ -268,6 +286,10 @@ public static class GameHost
         foreach (string label in EngineHost.GUILabels)
         {
             screen.WriteLine("[gui] " + label.Replace("\n", "\\n"));
+        }
+        foreach (string url in EngineHost.OpenedURLs)
+        {
+            screen.WriteLine("[browser] " + url);
         }
         return screen.ToString();
     }

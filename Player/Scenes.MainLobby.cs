@@ -75,6 +75,7 @@ public static partial class Scenes
         Tabs(mission, "ToggleGroupGrowthTab", "lobby.mission.toggle", "ToggleDaily", "ToggleWeekly", "ToggleMonthly", "ToggleTutorial");
         Panel("UIVipPanel", lobby);
         Panel("UIMenuPanel", lobby);
+        MainLobbyMenu(view);
         Panel("UIAdsPanel", canvas);
 
         // Each coin count is the text inside the panel's i-th child, one per gift box.

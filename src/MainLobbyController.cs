@@ -354,7 +354,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 			break;
 			case "coupon.confirm.button@click" :
 			{
-				string _input = app.view.transform.Find("Menu/CouponWindow(Clone)/Window/InputButton/Text").GetComponent<TextMeshProUGUI>().text;
+				string _input = app.view.transform.Find("UI Canvas/MainLobby/UIMenuPanel/SubWindow/CouponWindow(Clone)/Window/InputButton/Text").GetComponent<TextMeshProUGUI>().text;
 				print(_input);
 			}
 			break;

@@ -1875,6 +1875,7 @@ public class User
                 attendanceRewardJson.Add(ReceivedAttendanceRewards[i]);
             }
             userJson.AddField(UserPropertyCategory.ReceivedAttendanceRewards.ToString(), attendanceRewardJson);
+            userJson.AddField(UserPropertyCategory.UserPosts.ToString(), SaveUserPostArray());
 
             //Adss
             userJson.AddField(UserPropertyCategory.AdsTotalRemainCount.ToString(), _adsTotalRemainCount);
@@ -2077,6 +2078,7 @@ public class User
             {
                 _receivedAttendanceRewards = null;
             }
+            LoadUserPosts(userJson.GetField(UserPropertyCategory.UserPosts.ToString()));
             userJson.GetField(out _adsTotalRemainCount, UserPropertyCategory.AdsTotalRemainCount.ToString(), 0);
             _adsRemainCounts = new List<int>();
             JSONObject remainAdsJson = userJson.GetField(UserPropertyCategory.AdsRemainCounts.ToString());

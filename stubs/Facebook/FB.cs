@@ -63,6 +63,11 @@ namespace Facebook.Unity
         /// </summary>
         public static TimeSpan AccessTokenLifetime { get; set; } = TimeSpan.FromDays(60);
 
+        /// <summary>
+        /// Test hook: while set, every login answers with this error and signs nobody in.
+        /// </summary>
+        public static string LoginError { get; set; }
+
         public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
@@ -93,6 +98,11 @@ namespace Facebook.Unity
             RequireInit();
             ServiceFrames.After(1, () =>
             {
+                if (LoginError != null)
+                {
+                    callback?.Invoke(new Result(null, LoginError));
+                    return;
+                }
                 AccessToken.CurrentAccessToken = NewToken(null);
                 callback?.Invoke(new Result(AccessToken.CurrentAccessToken, null));
             });
