@@ -8,7 +8,8 @@ public static partial class Scenes
     /// <summary>
     /// The lobby's menu: the attendance list shown in the menu window, the environment effect the
     /// settings choose, and the content the menu's sub-window prefabs read (their views, the
-    /// settings' sliders and toggles, the ranking's four column titles).
+    /// mailbox tabs, the settings' sliders and toggles, the ranking's four column titles, the
+    /// guide's links).
     /// </summary>
     static void MainLobbyMenu(GameObject view)
     {
@@ -34,6 +35,18 @@ public static partial class Scenes
                 text.text = "<link=\"" + link + "\">" + link + "</link>";
                 text.rectTransform.sizeDelta = new Vector2(300, 60);
                 text.GetComponent<CRTextMeshProLinkHandler>();
+            }
+        });
+        // The mailbox: its list, and a tab per post category with the category's badge.
+        EngineHost.RegisterPrefab("PostWindow", prefab =>
+        {
+            prefab.GetComponent<UIUserInfoPostView>();
+            foreach (UserPost.Category category in System.Enum.GetValues(typeof(UserPost.Category)))
+            {
+                var tab = prefab.transform.Find("Window/ToggleGroupTab/Toggle" + category);
+                tab.GetComponent<Toggle>();
+                tab.GetComponent<ToggleView>().notification = "post.toggle";
+                tab.Find("AlertIcon").GetComponent<UIMainLobbyPostToggleAlertView>().Category = category;
             }
         });
         EngineHost.RegisterPrefab("CreatorsWindow", prefab => prefab.GetComponent<UIMainLobbyCreatorsView>());

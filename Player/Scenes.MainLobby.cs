@@ -31,14 +31,6 @@ public static partial class Scenes
         Object("AlertIcon", Object("AlbumButton", lobby), typeof(UIMainLobbyAgitCostumeAlertView));
         Object("AlertIcon", Object("MenuButton", lobby), typeof(UIMainLobbyPostAlertView));
 
-        // The mail list, whose first refresh raises lobby.alert.update, wakes after the badges.
-        var post = Object("UIUserInfoPost", canvas, typeof(UIUserInfoPostView));
-        var postTabs = Tabs(post, "Window/ToggleGroupTab", "post.toggle", "ToggleNormal", "ToggleGuild");
-        for (int i = 0; i < postTabs.Length; i++)
-        {
-            Object("AlertIcon", postTabs[i].gameObject).AddComponent<UIMainLobbyPostToggleAlertView>().Category = (UserPost.Category)i;
-        }
-
         var selector = Object("CharacterSelectPanel", lobby).AddComponent<UIMainLobbyCharacterSelector>();
         var snap = Object("ScrollSnap", selector.gameObject, typeof(RectTransform), typeof(HorizontalScrollSnap));
         var slots = Object("Content", snap, typeof(RectTransform), typeof(HorizontalLayoutGroup));

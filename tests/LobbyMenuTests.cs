@@ -20,7 +20,8 @@ public class LobbyMenuTests : GameTest
     const string Attendance = Menu + "/Window/Attendance/Window/Buttons";
     const string Settings = Sub + "SettingWindow(Clone)";
     const string Options = Settings + "/Window/UIContent/";
-    const string Rows = "MainLobbyApplication/View/UI Canvas/UIUserInfoPost/Window/UIContent/Scroll View/Viewport/Content";
+    const string Mail = Sub + "PostWindow(Clone)/Window/";
+    const string Rows = Mail + "UIContent/Scroll View/Viewport/Content";
     const string ResetInput = "ResetDataWindow(Clone)/Window/InputButton/TextMeshPro - InputField/Text Area/Text";
     const string Ok = "click " + Alert + "/Window/Buttons/Button0";
 
@@ -161,5 +162,130 @@ public class LobbyMenuTests : GameTest
         Assert.Contains("[Log] " + Environment.NewLine, Output.ToString());
         Assert.Null(Find(Alert));
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    /// <summary>
+    /// The first attendance reward taken, then the mailbox opened.
+    /// </summary>
+    protected void ToMailWithAReward()
+    {
+        ToLobby();
+        OpenMenu();
+        ClickAttendance(0);
+        Run(Ok, "notify menu.post.button@click");
+    }
+
+    [Fact]
+    public void MailTabsListThePostsAndAReceivedPostDeliversItsPackages()
+    {
+        if (Isolated())
+            return;
+        ToMailWithAReward();
+        string row = Rows + "/UIPostElement(Clone)/";
+        Assert.Equal(string.Format(Game(105000139), 60), Get<TextMeshProUGUI>(row + "Texts/Deadline").text);
+        Run("click \"" + Mail + "ToggleGroupTab/ToggleGuild\"");
+        Assert.Null(Find(row));
+        Run("click \"" + Mail + "ToggleGroupTab/ToggleNormal\"");
+        Assert.NotNull(Find(row + "Button"));
+
+        ClickRow();
+        Assert.Equal(10, User.Instance.Gem);
+        Assert.True(User.Instance.PostList[0].isReceived);
+        Assert.Contains(Alert + "/Window/MessageText: " + Game(100010005) + " " + string.Format(Game(100010038), 10), Screen);
+        Assert.Null(Find(row + "Button"));
+    }
+
+    [Fact]
+    public void APostAlreadyReceivedOrNoLongerThereGivesTheFailureAlert()
+    {
+        if (Isolated())
+            return;
+        ToMailWithAReward();
+        ClickRow();
+        Run(Ok);
+        ClickRow();
+        Assert.Contains(Alert + "/Window/MessageText: " + Game(105000180), Screen);
+        Run(Ok);
+
+        User.Instance.DeletePost(0);
+        ClickRow();
+        Assert.Contains(Alert + "/Window/MessageText: " + Game(105000180), Screen);
+        Assert.Equal(10, User.Instance.Gem);
+    }
+
+    [Fact]
+    public void TheMailboxKeepsFiftyDropsExpiredAndUntitledPostsAndSavesThem()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        var user = User.Instance;
+        user.OnPostReceive(UserPost.Category.Normal, 1, "sender", string.Empty, new ulong[0], new int[0], DateTime.Now.AddDays(1));
+        user.OnPostReceive(UserPost.Category.Normal, 1, string.Empty, "title", new ulong[0], new int[0], DateTime.Now.AddDays(1));
+        Assert.Empty(user.PostList);
+        for (int i = 0; i < User.MaxPostCount + 1; i++)
+        {
+            user.OnPostReceive(UserPost.Category.Guild, 1, "sender", "post" + i, new ulong[0], new int[0], DateTime.Now.AddSeconds(i == 1 ? -1 : 60));
+        }
+        Assert.Equal(User.MaxPostCount, user.PostList.Count);
+        Assert.Equal("post1", user.PostList[0].title);
+
+        OpenMenu("post");
+        Assert.Equal("post2", user.PostList[0].title);
+        Run("notify lobby.menu.exit.button@click");
+        ClickAttendance(0);
+        Restart(nameof(MailboxAfterRestart), user.PostList.Last().title);
+    }
+
+    void MailboxAfterRestart(string systemPost)
+    {
+        Assert.Equal(User.MaxPostCount, User.Instance.PostList.Count);
+        Assert.Equal(systemPost, User.Instance.PostList.Last().title);
+    }
+
+    const string Ranks = Sub + "RankWindow(Clone)/Window/UIContent/RankElementGroup";
+
+    static string RankRow(int row, string text) => Find(Ranks).transform.GetChild(row).Find(text).GetComponent<TextMeshProUGUI>().text;
+
+    [Fact]
+    public void RankingShowsTheOwnRankAndTheTopTenThenTheSavedCopy()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        OpenMenu("ranking");
+        EngineHost.Run(0.1f);
+        Assert.Equal("1", RankRow(0, "Rank"));
+        Assert.Equal(User.Instance.UserName, RankRow(1, "Name"));
+        Assert.Equal("1", RankRow(1, "Level"));
+        Assert.Equal(Game(100010112), Get<TextMeshProUGUI>(Sub + "RankWindow(Clone)/Window/UIContent/ItemTitle/Title0").text);
+
+        LambdaService.SetReply("ShowRankInfo", "[7]");
+        Run("notify lobby.menu.exit.button@click", "notify menu.ranking.button@click");
+        Assert.Equal("1", RankRow(0, "Rank"));
+        Assert.Equal(User.Instance.UserName, RankRow(1, "Name"));
+    }
+
+    [Fact]
+    public void AFailedRankingReplyShowsTheSavedCopyOrElseAnAlert()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        LambdaService.SetReply("ShowRankInfo", "[7]");
+        OpenMenu("ranking");
+        EngineHost.Run(0.1f);
+        Assert.Contains(Alert + "/Window/MessageText: " + Game(105020024), Screen);
+        Run(Ok);
+        Assert.Null(Find(Sub + "RankWindow(Clone)"));
+
+        LambdaService.SetReply("ShowRankInfo", null);
+        Run("notify menu.ranking.button@click", "wait 0.1", "notify lobby.menu.exit.button@click");
+        User.Instance.Level = 2;
+        LambdaService.SetReply("ShowRankInfo", "[7]");
+        Run("notify menu.ranking.button@click", "wait 0.1");
+        Assert.Null(Find(Alert));
+        Assert.Equal("1", RankRow(0, "Rank"));
+        Assert.Equal("1", RankRow(1, "Level"));
     }
 }
