@@ -227,8 +227,6 @@ public class UIReconnectWindow : MonoBehaviour
             InReconnectProcess = false;
             StartReconnectProcess();
         }
-
-        Time.timeScale = 1;
     }
 
     /// <summary>

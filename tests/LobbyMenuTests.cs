@@ -288,4 +288,206 @@ public class LobbyMenuTests : GameTest
         Assert.Equal("1", RankRow(0, "Rank"));
         Assert.Equal("1", RankRow(1, "Level"));
     }
+
+    [Fact]
+    public void VolumeSlidersStoreTheVolumesAndTheSoundFollows()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        OpenMenu("setting");
+        Assert.Equal(100, Get<Slider>(Options + "BgmVolume/VolumeSlider").value);
+        Run("set \"" + Options + "BgmVolume/VolumeSlider\" 40", "set \"" + Options + "SfxVolume/VolumeSlider\" 25");
+
+        Assert.Equal(0.4f, PlayerPrefs.GetFloat("BgmVolume", 1), 3);
+        Assert.Equal(0.25f, PlayerPrefs.GetFloat("SfxVolume", 1), 3);
+        Assert.Equal(0.4f, Get<AudioSource>("SoundManager/Bgm").volume, 3);
+        Assert.Equal(0.25f, CRSoundManager.SfxVolume, 3);
+    }
+
+    [Fact]
+    public void SettingTogglesStoreTheOneTurnedOnAndSleepFollows()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        OpenMenu("setting");
+        Assert.True(Get<Toggle>(Options + "AutoSleep/ToggleGroupTab/ToggleOn").isOn);
+        Run("click \"" + Options + "Vibration/ToggleGroupTab/ToggleOff\"", "click \"" + Options + "Push/ToggleGroupTab/ToggleOn\"",
+            "click \"" + Options + "AutoSleep/ToggleGroupTab/ToggleOff\"");
+
+        Assert.Equal(0, PlayerPrefs.GetInt("Vibration", 1));
+        Assert.Equal(1, PlayerPrefs.GetInt("PushNotification", 0));
+        Assert.Equal(0, PlayerPrefs.GetInt("PreventSleep", -1));
+        Assert.Equal(SleepTimeout.SystemSetting, UnityEngine.Screen.sleepTimeout);
+
+        Run("click \"" + Options + "AutoSleep/ToggleGroupTab/ToggleOn\"");
+        Assert.Equal(0, PlayerPrefs.GetInt("PreventSleep", -1));
+        Run("click \"" + Options + "AutoSleep/ToggleGroupTab/ToggleOn\"");
+        Assert.Equal(1, PlayerPrefs.GetInt("PreventSleep", -1));
+        Assert.Equal(SleepTimeout.NeverSleep, UnityEngine.Screen.sleepTimeout);
+    }
+
+    [Fact]
+    public void EnvironmentToggleChangesTheLobbyEffect()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        OpenMenu("setting");
+        string toggles = Options + "EnvironmentEffect/ToggleGroupTab/";
+        Assert.True(Get<Toggle>(toggles + "ToggleHigh").isOn);
+        Assert.NotNull(Find("MainLobbyApplication/View/EnvironmentEffect/High"));
+        Run("click \"" + toggles + "ToggleOff\"");
+
+        Assert.Equal(2, PlayerPrefs.GetInt("Environment", -1));
+        Assert.Null(Find("MainLobbyApplication/View/EnvironmentEffect/High"));
+        Assert.NotNull(Find("MainLobbyApplication/View/EnvironmentEffect/Off"));
+    }
+
+    [Fact]
+    public void SwitchingToGooglePlayKeepsTheGuestIdAndStartsTheIntroSignedIn()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        string guest = AwsManager.Instance.UserID;
+        OpenMenu("setting");
+        Run("notify settings.googleplay@click", Ok);
+        RunUntil(() => SceneName == "Intro" && AwsManager.Instance.Initialized && AwsManager.Instance.UserID != guest);
+
+        Assert.Equal("Google", PlayerPrefs.GetString("LoginMode", null));
+        Assert.Equal(guest, PlayerPrefs.GetString("GuestAccountId", null));
+        Assert.True(GoogleLoginView.Instance.IsLogined);
+    }
+
+    [Fact]
+    public void SwitchingToFacebookStartsTheIntroSignedIn()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        string guest = AwsManager.Instance.UserID;
+        OpenMenu("setting");
+        Run("notify settings.facebook@click", Ok);
+        RunUntil(() => SceneName == "Intro" && AwsManager.Instance.Initialized && AwsManager.Instance.UserID != guest);
+
+        Assert.Equal("Facebook", PlayerPrefs.GetString("LoginMode", null));
+        Assert.Equal(guest, PlayerPrefs.GetString("GuestAccountId", null));
+        Assert.True(FacebookLoginHelper.IsLoggedIn);
+    }
+
+    [Fact]
+    public void AFacebookSignInThatKeepsFailingAlertsOnTheThirdErrorAndStillSavesFacebook()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        FB.LoginError = "Network unreachable";
+        OpenMenu("setting");
+        Run("notify settings.facebook@click", Ok);
+        RunUntil(() => Find(Alert) != null);
+
+        Assert.Contains(Alert + "/Window/TitleText: " + Text(1900030043), Screen);
+        Assert.Contains(Alert + "/Window/MessageText: Network unreachable", Screen);
+        Assert.Equal("MainLobby", SceneName);
+        Run(Ok);
+        RunUntil(() => SceneName == "Intro");
+        Assert.Equal("Facebook", PlayerPrefs.GetString("LoginMode", null));
+    }
+
+    [Fact]
+    public void LogOutReturnsToTheLoginChoice()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        OpenMenu("setting");
+        Run("send \"" + Settings + "\" LogOutPopUp", Ok);
+        RunUntil(() => Find("IntroApplication/View/Canvas/SelectLogin") != null);
+
+        Assert.Equal("Null", PlayerPrefs.GetString("LoginMode", null));
+    }
+
+    [Fact]
+    public void ResetDataTakesOnlyThePhraseAndStartsAFreshAccount()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        string account = AwsManager.Instance.UserID;
+        OpenMenu("setting");
+        Run("send \"" + Settings + "\" OnInitializationData", Ok, "set \"" + ResetInput + "\"  " + Game(100010124) + " ");
+        Assert.True(Get<Button>("ResetDataWindow(Clone)/Window/Buttons/Confirm").interactable);
+        Run("send ResetDataWindow(Clone) OnConfirmButton");
+        RunUntil(() => SceneName == "Intro" && AwsManager.Instance.Initialized);
+
+        Assert.False(User.Instance.IsAutoMode);
+        Assert.Equal(2, Output.ToString().Split("AwsManager : new account " + account).Length - 1);
+    }
+
+    [Fact]
+    public void AResetPhraseTypedWrongLeavesConfirmOff()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        OpenMenu("setting");
+        Run("send \"" + Settings + "\" OnInitializationData", Ok, "set \"" + ResetInput + "\" " + Game(100010124) + "x");
+
+        Assert.False(Get<Button>("ResetDataWindow(Clone)/Window/Buttons/Confirm").interactable);
+        Assert.Equal(Color.gray, Get<TextMeshProUGUI>("ResetDataWindow(Clone)/Window/Buttons/Confirm/Text").color);
+    }
+
+    [Fact]
+    public void TheAgitShowsTheEquippedPetsAndStaysOpenBehindOtherScreens()
+    {
+        if (Isolated())
+            return;
+        ToLobby();
+        const string agit = "MainLobbyApplication/View/UI Canvas/MainLobby/AgitPanel/";
+        User.Instance.EquippedPetArray[0] = 400010001;
+        Run("notify lobby.personalagit.button@click");
+        Assert.Equal("0405010001", Get<Animator>(agit + "PetSlot/A").runtimeAnimatorController.name);
+        Assert.Null(Find(agit + "PetSlot/B"));
+        Assert.Null(Find("MainLobbyApplication/View/EnvironmentEffect"));
+
+        Run("notify lobby.inventory.button@click");
+        Assert.Null(Find(agit + "Buttons"));
+        Run("notify lobby.backbutton@click");
+        Assert.NotNull(Find(agit + "Buttons"));
+
+        Run("notify lobby.personalagit.exit.button@click");
+        Assert.Null(Find(agit));
+        Assert.NotNull(Find("MainLobbyApplication/View/EnvironmentEffect"));
+    }
+
+    [Fact]
+    public void CallsQueuedWhileSignedOutReplayInOrderAfterAFailedRenewal()
+    {
+        if (Isolated())
+            return;
+        StartIntro();
+        AgreePolicy();
+        SignIn("Google");
+        DownloadBundles();
+        EnterLobby();
+        EngineHost.Run(0.5f);
+        GoogleLoginView.Instance.LogOut();
+        PlayGamesPlatform.IdTokenLifetime = TimeSpan.FromSeconds(-1);
+
+        OpenMenu("ranking");
+        bool rankedFirst = false;
+        AwsManager.Instance.InvokeLambda("ShowRankInfo", "{\"AccountId\":\"" + AwsManager.Instance.UserID + "\", \"Level\":1}",
+            (string reply) => rankedFirst = RankRow(0, "Rank") == "1");
+        RunUntil(() => Output.ToString().Contains("[Reconnection] AWS Login Failed."));
+        Assert.Equal(0, Time.timeScale);
+        Assert.Null(Find(Ranks + "/UIRankElement(Clone)/Name"));
+
+        PlayGamesPlatform.IdTokenLifetime = TimeSpan.FromHours(1);
+        RunUntil(() => !UIReconnectWindow.InReconnectProcess && Time.timeScale == 1);
+        EngineHost.Run(0.1f);
+        Assert.True(rankedFirst);
+        Assert.Equal(User.Instance.UserName, RankRow(1, "Name"));
+    }
 }
