@@ -256,11 +256,12 @@ public class MainLobbyTests : GameTest
         Assert.True(IsOn(Lobby + "/PetButton/AlertIcon"));
         Assert.True(IsOn(Lobby + "/InventoryButton/AlertIcon"));
 
-        const string PostTabs = "MainLobbyApplication/View/UI Canvas/UIUserInfoPost/Window/ToggleGroupTab/";
+        const string PostTabs = Lobby + "/UIMenuPanel/SubWindow/PostWindow(Clone)/Window/ToggleGroupTab/";
         Assert.False(IsOn(Lobby + "/MenuButton/AlertIcon"));
         User.Instance.OnPostReceive(UserPost.Category.Guild, 0, "Guild", "Reward", new ulong[] { 2 }, new[] { 10 }, DateTime.Now.AddDays(1));
         Run("notify lobby.alert.update");
         Assert.True(IsOn(Lobby + "/MenuButton/AlertIcon"));
+        Run("notify lobby.menu.button@click", "notify menu.post.button@click");
         Assert.False(IsOn(PostTabs + "ToggleNormal/AlertIcon"));
         Assert.True(IsOn(PostTabs + "ToggleGuild/AlertIcon"));
     }
