@@ -225,11 +225,14 @@ public static class GameHost
     }
 
     /// <summary>
-    /// An active object by its hierarchy path, or a component's object by the path of any object.
+    /// An active object by its hierarchy path, or a component's object by the path of any object;
+    /// PATH#N is the Nth (from 0) of the active objects at that path (list elements, clones).
     /// </summary>
     public static GameObject Find(string path)
     {
-        GameObject found = GameObject.Find(path);
+        int hash = path.LastIndexOf('#');
+        GameObject found = hash < 0 ? GameObject.Find(path) : EngineHost.AllObjects()
+            .Where(o => o.activeInHierarchy && PathOf(o.transform) == path.Substring(0, hash)).ElementAtOrDefault(int.Parse(path.Substring(hash + 1)));
         if (found == null)
         {
             throw new ArgumentException("no active object at " + path);

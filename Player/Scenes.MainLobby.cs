@@ -90,6 +90,7 @@ public static partial class Scenes
         {
             page.onValueChanged.AddListener(isOn => shop.OnChangedPageToggle());
         }
+        MainLobbyShop(lobby);
     }
 
     /// <summary>

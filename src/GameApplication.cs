@@ -99,7 +99,7 @@ public class GameApplication : BaseApplication
 		}
 		User.Instance.SetUserShopPackageItemPurchased(package.Id);
 
-		OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000172), OMTUtility.GetGameStringFormat(105000194, package.Name, 1));
+		OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000178), OMTUtility.GetGameStringFormat(105000194, package.Name, 1));
 	}
 }
 

@@ -22,6 +22,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 	{
 		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 
+		User.Instance.UpdateUserShopPackageDeliver();
 		UpdateUI();
 
 		GameData.Instance.AddMissionCount(MissionType.TutorialClear, 1);
