@@ -36,6 +36,7 @@ public static class GameHost
         EngineHost.AssetsPath = Path.Combine(RootPath, "Assets");
         EngineHost.PersistentDataPath = dataPath ?? Setting("GAME_DATA_DIR", Path.Combine(RootPath, ".run", "data"));
         EngineHost.StreamingAssetsPath = Path.Combine(EngineHost.AssetsPath, "StreamingAssets");
+        AwsBackend.LambdaService.GameDataFolder = Path.Combine(EngineHost.AssetsPath, "AssetBundles", "jsondata");
         Directory.CreateDirectory(EngineHost.PersistentDataPath);
         EngineHost.SystemLanguage = Enum.Parse<SystemLanguage>(Setting("GAME_LANGUAGE", "English"));
 

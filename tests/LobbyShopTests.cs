@@ -36,7 +36,15 @@ public class LobbyShopTests : GameTest
 
     static string Str(ulong id) => OMTUtility.GetGameString(id);
 
-    static string Label(string path) => Find(path)?.GetComponent<TMP_Text>().text;
+    /// <summary>
+    /// The text at a path, where LIST#N/REST names REST below the Nth element of a list.
+    /// </summary>
+    static string Label(string path)
+    {
+        int hash = path.LastIndexOf('#'), slash = path.IndexOf('/', Math.Max(hash, 0));
+        GameObject found = hash < 0 ? Find(path) : slash < 0 ? GameHost.Find(path) : GameHost.Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1))?.gameObject;
+        return found?.GetComponent<TMP_Text>().text;
+    }
 
     static string AlertMessage => Label(Alert + "/Window/MessageText");
 
@@ -125,5 +133,367 @@ public class LobbyShopTests : GameTest
         Assert.Equal(GameData.Instance.GetCostume(SummerOutfit).Name, Label(Album + "/Info/TitleText"));
         Assert.Null(Find(Album + "/Info/EventButton"));
         Assert.Empty(EngineHost.Exceptions);
+    }
+    [Fact]
+    public void ACostumeFromTheInventoryIsEquippedInItsBodysSlotAfterTheConfirm()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(EquipTheSummerOutfit), null, Row("Id", SummerOutfit.ToString("D10"), "CostumeLevel", 1));
+    }
+
+    void EquipTheSummerOutfit()
+    {
+        ComeBack();
+        Run("click " + Lobby + "InventoryButton", "click " + Inventory + "/ContentPanel/ToggleGroupTypeTab/ToggleCostume",
+            "send \"" + InventoryElement("Costume") + "4\" NotifyElementClicked", "send \"" + Inventory + "/EquipCostumePopup\" OnClickYes", "wait 0.5");
+
+        Assert.Equal(SummerOutfit, Player.EquippedCostumeIds[(int)User.ClassType.Siyeon]);
+        Assert.Equal(SummerOutfit.ToString("D10"), ServerInfo("EquippedSiyeonCostume"));
+        Assert.Equal(Str(100010019), Label(InventoryElement("Costume") + "4/TextElementTitle"));
+        Assert.Equal(string.Empty, Label(InventoryElement("Costume") + "1/TextElementTitle"));
+    }
+
+    [Fact]
+    public void ACostumeLevelsUpForASpareCopyThenForGems()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(LevelUpTheUniform), info => info.Gem = 100, Row("Id", GameData.DefaultKevineCostumeId.ToString("D10"), "CostumeLevel", 1, "ExtraQuantity", 1));
+    }
+
+    void LevelUpTheUniform()
+    {
+        ComeBack();
+        Run("click " + Lobby + "AlbumButton", "send \"" + Album + "\" LevelupCostume", "send \"" + Album + "/LevelUpPopup\" OnClickYes", "wait 0.5");
+        Assert.Equal(Str(105000171), AlertMessage);
+        Assert.Equal(100, Player.Gem);
+        Ok();
+        Run("send \"" + Album + "\" LevelupCostume", "send \"" + Album + "/LevelUpPopup\" OnClickYes", "wait 0.5");
+
+        var costume = Player.GetUserCostume(GameData.DefaultKevineCostumeId);
+        Assert.Equal((3, 0), (costume.level, costume.extraQuantity));
+        Assert.Equal(100 - GameData.Instance.GetCostume(GameData.DefaultKevineCostumeId).Price, Player.Gem);
+        Assert.Equal(OMTUtility.GetGameStringFormat(100010042, 3), Label(Album + "/Info/LevelText"));
+    }
+
+    [Fact]
+    public void ACostumeLevelUpRefusedOrAnsweredForAnotherCostumeChangesNothing()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(LevelUpRefused), info => info.Gem = 100);
+    }
+
+    void LevelUpRefused()
+    {
+        ComeBack();
+        Run("click " + Lobby + "AlbumButton");
+        var replies = new[] { ("-1", 105000201ul), ("-3", 105000202ul), ("{\"Id\":\"1200000000\",\"CostumeLevel\":5,\"ExtraQuantity\":0}", 105000201ul), ("-2", 105000169ul) };
+        foreach (var (reply, message) in replies)
+        {
+            LambdaService.SetReply("LevelupUserCostume", reply);
+            Run("send \"" + Album + "\" LevelupCostume", "send \"" + Album + "/LevelUpPopup\" OnClickYes", "wait 0.5");
+            Assert.Equal(Str(message), AlertMessage);
+            Ok();
+        }
+
+        // Not enough gems (the last reply) opens the shop.
+        Assert.NotNull(Find(Shop));
+        Assert.Equal(1, Player.GetUserCostume(GameData.DefaultKevineCostumeId).level);
+        Assert.Equal(100, Player.Gem);
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    // M16: character select
+
+    [Fact]
+    public void TheSelectButtonSavesTheBodyOfTheShownSlot()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(SelectKevine), info => info.UserLevel = 8);
+    }
+
+    void SelectKevine()
+    {
+        ComeBack();
+        Run("send \"" + Selector + "/ScrollSnap\" GoToScreen 0", "send \"" + Selector + "\" OnClickSelectButton", "wait 0.5");
+
+        Assert.Equal((int)User.ClassType.Kevine, Player.BodyId);
+        Assert.Equal("0", ServerInfo("BodyId"));
+        Assert.Equal(OMTUtility.GetGameString(StringDataIndex.OMT_MAINLOBBY_SELECETED_BTN_TEXT), Label(Selector + "/_selectButtonText"));
+    }
+
+    [Fact]
+    public void SlotsBelowTheirLevelOrBeyondTheSecondCannotBeSelected()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(SelectLockedSlots));
+    }
+
+    void SelectLockedSlots()
+    {
+        ComeBack();
+        foreach (int page in new[] { 0, 2 })
+        {
+            Run("send \"" + Selector + "/ScrollSnap\" GoToScreen " + page, "send \"" + Selector + "\" OnClickSelectButton", "wait 0.5");
+            Assert.Equal(OMTUtility.GetGameString(StringDataIndex.OMT_MAINLOBBY_LUNREADY_BTN_TEXT), Label(Selector + "/_selectButtonText"));
+        }
+        Assert.Equal((int)User.ClassType.Siyeon, Player.BodyId);
+        Assert.Equal("1", ServerInfo("BodyId"));
+    }
+    // M17, M18: inventory
+
+    [Fact]
+    public void TheInventoryOpensOnItsItemsAndRunsItsTutorialOnTheFirstOpen()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(OpenTheInventory), null, ItemRow(WoodCoin, 5));
+    }
+
+    void OpenTheInventory()
+    {
+        ComeBack();
+        Run("click " + Lobby + "InventoryButton");
+        Assert.Equal("5", Label(InventoryElement("Normal") + "0/ImageIcon/TextValue"));
+        Assert.Equal(Str(106120006), Label("TutorialCanvas/Portrait(Clone)/Dialog/Text"));
+        // Its one step times out on a real-time clock.
+        System.Threading.Thread.Sleep(1600);
+        Run("wait 0.1");
+        Assert.False(UnityEngine.Object.FindObjectOfType<MainLobbyView>().tutorialView.IsDoingTutorial);
+        Assert.True(Player.IsTutorialClear[(int)TutorialView.TutorialEvent.Type.Inventory]);
+
+        Run("click " + Inventory + "/ContentPanel/ToggleGroupTypeTab/TogglePet");
+        Assert.Null(Find(Inventory + "/ContentPanel/UIContent/Scroll View/Viewport/NormalContentPanel"));
+        Assert.NotNull(Find(Inventory + "/ContentPanel/UIContent/Scroll View/Viewport/PetContentPanel"));
+    }
+
+    [Fact]
+    public void AForceMetalIsEquippedThenUnequippedAndACoinOnlyTellsAboutItself()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(UseInventoryItems), null, ItemRow(WoodCoin, 5), ItemRow(ForceMetal, 20));
+    }
+
+    void UseInventoryItems()
+    {
+        ComeBack();
+        Run("click " + Lobby + "InventoryButton", "send \"" + InventoryElement("Normal") + "1\" NotifyElementClicked");
+        Assert.Equal(Str(105000183), AlertMessage);
+        Ok();
+        Assert.Equal(ForceMetal, Player.GetEquippedForceMetalId(Player.BodyId));
+        Assert.Equal(ForceMetal.ToString("D10"), ServerInfo("EquippedSiyeonForceMetal"));
+
+        Run("send \"" + InventoryElement("Normal") + "1\" NotifyElementClicked");
+        Assert.Equal(Str(105000182), AlertMessage);
+        Ok();
+        Assert.Equal(0ul, Player.GetEquippedForceMetalId(Player.BodyId));
+
+        Run("send \"" + InventoryElement("Normal") + "0\" NotifyElementClicked");
+        Assert.Equal((GameData.Instance.GetItem(WoodCoin).Name, Str(105000184)), (Label(Alert + "/Window/TitleText"), AlertMessage));
+        Assert.Null(Find(Alert + "/Window/Buttons/Button1"));
+    }
+
+    // M19: gift boxes
+
+    [Fact]
+    public void AGiftBoxTakesItsCoinsAndGivesACostumeOfItsRarity()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(OpenAGiftBox), null, ItemRow(WoodCoin, 100));
+    }
+
+    void OpenAGiftBox()
+    {
+        ComeBack();
+        Run("click " + Lobby + "GiftboxButton", "send \"" + Gift + "\" OpenGiftbox 0");
+        Assert.Equal(Str(105000177), AlertMessage);
+        Ok();
+        Run("wait 0.5");
+
+        Assert.Equal(0, Player.GetQuantityOfItem(WoodCoin));
+        // Every Common costume is owned from the start, so the drawn one is a spare copy.
+        var commons = GameData.Instance.Costumes.Values.Where(c => c.Rarity == Costume.RarityType.Common);
+        Assert.Equal(1, commons.Sum(c => Player.GetUserCostume(c.Id).extraQuantity));
+        Assert.NotNull(Find(Gift + "/OpenEffect"));
+        Assert.Null(Find(Gift + "/Window"));
+    }
+
+    [Fact]
+    public void AGiftBoxShortOfCoinsDoesNothingAndARefusedOneKeepsTheCoins()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(OpenRefusedGiftBoxes), null, ItemRow(WoodCoin, 150));
+    }
+
+    void OpenRefusedGiftBoxes()
+    {
+        ComeBack();
+        Run("click " + Lobby + "GiftboxButton", "send \"" + Gift + "\" OpenGiftbox 2");
+        Ok();
+        Run("wait 0.5");
+        Assert.Null(Find(Alert));
+        Assert.Equal(150, Player.GetQuantityOfItem(WoodCoin));
+
+        LambdaService.SetReply("OpenGiftBox", "-1");
+        Run("send \"" + Gift + "\" OpenGiftbox 0");
+        Ok();
+        Run("wait 0.5");
+        Assert.Equal(Str(105000201), AlertMessage);
+        Assert.Equal(50, Player.GetQuantityOfItem(WoodCoin));
+        Assert.Equal(4, Player.CommonCostumeCount);
+        Assert.Equal(0, GameData.Instance.Costumes.Keys.Sum(id => Player.GetUserCostume(id)?.extraQuantity ?? 0));
+    }
+
+    // M20, M21, B6, B7, B13: shop
+
+    [Fact]
+    public void TheShopOpensOnItsFirstPageAndTurnsToTheOthers()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(TurnShopPages));
+    }
+
+    void TurnShopPages()
+    {
+        ComeBack();
+        Run("click " + Lobby + "ShopButton", "wait 0.5");
+        Assert.Equal(GameData.Instance.GetShopPackage(1500000001).Name, Label(ShopElement + "0/NameText"));
+        Assert.Equal("$0.01", Label(ShopElement + "0/PricePanel/Text"));
+
+        Run("click " + Shop + "/Window/ToggleGroupTypeTab/Page1");
+        Assert.Equal(GameData.Instance.GetShopPackage(1500000003).Name, Label(ShopElement + "0/NameText"));
+        Assert.Equal("100", Label(ShopElement + "0/PricePanel/Text"));
+        Assert.Equal(3, GameData.Instance.GetShopPackageIds(1).Count);
+        Run("click " + Shop + "/Window/ToggleGroupTypeTab/Page3");
+        Assert.Throws<ArgumentException>(() => GameHost.Find(ShopElement + "2"));
+    }
+
+    [Fact]
+    public void AGemPackageIsPaidAndItsContentsDelivered()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(BuyForceMetals), info => info.Gem = 100);
+    }
+
+    void BuyForceMetals()
+    {
+        ComeBack();
+        double exp = Player.Exp;
+        Run("click " + Lobby + "ShopButton", "click " + Shop + "/Window/ToggleGroupTypeTab/Page1", "send \"" + ShopElement + "2\" OnClickPurchaseButton", "wait 0.5");
+
+        Assert.Equal(OMTUtility.GetGameStringFormat(105000194, GameData.Instance.GetShopPackage(1500000005).Name, 1), AlertMessage);
+        Assert.Equal((20.0, 5, exp + 1000), (Player.Gem, Player.GetQuantityOfItem(ForceMetal), Player.Exp));
+        Assert.Equal("20", Label(Canvas + "UIUserInfoHud/UIGem/Text"));
+    }
+
+    [Fact]
+    public void APackageBeyondTheGemsIsRefusedAndOpensTheShop()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(BuyWithTooFewGems), info => info.Gem = 10);
+    }
+
+    void BuyWithTooFewGems()
+    {
+        ComeBack();
+        Run("click " + Lobby + "ShopButton", "click " + Shop + "/Window/ToggleGroupTypeTab/Page1", "send \"" + ShopElement + "0\" OnClickPurchaseButton");
+        Assert.Equal(Str(105000175), AlertMessage);
+        Ok();
+        Assert.NotNull(Find(Shop));
+        Assert.Equal((10.0, 0), (Player.Gem, Player.GetQuantityOfItem(WoodCoin)));
+    }
+
+    [Fact]
+    public void ACashPackageIsNeitherPaidByTheStoreNorPassedByTheReceiptCheck()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(BuyForCash));
+    }
+
+    void BuyForCash()
+    {
+        ComeBack();
+        Run("click " + Lobby + "ShopButton", "send \"" + ShopElement + "0\" OnClickPurchaseButton", "wait 0.5");
+        Assert.Equal(Str(105000174), AlertMessage);
+        Ok();
+
+        StoreStandIn.SucceedNextPurchase("{\"Store\":\"GooglePlay\",\"Payload\":\"\"}");
+        Run("send \"" + ShopElement + "0\" OnClickPurchaseButton", "wait 0.5");
+        Assert.Equal(Str(105000174), AlertMessage);
+        Assert.Equal(0, Player.Gem);
+        Assert.Equal(0, Player.GetUserShopPackagePurchasedCount(1500000001));
+        Assert.Null(Find("MainLobbyApplication/View/LoadingPanelCanvas"));
+        Assert.Equal(1, Time.timeScale);
+    }
+
+    [Fact]
+    public void APackageAtItsLimitIsRefusedAndAMonthlyOneIsSoldAgainAfterThirtyDays()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(BuyBeyondTheLimit), info => info.Gem = 600, Row("Id", "1500000006", "PurchasedCount", 1, "DeliveredCount", 0,
+            "CreatedTime", DateTime.Now.AddDays(-31).ToString(), "DeliveredTime", DateTime.Now.AddDays(-1).ToString()));
+    }
+
+    void BuyBeyondTheLimit()
+    {
+        ComeBack();
+        Assert.True(Player.IsShopPackagePurchasable(1500000006));
+        Assert.Equal(600, Player.Gem);
+
+        Run("click " + Lobby + "ShopButton", "click " + Shop + "/Window/ToggleGroupTypeTab/Page3", "send \"" + ShopElement + "0\" OnClickPurchaseButton", "wait 0.5");
+        Ok();
+        Run("send \"" + ShopElement + "0\" OnClickPurchaseButton", "wait 0.5");
+        Assert.Equal(Str(105000175), AlertMessage);
+        Assert.Equal(300, Player.Gem);
+        Assert.Equal(1, Player.GetUserShopPackagePurchasedCount(1500000007));
+    }
+
+    [Fact]
+    public void ADailyPackageDeliversTheNextDaysShareWhenTheLobbyOpens()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(ReceiveTheDailyShare), null, Row("Id", "1500000006", "PurchasedCount", 1, "DeliveredCount", 0,
+            "CreatedTime", DateTime.Now.AddDays(-2).ToString(), "DeliveredTime", DateTime.Now.AddDays(-1).ToString()));
+    }
+
+    void ReceiveTheDailyShare()
+    {
+        ComeBack();
+        Assert.Equal(10, Player.Gem);
+        Assert.Equal(DateTime.Now.Date, Player.GetUserShopPackageItem(1500000006).deliveredTime.Date);
+        Assert.False(Player.IsShopPackagePurchasable(1500000006));
+    }
+
+    [Fact]
+    public void PackagesGiveCostumeCopiesAndPetLevels()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(BuyACostumeAndAPet), info => info.Gem = 550, Row("Id", SummerOutfit.ToString("D10"), "CostumeLevel", 1));
+    }
+
+    void BuyACostumeAndAPet()
+    {
+        ComeBack();
+        Run("click " + Lobby + "ShopButton", "click " + Shop + "/Window/ToggleGroupTypeTab/Page3", "send \"" + ShopElement + "0\" OnClickPurchaseButton", "wait 0.5");
+        Ok();
+        Run("send \"" + ShopElement + "1\" OnClickPurchaseButton", "wait 0.5");
+
+        Assert.Equal((1, 1), (Player.GetUserCostume(SummerOutfit).level, Player.GetUserCostume(SummerOutfit).extraQuantity));
+        Assert.Equal(1, Player.GetUserPet(400030001).level);
+        Assert.Equal(0, Player.Gem);
     }
 }
