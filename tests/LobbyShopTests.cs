@@ -496,4 +496,261 @@ public class LobbyShopTests : GameTest
         Assert.Equal(1, Player.GetUserPet(400030001).level);
         Assert.Equal(0, Player.Gem);
     }
+    // M22, B9: rewarded ads
+
+    const string AdsElement = Ads + "/Window/ContentPanel/Scroll View/Viewport/Content/UIAdsElement(Clone)#";
+
+    void WatchAd(int index)
+    {
+        Run("send \"" + AdsElement + index + "\" ShowAds");
+        RunUntil(() => Find(Alert) != null);
+    }
+
+    [Fact]
+    public void AFinishedAdIsCountedAndRewardedWithTheServersGemTotal()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(WatchAGemAd), info => info.Gem = 30);
+    }
+
+    void WatchAGemAd()
+    {
+        ComeBack();
+        Run("click " + Lobby + "AdsButton", "wait 1.5");
+        Assert.Equal(OMTUtility.GetGameStringFormat(StringFormatDataIndex.TIMELEFTFORREWARDVIDEOCOUNTRESET, 25, "--", "--", "--"), Label(Ads + "/Window/TotalRemainCount"));
+        WatchAd(0);
+
+        Assert.Equal(35, Player.Gem);
+        Assert.Equal((24, 4), (Player.AdsTotalRemainCount, Player.GetAdsRemainCount(0)));
+        Assert.Equal(OMTUtility.GetGameStringFormat(StringFormatDataIndex.YOU_GOT_ITEM, Label(AdsElement + "0/NameText")), AlertMessage);
+        Run("wait 1");
+        Assert.Contains(Label(Ads + "/Window/TotalRemainCount"), Enumerable.Range(50, 10).Select(seconds => OMTUtility.GetGameStringFormat(StringFormatDataIndex.TIMELEFTFORREWARDVIDEOCOUNTRESET, 24, 23, 59, seconds)));
+    }
+
+    [Fact]
+    public void AnAdPastItsDailyLimitIsRefusedUntilADayAfterTheFirstAd()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(WatchPastTheLimit));
+    }
+
+    void WatchPastTheLimit()
+    {
+        ComeBack();
+        Run("click " + Lobby + "AdsButton", "wait 0.5");
+        int limit = GameData.Instance.AdsRewards[1].rewardLimit;
+        for (int i = 0; i < limit; i++)
+        {
+            WatchAd(1);
+            Ok();
+        }
+        WatchAd(1);
+        Assert.Equal(OMTUtility.GetGameString(StringDataIndex.OMT_MAINLOBBY_ADS_COUNT_EXCEED), AlertMessage);
+        Assert.Equal(limit, Player.GetQuantityOfItem(GameData.Instance.AdsRewards[1].rewardId));
+
+        // A day after the first ad the counters are full again. The lobby saves its state when it
+        // ends, so the saved time is moved after that.
+        string first = Player.TimeOfFirstUnityAdPlayed.ToString();
+        EngineHost.Reset();
+        PlayerPrefs.SetString("SavedJson", PlayerPrefs.GetString("SavedJson").Replace(first, Player.TimeOfFirstUnityAdPlayed.AddHours(-24).ToString()));
+        PlayerPrefs.Save();
+        Restart(nameof(WatchAfterADay));
+    }
+
+    void WatchAfterADay()
+    {
+        ComeBack();
+        Run("click " + Lobby + "AdsButton", "wait 0.5");
+        Assert.Equal(OMTUtility.GetGameStringFormat(105020018, GameData.Instance.GetItem(GameData.Instance.AdsRewards[1].rewardId).Name, 1, 3), Label(AdsElement + "1/NameText"));
+        Assert.Equal(25, Player.AdsTotalRemainCount);
+    }
+
+    // M23, M24, M25: VIP
+
+    [Fact]
+    public void TheVipPanelShowsTheLevelAndLeadsToTheShop()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(OpenTheVipPanel), info => info.VipLevel = 3);
+    }
+
+    void OpenTheVipPanel()
+    {
+        ComeBack();
+        Assert.Equal("3", Label(Lobby + "LobbyVipButton/CurrentIcon/Text"));
+        Run("click " + Lobby + "LobbyVipButton");
+        Assert.Equal("VIP 3", Label(Vip + "/Window/LevelText"));
+        Run("click " + Vip + "/Window/ExitButton");
+        Assert.Null(Find(Vip));
+
+        Run("click " + Lobby + "LobbyVipButton", "click " + Vip + "/Window/PointBuyButton");
+        Assert.Null(Find(Vip));
+        Assert.NotNull(Find(Shop));
+    }
+
+    [Fact]
+    public void TheVipDailyRewardGivesTheShipOfTheLevelOnce()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(ClaimTheDailyReward), info => info.VipLevel = 5);
+    }
+
+    void ClaimTheDailyReward()
+    {
+        ComeBack();
+        Run("click " + Lobby + "LobbyVipButton", "send \"" + Vip + "\" OnClickDailyReward", "send \"" + Vip + "\" OnClickDailyReward", "wait 0.5");
+
+        int reward = GameData.Instance.VipInfos[5].DailyReward;
+        Assert.Equal((0, reward), (Player.GetQuantityOfItem(ForceMetal), Player.GetQuantityOfItem(1400000006)));
+        Assert.True(Player.IsVipDailyReward);
+        Assert.Equal(reward, UserTables.Query(UserTables.ItemTable, AwsManager.Instance.UserID).Sum(r => int.Parse(r["Quantity"].N)));
+    }
+
+    [Fact]
+    public void AVipRankUpRewardIsGivenOncePerLevel()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(ClaimTheRankUpReward), info => info.VipLevel = 3);
+    }
+
+    void ClaimTheRankUpReward()
+    {
+        ComeBack();
+        Run("click " + Lobby + "LobbyVipButton", "send \"" + Vip + "\" OnClickRateUpReward", "send \"" + Vip + "\" OnClickRateUpReward", "wait 0.5");
+
+        var reward = GameData.Instance.VipInfos[3].LevelUpReward;
+        Assert.Equal((reward[0], reward[1], (int)reward[2]), ((ulong)Player.Gem, (ulong)Player.Relic, Player.GetQuantityOfItem(WoodCoin)));
+        Assert.True(Player.IsVipRateUpRewards[3]);
+    }
+
+    // M26, M27, M28, B11: missions
+
+    [Fact]
+    public void TheMissionPanelListsTheMissionsOfEachTab()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(BrowseMissions));
+    }
+
+    void BrowseMissions()
+    {
+        ComeBack();
+        Run("click " + Lobby + "MissionButton");
+        Assert.StartsWith(GameData.Instance.GetMission(600010001).Name, Label(MissionElement + "0/MainText"));
+        Assert.Contains("(0/300)", Label(MissionElement + "1/MainText"));
+
+        Run("click " + Missions + "/ToggleGroupGrowthTab/ToggleTutorial");
+        Assert.StartsWith(GameData.Instance.GetMission(600040001).Name, Label(MissionElement + "0/MainText"));
+        Assert.Throws<ArgumentException>(() => GameHost.Find(MissionElement + "4"));
+        Run("click " + Missions + "/ExitButton");
+        Assert.Null(Find(Missions));
+    }
+
+    [Fact]
+    public void AMissionShortcutOpensTheGiftBoxesOrAsksToEnterTheGame()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(FollowMissionLinks));
+    }
+
+    void FollowMissionLinks()
+    {
+        ComeBack();
+        Run("click " + Lobby + "MissionButton", "click " + Missions + "/ToggleGroupGrowthTab/ToggleWeekly", "send \"" + MissionElement + "3\" OnRequireSlotClick 0");
+        Assert.Null(Find(Missions));
+        Assert.NotNull(Find(Gift));
+
+        Run("click " + Lobby + "MissionButton", "click " + Missions + "/ToggleGroupGrowthTab/ToggleDaily", "send \"" + MissionElement + "1\" OnRequireSlotClick 0");
+        Assert.Equal(OMTUtility.GetGameStringFormat(105000020, Str(105000011)), AlertMessage);
+        Ok();
+        RunUntil(() => SceneName == "MainGameMode", 30);
+    }
+
+    [Fact]
+    public void AMissionRewardIsGivenOnceWithItsCompleteInfo()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(ClaimMissionRewards), null, Row("Id", 3, "IsClear", true));
+    }
+
+    void ClaimMissionRewards()
+    {
+        ComeBack();
+        Run("click " + Lobby + "MissionButton", "click " + Missions + "/ToggleGroupGrowthTab/ToggleTutorial", "send \"" + MissionElement + "2\" OnRequireSlotClick 0");
+        var pet = GameData.Instance.GetPet(400010001);
+        Assert.Equal(1, Player.GetUserPet(pet.petId).level);
+        Assert.Equal(OMTUtility.GetGameStringFormat(105000195, pet.name), Label(Missions + "/CompleteInfoPanel/_rewardDescriptionText"));
+
+        Run("send \"" + MissionElement + "0\" OnRequireSlotClick 0", "send \"" + MissionElement + "0\" OnRequireSlotClick 0", "wait 0.5");
+        Assert.Equal(GameData.Instance.GetMission(600040001).RewardAmount, Player.Relic);
+        Assert.True(UserTables.Query(UserTables.MissionTable, AwsManager.Instance.UserID).All(r => r["IsReward"].BOOL));
+        Assert.Equal(2, UserTables.Query(UserTables.MissionTable, AwsManager.Instance.UserID).Count);
+    }
+
+    [Fact]
+    public void AGiftBoxCostumeCompletesItsCollectionMissionWithABannerQueued()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(CompleteACollection), null, ItemRow(WoodCoin, 100), Row("Id", "0600020004", "MissionCount", 2, "IsComplete", false, "IsReward", false));
+    }
+
+    void CompleteACollection()
+    {
+        ComeBack();
+        Run("click " + Lobby + "GiftboxButton", "send \"" + Gift + "\" OpenGiftbox 0");
+        Ok();
+        Run("wait 0.5");
+        Assert.Contains(600020004ul, GameData.Instance.CompleteMissions);
+        Assert.Equal(1, Player.GetUserMission(600020001).count);
+
+        Run("key Escape", "click " + Lobby + "MissionButton", "click " + Missions + "/ToggleGroupGrowthTab/ToggleWeekly", "send \"" + MissionElement + "3\" OnRequireSlotClick 0");
+        Assert.Equal(((WeeklyMission)GameData.Instance.GetMission(600020004)).GetReward(), Player.Relic);
+    }
+
+    // M29: lobby stats
+
+    [Fact]
+    public void AStatIsBoughtForExpAndLevelledUpForRelics()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(BuyAndLevelStats), info => { info.Exp = 1000; info.Relic = 500; }, Row("Id", "0701000013", "StatLevel", 1));
+    }
+
+    void BuyAndLevelStats()
+    {
+        ComeBack();
+        var relicStat = GameData.Instance.GetStat(701000013);
+        double cost = relicStat.Cost;
+        Run("send \"" + StatElement + "0\" OnRequireSlotClick 0", "send \"" + StatElement + "7\" OnRequireSlotClick 0");
+
+        Assert.Equal((1, 900.0), (GameData.Instance.GetStat(701000001).Level, Player.Exp));
+        Assert.Equal((2, 500 - cost), (relicStat.Level, Player.Relic));
+    }
+
+    [Fact]
+    public void AStatAtItsLimitOrBeyondTheCurrencyIsNotRaised()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(RaiseStatsInVain), info => info.Relic = 1000, Row("Id", "0701000014", "StatLevel", 10));
+    }
+
+    void RaiseStatsInVain()
+    {
+        ComeBack();
+        Run("send \"" + StatElement + "0\" OnRequireSlotClick 0", "send \"" + StatElement + "8\" OnRequireSlotClick 0");
+
+        Assert.Equal((0, 0.0), (GameData.Instance.GetStat(701000001).Level, Player.Exp));
+        Assert.Equal((10, 1000.0), (GameData.Instance.GetStat(701000014).Level, Player.Relic));
+    }
 }
