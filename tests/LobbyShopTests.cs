@@ -55,15 +55,6 @@ public class LobbyShopTests : GameTest
     void Ok() => Run("click " + Alert + "/Window/Buttons/Button0", "wait 0.1");
 
     /// <summary>
-    /// A new player's first start as a guest, into the lobby (its tutorial running).
-    /// </summary>
-    protected void NewPlayerInLobby()
-    {
-        FirstStartAsGuest();
-        EnterLobby();
-    }
-
-    /// <summary>
     /// A player coming back: a first start as a guest who has done the lobby and main game
     /// tutorials, the server records the test sets (user info, then rows), then a new start of the
     /// game on the same data that goes on with the named method, which enters the lobby with
