@@ -84,6 +84,7 @@ public static partial class Scenes
             page.onValueChanged.AddListener(isOn => shop.OnChangedPageToggle());
         }
         MainLobbyBase(view, lobby);
+        MainLobbyShop(lobby);
     }
 
     /// <summary>
