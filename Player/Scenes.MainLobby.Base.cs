@@ -12,15 +12,15 @@ public static partial class Scenes
     /// </summary>
     static void MainLobbyBase(GameObject view, GameObject lobby)
     {
-        LobbyNotifyButton(Object("EnterEndlessButton", lobby), "lobby.enterbutton.endless");
-        LobbyNotifyButton(lobby.transform.Find("UIMenuPanel/Window/Buttons/Notice").gameObject, "menu.notice.button");
-        LobbyNotifyButton(lobby.transform.Find("PetButton").gameObject, "lobby.petlobby.button");
+        NotifyButton(Object("EnterEndlessButton", lobby), "lobby.enterbutton.endless");
+        NotifyButton(lobby.transform.Find("UIMenuPanel/Window/Buttons/Notice").gameObject, "menu.notice.button");
+        NotifyButton(lobby.transform.Find("PetButton").gameObject, "lobby.petlobby.button");
         Object("TutorialAlertIcon", lobby.transform.Find("InventoryButton").gameObject).AddComponent<UIMainLobbyTutorialAlertView>().Type = TutorialView.TutorialEvent.Type.Inventory;
 
         var pet = view.transform.Find("UI Canvas/PetLobby");
         var petLobby = pet.gameObject.AddComponent<PetLobby>();
         pet.gameObject.AddComponent<UIMainLobbyPetPanelView>();
-        LobbyNotifyButton(Object("BackButton", pet.gameObject), "lobby.backbutton");
+        NotifyButton(Object("BackButton", pet.gameObject), "lobby.backbutton");
         // The info panel's view is added when the pet list first reads it, and wakes then.
         var info = pet.Find("Info");
         Button(info.Find("EventButton").gameObject, () => info.GetComponent<UIMainLobbyPetInfoView>().OnClickEventButton());
@@ -39,14 +39,5 @@ public static partial class Scenes
             Button(popup.Find("Window/Buttons/0").gameObject, () => popup.GetComponent<UIMainLobbyPetEquipPopView>().OnClickYes());
             Button(popup.Find("Window/Buttons/1").gameObject, () => popup.GetComponent<UIMainLobbyPetEquipPopView>().OnClickCancel());
         }
-    }
-
-    /// <summary>
-    /// A scene button that sends notification@click through a ButtonView.
-    /// </summary>
-    static void LobbyNotifyButton(GameObject gameObject, string notification)
-    {
-        gameObject.AddComponent<Button>();
-        gameObject.AddComponent<ButtonView>().notification = notification;
     }
 }

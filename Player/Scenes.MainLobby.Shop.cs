@@ -11,26 +11,16 @@ public static partial class Scenes
     /// </summary>
     static void MainLobbyShop(GameObject lobby)
     {
-        Notifier(lobby, "AlbumButton", "lobby.album.button");
-        Notifier(lobby, "InventoryButton", "lobby.inventory.button");
-        Notifier(lobby, "MissionButton", "lobby.missionbutton");
-        Notifier(lobby, "UIMissionPanel/ExitButton", "lobby.mission.exitbutton");
-        Notifier(lobby, "LobbyVipButton", "lobby.vip.button");
-        Notifier(lobby, "UIVipPanel/Window/ExitButton", "lobby.vip.exitbutton");
-        Notifier(lobby, "UIVipPanel/Window/PointBuyButton", "lobby.vip.point.buy");
-        Notifier(lobby, "ShopButton", "lobby.shop.button");
-        Notifier(lobby, "GiftboxButton", "lobby.giftpanel.button");
-        Notifier(lobby, "AdsButton", "lobby.ads.button");
+        NotifyButton(lobby.transform.Find("AlbumButton").gameObject, "lobby.album.button");
+        NotifyButton(lobby.transform.Find("InventoryButton").gameObject, "lobby.inventory.button");
+        NotifyButton(lobby.transform.Find("MissionButton").gameObject, "lobby.missionbutton");
+        NotifyButton(lobby.transform.Find("UIMissionPanel/ExitButton").gameObject, "lobby.mission.exitbutton");
+        NotifyButton(lobby.transform.Find("LobbyVipButton").gameObject, "lobby.vip.button");
+        NotifyButton(lobby.transform.Find("UIVipPanel/Window/ExitButton").gameObject, "lobby.vip.exitbutton");
+        NotifyButton(lobby.transform.Find("UIVipPanel/Window/PointBuyButton").gameObject, "lobby.vip.point.buy");
+        NotifyButton(lobby.transform.Find("ShopButton").gameObject, "lobby.shop.button");
+        NotifyButton(lobby.transform.Find("GiftboxButton").gameObject, "lobby.giftpanel.button");
+        NotifyButton(lobby.transform.Find("AdsButton").gameObject, "lobby.ads.button");
         Object("UIStatPanel", lobby, typeof(UIMainLobbyStatPanelView));
-    }
-
-    /// <summary>
-    /// A button at the path below parent that sends notification@click.
-    /// </summary>
-    static void Notifier(GameObject parent, string path, string notification)
-    {
-        var button = parent.transform.Find(path).gameObject;
-        button.AddComponent<Button>();
-        button.AddComponent<thelab.mvc.ButtonView>().notification = notification;
     }
 }
