@@ -34,6 +34,7 @@ public static class GameHost
         RootPath = FindRoot(AppContext.BaseDirectory);
         EngineHost.Reset();
         EngineHost.AssetsPath = Path.Combine(RootPath, "Assets");
+        AwsBackend.LambdaService.GameDataFolder = Path.Combine(EngineHost.AssetsPath, "AssetBundles", "jsondata");
         EngineHost.PersistentDataPath = dataPath ?? Setting("GAME_DATA_DIR", Path.Combine(RootPath, ".run", "data"));
         EngineHost.StreamingAssetsPath = Path.Combine(EngineHost.AssetsPath, "StreamingAssets");
         Directory.CreateDirectory(EngineHost.PersistentDataPath);
@@ -226,15 +227,30 @@ public static class GameHost
 
     /// <summary>
     /// An active object by its hierarchy path, or a component's object by the path of any object.
+    /// A last name ending in [N] picks the Nth active child of that name (clones of one prefab).
     /// </summary>
     public static GameObject Find(string path)
     {
-        GameObject found = GameObject.Find(path);
+        var indexed = System.Text.RegularExpressions.Regex.Match(path, @"^(.+)/([^/]+)\[(\d+)\]$");
+        GameObject found = indexed.Success ? NthChild(GameObject.Find(indexed.Groups[1].Value), indexed.Groups[2].Value, int.Parse(indexed.Groups[3].Value)) : GameObject.Find(path);
         if (found == null)
         {
             throw new ArgumentException("no active object at " + path);
         }
         return found;
+    }
+
+    static GameObject NthChild(GameObject parent, string name, int index)
+    {
+        for (int i = 0; parent != null && i < parent.transform.childCount; i++)
+        {
+            GameObject child = parent.transform.GetChild(i).gameObject;
+            if (child.name == name && child.activeInHierarchy && index-- == 0)
+            {
+                return child;
+            }
+        }
+        return null;
     }
 
     public static string PathOf(Transform transform)
