@@ -52,7 +52,6 @@ public class MainGameTests : GameTest
         return App.view.FindClosestMonster(GameData.AttackRange);
     }
 
-    /// <summary>Clicks the growth element at the index of the open tab (its require slot, wired in the inspector).</summary>
     /// <summary>Clicks the button at the path (as the Player's click, without running a frame).</summary>
     protected static void Tap(string path)
     {
@@ -122,12 +121,11 @@ public class MainGameTests : GameTest
         EnterMainGame();
         var monster = MonsterInRange();
         double hp = Data(monster).currentHp;
-        RunUntil(() => Data(monster) == null || Data(monster).currentHp < hp, 5);
+        RunUntil(() => Data(monster).currentHp < hp, 5);
 
         // Weapon attack plus the combo of one, at the near distance band (x1.2).
-        if (Data(monster) != null)
-            Assert.Equal(hp - (Model.MainGameAttackPower + 1) * 1.2, Data(monster).currentHp, 3);
-        Assert.True(monster.IsDamaged || monster.IsDead);
+        Assert.Equal(hp - (Model.MainGameAttackPower + 1) * 1.2, Data(monster).currentHp, 3);
+        Assert.True(monster.IsDamaged);
     }
 
     [Fact]
@@ -324,6 +322,8 @@ public class MainGameTests : GameTest
         Run("click \"" + Canvas + "UIGrowthPanel/SizeButton\"");
         Assert.False(App.view.IsGrowthPanelExpanded);
         Assert.Null(Find(Canvas + "ToggleGroupGrowthTab"));
+        Run("click " + Canvas + "UIUserInfoHud/SizeButton");
+        Assert.False(App.view.IsCharacterPanelExpanded);
         Assert.Empty(EngineHost.Exceptions);
     }
 
