@@ -260,6 +260,7 @@ public static class GameHost
         return found;
     }
 
+
     public static string PathOf(Transform transform)
     {
         return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
