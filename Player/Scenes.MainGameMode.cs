@@ -127,6 +127,7 @@ public static partial class Scenes
         Button(auto.gameObject, auto.ToggleAutoMode);
         var forceMetal = UI("UIForceMetalPanel", canvas).AddComponent<UIForceMetalPanelView>();
         Button(forceMetal.gameObject, forceMetal.ToggleUseForceMetal);
+        MainGameModeEvents(canvas, controller);
     }
 
     /// <summary>A UI object: its transform is a RectTransform.</summary>

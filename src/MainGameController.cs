@@ -1278,6 +1278,7 @@ public class MainGameController : GameController<MainGameApplication>
             UpdateFever();
         }
         app.view.BossActor = null;
+        app.model.PlayerTargetBoss = null;
         Destroy(bossActor.gameObject, 3f);
         app.model.MonsterModel.RemoveMonster(monsterInstanceId);
 

@@ -144,9 +144,8 @@ public class UIMainGameWarpButtonView : View<MainGameApplication>
     /// </summary>
     public void UpdateButtonState()
     {
-            // Hidden outside the main stage; below chapter 3 the button only has its visibility
-            // set and the texts are not touched.
-            gameObject.SetActive(app.model.IsMainStage);
+            // Hidden outside the main stage and below chapter 3, where the texts are not touched.
+            gameObject.SetActive(app.model.IsMainStage && User.Instance.Chapter >= 3);
 
             if (User.Instance.Chapter < 3)
             {
