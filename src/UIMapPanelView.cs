@@ -86,7 +86,7 @@ public class UIMapPanelView : MonoBehaviour
 		// Index of the line being travelled now, clamped so chapter 0 or a chapter past the map
 		// end still has a valid line.
 		int num = Mathf.Clamp(chapter - 1, 0, _linesGraphics.Length - 1);
-		int num2 = chapter;
+		int num2 = Mathf.Clamp(chapter, 0, _elementPositions.Length - 1);
 		// Overall progress is measured against the max level of class info 7. For example, level
 		// 35 with a max of 70 gives 0.5, shown as "50.00%".
 		float num3 = level / (float)maxLevel;
@@ -125,7 +125,6 @@ public class UIMapPanelView : MonoBehaviour
 		}
 		int num5 = classNameInfo3.maxLevel;
 		Vector2 vector = (_elementPositions[num].parent as RectTransform).anchoredPosition + _elementPositions[num].anchoredPosition;
-		// num2 is not clamped, so _elementPositions needs an entry at index chapter.
 		Vector2 vector2 = (_elementPositions[num2].parent as RectTransform).anchoredPosition + _elementPositions[num2].anchoredPosition;
 		// This is the fraction of the way through the current chapter's level range. For example,
 		// a range of 20 to 40 at level 30 gives 0.5, halfway between the two start points.

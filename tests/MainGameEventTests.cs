@@ -189,6 +189,27 @@ public class MainGameEventTests : GameTest
         Assert.Empty(EngineHost.Exceptions);
     }
 
+    [Fact]
+    public void TheLobbyMapShowsAChapterPastTheLastBoss()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(() => { User.Instance.Chapter = 7; User.Instance.Level = 349; });
+        Model.LevelInGame = 349;
+        KillAnElite();
+        RunUntil(() => View.BossActor != null, 6);
+        TapUntil(() => View.BossActor == null, 20000);
+        Assert.Equal(8, User.Instance.Chapter);
+
+        Run("key Escape", "send " + Pause + " OnClickExitModeButton");
+        Confirm();
+        RunUntil(() => SceneName == "MainLobby");
+        EngineHost.Run(1);
+
+        Assert.Contains("/ProgressInfoPanel/CurrentChapterText: " + GameText(101000041).Replace("{0}", "8"), Screen);
+        Assert.DoesNotContain(EngineHost.Exceptions, e => e is IndexOutOfRangeException);
+    }
+
     // G19
 
     [Fact]
