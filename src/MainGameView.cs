@@ -409,8 +409,9 @@ public class MainGameView : GameView<MainGameApplication>
     public void StartTimeSlipAnimation()
     {
         // The handlers fire by name on a schedule: the time-slip itself at 8 and the end handler
-        // at 11, so the reset happens while the animation is still playing.
-        StartTimeSlipAnimation(MainGameModel.TimeslipExp, 
+        // at 11, so the reset happens while the animation is still playing. Leaving an event
+        // stage earns its exp.
+        StartTimeSlipAnimation(app.model.IsEventStage ? MainGameModel.EventTimeslipExp : MainGameModel.TimeslipExp, 
             new InvokeSchedule("OnTimeSlipAnimationEnd", 11, 0),
             new InvokeSchedule("OnTimeslip", 8, 0));
     }

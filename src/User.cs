@@ -1475,7 +1475,7 @@ public class User
 
         AwsManager.Instance.InvokeLambda("WarpStageSuccess", $"{{\"AccountId\":\"{AwsManager.Instance.UserID}\", \"Exp\":\"{MainGameModel.SuccessWarpStageExp}\", \"Relic\":\"{UIMainGameWarpButtonView.SuccessWarpStageRelic}\", \"Kill\":\"{MainGameModel.MonsterKillCount}\", \"WeaponUpgrade\":\"{MainGameModel.WeaponUpgradeCount}\", \"QuestComplete\":\"{MainGameModel.QuestCompleteCount}\", \"QuestUpgrade\":\"{MainGameModel.QuestUpgradeCount}\", \"MetalId\":\"{MainGameModel.EquippedForceMetalId.ToString("0000000000")}\", \"ConsumedMetal\":\"{MainGameModel.ConsumedForceMetal}\"}}", startLambdaAction);
 
-        Exp += MainGameModel.TimeslipExp;
+        Exp += MainGameModel.SuccessWarpStageExp;
         Relic += UIMainGameWarpButtonView.SuccessWarpStageRelic;
         _ulMainGameEquippedWeaponId = GameData.DefaultEquippedMainGameWeaponIds[BodyId];
         GameData.Instance.AddMissionCount(MissionType.MonsterKill, MainGameModel.MonsterKillCount);

@@ -289,12 +289,15 @@ public class MainGameEventTests : GameTest
         Assert.Equal(300ul, Model.RescueTime);
         Assert.NotEmpty(View.WarpStageMonsterList);
 
-        RunUntil(() => View.WarpStageMonsterList.Count == 0 && Find(Alert) != null, 120);
+        TapUntil(() => View.WarpStageMonsterList.Count == 0);
+        RunUntil(() => Find(Alert) != null, 3);
         Assert.Contains(" " + UIMainGameWarpButtonView.SuccessWarpStageRelic + " ", AlertMessage);
         Confirm();
         EngineHost.Run(11.5f);
 
         Assert.Equal(UIMainGameWarpButtonView.SuccessWarpStageRelic, User.Instance.Relic);
+        Assert.True(User.Instance.Exp > 0);
+        Assert.Equal(double.Parse(Server("Exp").N, System.Globalization.CultureInfo.InvariantCulture), User.Instance.Exp, 9);
         Assert.Equal(UIMainGameWarpButtonView.SuccessWarpStageRelic.ToString(), Server("Relic").N);
         Assert.True(Model.IsMainStage);
         Assert.Empty(EngineHost.Exceptions);
@@ -362,6 +365,7 @@ public class MainGameEventTests : GameTest
         EngineHost.Run(11.5f);
 
         Assert.Equal(150 * 30, User.Instance.Exp);
+        Assert.Contains(">4.5K<", AlertMessage);
         Assert.True(Model.IsMainStage);
         Assert.Empty(EngineHost.Exceptions);
     }
