@@ -153,6 +153,15 @@ public class MainGameEventTests : GameTest
         Assert.Equal(6, User.Instance.Exp);
         Assert.InRange(Model.RescueTime, 3590ul, 3600ul);
         Assert.False(Model.IsTimeslipTweening);
+
+        // The player's death forces one too.
+        RunUntil(() => View.MonsterList.Any(m => m.IsAttack), 60);
+        Model.UserHealth = 1;
+        View.MonsterList.First(m => m.IsAttack).SendMessage("OnAttackHit");
+        Assert.True(Model.IsTimeslipTweening);
+        EngineHost.Run(11.5f);
+        Assert.Equal(User.Instance.MaxHealth, Model.UserHealth);
+        Assert.False(View.UserView.PlayerAnimator.GetBool("IsDeath"));
     }
 
     // G18, B17
@@ -564,10 +573,15 @@ public class MainGameEventTests : GameTest
         var combo = Model.ComboModel;
 
         TapUntil(() => combo.Combo >= 3);
-        EngineHost.Run(0.3f);
-        Assert.NotEqual(0, combo.Combo);
-        RunUntil(() => combo.Combo == 0, 0.6f);
-        Assert.True(Time.time - combo.LastComboTime >= 0.5f || combo.LastComboTime == 0);
+        float lastHit = Time.time;
+        int count = combo.Combo;
+        RunUntil(() =>
+        {
+            lastHit = combo.Combo > count ? Time.time : lastHit;
+            count = combo.Combo;
+            return count == 0;
+        }, 5);
+        Assert.InRange(Time.time - lastHit, 0.5f, 0.6f);
     }
 
     // G29, B17
