@@ -24,8 +24,13 @@ public static partial class Scenes
         Set(rescue.GetComponent<MainGameGoldEventView>(), "_rescueAnimators", new[] { Blank<RuntimeAnimatorController>("Rescue") });
         rescue.AddComponent<RescueAnimation>();
 
-        // The time slip row's button sends main.timeslip@click.
-        EngineHost.RegisterPrefab("UIMainGameTimeSlipElement", prefab => NotifyButton(prefab.transform.Find("RequireSlot").gameObject, "main.timeslip"));
+        // The time slip row: the stat list lays its rows out after it, known by its element type;
+        // its button sends main.timeslip@click.
+        EngineHost.RegisterPrefab("UIMainGameTimeSlipElement", prefab =>
+        {
+            Set(prefab.GetComponent<UIMainGamePanelElement>(), "_elementType", UIMainGamePanelElement.ElementType.TimeSlip);
+            NotifyButton(prefab.transform.Find("RequireSlot").gameObject, "main.timeslip");
+        });
         // The pause window's environment toggles, one for each state (index 3 the event's).
         EngineHost.RegisterPrefab("PauseWindow", prefab =>
         {

@@ -110,8 +110,6 @@ public static partial class Scenes
         Tween(growth, "growthPanelExpand@True", DOTweenAnimationType.LocalMove, Vector3.zero);
         Tween(growth, "growthPanelExpand@False", DOTweenAnimationType.LocalMove, new Vector3(0, -600, 0));
         Button(UI("SizeButton", growth), controller.ToggleGrowthPanelExpanded);
-        // The stat list lays its rows out after the time-slip slot, known by its element type.
-        EngineHost.RegisterPrefab("UIMainGameTimeSlipElement", prefab => Set(prefab.GetComponent<UIMainGamePanelElement>(), "_elementType", UIMainGamePanelElement.ElementType.TimeSlip));
         var tabs = UI("ToggleGroupGrowthTab", canvas).AddComponent<ToggleGroup>();
         foreach (string tab in new[] { "ToggleQuest", "ToggleStat", "ToggleWeapon" })
         {
