@@ -582,6 +582,28 @@ public class LobbyShopTests : GameTest
         Assert.NotNull(Find(Shop));
     }
 
+    /// <summary>
+    /// B10: VIP points raise the level past each threshold they reach, and never past the top.
+    /// </summary>
+    [Fact]
+    public void VipPointsRaiseTheLevelUpToTheTop()
+    {
+        if (Isolated())
+            return;
+        Returning(nameof(GainVipPoints));
+    }
+
+    void GainVipPoints()
+    {
+        ComeBack();
+        User.Instance.VipPointUp(1000);
+        Run("click " + Lobby + "LobbyVipButton");
+        Assert.Equal("VIP 4", Label(Vip + "/Window/LevelText"));
+
+        User.Instance.VipPointUp(uint.MaxValue);
+        Assert.Equal(User.VipLevelMax, User.Instance.VipLevel);
+    }
+
     [Fact]
     public void TheVipDailyRewardGivesTheShipOfTheLevelOnce()
     {
