@@ -260,7 +260,6 @@ public static class GameHost
         return found;
     }
 
-
     public static string PathOf(Transform transform)
     {
         return transform.parent == null ? transform.name : PathOf(transform.parent) + "/" + transform.name;
