@@ -108,7 +108,7 @@ public static class GameHost
     }
 
     /// <summary>
-    /// Runs one typed command and prints what it shows. Returns false for quit.
+    /// Runs one typed command and prints what it shows. Returns false once the game quits.
     /// notify EVENT [PATH [DATA...]] | send PATH METHOD [ARG] | click PATH (a button, or a toggle
     /// it flips) | set PATH VALUE (a slider's value, or the text typed into an input field) |
     /// keyboard TEXT (what the next on-screen keyboard returns) | key NAME | gui LABEL |
@@ -173,7 +173,7 @@ public static class GameHost
                     break;
                 case "quit":
                     Application.Quit();
-                    return false;
+                    break;
                 default:
                     output.WriteLine("unknown command: " + words[0]);
                     break;
@@ -184,7 +184,7 @@ public static class GameHost
             output.WriteLine("cannot " + line.Trim() + ": " + e.Message);
         }
         EngineHost.Step();
-        return true;
+        return !EngineHost.QuitRequested;
     }
 
     /// <summary>

@@ -200,6 +200,36 @@ public class AwsManager : PersistentSingleton<AwsManager>
     }
 
     /// <summary>
+    /// Writes the user's state (User.GetUserInfo) to the account's UserInfo record, so the next
+    /// start reads what changed on the device; the fields it doesn't carry keep their stored values.
+    /// Runs when the game goes to the background and when it quits, once signed in and loaded.
+    /// </summary>
+    void SaveUserInfoToDB()
+    {
+        if (!Initialized)
+        {
+            return;
+        }
+        UserInfo info = User.Instance.GetUserInfo();
+        info.AccountId = UserID;
+        info.BlueGem = UserTables.LoadUserInfo<UserInfo>(UserID).BlueGem;
+        UserTables.SaveUserInfo(info);
+    }
+
+    void OnApplicationPause(bool pause)
+    {
+        if (pause)
+        {
+            SaveUserInfoToDB();
+        }
+    }
+
+    void OnApplicationQuit()
+    {
+        SaveUserInfoToDB();
+    }
+
+    /// <summary>
     /// Loads the per-user tables (tutorials, missions, pets, stats, shop packages, costumes, VIP
     /// rewards, items) into User on later frames.
     /// </summary>

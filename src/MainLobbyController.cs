@@ -770,6 +770,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 		// The level is set even if costType matched none of the cases above, in which case nothing
 		// is charged.
 		User.Instance.SetStatLevel(stat.Id, 1);
+		element.GetComponentInParent<UIMainLobbyStatPanelView>().UpdatePanel();
 	}
 
 	public void LevelUpStat(UIMainLobbyGrowthElement element, Stat stat)
@@ -817,6 +818,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 
 		// Level goes up by exactly one per call.
 		User.Instance.SetStatLevel(stat.Id, stat.Level + 1);
+		element.GetComponentInParent<UIMainLobbyStatPanelView>().UpdatePanel();
 	}
 
 	void LinkMission(UIMainLobbyGrowthElement element)

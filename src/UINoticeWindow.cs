@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using thelab.mvc;
 using TMPro;
 using UnityEngine;
@@ -51,7 +52,7 @@ public class UINoticeWindow : View
 			return true;
 		}
 		// The text's hash is compared with the one stored when the notice was last shown.
-		bool flag = (content ?? string.Empty).GetHashCode() != PlayerPrefs.GetInt("NoticeHashCode", 0);
+		bool flag = (content ?? string.Empty).Aggregate(0, (hash, c) => hash * 31 + c) != PlayerPrefs.GetInt("NoticeHashCode", 0);
 		DateTime now = DateTime.Now;
 		// A missing timestamp defaults to DateTime's minimum value. Only the day of year is
 		// compared, so the same date a year later still counts as hidden.
@@ -65,7 +66,7 @@ public class UINoticeWindow : View
 		{
 			// The hash is stored before showing, so a later call with the same text counts as
 			// already seen.
-			PlayerPrefs.SetInt("NoticeHashCode", (content ?? string.Empty).GetHashCode());
+			PlayerPrefs.SetInt("NoticeHashCode", (content ?? string.Empty).Aggregate(0, (hash, c) => hash * 31 + c));
 			if (string.IsNullOrEmpty(content))
 			{
 				// Empty content opens no window. Only a forced call gives feedback, through an

@@ -45,12 +45,12 @@ public abstract class GameTest
     }
 
     /// <summary>
-    /// Ends this run and starts the game again on the same saved data, going on with the named
-    /// method.
+    /// Starts the game again on the same saved data, going on with the named method, as a new start
+    /// after this run's process has ended: this run's objects are not destroyed first (quit does
+    /// that, as a player quits).
     /// </summary>
     protected void Restart(string continuation, params object[] args)
     {
-        EngineHost.Reset();
         Start(GetType(), continuation, DataPath, args);
     }
 
@@ -176,6 +176,17 @@ public abstract class GameTest
     {
         Run("click IntroApplication/View/AssetLoading/ScenarioImage/SkipButton");
         RunUntil(() => SceneName == "MainLobby");
+    }
+
+    /// <summary>
+    /// A later start of the account signed in before, into the lobby.
+    /// </summary>
+    protected void ComeBack()
+    {
+        StartIntro();
+        RunUntil(() => Shows(Text(1900030008)));
+        EnterLobby();
+        Run("wait 0.5");
     }
 
     protected void FirstStartAsGuest()

@@ -243,6 +243,30 @@ public class LobbyMenuTests : GameTest
         Assert.Equal(systemPost, User.Instance.PostList.Last().title);
     }
 
+    [Fact]
+    public void AfterQuittingAClaimedPostStaysClaimedWithItsGemsAndTheNextDayCountsTwo()
+    {
+        if (Isolated())
+            return;
+        ToMailWithAReward();
+        ClickRow();
+        Run(Ok, "quit");
+        Restart(nameof(TheNextDay));
+    }
+
+    void TheNextDay()
+    {
+        PlayerPrefs.SetString("SavedJson", PlayerPrefs.GetString("SavedJson").Replace(DateTime.Now.ToString("d"), DateTime.Now.AddDays(-1).ToString("d")));
+        ComeBack();
+        OpenMenu("post");
+        Assert.Null(Find(Rows + "/UIPostElement(Clone)/Button"));
+        Assert.Equal(10, User.Instance.Gem);
+
+        Run("notify lobby.menu.exit.button@click");
+        ClickAttendance(1);
+        Assert.True(User.Instance.ReceivedAttendanceRewards[1]);
+    }
+
     const string Ranks = Sub + "RankWindow(Clone)/Window/UIContent/RankElementGroup";
 
     static string RankRow(int row, string text) => Find(Ranks).transform.GetChild(row).Find(text).GetComponent<TextMeshProUGUI>().text;

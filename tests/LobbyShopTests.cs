@@ -77,14 +77,6 @@ public class LobbyShopTests : GameTest
         Restart(continuation);
     }
 
-    protected void ComeBack()
-    {
-        StartIntro();
-        RunUntil(() => Shows(Text(1900030008)));
-        EnterLobby();
-        Run("wait 0.5");
-    }
-
     /// <summary>
     /// A server row from attribute/value pairs (text, number or flag); its table follows from its
     /// attributes.
@@ -745,8 +737,11 @@ public class LobbyShopTests : GameTest
         var relicStat = GameData.Instance.GetStat(701000013);
         double cost = relicStat.Cost;
         Run("send \"" + StatElement + "0\" OnRequireSlotClick 0", "send \"" + StatElement + "7\" OnRequireSlotClick 0");
-
         Assert.Equal((1, 900.0), (GameData.Instance.GetStat(701000001).Level, Player.Exp));
+        double levelUp = GameData.Instance.GetStat(701000001).Cost;
+        Run("send \"" + StatElement + "0\" OnRequireSlotClick 0");
+
+        Assert.Equal((2, 900 - levelUp), (GameData.Instance.GetStat(701000001).Level, Player.Exp));
         Assert.Equal((2, 500 - cost), (relicStat.Level, Player.Relic));
     }
 

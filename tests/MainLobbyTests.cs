@@ -61,7 +61,7 @@ public class MainLobbyTests : GameTest
     /// A start into the lobby of an account whose cloud records hold the lobby tutorial (1) cleared
     /// and the gems, read in again as after a sign-in.
     /// </summary>
-    protected void EnterLobbyAsReturningAccount(double gems = 0)
+    protected void EnterLobbyAsReturningAccount(double gems = 0, int vipLevel = 0)
     {
         FirstStartAsGuest();
         string account = AwsManager.Instance.UserID;
@@ -73,6 +73,7 @@ public class MainLobbyTests : GameTest
         });
         UserInfo info = UserTables.LoadUserInfo<UserInfo>(account);
         info.Gem = gems;
+        info.VipLevel = vipLevel;
         UserTables.SaveUserInfo(info);
         AwsManager.Instance.LoadUserInfoFromDB();
         AwsManager.Instance.InitializeUserTable();
@@ -144,20 +145,18 @@ public class MainLobbyTests : GameTest
         Assert.Null(Find(Notice));
         Assert.Equal(1, PlayerPrefs.GetInt("DontShowNotice"));
 
-        Restart(nameof(ShowsTheNoticeOnlyWhenAsked));
-    }
-
-    void ShowsTheNoticeOnlyWhenAsked()
-    {
-        StartIntro();
-        RunUntil(() => Shows(Text(1900030008)));
-        EnterLobby();
-        EngineHost.Run(1);
-        Assert.Null(Find(Notice));
-
-        Run("notify lobby.menu.button@click");
-        Click(Lobby + "/UIMenuPanel/Window/Buttons/Notice");
-        Assert.NotNull(Find(Notice));
+        // The next start is a new process of the Player, whose string hashes differ from this one's.
+        var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\"") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.Environment["GAME_DATA_DIR"] = DataPath;
+        start.Environment["GAME_REALTIME"] = "0";
+        using var player = Process.Start(start);
+        player.StandardInput.WriteLine(string.Join("\n", "wait 3", "click IntroApplication/View/AssetLoading/ScenarioImage/SkipButton", "wait 3", "screen",
+            "notify lobby.menu.button@click", "click \"" + Lobby + "/UIMenuPanel/Window/Buttons/Notice\"", "wait 1", "screen", "quit"));
+        player.StandardInput.Close();
+        string[] screens = player.StandardOutput.ReadToEnd().Split("[scene ");
+        Assert.StartsWith("MainLobby]", screens[^2]);
+        Assert.DoesNotContain(Notice, screens[^2]);
+        Assert.Contains(Notice + "/_contentText", screens[^1]);
     }
 
     [Fact]
@@ -551,19 +550,20 @@ public class MainLobbyTests : GameTest
     {
         if (Isolated())
             return;
-        EnterLobbyAsReturningAccount(150);
+        EnterLobbyAsReturningAccount(150, 3);
         OpenPetScreen();
         BuyShownPet();
+        Assert.Equal(150 - 94, User.Instance.Gem, 4);
 
-        Restart(nameof(OwnsThePetBought));
+        Restart(nameof(OwnsThePetBought), User.Instance.Gem);
     }
 
-    void OwnsThePetBought()
+    void OwnsThePetBought(double gems)
     {
         StartIntro();
         RunUntil(() => AwsManager.Instance.Initialized);
         Assert.Equal(1, User.Instance.GetUserPet(Pupper).level);
-        Assert.Equal(50, User.Instance.Gem);
+        Assert.Equal(gems, User.Instance.Gem);
         Assert.True(User.Instance.IsTutorialClear[1]);
     }
 

@@ -140,7 +140,7 @@ namespace AwsBackend
 
         // Buys a stat or pet (create) or its next level, paying the price of the next level: a stat by its
         // cost type (0 Exp, 1 Gem, 2 Relic, 3 ExpPowTwo, 4 ExpPowFour, as Stat.Cost), a pet its base Cost in
-        // gems or pet coins (the client's discount stat is not known here).
+        // pet coins, or in gems less the pet discount of the account's VIP level (as Pet.Cost).
         private static string Buy(string account, string tableName, string userTable, string levelName, string limitName, string id, bool create)
         {
             var data = GameRow(tableName, "Id", id);
@@ -164,7 +164,7 @@ namespace AwsBackend
                 }
                 else
                 {
-                    Spend(account, "Gem", cost);
+                    Spend(account, "Gem", cost - cost * (float)Field(GameRow("Vip", "Level", Get(account, "VipLevel").ToString(Invariant)), "PetDiscount"));
                 }
             }
             else

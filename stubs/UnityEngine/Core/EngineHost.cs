@@ -114,7 +114,8 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: input, due destroys, scene loads and async operations, Start, FixedUpdate,
-        /// Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines, destroys.
+        /// Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines, destroys, and the
+        /// quit once Application.Quit asked for it.
         /// </summary>
         public static void Step()
         {
@@ -142,6 +143,39 @@ namespace UnityEngine
             Engine.RunCoroutines(true);
             Engine.ProcessDestroys();
             Engine.s_Tickers.RemoveAll(c => c.m_Destroyed);
+            if (QuitRequested)
+            {
+                Quit();
+            }
+        }
+
+        /// <summary>
+        /// Unity's quit, at the end of the frame Application.Quit asked for it: OnApplicationQuit on
+        /// the scripts of every active object, then every object destroyed (OnDisable, OnDestroy),
+        /// then PlayerPrefs saved.
+        /// </summary>
+        private static void Quit()
+        {
+            foreach (GameObject go in new List<GameObject>(AllObjects()))
+            {
+                foreach (Component c in go.activeInHierarchy ? go.m_Components.ToArray() : new Component[0])
+                {
+                    Engine.Call(c, MessageSet.Find(c.GetType(), "OnApplicationQuit"));
+                }
+            }
+            DestroyAll();
+            PlayerPrefs.Save();
+        }
+
+        private static void DestroyAll()
+        {
+            foreach (SceneData scene in SceneManager.AllScenes)
+            {
+                foreach (GameObject root in scene.Roots.ToArray())
+                {
+                    Engine.DestroyGameObject(root);
+                }
+            }
         }
 
         private static double s_FixedTime;
@@ -182,13 +216,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (SceneData scene in SceneManager.AllScenes)
-            {
-                foreach (GameObject root in scene.Roots.ToArray())
-                {
-                    Engine.DestroyGameObject(root);
-                }
-            }
+            DestroyAll();
             SceneManager.ResetState();
             Resources.Clear();
             AssetBundle.s_Loaded.Clear();

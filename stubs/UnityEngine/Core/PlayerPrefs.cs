@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Int, float and string values by key, loaded from PlayerPrefs.json in the persistent data
-    /// folder on first use and written back by Save (and by Application.Quit).
+    /// folder on first use and written back by Save (and on quit).
     /// </summary>
     public sealed class PlayerPrefs
     {

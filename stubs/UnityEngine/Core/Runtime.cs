@@ -125,11 +125,10 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get { return EngineHost.SystemLanguage; } }
 
-        /// <summary>Asks the player to quit (EngineHost.QuitRequested); PlayerPrefs are saved as Unity does on quit.</summary>
+        /// <summary>Asks the player to quit (EngineHost.QuitRequested), as Unity does at the end of the frame.</summary>
         public static void Quit()
         {
             EngineHost.QuitRequested = true;
-            PlayerPrefs.Save();
         }
 
         /// <summary>Hands the URL to the device (recorded in EngineHost.OpenedURLs).</summary>
