@@ -437,8 +437,8 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 		}
 
 		// At level 0 the description shows the base property value, since no levelled value exists
-		// yet.
-		var statValue = stat.Level <= 0 ? stat.statProperty.value : stat.StatValue;
+		// yet; scaled by 100 for display, as in the lobby, so 0.1 reads 10.
+		var statValue = (stat.Level <= 0 ? stat.statProperty.value : stat.StatValue) * 100f;
 		element.UpdateElement(UIMainGamePanelElement.ElementType.Stat,
 			stat.Id,
 			stat.Name + " Lv. " + stat.Level,

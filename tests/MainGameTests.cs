@@ -313,7 +313,8 @@ public class MainGameTests : GameTest
             return;
         EnterMainGame();
         Run("click \"" + Canvas + "ToggleGroupGrowthTab/ToggleStat\"");
-        Assert.Contains(StatElement + "/_mainText: " + GameData.Instance.GetStat(701000001).Name + " Lv. 0", Screen);
+        Stat attack = GameData.Instance.GetStat(701000001);
+        Assert.Contains(StatElement + "/_mainText: " + OMTUtility.GetGameStringFormat(101000032, attack.Name + " Lv. 0", string.Format(attack.Description, 10)), Screen);
         Assert.Contains(Growth + "StatContentPanel/UIMainGameTimeSlipElement(Clone)/_mainText: " + S(101010000), Screen);
 
         Run("click \"" + Canvas + "ToggleGroupGrowthTab/ToggleWeapon\"");
