@@ -140,7 +140,26 @@ public static class GameHost
                         toggle.isOn = !toggle.isOn;
                         break;
                     }
-                    Find(rest).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                    var button = Find(rest).GetComponents<UnityEngine.UI.Button>().FirstOrDefault();
+                    if (button == null)
+                    {
+                        // A tap on an object without a button or toggle (a creature): its pointer handlers.
+                        var tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+                        Array.ForEach(Find(rest).GetComponents<UnityEngine.EventSystems.IPointerDownHandler>(), handler => handler.OnPointerDown(tap));
+                        Array.ForEach(Find(rest).GetComponents<UnityEngine.EventSystems.IPointerClickHandler>(), handler => handler.OnPointerClick(tap));
+                        break;
+                    }
+                    // As in Unity, an active DisabledCover over the button takes the touch, and a button
+                    // that is not interactable takes no click.
+                    if (button.GetComponentsInChildren<Transform>().Any(cover => cover.name == "DisabledCover"))
+                    {
+                        throw new ArgumentException("an active DisabledCover covers it");
+                    }
+                    if (!button.IsInteractable())
+                    {
+                        throw new ArgumentException("the button is not interactable");
+                    }
+                    button.onClick.Invoke();
                     break;
                 case "set":
                     var slider = Find(words[1]).GetComponents<UnityEngine.UI.Slider>().FirstOrDefault();

@@ -235,13 +235,14 @@ public class MainGameEventTests : GameTest
         Assert.Contains(GameText(101060010), Screen);
         double hit = Model.GoldMonsterBaseReward * Model.MonsterRewardFactor;
 
-        double money = Model.Money;
-        creature.SendMessage("OnPointerDown", (object)null);
-        Assert.Equal(money + hit, Model.Money);
+        // Kills go on paying meanwhile: everything earned, less half a hit.
+        double money = Model.Money, earned = MainGameModel.TotalEarnedMoney;
+        Run("click " + GameHost.PathOf(creature.transform));
+        Assert.Equal(hit, Model.TotalGoldMonsterReward);
         EngineHost.Run(11);
 
         Assert.False(gold.IsPlayingEvent);
-        Assert.Equal(money + hit / 2, Model.Money);
+        Assert.Equal(money + MainGameModel.TotalEarnedMoney - earned - hit / 2, Model.Money, 6);
     }
 
     // G20
@@ -262,8 +263,7 @@ public class MainGameEventTests : GameTest
         double money = Model.Money;
         for (int i = 0; i < 15; i++)
         {
-            creature.SendMessage("OnPointerDown", (object)null);
-            EngineHost.Run(0.2f);
+            Run("click " + GameHost.PathOf(creature.transform), "wait 0.2");
         }
         RunUntil(() => !View.GoldEventPanelView.IsPlayingEvent, 3);
 
@@ -325,6 +325,11 @@ public class MainGameEventTests : GameTest
         View.UIWarpButtonView.UpdateButtonState();
         Assert.True(View.UIWarpButtonView.transform.Find("DisabledCover").gameObject.activeSelf);
         Assert.Equal("9/10", Find(Canvas + "/UIRightTopGroup/UIWarpButton/ConditionText").GetComponent<TextMeshProUGUI>().text);
+
+        // The cover takes the touch.
+        Run("click " + Canvas + "/UIRightTopGroup/UIWarpButton");
+        Assert.Null(Find(Alert));
+        Assert.Contains("cannot click " + Canvas + "/UIRightTopGroup/UIWarpButton: an active DisabledCover covers it", Output.ToString());
     }
 
     [Fact]
