@@ -24,6 +24,29 @@ public static partial class Scenes
         Set(rescue.GetComponent<MainGameGoldEventView>(), "_rescueAnimators", new[] { Blank<RuntimeAnimatorController>("Rescue") });
         rescue.AddComponent<RescueAnimation>();
 
+        // The monsters' animator controllers: a hit reaction, and an attack whose hit lands before
+        // it ends. The boss's play on its Skin, whose listener passes their events on; each of its
+        // two attacks first stages its BossAttackInfo.
+        foreach (string monster in new[] { "0901010001", "0901010002", "0901020001", "0901030001", "0903010001", "0903020001" })
+        {
+            EngineHost.RegisterPrefab(monster, prefab => prefab.AddComponent<MonsterAnimation>().clips = new[]
+            {
+                Clip("Damaged", At(0.4f, "OnHitReactionEnd")),
+                Clip("Attack", At(0.4f, "OnAttackHit"), At(1, "OnAttackEnd")),
+            });
+        }
+        EngineHost.RegisterPrefab("0902010001", prefab =>
+        {
+            var skin = prefab.transform.Find("Skin").gameObject;
+            skin.AddComponent<BossAnimationEventListener>();
+            skin.AddComponent<MonsterAnimation>().clips = new[]
+            {
+                Clip("Damaged", At(0.4f, "OnHitReactionEnd")),
+                Clip("Attack", At(0, "SetAttackInfo", 0), At(0.5f, "OnAttackHit"), At(1.2f, "OnAttackEnd")),
+                Clip("Attack", At(0, "SetAttackInfo", 1), At(0.6f, "OnAttackHit"), At(1.5f, "OnAttackEnd")),
+            };
+        });
+
         // The time slip row: the stat list lays its rows out after it, known by its element type;
         // its button sends main.timeslip@click.
         EngineHost.RegisterPrefab("UIMainGameTimeSlipElement", prefab =>
@@ -49,6 +72,93 @@ public static partial class Scenes
         });
         EngineHost.RegisterPrefab("1002010002", prefab =>
             Set(prefab.AddComponent<MainGameBossObjectView>(), "_objectType", MainGameBossObjectView.AttackObjectType.DamageField));
+    }
+
+    /// <summary>A clip of a monster's animator: the trigger that starts it, and its events.</summary>
+    static MonsterAnimation.Clip Clip(string trigger, params MonsterAnimation.ClipEvent[] events)
+    {
+        return new MonsterAnimation.Clip { trigger = trigger, events = events };
+    }
+
+    /// <summary>An animation event: the method it calls at its time in the clip, with its int.</summary>
+    static MonsterAnimation.ClipEvent At(float time, string functionName, int intParameter = 0)
+    {
+        return new MonsterAnimation.ClipEvent { time = time, functionName = functionName, intParameter = intParameter };
+    }
+
+    /// <summary>
+    /// A monster's animator controller, which the engine stand-in does not play. Once no clip
+    /// plays, a trigger the code has set starts its clip (one at random of those it starts, as the
+    /// attack state's AttackType picks) and is consumed; the clip's animation events then call
+    /// their methods on the object at their times. The death state (IsDead turning on) cuts the
+    /// clip, and the animator starts over when its object is enabled again.
+    /// </summary>
+    sealed class MonsterAnimation : MonoBehaviour
+    {
+        [Serializable]
+        public sealed class ClipEvent
+        {
+            public float time;
+            public string functionName;
+            public int intParameter;
+        }
+
+        [Serializable]
+        public sealed class Clip
+        {
+            public string trigger;
+            public ClipEvent[] events;
+        }
+
+        public Clip[] clips;
+
+        private Animator _animator;
+        private Clip _playing;
+        private float _startTime;
+        private int _next;
+        private bool _dead;
+
+        private void Awake()
+        {
+            _animator = GetComponent<Animator>();
+        }
+
+        private void OnDisable()
+        {
+            _playing = null;
+        }
+
+        private void Update()
+        {
+            bool dead = _animator.GetBool("IsDead");
+            if (dead && !_dead)
+            {
+                _playing = null;
+            }
+            _dead = dead;
+            if (_playing == null)
+            {
+                Clip[] triggered = Array.FindAll(clips, clip => _animator.GetBool(clip.trigger));
+                if (triggered.Length == 0)
+                {
+                    return;
+                }
+                _playing = triggered[UnityEngine.Random.Range(0, triggered.Length)];
+                _animator.ResetTrigger(_playing.trigger);
+                _startTime = Time.time;
+                _next = 0;
+            }
+            // An event may disable the object (a death, a time slip), which stops the clip.
+            while (_playing != null && _next < _playing.events.Length && Time.time >= _startTime + _playing.events[_next].time)
+            {
+                ClipEvent clipEvent = _playing.events[_next++];
+                SendMessage(clipEvent.functionName, clipEvent.intParameter);
+            }
+            if (_playing != null && _next == _playing.events.Length)
+            {
+                _playing = null;
+            }
+        }
     }
 
     /// <summary>

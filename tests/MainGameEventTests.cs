@@ -155,10 +155,8 @@ public class MainGameEventTests : GameTest
         Assert.False(Model.IsTimeslipTweening);
 
         // The player's death forces one too.
-        RunUntil(() => View.MonsterList.Any(m => m.IsAttack), 60);
         Model.UserHealth = 1;
-        View.MonsterList.First(m => m.IsAttack).SendMessage("OnAttackHit");
-        Assert.True(Model.IsTimeslipTweening);
+        RunUntil(() => Model.IsTimeslipTweening, 60);
         EngineHost.Run(11.5f);
         Assert.Equal(User.Instance.MaxHealth, Model.UserHealth);
         Assert.False(View.UserView.PlayerAnimator.GetBool("IsDeath"));
@@ -177,14 +175,9 @@ public class MainGameEventTests : GameTest
         Assert.Null(View.BossActor);
         RunUntil(() => View.BossActor != null, 6);
 
+        TapUntil(() => View.MonsterList.Count == 0);
         RunUntil(() => View.BossActor.IsAttack, 30);
         var health = Model.UserHealth;
-        View.BossActor.SendMessage("SetAttackInfo", 0);
-        View.BossActor.SendMessage("OnAttackHit");
-        Assert.True(Model.UserHealth < health);
-        health = Model.UserHealth;
-        View.BossActor.SendMessage("SetAttackInfo", 1);
-        View.BossActor.SendMessage("OnAttackHit");
         RunUntil(() => Model.UserHealth < health, 3);
         TapUntil(() => View.BossActor == null, 5000);
 
@@ -207,6 +200,7 @@ public class MainGameEventTests : GameTest
         Model.LevelInGame = 349;
         KillAnElite();
         RunUntil(() => View.BossActor != null, 6);
+        Model.MonsterModel.GetMonsterInstanceData(View.BossActor.InstanceId).currentHp = 1;
         TapUntil(() => View.BossActor == null, 20000);
         Assert.Equal(8, User.Instance.Chapter);
 

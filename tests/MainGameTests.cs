@@ -101,7 +101,11 @@ public class MainGameTests : GameTest
         if (Isolated())
             return;
         EnterMainGame();
-        RunUntil(() => Model.SpawnedCount == 86, 200);
+        RunUntil(() =>
+        {
+            Tap(Canvas + "TouchAttack");
+            return Model.SpawnedCount == 86;
+        }, 200);
         Assert.Contains(S(100060000), Screen);
 
         RunUntil(() => App.view.UnCommonMonsterList.Count > 0, 60);
@@ -126,6 +130,30 @@ public class MainGameTests : GameTest
         // Weapon attack plus the combo of one, at the near distance band (x1.2).
         Assert.Equal(hp - (Model.MainGameAttackPower + 1) * 1.2, Data(monster).currentHp, 3);
         Assert.True(monster.IsDamaged);
+    }
+
+    [Fact]
+    public void WaitingAloneTheMonstersKeepDyingAndHurtThePlayer()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+
+        RunUntil(() => App.view.UserView.IsDead, 240);
+        Assert.True(MainGameModel.MonsterKillCount > Model.CurrentSpawnSettings.spawnCountPerGroup);
+        Assert.Equal(0, Model.UserHealth);
+    }
+
+    [Fact]
+    public void AMonsterHitByThePlayerMovesOnAfterItsReaction()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        var monster = MonsterInRange();
+        RunUntil(() => monster.IsDamaged, 5);
+
+        RunUntil(() => monster.IsStable && monster.GetComponent<Animator>().GetBool("IsMove"), 1);
     }
 
     [Fact]
