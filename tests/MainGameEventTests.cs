@@ -155,10 +155,8 @@ public class MainGameEventTests : GameTest
         Assert.False(Model.IsTimeslipTweening);
 
         // The player's death forces one too.
-        RunUntil(() => View.MonsterList.Any(m => m.IsAttack), 60);
         Model.UserHealth = 1;
-        View.MonsterList.First(m => m.IsAttack).SendMessage("OnAttackHit");
-        Assert.True(Model.IsTimeslipTweening);
+        RunUntil(() => Model.IsTimeslipTweening, 60);
         EngineHost.Run(11.5f);
         Assert.Equal(User.Instance.MaxHealth, Model.UserHealth);
         Assert.False(View.UserView.PlayerAnimator.GetBool("IsDeath"));
@@ -177,14 +175,9 @@ public class MainGameEventTests : GameTest
         Assert.Null(View.BossActor);
         RunUntil(() => View.BossActor != null, 6);
 
+        TapUntil(() => View.MonsterList.Count == 0);
         RunUntil(() => View.BossActor.IsAttack, 30);
         var health = Model.UserHealth;
-        View.BossActor.SendMessage("SetAttackInfo", 0);
-        View.BossActor.SendMessage("OnAttackHit");
-        Assert.True(Model.UserHealth < health);
-        health = Model.UserHealth;
-        View.BossActor.SendMessage("SetAttackInfo", 1);
-        View.BossActor.SendMessage("OnAttackHit");
         RunUntil(() => Model.UserHealth < health, 3);
         TapUntil(() => View.BossActor == null, 5000);
 
@@ -207,6 +200,7 @@ public class MainGameEventTests : GameTest
         Model.LevelInGame = 349;
         KillAnElite();
         RunUntil(() => View.BossActor != null, 6);
+        Model.MonsterModel.GetMonsterInstanceData(View.BossActor.InstanceId).currentHp = 1;
         TapUntil(() => View.BossActor == null, 20000);
         Assert.Equal(8, User.Instance.Chapter);
 
@@ -235,13 +229,14 @@ public class MainGameEventTests : GameTest
         Assert.Contains(GameText(101060010), Screen);
         double hit = Model.GoldMonsterBaseReward * Model.MonsterRewardFactor;
 
-        double money = Model.Money;
-        creature.SendMessage("OnPointerDown", (object)null);
-        Assert.Equal(money + hit, Model.Money);
+        // Kills go on paying meanwhile: everything earned, less half a hit.
+        double money = Model.Money, earned = MainGameModel.TotalEarnedMoney;
+        Run("click " + GameHost.PathOf(creature.transform));
+        Assert.Equal(hit, Model.TotalGoldMonsterReward);
         EngineHost.Run(11);
 
         Assert.False(gold.IsPlayingEvent);
-        Assert.Equal(money + hit / 2, Model.Money);
+        Assert.Equal(money + MainGameModel.TotalEarnedMoney - earned - hit / 2, Model.Money, 6);
     }
 
     // G20
@@ -262,8 +257,7 @@ public class MainGameEventTests : GameTest
         double money = Model.Money;
         for (int i = 0; i < 15; i++)
         {
-            creature.SendMessage("OnPointerDown", (object)null);
-            EngineHost.Run(0.2f);
+            Run("click " + GameHost.PathOf(creature.transform), "wait 0.2");
         }
         RunUntil(() => !View.GoldEventPanelView.IsPlayingEvent, 3);
 
@@ -325,6 +319,11 @@ public class MainGameEventTests : GameTest
         View.UIWarpButtonView.UpdateButtonState();
         Assert.True(View.UIWarpButtonView.transform.Find("DisabledCover").gameObject.activeSelf);
         Assert.Equal("9/10", Find(Canvas + "/UIRightTopGroup/UIWarpButton/ConditionText").GetComponent<TextMeshProUGUI>().text);
+
+        // The cover takes the touch.
+        Run("click " + Canvas + "/UIRightTopGroup/UIWarpButton");
+        Assert.Null(Find(Alert));
+        Assert.Contains("cannot click " + Canvas + "/UIRightTopGroup/UIWarpButton: an active DisabledCover covers it", Output.ToString());
     }
 
     [Fact]
