@@ -109,8 +109,8 @@ public static class GameHost
 
     /// <summary>
     /// Runs one typed command and prints what it shows. Returns false once the game quits.
-    /// notify EVENT [PATH [DATA...]] | send PATH METHOD [ARG] | click PATH (a button, or a toggle
-    /// it flips) | set PATH VALUE (a slider's value, or the text typed into an input field) |
+    /// notify EVENT [PATH [DATA...]] | send PATH METHOD [ARG] | click PATH (a button, a toggle it
+    /// flips, or a tap on pointer handlers) | set PATH VALUE (a slider's value, or the text typed into an input field) |
     /// keyboard TEXT (what the next on-screen keyboard returns) | key NAME | gui LABEL |
     /// field INDEX TEXT | wait SECONDS | screen | quit
     /// </summary>
