@@ -134,19 +134,20 @@ public static class GameHost
                     Find(words[1]).SendMessage(words[2], words.Count > 3 ? ParseArgument(words[3]) : null);
                     break;
                 case "click":
-                    var toggle = Find(rest).GetComponents<UnityEngine.UI.Toggle>().FirstOrDefault();
+                    GameObject target = Find(rest);
+                    var toggle = target.GetComponents<UnityEngine.UI.Toggle>().FirstOrDefault();
                     if (toggle != null)
                     {
                         toggle.isOn = !toggle.isOn;
                         break;
                     }
-                    var button = Find(rest).GetComponents<UnityEngine.UI.Button>().FirstOrDefault();
+                    var button = target.GetComponents<UnityEngine.UI.Button>().FirstOrDefault();
                     if (button == null)
                     {
                         // A tap on an object without a button or toggle (a creature): its pointer handlers.
                         var tap = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-                        Array.ForEach(Find(rest).GetComponents<UnityEngine.EventSystems.IPointerDownHandler>(), handler => handler.OnPointerDown(tap));
-                        Array.ForEach(Find(rest).GetComponents<UnityEngine.EventSystems.IPointerClickHandler>(), handler => handler.OnPointerClick(tap));
+                        Array.ForEach(target.GetComponents<UnityEngine.EventSystems.IPointerDownHandler>(), handler => handler.OnPointerDown(tap));
+                        Array.ForEach(target.GetComponents<UnityEngine.EventSystems.IPointerClickHandler>(), handler => handler.OnPointerClick(tap));
                         break;
                     }
                     // As in Unity, an active DisabledCover over the button takes the touch, and a button
