@@ -2027,6 +2027,8 @@ public class User
         JSONObject json = new JSONObject(JSONObject.Type.ARRAY);
         for (int i = 0; i < GameData.SavedRankInfo.Length; i++)
         {
+            if (GameData.SavedRankInfo[i].name == null)
+                continue;
             JSONObject rankInfoJson = new JSONObject(JSONObject.Type.OBJECT);
             rankInfoJson.AddField("name", GameData.SavedRankInfo[i].name.ToString());
             rankInfoJson.AddField("ranking", GameData.SavedRankInfo[i].ranking.ToString());

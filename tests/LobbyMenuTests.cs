@@ -244,11 +244,15 @@ public class LobbyMenuTests : GameTest
     }
 
     [Fact]
-    public void AfterQuittingAClaimedPostStaysClaimedWithItsGemsAndTheNextDayCountsTwo()
+    public void AfterTheRankingAndAQuitAClaimedPostStaysClaimedWithItsGemsAndTheNextDayCountsTwo()
     {
         if (Isolated())
             return;
-        ToMailWithAReward();
+        ToLobby();
+        OpenMenu("ranking");
+        Run("wait 0.1", "notify lobby.menu.exit.button@click");
+        ClickAttendance(0);
+        Run(Ok, "notify menu.post.button@click");
         ClickRow();
         Run(Ok, "quit");
         Restart(nameof(TheNextDay));
@@ -258,6 +262,7 @@ public class LobbyMenuTests : GameTest
     {
         PlayerPrefs.SetString("SavedJson", PlayerPrefs.GetString("SavedJson").Replace(DateTime.Now.ToString("d"), DateTime.Now.AddDays(-1).ToString("d")));
         ComeBack();
+        Assert.True(User.Instance.ReceivedAttendanceRewards[0]);
         OpenMenu("post");
         Assert.Null(Find(Rows + "/UIPostElement(Clone)/Button"));
         Assert.Equal(10, User.Instance.Gem);
