@@ -497,6 +497,24 @@ public class MainGameEventTests : GameTest
     // G26
 
     [Fact]
+    public void ANewPlayerTappingInAutoModeIsHitAndReachesTheTimeSlipTutorial()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        Run("click " + Canvas + "/UIAutoButton");
+        double lowest = Model.UserHealth;
+        for (int i = 0; i < 1200 && !Shows(GameText(106120005)); i++)
+        {
+            Run("click " + Canvas + "/TouchAttack", "wait 0.5");
+            lowest = Math.Min(lowest, Model.UserHealth);
+            Assert.False(View.UserView.IsDead, "died at " + MainGameModel.MonsterKillCount);
+        }
+        Assert.True(MainGameModel.MonsterKillCount >= 300);
+        Assert.True(lowest < User.Instance.MaxHealth);
+    }
+
+    [Fact]
     public void TheTimeSlipTutorialSlipsOnceAndIsCleared()
     {
         if (Isolated())

@@ -104,7 +104,7 @@ public class MainGameTests : GameTest
         RunUntil(() =>
         {
             Tap(Canvas + "TouchAttack");
-            return Model.SpawnedCount == 86;
+            return Model.SpawnedCount >= 86;
         }, 200);
         Assert.Contains(S(100060000), Screen);
 
