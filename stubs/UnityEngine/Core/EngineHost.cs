@@ -12,8 +12,11 @@ namespace UnityEngine
     /// </summary>
     public static partial class EngineHost
     {
-        /// <summary>Length of one frame in seconds (unscaled).</summary>
-        public const float FrameTime = 1f / 30f;
+        /// <summary>
+        /// Length of one frame in seconds (unscaled): 1/32 s, which a float holds exactly, so clocks
+        /// and tweens add up without rounding and a wait ends, as on a device, at or past its time.
+        /// </summary>
+        public const float FrameTime = 1f / 32f;
 
         /// <summary>The Assets folder (Assets/Resources, Assets/AssetBundles).</summary>
         public static string AssetsPath { get; set; } = Path.Combine(Environment.CurrentDirectory, "Assets");
