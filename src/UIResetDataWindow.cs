@@ -81,13 +81,20 @@ public class UIResetDataWindow : View
         // 초기화를 시작!
 
         // Lambda에게 초기화해달라고 요청.
-        AwsManager.Instance.InvokeLambda("ResetUserInfo", string.Format("{{\"AccountId\":\"{0}\"}}", AwsManager.Instance.UserID), () => {
-        });
+        // The intro reloads only once the server has reset the account; a failed reset says so
+        // and leaves the window open.
+        AwsManager.Instance.InvokeLambda("ResetUserInfo", string.Format("{{\"AccountId\":\"{0}\"}}", AwsManager.Instance.UserID), (response) => {
+            if (response != "1")
+            {
+                OMTUtility.ShowAlertWindow(string.Empty, OMTUtility.GetGameString(105000201ul));
+                return;
+            }
 
-        User.Instance.IsAutoMode = false;
-        // Auto mode is switched off before reloading the intro scene so it does not carry into the
-        // fresh start.
-        SceneManager.LoadScene("Intro");
+            User.Instance.IsAutoMode = false;
+            // Auto mode is switched off before reloading the intro scene so it does not carry into the
+            // fresh start.
+            SceneManager.LoadScene("Intro");
+        });
     }
 
     public void CloseWindow()

@@ -448,6 +448,15 @@ public class LobbyMenuTests : GameTest
         OpenMenu("setting");
         Run("send \"" + Settings + "\" OnInitializationData", Ok, "set \"" + ResetInput + "\"  " + Game(100010124) + " ");
         Assert.True(Get<Button>("ResetDataWindow(Clone)/Window/Buttons/Confirm").interactable);
+
+        // A reset the server refuses says so and stays in the lobby.
+        LambdaService.SetReply("ResetUserInfo", "-1");
+        Run("send ResetDataWindow(Clone) OnConfirmButton", "wait 0.5");
+        Assert.Equal("MainLobby", SceneName);
+        Assert.Contains(Alert + "/Window/MessageText: " + Game(105000201), Screen);
+        Run(Ok);
+        LambdaService.SetReply("ResetUserInfo", null);
+
         Run("send ResetDataWindow(Clone) OnConfirmButton");
         RunUntil(() => SceneName == "Intro" && AwsManager.Instance.Initialized);
 
