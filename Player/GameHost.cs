@@ -169,7 +169,8 @@ public static class GameHost
                         slider.value = float.Parse(words[2], CultureInfo.InvariantCulture);
                         break;
                     }
-                    Find(words[1]).GetComponents<TMP_Text>().FirstOrDefault().text = string.Join(" ", words.Skip(2));
+                    // As TextMeshPro's input field does, the text shown ends with a zero-width space.
+                    Find(words[1]).GetComponents<TMP_Text>().FirstOrDefault().text = string.Join(" ", words.Skip(2)) + "\u200B";
                     break;
                 case "keyboard":
                     EngineHost.SetKeyboardText(rest);

@@ -47,11 +47,11 @@ public class UIResetDataWindow : View
 
     /// <summary>
     /// Checked every frame so the button follows each keystroke; leading and trailing spaces in the
-    /// input are ignored.
+    /// input, and the zero-width space the input field ends its shown text with, are ignored.
     /// </summary>
     void Update()
     {
-        string userInput = _inputText.text.Trim();
+        string userInput = _inputText.text.Replace("\u200B", string.Empty).Trim();
         if (userInput == _compareStr)
         {
             _confirmButton.interactable = true;
