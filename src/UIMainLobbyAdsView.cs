@@ -244,6 +244,8 @@ public class UIMainLobbyAdsView : thelab.mvc.View<MainLobbyApplication>
             {
                 if (response == "-1")
                 {
+                    _coverPanel.gameObject.SetActive(false);
+                    _stagedRewardIndex = -1;
                     return;
                 }
 

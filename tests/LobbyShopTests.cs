@@ -509,6 +509,12 @@ public class LobbyShopTests : GameTest
         Assert.Equal(OMTUtility.GetGameStringFormat(StringFormatDataIndex.YOU_GOT_ITEM, Label(AdsElement + "0/NameText")), AlertMessage);
         Run("wait 1");
         Assert.Contains(Label(Ads + "/Window/TotalRemainCount"), Enumerable.Range(50, 10).Select(seconds => OMTUtility.GetGameStringFormat(StringFormatDataIndex.TIMELEFTFORREWARDVIDEOCOUNTRESET, 24, 23, 59, seconds)));
+
+        // A reward the server refuses takes the cover away, so the panel answers again.
+        Ok();
+        LambdaService.SetReply("OnAdsComplete", "-1");
+        Run("send \"" + AdsElement + "0\" ShowAds", "wait 1");
+        Assert.Null(Find(Ads + "/CoverPanel"));
     }
 
     [Fact]
