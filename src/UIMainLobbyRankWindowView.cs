@@ -303,7 +303,7 @@ public class UIMainLobbyRankWindowView : View<MainLobbyApplication>
     private string GetUnicodeToString(string strs)
     {
         Regex reg = new Regex(@"\\u([0-9a-z]{4})", RegexOptions.IgnoreCase);
-        strs = reg.Replace(strs, (match) => char.ConvertFromUtf32(int.Parse(match.Groups[1].Value, System.Globalization.NumberStyles.HexNumber)));
+        strs = reg.Replace(strs, (match) => ((char)int.Parse(match.Groups[1].Value, System.Globalization.NumberStyles.HexNumber)).ToString());
         return strs;
     }
 }

@@ -293,6 +293,12 @@ public class LobbyMenuTests : GameTest
         Run("notify lobby.menu.exit.button@click", "notify menu.ranking.button@click");
         Assert.Equal("1", RankRow(0, "Rank"));
         Assert.Equal(User.Instance.UserName, RankRow(1, "Name"));
+
+        // A name outside the basic plane comes as two escaped halves.
+        User.Instance.Level = 2;
+        LambdaService.SetReply("ShowRankInfo", "[1,[\"Ace\\ud83d\\ude00\",2,1]]");
+        Run("notify lobby.menu.exit.button@click", "notify menu.ranking.button@click", "wait 0.1");
+        Assert.Equal("Ace\U0001F600", RankRow(1, "Name"));
     }
 
     [Fact]
