@@ -90,6 +90,15 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 		Application.Quit();
 	}
 
+	/// <summary>
+	/// The keyboard's text is the user's only once the user is done typing.
+	/// </summary>
+	IEnumerator CopyKeyboardText(TouchScreenKeyboard keyboard, TextMeshProUGUI target)
+	{
+		yield return new WaitUntil(() => keyboard.done);
+		target.text = keyboard.text;
+	}
+
 	IEnumerator ShowNotice(bool ignoreDontShowForDay)
 	{
 		// The notice downloads once and is cached in the model; failed downloads leave it empty so
@@ -350,7 +359,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 			case "coupon.input.button@click":
 			{
 				TouchScreenKeyboard touchScreenKeyboard = TouchScreenKeyboard.Open(string.Empty, TouchScreenKeyboardType.Default, false, false, false);
-				app.view.transform.Find("UI Canvas/MainLobby/UIMenuPanel/SubWindow/CouponWindow(Clone)/Window/InputButton/Text").GetComponent<TextMeshProUGUI>().text = touchScreenKeyboard.text;
+				StartCoroutine(CopyKeyboardText(touchScreenKeyboard, app.view.transform.Find("UI Canvas/MainLobby/UIMenuPanel/SubWindow/CouponWindow(Clone)/Window/InputButton/Text").GetComponent<TextMeshProUGUI>()));
 			}
 			break;
 			case "coupon.confirm.button@click" :

@@ -143,7 +143,7 @@ public class LobbyMenuTests : GameTest
             return;
         ToLobby();
         OpenMenu("coupon");
-        Run("keyboard SPRING2017", "notify coupon.input.button@click");
+        Run("keyboard SPRING2017", "notify coupon.input.button@click", "wait 0.1");
         Assert.Equal("SPRING2017", Get<TextMeshProUGUI>(Sub + "CouponWindow(Clone)/Window/InputButton/Text").text);
 
         Run("notify coupon.confirm.button@click");

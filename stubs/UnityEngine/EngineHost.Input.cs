@@ -35,7 +35,7 @@ namespace UnityEngine
             Input.touchCount = count;
         }
 
-        /// <summary>Text the next TouchScreenKeyboard.Open comes back with, as if the user typed it.</summary>
+        /// <summary>Text the next TouchScreenKeyboard.Open holds when the user is done, as if the user typed it.</summary>
         public static void SetKeyboardText(string text)
         {
             _keyboardText = text;

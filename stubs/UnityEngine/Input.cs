@@ -41,16 +41,26 @@ namespace UnityEngine
         Default = 0
     }
 
-    /// <summary>On-screen keyboard; its text is what the host typed (EngineHost.SetKeyboardText),
-    /// else the text it was opened with.</summary>
+    /// <summary>On-screen keyboard: it opens with the text given, and from the next frame the user
+    /// is done and its text is what the host typed (EngineHost.SetKeyboardText), else that text.</summary>
     public class TouchScreenKeyboard
     {
-        public string text { get; set; }
+        private string _text;
+        private string _typed;
+        private double _openedAt;
+
+        public string text
+        {
+            get { return done ? _typed : _text; }
+            set { _text = _typed = value; }
+        }
+
+        public bool done { get { return Time.s_Unscaled > _openedAt; } }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure)
         {
             string typed = EngineHost.TakeKeyboardText();
-            return new TouchScreenKeyboard { text = typed ?? text };
+            return new TouchScreenKeyboard { _text = text, _typed = typed ?? text, _openedAt = Time.s_Unscaled };
         }
     }
 
