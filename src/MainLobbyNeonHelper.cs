@@ -17,15 +17,13 @@ public class MainLobbyNeonHelper : MonoBehaviour {
 
     void Reset()
     {
-        // GetComponent<Image> returns null if the required Graphic is some other kind, such as
-        // Text, and Flickering would then throw.
-        _targetGraphic = GetComponent<Image>();
+        _targetGraphic = GetComponent<Graphic>();
     }
 
     void Awake()
     {
         if (_targetGraphic == null)
-            _targetGraphic = GetComponent<Image>();
+            _targetGraphic = GetComponent<Graphic>();
     }
 
     void OnEnable()
