@@ -32,6 +32,18 @@ public class MainLobbyNeonHelper : MonoBehaviour {
         _fLastExcutedTime = Time.time + Random.Range(minDelay, maxDelay);
     }
 
+    void OnDisable()
+    {
+        // A disable stops a burst's coroutine: the sign is lit again and the next enable may flicker.
+        if (_isFlickering)
+        {
+            Color color = _targetGraphic.color;
+            color.a = onAlpha;
+            _targetGraphic.color = color;
+            _isFlickering = false;
+        }
+    }
+
     void Update()
     {
         if (Time.time > _fLastExcutedTime && !_isFlickering)
