@@ -42,8 +42,11 @@ public class UIKeyValuePairView : View
 		if (_valueText == null)
 		{
 			_valueText = transform.Find("TextValue").GetComponent<TextMeshProUGUI>();
-			// The rest values are captured only when the value text is found by name; a value text
-			// assigned in the inspector keeps zero scale and default colour here.
+		}
+		// The rest values are captured once, whether the value text was found by name or assigned
+		// in the inspector.
+		if (_originalScaleValueText == Vector3.zero)
+		{
 			_originalScaleValueText = _valueText.transform.localScale;
 			_originalColorValueText = _valueText.color;
 		}
