@@ -207,7 +207,10 @@ public class UIInventoryItemElement : thelab.mvc.View<MainLobbyApplication>
     /// </summary>
     public void UpdateElement(ElementType elementType, ulong itemId, Guid id, bool isSelect, bool isEquip, string level, Sprite icon)
     {
-        _alertIcon.gameObject.SetActive(false);
+        if (_alertIcon)
+        {
+            _alertIcon.gameObject.SetActive(false);
+        }
 
         isEnable = true;
 
