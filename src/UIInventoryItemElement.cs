@@ -262,16 +262,15 @@ public class UIInventoryItemElement : thelab.mvc.View<MainLobbyApplication>
         }
 
 
-        // The tooltip is added once per slot and is never rebuilt. Its text id comes from the
-        // first item shown, and later refreshes with a different itemId keep that first text.
+        // The tooltip is added once per slot; its text id follows the item of each refresh.
         if (_toolTip == null)
         {
             _toolTip = transform.Find("ElementCover").gameObject.AddComponent<UIToolTipView>();
             _toolTip.type = UIToolTipView.Type.B;
             _toolTip.direction = UIToolTipView.Direction.Right;
-            _toolTip.textId = GameData.Instance.GetItem(itemId).DescriptionId;
             _toolTip.SetRectOffset(-10f, -10f, -80, 120f);
         }
+        _toolTip.textId = GameData.Instance.GetItem(itemId).DescriptionId;
     }
 
     /// <summary>
