@@ -132,12 +132,12 @@ public class MainLobbyView : GameView<MainLobbyApplication>
             MainLobbyModel.FirstEnter = true;
         }
 
-        // Shows the reminder if any of the four costume coin counts is strictly above its giftbox
-        // cost; reaching the cost exactly does not count.
-        if (User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[0]) > GameData.GiftboxRequireCoins[0] ||
-            User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[1]) > GameData.GiftboxRequireCoins[1] ||
-            User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[2]) > GameData.GiftboxRequireCoins[2] ||
-            User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[3]) > GameData.GiftboxRequireCoins[3])
+        // Shows the reminder if any of the four costume coin counts reaches its giftbox cost, as
+        // opening the box needs.
+        if (User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[0]) >= GameData.GiftboxRequireCoins[0] ||
+            User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[1]) >= GameData.GiftboxRequireCoins[1] ||
+            User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[2]) >= GameData.GiftboxRequireCoins[2] ||
+            User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[3]) >= GameData.GiftboxRequireCoins[3])
         {
             OMTUtility.ShowSystemMessage(GameData.Instance.Strings[105050003]);
         }
@@ -190,10 +190,10 @@ public class MainLobbyView : GameView<MainLobbyApplication>
         // Repeats the entry reminders about every hour and then restarts the clock from now.
         if (timeSpan.TotalSeconds >= _oneHour)
         {
-            if (User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[0]) > GameData.GiftboxRequireCoins[0] ||
-                User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[1]) > GameData.GiftboxRequireCoins[1] ||
-                User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[2]) > GameData.GiftboxRequireCoins[2] ||
-                User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[3]) > GameData.GiftboxRequireCoins[3])
+            if (User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[0]) >= GameData.GiftboxRequireCoins[0] ||
+                User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[1]) >= GameData.GiftboxRequireCoins[1] ||
+                User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[2]) >= GameData.GiftboxRequireCoins[2] ||
+                User.Instance.GetQuantityOfItem(Item.CostumeCoinIds[3]) >= GameData.GiftboxRequireCoins[3])
             {
                 OMTUtility.ShowSystemMessage(GameData.Instance.Strings[105050003]);
             }
