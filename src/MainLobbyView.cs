@@ -101,6 +101,7 @@ public class MainLobbyView : GameView<MainLobbyApplication>
         GiftPanel.gameObject.SetActive(false);
         ShopPanel.gameObject.SetActive(false);
         AgitView.gameObject.SetActive(false);
+        AdsPanel.gameObject.SetActive(false);
 
         EnvironmentEffectTransform = transform.Find("EnvironmentEffect");
 
