@@ -110,8 +110,11 @@ public class MainLobbyView : GameView<MainLobbyApplication>
         _iapView = gameObject.AddComponent<InAppPurchaserView>();
         UnityEngine.EventSystems.EventSystem eventSystem = UnityEngine.Object.FindObjectOfType<UnityEngine.EventSystems.EventSystem>();
         // Drag threshold set to 0.2 inch in pixels: at 320 dpi that is 64 px. If Screen.dpi
-        // reports 0 the threshold becomes 0.
-        eventSystem.pixelDragThreshold = (int)(Screen.dpi * 0.2f);
+        // reports 0 the event system keeps its own threshold.
+        if (Screen.dpi > 0)
+        {
+            eventSystem.pixelDragThreshold = (int)(Screen.dpi * 0.2f);
+        }
 
 
         _loadingPanelCanvas = transform.Find("LoadingPanelCanvas").GetComponent<Canvas>();
