@@ -29,6 +29,7 @@ public class UIEventMapRandomColor : MonoBehaviour
 			_images = new Image[] { GetComponent<Image>() };
 		}
 		_cycleTime = Random.Range(cycleTimeMin, cycleTimeMax);
+		ChangeColor();
 		// A random start phase keeps several instances from pulsing in step.
 		_t = Random.Range(0.0f, 0.6f);
 	}
