@@ -48,7 +48,7 @@ public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
             _backgroundInitialzed = true;
         }
 
-        var _originalValues = _statGraph.VerticesDistances;
+        var _originalValues = (float[])_statGraph.VerticesDistances.Clone();
         float[] _targetValues = new float[7];
 
         _targetValues[0] = _bodyInfo.GraphAttackPower;
@@ -72,5 +72,10 @@ public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
             _statGraph.Rebuild(UnityEngine.UI.CanvasUpdate.PreRender);
             yield return null;
         }
+
+        // The last frame of the loop stops short of the duration, so the targets are set at the end.
+        _targetValues.CopyTo(_statGraph.VerticesDistances, 0);
+        _statGraph.SetAllDirty();
+        _statGraph.Rebuild(UnityEngine.UI.CanvasUpdate.PreRender);
     }
 }
