@@ -83,6 +83,8 @@ public class UIMainLobbyCharacterSlot : MonoBehaviour
     }
     private void OnDestroy()
     {
+        // The material cloned in Awake belongs to this slot alone.
+        Destroy(_material);
         _material = null;
     }
 
