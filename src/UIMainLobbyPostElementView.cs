@@ -63,6 +63,12 @@ public class UIMainLobbyPostElementView : View<MainLobbyApplication>
         // so UpdatePostView must have run first.
         InvokeRepeating("UpdateLimitTime", 1, 1);
     }
+
+    private void OnDisable()
+    {
+        // An invoke outlives a disable, so each enable would add another countdown.
+        CancelInvoke("UpdateLimitTime");
+    }
     #endregion
 
     #region 갱신 함수
