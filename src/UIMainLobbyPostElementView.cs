@@ -93,6 +93,11 @@ public class UIMainLobbyPostElementView : View<MainLobbyApplication>
         // Example: 5h 7m left gives Hours 5 and Minutes "7"; D1 sets only a one-digit minimum, so
         // there is no zero padding.
         var limit = _post.expireTime - System.DateTime.Now;
+        // A post whose expiry has passed while shown has no time left, not a negative one.
+        if (limit < TimeSpan.Zero)
+        {
+            limit = TimeSpan.Zero;
+        }
         if (limit.TotalDays < 1)
         {
             _deadLineText.text = OMTUtility.GetGameStringFormat(105000138, limit.Hours, limit.Minutes.ToString("D1"));
