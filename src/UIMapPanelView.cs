@@ -98,9 +98,9 @@ public class UIMapPanelView : MonoBehaviour
 			if (i == num)
 			{
 				_linesGraphics[i].alpha = 1f;
-				_linesGraphics[i].DORewind();
-				// Only the current line pulses. It is rewound first so re-enabling does not stack
-				// tweens.
+				_linesGraphics[i].DOKill();
+				// Only the current line pulses. Its earlier pulse is killed first so re-enabling
+				// does not stack tweens.
 				_linesGraphics[i].DOFade(0.5f, 0.5f).SetLoops(-1).SetAutoKill();
 			}
 			else if (i < num)
