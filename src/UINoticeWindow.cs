@@ -54,10 +54,10 @@ public class UINoticeWindow : View
 		// The text's hash is compared with the one stored when the notice was last shown.
 		bool flag = (content ?? string.Empty).Aggregate(0, (hash, c) => hash * 31 + c) != PlayerPrefs.GetInt("NoticeHashCode", 0);
 		DateTime now = DateTime.Now;
-		// A missing timestamp defaults to DateTime's minimum value. Only the day of year is
-		// compared, so the same date a year later still counts as hidden.
+		// A missing timestamp defaults to DateTime's minimum value. The whole date is compared,
+		// so the notice stays hidden for the rest of that day only.
 		DateTime dateTime = DateTime.Parse(PlayerPrefs.GetString("NoticeHideTimeStamp", new DateTime().ToString()));
-		return dateTime.Date.DayOfYear != now.Date.DayOfYear || flag;
+		return dateTime.Date != now.Date || flag;
 	}
 
 	public static void Show(string content, bool ignoreDontShowForDay = false)
