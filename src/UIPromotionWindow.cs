@@ -54,11 +54,11 @@ public class UIPromotionWindow : View
 		_instance._dimTransform.gameObject.SetActive(true);
 		if (!string.IsNullOrEmpty(title))
 		{
+			_instance._titleText.gameObject.SetActive(true);
 			_instance._titleText.text = title;
 		}
 		else
 		{
-			// A hidden title is never re-enabled by a later Show that has a title.
 			_instance._titleText.gameObject.SetActive(false);
 		}
 		_instance._contentMainText.gameObject.SetActive(!string.IsNullOrEmpty(contentMainText));
