@@ -160,10 +160,10 @@ public class BossMission : IMission
 
 		int chapter;
 		// The id is padded to ten digits and digits 9 and 10 are read as the chapter, for example
-		// 600050006 gives "0600050006" and chapter 6.
+		// 600050006 gives "0600050006" and chapter 6; the endless mission counts from chapter 6 on.
 		int.TryParse(this.Id.ToString("0000000000").Substring(8, 2), out chapter);
 
-		if (chapter != User.Instance.Chapter)
+		if (chapter != User.Instance.Chapter && this.Id != EndlessMissionId)
 		{
 			return;
 		} 

@@ -494,6 +494,20 @@ public class MainGameEventTests : GameTest
         Assert.DoesNotContain(mission.Id, GameData.Instance.CompleteMissions);
     }
 
+    [Fact]
+    public void PastChapterSixATimeSlipCountsForTheEndlessMission()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(() => User.Instance.Chapter = 7);
+        MainGameModel.MonsterKillCount = 300;
+        ClickTimeSlipRow();
+        Confirm();
+        EngineHost.Run(11.5f);
+
+        Assert.Equal(300, User.Instance.GetUserMission(BossMission.EndlessMissionId).count);
+    }
+
     // G26
 
     [Fact]
