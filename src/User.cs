@@ -2050,11 +2050,11 @@ public class User
             var userJson = new JSONObject(PlayerPrefs.GetString("SavedJson", string.Empty));
 
             string temp = string.Empty;
-            userJson.GetField(out temp, UserPropertyCategory.DailyClearLog.ToString(), "12/27/2016");
+            userJson.GetField(out temp, UserPropertyCategory.DailyClearLog.ToString(), new DateTime(2016, 12, 27).ToString("d"));
             DummyServer.Instance.DailyLogoutTime = DateTime.Parse(temp);
-            userJson.GetField(out temp, UserPropertyCategory.WeeklyClearLog.ToString(), "12/27/2016");
+            userJson.GetField(out temp, UserPropertyCategory.WeeklyClearLog.ToString(), new DateTime(2016, 12, 27).ToString("d"));
             DummyServer.Instance.WeeklyLogoutTime = DateTime.Parse(temp);
-            userJson.GetField(out temp, UserPropertyCategory.MonthlyClearLog.ToString(), "12/27/2016");
+            userJson.GetField(out temp, UserPropertyCategory.MonthlyClearLog.ToString(), new DateTime(2016, 12, 27).ToString("d"));
             DummyServer.Instance.MonthlyLogoutTime = DateTime.Parse(temp);
             userJson.GetField(out temp, UserPropertyCategory.IsAutoMode.ToString(), "false");
             bool.TryParse(temp, out _isAutoMode);

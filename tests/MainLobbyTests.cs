@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -511,6 +512,26 @@ public class MainLobbyTests : GameTest
         Assert.False(User.Instance.IsAutoMode);
         Assert.Equal("MainLobby", SceneName);
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void AFirstStartWhereTheDayComesFirstLoadsAndSaves()
+    {
+        if (Isolated())
+            return;
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+        try
+        {
+            EnterLobbyAsNewAccount();
+            Run("quit");
+            Assert.DoesNotContain("[Error]", Output.ToString());
+            Assert.Contains("AttackCountForceMetal0", PlayerPrefs.GetString("SavedJson"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
