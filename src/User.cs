@@ -326,7 +326,7 @@ public class User
         set
         {
             _iVipLevel = Mathf.Clamp(value, 0, VipLevelMax);
-            _ulVipPoint = GameData.Instance.VipInfos[_iVipLevel - 1].LevelUpPoint;
+            _ulVipPoint = _iVipLevel > 0 ? GameData.Instance.VipInfos[_iVipLevel - 1].LevelUpPoint : 0;
             NotifyValuesChanged();
         }
     }

@@ -588,6 +588,7 @@ public class LobbyShopTests : GameTest
     void GainVipPoints()
     {
         ComeBack();
+        User.Instance.VipLevel = 0;
         User.Instance.VipPointUp(1000);
         Run("click " + Lobby + "LobbyVipButton");
         Assert.Equal("VIP 4", Label(Vip + "/Window/LevelText"));
