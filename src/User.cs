@@ -1587,11 +1587,11 @@ public class User
         int num = 0;
         if (itemId / 100000000 == 4)
         {
-            return GetUserPet(itemId).level;
+            return GetUserPet(itemId)?.level ?? 0;
         }
         if (itemId / 100000000 == 8 || itemId / 100000000 == 11 || itemId / 100000000 == 12 || itemId / 100000000 == 13)
         {
-            return GetUserCostume(itemId).level;
+            return GetUserCostume(itemId)?.level ?? 0;
         }
 
         foreach (var item in UserItems)

@@ -421,6 +421,7 @@ public class MainLobbyTests : GameTest
             return;
         EnterLobbyAsReturningAccount(300);
         OpenPetScreen();
+        Assert.Equal(0, User.Instance.GetQuantityOfItem(Pupper));
         BuyShownPet();
         CloseAlert();
 
