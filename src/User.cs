@@ -115,7 +115,7 @@ public class User
     private bool _isUseForceMetal;
 
     private ulong[] _equippedForceMetals = new ulong[Enum.GetValues(typeof(ClassType)).Length];
-    private int[] _attackCountForceMetals;
+    private int[] _attackCountForceMetals = new int[Enum.GetValues(typeof(ClassType)).Length];
 
     private bool[] _isVipRateUpRewards;
     private bool[] _isTutorialClear;
@@ -154,7 +154,7 @@ public class User
 
     // Trasform.GetSiblingIndex를 사용하여 인덱스로 변환해서 사용하면 리스트에 대로 바로 연동
     // EnumAdsList 값을 이용해야 함!!
-    private List<int> _adsRemainCounts;
+    private List<int> _adsRemainCounts = new List<int>();
 
     private DateTime _adsCountResetTime;
 
