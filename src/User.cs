@@ -1089,7 +1089,7 @@ public class User
 
     public int GetForceMetalAttackCount(int bodyId)
     {
-        return _attackCountForceMetals[BodyId];
+        return _attackCountForceMetals[bodyId];
     }
 
     public void AddForceMetalAttackCountCurrentBodyId(int count = 1, int overrideConsumption = 0)
@@ -1161,7 +1161,7 @@ public class User
 
     public ulong GetEquippedForceMetalId(int bodyId)
     {
-        return _equippedForceMetals[BodyId];
+        return _equippedForceMetals[bodyId];
     }
 
 
