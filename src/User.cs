@@ -1720,7 +1720,7 @@ public class User
     {
         foreach (var item in UserItems)
         {
-            if (item.isChanged != value)
+            if (item.isChanged != value && item.Category == category)
             {
                 item.isChanged = value;
             }
