@@ -179,12 +179,12 @@ public class TutorialView : thelab.mvc.View
     public void TutorialStart(TutorialEvent.Type type)
     {
         this.IsDoingTutorial = true;
-        // Set before the lookup, so an unknown type leaves IsDoingTutorial true.
         this._proceedingType = type;
 
         if (!GameData.Instance.TutorialContainer.ContainsKey(type))
         {
             Debug.Log("Not Find TutorialType");
+            this.IsDoingTutorial = false;
             return;
         }
 

@@ -550,7 +550,7 @@ public class MainGameEventTests : GameTest
     }
 
     [Fact]
-    public void ATutorialWithoutStepsStaysOpen()
+    public void ATutorialWithoutStepsEndsAtOnce()
     {
         if (Isolated())
             return;
@@ -561,7 +561,7 @@ public class MainGameEventTests : GameTest
 
         Assert.Equal(14, User.Instance.Level);
         Assert.Contains("Not Find TutorialType", Output.ToString());
-        Assert.True(View.TutorialView.IsDoingTutorial);
+        Assert.False(View.TutorialView.IsDoingTutorial);
     }
 
     // G27, B20
