@@ -162,10 +162,11 @@ public class TutorialView : thelab.mvc.View
     private void OnDestroy()
     {
         //튜토리얼이 비정상적으로 종료되어도 클리어 상황에서는 저장처리 
-        if (GameData.Instance.TutorialContainer[this._proceedingType].Count <= this._proceedingNum + 1 && (int)this._proceedingType < LevelTutorialStartPoint)
+        if (this.IsDoingTutorial && GameData.Instance.TutorialContainer[this._proceedingType].Count <= this._proceedingNum + 1 && (int)this._proceedingType < LevelTutorialStartPoint)
         {
-            // Saves clear when the last step was reached, even if the view is destroyed mid-run,
-            // e.g. 5 steps and index 4 counts as cleared.
+            // Saves clear when a running tutorial reached its last step, even if the view is
+            // destroyed mid-run, e.g. 5 steps and index 4 counts as cleared; one that ended has
+            // saved its clear already.
             User.Instance.IsTutorialClear[(int)this._proceedingType] = true;
 
             AwsManager.Instance.InvokeLambda("OnClearTutorial", string.Format("{{\"AccountId\":\"{0}\", \"Id\":\"{1}\"}}", AwsManager.Instance.UserID, (int)this._proceedingType), delegate {
