@@ -257,7 +257,7 @@ public class TutorialView : thelab.mvc.View
             if (list[i].endCondition == TutorialEvent.Condition.ObjectClick)
             {
                 // With no target the step cannot be clicked, so its action runs immediately and
-                // the step is skipped.
+                // the step is skipped with its dim.
                 if(!isObject)
                 {
                     EndAction(list[i].endAction, list[i].endAmount);
@@ -265,6 +265,11 @@ public class TutorialView : thelab.mvc.View
                     for (int j = 0; j < _objectList.Count; ++j)
                     {
                         Destroy(_objectList[j]);
+                    }
+
+                    for (int j = 0; j < _copyCanvas.transform.childCount; ++j)
+                    {
+                        Destroy(_copyCanvas.transform.GetChild(j).gameObject);
                     }
 
                     _objectList.Clear();
