@@ -506,6 +506,12 @@ public class TutorialView : thelab.mvc.View
             _originalCanvas = parentCanvas.GetComponent<Canvas>();
         }
 
+        // One tutorial canvas at a time: the previous tutorial's is released.
+        if (_copyCanvas != null)
+        {
+            Destroy(_copyCanvas.gameObject);
+        }
+
         GameObject createCanvas = new GameObject("TutorialCanvas");
         // Layer 5 is Unity's built-in UI layer.
         createCanvas.gameObject.layer = 5;
