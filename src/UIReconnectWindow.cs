@@ -317,13 +317,13 @@ public class UIReconnectWindow : MonoBehaviour
             try
             {
                 FunctionInfo info = _functionQueue.Dequeue();
-                // Entries with no function name and a callback are plain actions; others go to
-                // Lambda.
+                // Entries with no function name and a callback are plain actions; entries with a
+                // function name go to Lambda, with or without a callback.
                 if (string.IsNullOrEmpty(info.func) && info.callback != null)
                     info.callback();
                 else if (info.callback != null)
                     _awsManager.InvokeLambda(info.func, info.eventText, info.callback);
-                else if (info.amazonCallback != null)
+                else if (!string.IsNullOrEmpty(info.func))
                     _awsManager.InvokeLambda(info.func, info.eventText, info.amazonCallback);
             }
             catch (System.Exception e)

@@ -474,6 +474,26 @@ public class MainGameEventTests : GameTest
         Assert.NotNull(Find(Pause));
     }
 
+    [Fact]
+    public void LeavingWhileSignedOutSendsTheExpOnceSignedInAgain()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(login: "Google");
+        MainGameModel.MonsterKillCount = 300;
+        GoogleLoginView.Instance.LogOut();
+        PlayGamesPlatform.IdTokenLifetime = TimeSpan.FromSeconds(-1);
+
+        Run("key Escape", "send " + Pause + " OnClickExitModeButton");
+        Confirm();
+        RunUntil(() => UIReconnectWindow.InReconnectProcess);
+        PlayGamesPlatform.IdTokenLifetime = TimeSpan.FromHours(1);
+        RunUntil(() => SceneName == "MainLobby" && !UIReconnectWindow.InReconnectProcess, 30);
+        EngineHost.Run(0.5f);
+
+        Assert.Equal("150", Server("Exp").N);
+    }
+
     // G25
 
     [Fact]
