@@ -310,8 +310,7 @@ public class UIReconnectWindow : MonoBehaviour
     {
         InReconnectProcess = false;
         Debug.Log("[Reconnection] reconnect complete.");
-        // An exception stops the replay and leaves the rest queued and the window shown with
-        // timeScale still 0.
+        // A call that throws is logged and left; the replay goes on with the rest.
         while (_functionQueue.Count > 0)
         {
             try
@@ -329,7 +328,7 @@ public class UIReconnectWindow : MonoBehaviour
             catch (System.Exception e)
             {
                 Debug.LogError("[Reconnection] " + e);
-                return;
+                continue;
             }
         }
 
