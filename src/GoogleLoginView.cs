@@ -25,6 +25,11 @@ public class GoogleLoginView : PersistentSingleton<GoogleLoginView>
 
     public bool FetchTokenPending { get; private set; }
 
+    /// <summary>
+    /// True from Login until the sign-in reports, whether it succeeded, failed or was cancelled.
+    /// </summary>
+    public bool LoginPending { get; private set; }
+
     public bool IsLogined
     {
         get { return PlayGamesPlatform.Instance.localUser.authenticated; }
@@ -68,8 +73,10 @@ public class GoogleLoginView : PersistentSingleton<GoogleLoginView>
     public void Login()
     {
         Initialize();
+        LoginPending = true;
         PlayGamesPlatform.Instance.Authenticate((success) =>
         {
+            LoginPending = false;
             Debug.Log("GoogleLoginView : login " + (success ? "succeeded" : "failed"));
         }, false);
     }

@@ -285,14 +285,14 @@ public class UIReconnectWindow : MonoBehaviour
         if (success == false)
         {
             // Up to two full logout and login cycles; each waits with no timeout until the login
-            // reports done.
+            // reports, signed in or not (the player may cancel it).
             for (int i = 0; i < 2; ++i)
             {
                 if (success == false)
                 {
                     GoogleLoginView.Instance.LogOut();
                     GoogleLoginView.Instance.Login();
-                    yield return new WaitUntil(() => GoogleLoginView.Instance.IsLogined);
+                    yield return new WaitUntil(() => !GoogleLoginView.Instance.LoginPending);
 
                     if (GoogleLoginView.IsTokenExpired() == false)
                     {

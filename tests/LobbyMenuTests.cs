@@ -519,4 +519,26 @@ public class LobbyMenuTests : GameTest
         Assert.True(rankedFirst);
         Assert.Equal(User.Instance.UserName, RankRow(1, "Name"));
     }
+
+    [Fact]
+    public void ASignInCancelledDuringAReconnectIsAskedAgain()
+    {
+        if (Isolated())
+            return;
+        StartIntro();
+        AgreePolicy();
+        SignIn("Google");
+        DownloadBundles();
+        EnterLobby();
+        EngineHost.Run(0.5f);
+        string account = AwsManager.Instance.UserID;
+        GoogleLoginView.Instance.LogOut();
+        // The silent renewal and the first sign-in it asks for fail; the player signs in at the second.
+        PlayGamesPlatform.SignInsToFail = 2;
+
+        OpenMenu("ranking");
+        RunUntil(() => !UIReconnectWindow.InReconnectProcess && Time.timeScale == 1);
+        Assert.Contains("GoogleLoginView : login failed", Output.ToString());
+        Assert.Equal(account, AwsManager.Instance.UserID);
+    }
 }

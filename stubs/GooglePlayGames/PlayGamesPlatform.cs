@@ -70,6 +70,12 @@ namespace GooglePlayGames
         /// </summary>
         public static TimeSpan IdTokenLifetime { get; set; } = TimeSpan.FromHours(1);
 
+        /// <summary>
+        /// Test hook: that many of the next sign-ins fail (the player cancels, or a silent one finds
+        /// nobody signed in); each reports false and signs nobody in.
+        /// </summary>
+        public static int SignInsToFail { get; set; }
+
         public static PlayGamesPlatform Instance
         {
             get { return _instance ?? (_instance = new PlayGamesPlatform()); }
@@ -134,6 +140,12 @@ namespace GooglePlayGames
         {
             ServiceFrames.After(1, () =>
             {
+                if (SignInsToFail > 0)
+                {
+                    SignInsToFail--;
+                    callback?.Invoke(false);
+                    return;
+                }
                 authenticated = true;
                 DateTime now = DateTime.UtcNow;
                 IdTokenIssuedAt = now;
