@@ -162,10 +162,11 @@ public class TutorialView : thelab.mvc.View
     private void OnDestroy()
     {
         //튜토리얼이 비정상적으로 종료되어도 클리어 상황에서는 저장처리 
-        if (GameData.Instance.TutorialContainer[this._proceedingType].Count <= this._proceedingNum + 1 && (int)this._proceedingType < LevelTutorialStartPoint)
+        if (this.IsDoingTutorial && GameData.Instance.TutorialContainer[this._proceedingType].Count <= this._proceedingNum + 1 && (int)this._proceedingType < LevelTutorialStartPoint)
         {
-            // Saves clear when the last step was reached, even if the view is destroyed mid-run,
-            // e.g. 5 steps and index 4 counts as cleared.
+            // Saves clear when a running tutorial reached its last step, even if the view is
+            // destroyed mid-run, e.g. 5 steps and index 4 counts as cleared; one that ended has
+            // saved its clear already.
             User.Instance.IsTutorialClear[(int)this._proceedingType] = true;
 
             AwsManager.Instance.InvokeLambda("OnClearTutorial", string.Format("{{\"AccountId\":\"{0}\", \"Id\":\"{1}\"}}", AwsManager.Instance.UserID, (int)this._proceedingType), delegate {
@@ -179,12 +180,12 @@ public class TutorialView : thelab.mvc.View
     public void TutorialStart(TutorialEvent.Type type)
     {
         this.IsDoingTutorial = true;
-        // Set before the lookup, so an unknown type leaves IsDoingTutorial true.
         this._proceedingType = type;
 
         if (!GameData.Instance.TutorialContainer.ContainsKey(type))
         {
             Debug.Log("Not Find TutorialType");
+            this.IsDoingTutorial = false;
             return;
         }
 
@@ -256,7 +257,7 @@ public class TutorialView : thelab.mvc.View
             if (list[i].endCondition == TutorialEvent.Condition.ObjectClick)
             {
                 // With no target the step cannot be clicked, so its action runs immediately and
-                // the step is skipped.
+                // the step is skipped with its dim.
                 if(!isObject)
                 {
                     EndAction(list[i].endAction, list[i].endAmount);
@@ -264,6 +265,11 @@ public class TutorialView : thelab.mvc.View
                     for (int j = 0; j < _objectList.Count; ++j)
                     {
                         Destroy(_objectList[j]);
+                    }
+
+                    for (int j = 0; j < _copyCanvas.transform.childCount; ++j)
+                    {
+                        Destroy(_copyCanvas.transform.GetChild(j).gameObject);
                     }
 
                     _objectList.Clear();
@@ -498,6 +504,12 @@ public class TutorialView : thelab.mvc.View
         else
         {
             _originalCanvas = parentCanvas.GetComponent<Canvas>();
+        }
+
+        // One tutorial canvas at a time: the previous tutorial's is released.
+        if (_copyCanvas != null)
+        {
+            Destroy(_copyCanvas.gameObject);
         }
 
         GameObject createCanvas = new GameObject("TutorialCanvas");

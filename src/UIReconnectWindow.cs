@@ -285,14 +285,14 @@ public class UIReconnectWindow : MonoBehaviour
         if (success == false)
         {
             // Up to two full logout and login cycles; each waits with no timeout until the login
-            // reports done.
+            // reports, signed in or not (the player may cancel it).
             for (int i = 0; i < 2; ++i)
             {
                 if (success == false)
                 {
                     GoogleLoginView.Instance.LogOut();
                     GoogleLoginView.Instance.Login();
-                    yield return new WaitUntil(() => GoogleLoginView.Instance.IsLogined);
+                    yield return new WaitUntil(() => !GoogleLoginView.Instance.LoginPending);
 
                     if (GoogleLoginView.IsTokenExpired() == false)
                     {
@@ -310,26 +310,25 @@ public class UIReconnectWindow : MonoBehaviour
     {
         InReconnectProcess = false;
         Debug.Log("[Reconnection] reconnect complete.");
-        // An exception stops the replay and leaves the rest queued and the window shown with
-        // timeScale still 0.
+        // A call that throws is logged and left; the replay goes on with the rest.
         while (_functionQueue.Count > 0)
         {
             try
             {
                 FunctionInfo info = _functionQueue.Dequeue();
-                // Entries with no function name and a callback are plain actions; others go to
-                // Lambda.
+                // Entries with no function name and a callback are plain actions; entries with a
+                // function name go to Lambda, with or without a callback.
                 if (string.IsNullOrEmpty(info.func) && info.callback != null)
                     info.callback();
                 else if (info.callback != null)
                     _awsManager.InvokeLambda(info.func, info.eventText, info.callback);
-                else if (info.amazonCallback != null)
+                else if (!string.IsNullOrEmpty(info.func))
                     _awsManager.InvokeLambda(info.func, info.eventText, info.amazonCallback);
             }
             catch (System.Exception e)
             {
                 Debug.LogError("[Reconnection] " + e);
-                return;
+                continue;
             }
         }
 

@@ -115,7 +115,7 @@ public class User
     private bool _isUseForceMetal;
 
     private ulong[] _equippedForceMetals = new ulong[Enum.GetValues(typeof(ClassType)).Length];
-    private int[] _attackCountForceMetals;
+    private int[] _attackCountForceMetals = new int[Enum.GetValues(typeof(ClassType)).Length];
 
     private bool[] _isVipRateUpRewards;
     private bool[] _isTutorialClear;
@@ -154,7 +154,7 @@ public class User
 
     // Trasform.GetSiblingIndex를 사용하여 인덱스로 변환해서 사용하면 리스트에 대로 바로 연동
     // EnumAdsList 값을 이용해야 함!!
-    private List<int> _adsRemainCounts;
+    private List<int> _adsRemainCounts = new List<int>();
 
     private DateTime _adsCountResetTime;
 
@@ -326,7 +326,7 @@ public class User
         set
         {
             _iVipLevel = Mathf.Clamp(value, 0, VipLevelMax);
-            _ulVipPoint = GameData.Instance.VipInfos[_iVipLevel - 1].LevelUpPoint;
+            _ulVipPoint = _iVipLevel > 0 ? GameData.Instance.VipInfos[_iVipLevel - 1].LevelUpPoint : 0;
             NotifyValuesChanged();
         }
     }
@@ -1089,7 +1089,7 @@ public class User
 
     public int GetForceMetalAttackCount(int bodyId)
     {
-        return _attackCountForceMetals[BodyId];
+        return _attackCountForceMetals[bodyId];
     }
 
     public void AddForceMetalAttackCountCurrentBodyId(int count = 1, int overrideConsumption = 0)
@@ -1161,7 +1161,7 @@ public class User
 
     public ulong GetEquippedForceMetalId(int bodyId)
     {
-        return _equippedForceMetals[BodyId];
+        return _equippedForceMetals[bodyId];
     }
 
 
@@ -1587,11 +1587,11 @@ public class User
         int num = 0;
         if (itemId / 100000000 == 4)
         {
-            return GetUserPet(itemId).level;
+            return GetUserPet(itemId)?.level ?? 0;
         }
         if (itemId / 100000000 == 8 || itemId / 100000000 == 11 || itemId / 100000000 == 12 || itemId / 100000000 == 13)
         {
-            return GetUserCostume(itemId).level;
+            return GetUserCostume(itemId)?.level ?? 0;
         }
 
         foreach (var item in UserItems)
@@ -1720,7 +1720,7 @@ public class User
     {
         foreach (var item in UserItems)
         {
-            if (item.isChanged != value)
+            if (item.isChanged != value && item.Category == category)
             {
                 item.isChanged = value;
             }
@@ -2050,11 +2050,11 @@ public class User
             var userJson = new JSONObject(PlayerPrefs.GetString("SavedJson", string.Empty));
 
             string temp = string.Empty;
-            userJson.GetField(out temp, UserPropertyCategory.DailyClearLog.ToString(), "12/27/2016");
+            userJson.GetField(out temp, UserPropertyCategory.DailyClearLog.ToString(), new DateTime(2016, 12, 27).ToString("d"));
             DummyServer.Instance.DailyLogoutTime = DateTime.Parse(temp);
-            userJson.GetField(out temp, UserPropertyCategory.WeeklyClearLog.ToString(), "12/27/2016");
+            userJson.GetField(out temp, UserPropertyCategory.WeeklyClearLog.ToString(), new DateTime(2016, 12, 27).ToString("d"));
             DummyServer.Instance.WeeklyLogoutTime = DateTime.Parse(temp);
-            userJson.GetField(out temp, UserPropertyCategory.MonthlyClearLog.ToString(), "12/27/2016");
+            userJson.GetField(out temp, UserPropertyCategory.MonthlyClearLog.ToString(), new DateTime(2016, 12, 27).ToString("d"));
             DummyServer.Instance.MonthlyLogoutTime = DateTime.Parse(temp);
             userJson.GetField(out temp, UserPropertyCategory.IsAutoMode.ToString(), "false");
             bool.TryParse(temp, out _isAutoMode);

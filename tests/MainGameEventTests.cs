@@ -474,6 +474,26 @@ public class MainGameEventTests : GameTest
         Assert.NotNull(Find(Pause));
     }
 
+    [Fact]
+    public void LeavingWhileSignedOutSendsTheExpOnceSignedInAgain()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(login: "Google");
+        MainGameModel.MonsterKillCount = 300;
+        GoogleLoginView.Instance.LogOut();
+        PlayGamesPlatform.IdTokenLifetime = TimeSpan.FromSeconds(-1);
+
+        Run("key Escape", "send " + Pause + " OnClickExitModeButton");
+        Confirm();
+        RunUntil(() => UIReconnectWindow.InReconnectProcess);
+        PlayGamesPlatform.IdTokenLifetime = TimeSpan.FromHours(1);
+        RunUntil(() => SceneName == "MainLobby" && !UIReconnectWindow.InReconnectProcess, 30);
+        EngineHost.Run(0.5f);
+
+        Assert.Equal("150", Server("Exp").N);
+    }
+
     // G25
 
     [Fact]
@@ -492,6 +512,20 @@ public class MainGameEventTests : GameTest
         var mission = GameData.Instance.MissionContainer.Values.Single(m => m.Type == MissionType.TimeSlip && m.Name == title);
         Assert.Equal(mission.Explain, content);
         Assert.DoesNotContain(mission.Id, GameData.Instance.CompleteMissions);
+    }
+
+    [Fact]
+    public void PastChapterSixATimeSlipCountsForTheEndlessMission()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(() => User.Instance.Chapter = 7);
+        MainGameModel.MonsterKillCount = 300;
+        ClickTimeSlipRow();
+        Confirm();
+        EngineHost.Run(11.5f);
+
+        Assert.Equal(300, User.Instance.GetUserMission(BossMission.EndlessMissionId).count);
     }
 
     // G26
@@ -536,7 +570,7 @@ public class MainGameEventTests : GameTest
     }
 
     [Fact]
-    public void ATutorialWithoutStepsStaysOpen()
+    public void ATutorialWithoutStepsEndsAtOnce()
     {
         if (Isolated())
             return;
@@ -547,7 +581,7 @@ public class MainGameEventTests : GameTest
 
         Assert.Equal(14, User.Instance.Level);
         Assert.Contains("Not Find TutorialType", Output.ToString());
-        Assert.True(View.TutorialView.IsDoingTutorial);
+        Assert.False(View.TutorialView.IsDoingTutorial);
     }
 
     // G27, B20

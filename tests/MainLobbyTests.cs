@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -420,6 +421,7 @@ public class MainLobbyTests : GameTest
             return;
         EnterLobbyAsReturningAccount(300);
         OpenPetScreen();
+        Assert.Equal(0, User.Instance.GetQuantityOfItem(Pupper));
         BuyShownPet();
         CloseAlert();
 
@@ -511,6 +513,26 @@ public class MainLobbyTests : GameTest
         Assert.False(User.Instance.IsAutoMode);
         Assert.Equal("MainLobby", SceneName);
         Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void AFirstStartWhereTheDayComesFirstLoadsAndSaves()
+    {
+        if (Isolated())
+            return;
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+        try
+        {
+            EnterLobbyAsNewAccount();
+            Run("quit");
+            Assert.DoesNotContain("[Error]", Output.ToString());
+            Assert.Contains("AttackCountForceMetal0", PlayerPrefs.GetString("SavedJson"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
