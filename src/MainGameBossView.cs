@@ -289,9 +289,9 @@ public class MainGameBossView : View<MainGameApplication>, IActorView, IMonsterA
 	
 	public void OnAttackHit()
 	{
-		// The staged index must be valid here; -1 is not guarded before indexing.
+		// Null with no staged attack (index -1 or an empty list).
 		BossAttackInfo attackInfo 
-			= BossAttackInfo[_stagedBossAttackInfoIndex];
+			= CurrentBossAttackInfo;
 		
 		if (attackInfo == null)
 		{
@@ -379,7 +379,12 @@ public class MainGameBossView : View<MainGameApplication>, IActorView, IMonsterA
     public void OnPlayEffectFirePoints(string effectId)
 	{
 		BossAttackInfo attackInfo 
-			= BossAttackInfo[_stagedBossAttackInfoIndex];
+			= CurrentBossAttackInfo;
+		
+		if (attackInfo == null)
+		{
+			return;
+		}
 		
 		for (int i = 0; i < attackInfo.firePoints.Length; i++)
 		{
@@ -415,7 +420,7 @@ public class MainGameBossView : View<MainGameApplication>, IActorView, IMonsterA
 				randomPosition.z = randomPosition.z * randomInsideSphere.z;
 				obj.transform.position = firePoint.position + randomPosition;
 				
-				obj.transform.position += UnityEngine.Random.onUnitSphere + firePoint.localScale;
+				obj.transform.position += UnityEngine.Random.onUnitSphere;
 			}
 			else
 			{

@@ -192,6 +192,30 @@ public class MainGameEventTests : GameTest
     }
 
     [Fact]
+    public void TheBossFiresItsEffectsAtItsFirePointsAndIgnoresEventsWithNoStagedAttack()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        Model.LevelInGame = 9;
+        KillAnElite();
+        RunUntil(() => View.BossActor != null, 6);
+        EngineHost.Step();
+        var boss = View.BossActor;
+        var skin = boss.transform.Find("Skin").gameObject;
+
+        skin.SendMessage("SetAttackInfo", 1);
+        skin.SendMessage("OnPlayEffectFirePoints", "1002010001");
+        var effect = Find("1002010001(Clone)");
+        Assert.InRange(Vector3.Distance(boss.GetFirePoint(0).position, effect.transform.position), 0f, 1.001f);
+
+        skin.SendMessage("SetAttackInfo", -1);
+        skin.SendMessage("OnAttackHit");
+        skin.SendMessage("OnPlayEffectFirePoints", "1002010001");
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void TheLobbyMapShowsAChapterPastTheLastBoss()
     {
         if (Isolated())
