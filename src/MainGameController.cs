@@ -29,7 +29,7 @@ public class MainGameController : GameController<MainGameApplication>
         {
             if (!app.model.IsWarpStage)
                 app.view.MonsterKillView.UpdateValue(OMTUtility.GetGameStringFormat(100010025, MainGameModel.MonsterKillCount.ToString("0")
-                                                                                                , (app.model.RequireMonsterKillCount + 100).ToString()));
+                                                                                                , app.model.RequireMonsterKillCount.ToString()));
         };
 
         AwsManager.Instance.InvokeLambda("MainGameStart", 

@@ -92,6 +92,7 @@ public class MainGameTests : GameTest
         Assert.Contains(Canvas + "UIGranadeButton/CountText: 1/1", Screen);
         Assert.Contains(Canvas + "UIRightTopGroup/UIRescueTimer/_valueText: 00:59:5", Screen);
         Assert.Contains(GrowthElement + "/_mainText: " + GameData.Instance.GetQuest(500000001).Name, Screen);
+        Assert.Matches(@"UIMonsterKillCount/_valueText: \d+/" + Model.RequireMonsterKillCount + "\r?\n", Screen);
         Assert.Empty(EngineHost.Exceptions);
     }
 
