@@ -28,6 +28,9 @@ public class UITextMeshKeyValuePairView : View
     void Awake()
     {
         LoadComponents();
+        // Captured once the value text is known, whether looked up here or assigned in the inspector.
+        _originalScaleValueText = _valueText.transform.localScale;
+        _originalColorValueText = _valueText.color;
         // Key starts as the game string for defaultKeyStringId, so that id should be set in the
         // inspector before Awake.
         UpdateKey(OMTUtility.GetGameString(defaultKeyStringId));
@@ -43,11 +46,6 @@ public class UITextMeshKeyValuePairView : View
         if (_valueText == null)
         {
             _valueText = transform.Find("TextValue").GetComponent<TextMeshProUGUI>();
-            // Original scale and colour are captured only when the value text is looked up here;
-            // if it was assigned in the inspector they stay zero and the pop tweens shrink to zero
-            // or fade to clear.
-            _originalScaleValueText = _valueText.transform.localScale;
-            _originalColorValueText = _valueText.color;
         }
     }
 

@@ -218,6 +218,8 @@ public class MainGameTests : GameTest
         Assert.Equal(kills + 1, Model.monsterKillCountFever);
         EngineHost.Run(2.1f);
         Assert.False(monster.gameObject.activeSelf);
+        // The counter popped as the kill's particle reached it, and came back to its own size.
+        Assert.InRange(Find(Canvas + "UIMonsterKillCount/_valueText").transform.localScale.x, 1f, 1.2f);
     }
 
     [Fact]
