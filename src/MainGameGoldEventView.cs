@@ -162,7 +162,8 @@ public class MainGameGoldEventView : View<MainGameApplication>, IPointerDownHand
 
 		if (_eventType == EventType.GoldMonster)
 		{
-			_monsterImage.DOKill();
+			// Completes a running hit fade, so the creature does not stay dimmed in later appearances.
+			_monsterImage.DOKill(true);
 			transform.DOKill();
 
 			var startPosition = Vector2.zero;

@@ -131,8 +131,9 @@ public class MainGameGoldMonsterView : View<MainGameApplication>, IPointerDownHa
             _state = GoldMonsterState.Exit;
         }
 
-        // Kills any running hit shake so it does not fight the slide-out.
-        _monsterImage.DOKill();
+        // Kills any running hit shake so it does not fight the slide-out, and completes the hit
+        // fade so the creature does not stay dimmed in later appearances.
+        _monsterImage.DOKill(true);
         transform.DOKill();
 
         var startPosition = Vector2.zero;

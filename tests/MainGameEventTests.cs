@@ -263,6 +263,29 @@ public class MainGameEventTests : GameTest
         Assert.Equal(money + MainGameModel.TotalEarnedMoney - earned - hit / 2, Model.Money, 6);
     }
 
+    [Fact]
+    public void TheGoldMonsterTappedDownFastLeavesAtFullColour()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(() => User.Instance.Chapter = 2);
+        var gold = Find(Canvas + "/GoldMonsterPanel").GetComponent<MainGameGoldEventPanelView>();
+        var creature = gold.GetComponentInChildren<MainGameGoldEventView>(true);
+        RunUntil(() => gold.IsPlayingEvent, 31);
+        EngineHost.Run(0.5f);
+
+        string path = GameHost.PathOf(creature.transform);
+        for (int i = 0; i < 13; i++)
+        {
+            Run("click " + path, "wait 0.2");
+        }
+        // The last of 15 taps lands while the one before still fades.
+        Run("click " + path, "click " + path);
+        RunUntil(() => !gold.IsPlayingEvent, 1);
+
+        Assert.Equal(Color.white, creature.transform.Find("_monsterImage").GetComponent<Image>().color);
+    }
+
     // G20
 
     [Fact]
