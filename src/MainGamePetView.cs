@@ -125,6 +125,7 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
         // petAnimator 적용
         AnimatorOverrideController aniController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Pet/MainGame/" + _data.petId.ToString("0000000000"));
         _petAnimater.runtimeAnimatorController = (RuntimeAnimatorController)aniController;
+        ResetAnimation();
         _petAnimater.SetFloat("AttackSpeed", _data.AttackSpeed);
 
         // attackEffect 적용
@@ -223,8 +224,8 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
 
         Debug.Log("펫 사망!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!");
 
-        // Clears the animator controller right after setting IsDead, which also stops Update's
-        // targeting.
-        ClearPet();
+        // Only the data is cleared, which stops Update's targeting; the animator keeps its
+        // controller so the death animation plays, until SetPet brings the pet back.
+        _data = null;
     }
 }

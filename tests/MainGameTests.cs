@@ -250,6 +250,33 @@ public class MainGameTests : GameTest
     }
 
     [Fact]
+    public void AKilledPetPlaysItsDeathUntilATimeSlipBringsItBack()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(() =>
+        {
+            ulong petId = GameData.Instance.Pets.Keys.First();
+            User.Instance.SetPetLevel(petId, 1);
+            User.Instance.EquippedPetArray[(int)GameData.Instance.GetPet(petId).type] = petId;
+        });
+        var pet = App.view.PetActor.Single(p => p.Data != null);
+        // The pet stands level with the player, in the monsters' way.
+        pet.transform.position = App.view.UserView.transform.position;
+        pet.Data.currentHp = 1;
+
+        RunUntil(() => pet.Data == null, 120);
+        Assert.True(pet.PetAnimator.GetBool("IsDead"));
+        Assert.NotNull(pet.PetAnimator.runtimeAnimatorController);
+
+        Model.RescueTime = 1;
+        RunUntil(() => Model.IsTimeslipTweening, 3);
+        RunUntil(() => !Model.IsTimeslipTweening, 15);
+        Assert.NotNull(pet.Data);
+        Assert.False(pet.PetAnimator.GetBool("IsDead"));
+    }
+
+    [Fact]
     public void ATouchHitsTheClosestMonsterForATenthOfTheAttack()
     {
         if (Isolated())
