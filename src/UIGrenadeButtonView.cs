@@ -38,7 +38,8 @@ public class UIGrenadeButtonView : thelab.mvc.View<MainGameApplication>
         // giving a max of 3.
         this._countText.text = OMTUtility.GetGameStringFormat(100010025, curGrenadeCount, maxGrenadeCount);
 
-        // Each branch flips the cover only when its active state differs from the wanted one.
+        // Each branch flips the cover only when its active state differs from the wanted one; it
+        // stays on while a grenade is processing.
         if (app.model.OnGrenadeProcessing && !this._disabledCover.gameObject.activeSelf)
         {
             this._disabledCover.gameObject.SetActive(true);
@@ -47,7 +48,7 @@ public class UIGrenadeButtonView : thelab.mvc.View<MainGameApplication>
         {
             this._disabledCover.gameObject.SetActive(true);
         }
-        else if ( curGrenadeCount > 0 && this._disabledCover.gameObject.activeSelf )
+        else if ( curGrenadeCount > 0 && !app.model.OnGrenadeProcessing && this._disabledCover.gameObject.activeSelf )
         {
             this._disabledCover.gameObject.SetActive(false);
         }

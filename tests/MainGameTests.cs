@@ -359,6 +359,22 @@ public class MainGameTests : GameTest
     }
 
     [Fact]
+    public void WithAGrenadeLeftTheButtonStaysCoveredUntilTheThrowEnds()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        Model.GrenadeCount = 2;
+
+        Run("click " + Canvas + "UIGranadeButton");
+        App.view.GrenadeButton.UpdateUI();
+        Assert.NotNull(Find(Canvas + "UIGranadeButton/DisabledCover"));
+        EngineHost.Run(2.1f);
+        Assert.False(Model.OnGrenadeProcessing);
+        Assert.Null(Find(Canvas + "UIGranadeButton/DisabledCover"));
+    }
+
+    [Fact]
     public void FeverStartsOnlyWhenReadyAndEndsAfterItsTime()
     {
         if (Isolated())
