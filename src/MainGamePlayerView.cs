@@ -99,7 +99,7 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
                 CRSoundManager.PlaySfx("Sounds/Sfx/Player", string.Format("Kevine_Attack"), this.transform.position);
                 break;
             case User.ClassType.William:
-                CRSoundManager.PlaySfx("Sounds/Sfx/Player", string.Format("Sounds/Sfx/Player/William_Attack"), this.transform.position);
+                CRSoundManager.PlaySfx("Sounds/Sfx/Player", string.Format("William_Attack"), this.transform.position);
                 break;
             default:
                 CRSoundManager.PlaySfx("Sounds/Sfx/Player", string.Format("Player_Weapon{0:D2}_Fire", _iWeaponType), this.transform.position);
