@@ -33,9 +33,9 @@ public class SendMessageStateBehaviour : StateMachineBehaviour {
             // loop.
             if (stateInfo.normalizedTime % 1f <= 0.02f)
                 _eventSentForTime = false;
-            // Compares against the raw normalizedTime, so after the first loop this passes as soon
-            // as the flag is re-armed, e.g. at 1.01 with sendTime 0.5.
-            if (!_eventSentForTime && sendTime <= stateInfo.normalizedTime) {
+            // Compares against the time within the current loop, so with sendTime 0.5 it fires at
+            // 0.5, 1.5, 2.5...
+            if (!_eventSentForTime && sendTime <= stateInfo.normalizedTime % 1f) {
                 _eventSentForTime = true;
                 Send(animator);
             }
