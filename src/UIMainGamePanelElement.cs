@@ -132,6 +132,8 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 		if (_isCull && !cull && gameObject.activeSelf)
 		{
 			//컬이 False로 변경된 상태일 경우
+			// Cleared first, or the replayed calls below would still see the element culled.
+			_isCull = false;
 			UpdateElement(_stagedInfo);
 			// Passing the current state back in redraws the slot icon visibility, which SetSlotMax
 			// skips while culled.

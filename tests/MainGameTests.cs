@@ -450,6 +450,24 @@ public class MainGameTests : GameTest
     }
 
     [Fact]
+    public void AGrowthElementUpdatedWhileCulledShowsTheUpdateOnceUnculled()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        Quest quest = GameData.Instance.GetQuest(500000001);
+        var cover = Find(GrowthElement + "/_elementCoverUI").GetComponent<UnityEngine.UI.Image>();
+
+        cover.onCullStateChanged.Invoke(true);
+        ClickSlot(GrowthElement, 0);
+        App.view.GrowthPanel.UpdatePanel();
+        Assert.DoesNotContain(quest.Name + " Lv.1", Screen);
+        cover.onCullStateChanged.Invoke(false);
+
+        Assert.Contains(GrowthElement + "/_mainText: " + quest.Name + " Lv.1", Screen);
+    }
+
+    [Fact]
     public void ABoughtQuestPaysItsRewardEachTimeItCompletes()
     {
         if (Isolated())
