@@ -238,12 +238,11 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 
 			if ((dataflag & 0x1) == 0x1)
 			{
-				// Milliseconds print as a raw integer, so 5.05s shows as "5.50s" rather than with
-				// padding.
+				// Milliseconds print with three digits, so 5.05s shows as "5.050s".
 				if (!currentTime.Milliseconds.Equals(0))
 				{
 					//반내림
-					sb.AppendFormat("{0}.{1}s", currentTime.Seconds, currentTime.Milliseconds);
+					sb.AppendFormat("{0}.{1:D3}s", currentTime.Seconds, currentTime.Milliseconds);
 				}
 				else
 					sb.AppendFormat("{0}s", currentTime.Seconds);

@@ -482,6 +482,7 @@ public class MainGameTests : GameTest
             double money = Model.Money;
             double kills = MainGameModel.MonsterKillCount;
             EngineHost.Step();
+            Assert.Matches(@"^\d+(\.\d{3})?s$", Find(GrowthElement + "/_progressText").GetComponent<TMPro.TextMeshProUGUI>().text);
             if (Model.GetRecordedQuestTime(quest.Id) != started && kills == MainGameModel.MonsterKillCount)
             {
                 Assert.Equal(money + quest.Reward, Model.Money, 6);
