@@ -107,7 +107,8 @@ public class MainGameGoldEventPanelView : View<MainGameApplication>
     private void StartBonusTime()
     {
 		// A skipped start is not retried; the next time was already scheduled before this call.
-		if (!app.model.IsMainStage || app.model.IsTimeslipTweening)
+		// An event still running is not started over.
+		if (!app.model.IsMainStage || app.model.IsTimeslipTweening || IsPlayingEvent)
 		{
 			return;
 		}

@@ -305,6 +305,11 @@ public class MainGameEventTests : GameTest
         for (int i = 0; i < 15; i++)
         {
             Run("click " + GameHost.PathOf(creature.transform), "wait 0.2");
+            if (i == 7)
+            {
+                // The kills go on meanwhile, to the next multiple: the running event is not started over.
+                MainGameModel.MonsterKillCount = 30;
+            }
         }
         RunUntil(() => !View.GoldEventPanelView.IsPlayingEvent, 3);
 
