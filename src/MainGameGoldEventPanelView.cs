@@ -64,7 +64,12 @@ public class MainGameGoldEventPanelView : View<MainGameApplication>
     {
 		if (_eventType == EventType.GoldMonster)
 		{
-			if (Time.time >= _nextBonusTime)
+			// An early player who passes the gate during play is scheduled from then on.
+			if (float.IsPositiveInfinity(_nextBonusTime))
+			{
+				SetNextBonusTime();
+			}
+			else if (Time.time >= _nextBonusTime)
 			{
 				SetNextBonusTime();
 				StartBonusTime();
@@ -91,7 +96,8 @@ public class MainGameGoldEventPanelView : View<MainGameApplication>
 
     private void SetNextBonusTime()
     {
-		// Early players get no timed bonus: the infinite time never passes.
+		// Early players get no timed bonus: the infinite time never passes, until Update finds
+		// them past the gate.
 		if (User.Instance.Chapter < 2 && User.Instance.Level < 11)
 		{
 			// no bonus time
