@@ -116,9 +116,9 @@ public class GrowthModeCutsceneInfo
     public void RecordCutsceneKey()
     {
         string temp = PlayerPrefs.GetString("CutsceneShowRecord", string.Empty);
-        // This check looks for the bare key, so "Level/1" is treated as present once "Level/12" is
-        // stored and is then never written.
-        if(!temp.Contains(this.Key))
+        // Looks for the key with its bars, as ContainsRecord does, so "Level/12" does not hide
+        // "Level/1".
+        if(!temp.Contains(string.Format("|{0}|", this.Key)))
         {
             temp += string.Format("|{0}|", this.Key);
         }
