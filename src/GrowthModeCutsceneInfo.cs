@@ -40,9 +40,8 @@ public class GrowthModeCutsceneInfo
         this.TweenDurations = new float[tweenDurationsString.Length];
         for (int i = 0; i < this.TweenDurations.Length; i++)
         {
-            // Durations go through the unsigned long parser before widening to float, so only
-            // whole seconds survive.
-            this.TweenDurations[i] = ConvertUtility.ToUnsignedLong(tweenDurationsString[i]);
+            // Durations may hold fractional seconds.
+            this.TweenDurations[i] = (float)ConvertUtility.ToDouble(tweenDurationsString[i]);
         }
 
         // Key is built last because it needs Condition and ConditionValue already parsed.
