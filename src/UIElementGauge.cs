@@ -172,7 +172,7 @@ public class UIElementGauge : MonoBehaviour
 
         // 현재 원소의 개수가 설정된 원소의 개수보다 적다면,
         // 설정된 원소의 개수만큼 원소 생성
-        if (_elementsList.Count < _elementCount)
+        if (_elementsList.Count < _elementCount && _elementPrefab != null)
         {
             int numNewElementNeed = _elementCount - _elementsList.Count;
             for (int i = 0; i < numNewElementNeed; i++)
