@@ -27,9 +27,9 @@ public class CameraView : View
 
 	public Tweener StartTweenFieldOfView(float targetFOV, float duration)
 	{
-		// Rewinds any running tween on the camera so a new field-of-view tween does not fight an
-		// earlier one.
-		Camera.DORewind();
+		// Kills any running tween on the camera where it stands, so a new field-of-view tween does
+		// not fight an earlier one nor jump back to its start.
+		Camera.DOKill();
 		return Camera.DOFieldOfView(targetFOV, duration).SetEase(Ease.OutQuad);
 	}
 }
