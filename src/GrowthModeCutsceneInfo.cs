@@ -40,9 +40,8 @@ public class GrowthModeCutsceneInfo
         this.TweenDurations = new float[tweenDurationsString.Length];
         for (int i = 0; i < this.TweenDurations.Length; i++)
         {
-            // Durations go through the unsigned long parser before widening to float, so only
-            // whole seconds survive.
-            this.TweenDurations[i] = ConvertUtility.ToUnsignedLong(tweenDurationsString[i]);
+            // Durations may hold fractional seconds.
+            this.TweenDurations[i] = (float)ConvertUtility.ToDouble(tweenDurationsString[i]);
         }
 
         // Key is built last because it needs Condition and ConditionValue already parsed.
@@ -116,9 +115,9 @@ public class GrowthModeCutsceneInfo
     public void RecordCutsceneKey()
     {
         string temp = PlayerPrefs.GetString("CutsceneShowRecord", string.Empty);
-        // This check looks for the bare key, so "Level/1" is treated as present once "Level/12" is
-        // stored and is then never written.
-        if(!temp.Contains(this.Key))
+        // Looks for the key with its bars, as ContainsRecord does, so "Level/12" does not hide
+        // "Level/1".
+        if(!temp.Contains(string.Format("|{0}|", this.Key)))
         {
             temp += string.Format("|{0}|", this.Key);
         }

@@ -192,6 +192,30 @@ public class MainGameEventTests : GameTest
     }
 
     [Fact]
+    public void TheBossFiresItsEffectsAtItsFirePointsAndIgnoresEventsWithNoStagedAttack()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        Model.LevelInGame = 9;
+        KillAnElite();
+        RunUntil(() => View.BossActor != null, 6);
+        EngineHost.Step();
+        var boss = View.BossActor;
+        var skin = boss.transform.Find("Skin").gameObject;
+
+        skin.SendMessage("SetAttackInfo", 1);
+        skin.SendMessage("OnPlayEffectFirePoints", "1002010001");
+        var effect = Find("1002010001(Clone)");
+        Assert.InRange(Vector3.Distance(boss.GetFirePoint(0).position, effect.transform.position), 0f, 1.001f);
+
+        skin.SendMessage("SetAttackInfo", -1);
+        skin.SendMessage("OnAttackHit");
+        skin.SendMessage("OnPlayEffectFirePoints", "1002010001");
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
     public void TheLobbyMapShowsAChapterPastTheLastBoss()
     {
         if (Isolated())
@@ -239,6 +263,29 @@ public class MainGameEventTests : GameTest
         Assert.Equal(money + MainGameModel.TotalEarnedMoney - earned - hit / 2, Model.Money, 6);
     }
 
+    [Fact]
+    public void TheGoldMonsterTappedDownFastLeavesAtFullColour()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(() => User.Instance.Chapter = 2);
+        var gold = Find(Canvas + "/GoldMonsterPanel").GetComponent<MainGameGoldEventPanelView>();
+        var creature = gold.GetComponentInChildren<MainGameGoldEventView>(true);
+        RunUntil(() => gold.IsPlayingEvent, 31);
+        EngineHost.Run(0.5f);
+
+        string path = GameHost.PathOf(creature.transform);
+        for (int i = 0; i < 13; i++)
+        {
+            Run("click " + path, "wait 0.2");
+        }
+        // The last of 15 taps lands while the one before still fades.
+        Run("click " + path, "click " + path);
+        RunUntil(() => !gold.IsPlayingEvent, 1);
+
+        Assert.Equal(Color.white, creature.transform.Find("_monsterImage").GetComponent<Image>().color);
+    }
+
     // G20
 
     [Fact]
@@ -258,6 +305,11 @@ public class MainGameEventTests : GameTest
         for (int i = 0; i < 15; i++)
         {
             Run("click " + GameHost.PathOf(creature.transform), "wait 0.2");
+            if (i == 7)
+            {
+                // The kills go on meanwhile, to the next multiple: the running event is not started over.
+                MainGameModel.MonsterKillCount = 30;
+            }
         }
         RunUntil(() => !View.GoldEventPanelView.IsPlayingEvent, 3);
 

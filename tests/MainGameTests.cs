@@ -92,6 +92,7 @@ public class MainGameTests : GameTest
         Assert.Contains(Canvas + "UIGranadeButton/CountText: 1/1", Screen);
         Assert.Contains(Canvas + "UIRightTopGroup/UIRescueTimer/_valueText: 00:59:5", Screen);
         Assert.Contains(GrowthElement + "/_mainText: " + GameData.Instance.GetQuest(500000001).Name, Screen);
+        Assert.Matches(@"UIMonsterKillCount/_valueText: \d+/" + Model.RequireMonsterKillCount + "\r?\n", Screen);
         Assert.Empty(EngineHost.Exceptions);
     }
 
@@ -217,6 +218,8 @@ public class MainGameTests : GameTest
         Assert.Equal(kills + 1, Model.monsterKillCountFever);
         EngineHost.Run(2.1f);
         Assert.False(monster.gameObject.activeSelf);
+        // The counter popped as the kill's particle reached it, and came back to its own size.
+        Assert.InRange(Find(Canvas + "UIMonsterKillCount/_valueText").transform.localScale.x, 1f, 1.2f);
     }
 
     [Fact]
@@ -244,6 +247,33 @@ public class MainGameTests : GameTest
         while (pet.FLastAttackedTime == last);
 
         Assert.True(Data(target) == null || Data(target).currentHp <= hp - pet.Data.AttackPower + 1e-6);
+    }
+
+    [Fact]
+    public void AKilledPetPlaysItsDeathUntilATimeSlipBringsItBack()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame(() =>
+        {
+            ulong petId = GameData.Instance.Pets.Keys.First();
+            User.Instance.SetPetLevel(petId, 1);
+            User.Instance.EquippedPetArray[(int)GameData.Instance.GetPet(petId).type] = petId;
+        });
+        var pet = App.view.PetActor.Single(p => p.Data != null);
+        // The pet stands level with the player, in the monsters' way.
+        pet.transform.position = App.view.UserView.transform.position;
+        pet.Data.currentHp = 1;
+
+        RunUntil(() => pet.Data == null, 120);
+        Assert.True(pet.PetAnimator.GetBool("IsDead"));
+        Assert.NotNull(pet.PetAnimator.runtimeAnimatorController);
+
+        Model.RescueTime = 1;
+        RunUntil(() => Model.IsTimeslipTweening, 3);
+        RunUntil(() => !Model.IsTimeslipTweening, 15);
+        Assert.NotNull(pet.Data);
+        Assert.False(pet.PetAnimator.GetBool("IsDead"));
     }
 
     [Fact]
@@ -329,6 +359,22 @@ public class MainGameTests : GameTest
     }
 
     [Fact]
+    public void WithAGrenadeLeftTheButtonStaysCoveredUntilTheThrowEnds()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        Model.GrenadeCount = 2;
+
+        Run("click " + Canvas + "UIGranadeButton");
+        App.view.GrenadeButton.UpdateUI();
+        Assert.NotNull(Find(Canvas + "UIGranadeButton/DisabledCover"));
+        EngineHost.Run(2.1f);
+        Assert.False(Model.OnGrenadeProcessing);
+        Assert.Null(Find(Canvas + "UIGranadeButton/DisabledCover"));
+    }
+
+    [Fact]
     public void FeverStartsOnlyWhenReadyAndEndsAfterItsTime()
     {
         if (Isolated())
@@ -404,6 +450,24 @@ public class MainGameTests : GameTest
     }
 
     [Fact]
+    public void AGrowthElementUpdatedWhileCulledShowsTheUpdateOnceUnculled()
+    {
+        if (Isolated())
+            return;
+        EnterMainGame();
+        Quest quest = GameData.Instance.GetQuest(500000001);
+        var cover = Find(GrowthElement + "/_elementCoverUI").GetComponent<UnityEngine.UI.Image>();
+
+        cover.onCullStateChanged.Invoke(true);
+        ClickSlot(GrowthElement, 0);
+        App.view.GrowthPanel.UpdatePanel();
+        Assert.DoesNotContain(quest.Name + " Lv.1", Screen);
+        cover.onCullStateChanged.Invoke(false);
+
+        Assert.Contains(GrowthElement + "/_mainText: " + quest.Name + " Lv.1", Screen);
+    }
+
+    [Fact]
     public void ABoughtQuestPaysItsRewardEachTimeItCompletes()
     {
         if (Isolated())
@@ -418,6 +482,7 @@ public class MainGameTests : GameTest
             double money = Model.Money;
             double kills = MainGameModel.MonsterKillCount;
             EngineHost.Step();
+            Assert.Matches(@"^\d+(\.\d{3})?s$", Find(GrowthElement + "/_progressText").GetComponent<TMPro.TextMeshProUGUI>().text);
             if (Model.GetRecordedQuestTime(quest.Id) != started && kills == MainGameModel.MonsterKillCount)
             {
                 Assert.Equal(money + quest.Reward, Model.Money, 6);
