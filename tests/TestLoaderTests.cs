@@ -45,6 +45,26 @@ public class TestLoaderTests : GameTest
         CRAssetBundleManager.BaseDownloadURL = new System.Uri(server).AbsoluteUri;
     }
 
+    /// <summary>
+    /// Serves bundles made of these files ("bundle/file"; a bundle's "_dependencies.txt" names the
+    /// bundles it needs) in place of the game's, then starts the screen.
+    /// </summary>
+    protected void StartLoaderWith(params (string file, string text)[] files)
+    {
+        string assets = Path.Combine(DataPath, "Assets");
+        foreach (var (file, text) in files)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(assets, "AssetBundles", file)));
+            File.WriteAllText(Path.Combine(assets, "AssetBundles", file), text);
+        }
+        Directory.CreateDirectory(Path.Combine(assets, "Notice"));
+        EngineHost.AssetsPath = assets;
+        string server = Path.Combine(DataPath, "server");
+        GameHost.BuildServer(server);
+        UseServer(server);
+        StartLoader();
+    }
+
     [Fact]
     public void BootDownloadsEveryBundleWithItsProgress()
     {
@@ -120,6 +140,21 @@ public class TestLoaderTests : GameTest
         Run("gui HD");
         Press("icons");
         Assert.Equal(new[] { "icons.sd, 1", "icons.hd, 1" }, Rows);
+    }
+
+    [Fact]
+    public void ABundleLoadedAloneIsDoneWithItsDependenciesOnceTheyLoad()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("icons/_dependencies.txt", "atlas"), ("atlas/Atlas.txt", "atlas"));
+        var alone = CRAssetBundleManager.LoadAssetBundleAsync("icons", false);
+        RunUntil(() => alone.IsDone);
+
+        var withDependency = CRAssetBundleManager.LoadAssetBundleAsync("icons");
+        RunUntil(() => withDependency.IsDone);
+        Assert.True(CRAssetBundleManager.LoadedAssetBundles.ContainsKey("atlas"));
+        Assert.Equal(new[] { "atlas" }, CRAssetBundleManager.LoadedDependencies["icons"]);
     }
 
     [Fact]

@@ -88,7 +88,9 @@ namespace LorsaRio.AssetBundles
                 // This logs this.assetBundle, which stays null when a cached dependency is found.
                 CRAssetBundleManager.Log(CRAssetBundleManager.LogType.Log, "AssetBundle 로드 성공 : " + bundleName + " :: " + this.assetBundle);
 
-                IsDone = true;
+                // With dependencies the operation is done only once they have loaded too.
+                if (!_withDependency)
+                    IsDone = true;
                 yield break;
             }
 
