@@ -174,14 +174,15 @@ public class CRSoundManager : MonoBehaviour {
         else
         {
             // The clip arrives in a later callback, so on a cache miss this returns null and the
-            // sound is skipped; it plays on later calls once cached.
+            // sound is skipped; it plays on later calls once cached. Calls before the first load
+            // ends each start a load, so the callback stores rather than adds.
             CRAssetBundleManager.LoadAssetAsync<AudioClip>(bundleName, assetName
              , (asset) =>
              {
                  clip = asset;
                  if (clip != null)
                  {
-                     Instance._sfxClips.Add(bundleName + "/" + assetName, clip);
+                     Instance._sfxClips[bundleName + "/" + assetName] = clip;
                  }
              });
         }
@@ -267,7 +268,8 @@ public class CRSoundManager : MonoBehaviour {
             return 0f;
         }
 
-        if (Instance._sfxClips.ContainsKey(clip.name) == false)
+        // Clips from bundles are cached under bundle/asset keys, so the cache is searched by clip.
+        if (Instance._sfxClips.ContainsValue(clip) == false)
         {
             return 1f;
         }

@@ -289,6 +289,22 @@ public class TestLoaderTests : GameTest
     }
 
     [Fact]
+    public void ABundleSoundAskedTwiceBeforeItLoadsPlaysOnceLoaded()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("sounds@sfx@effect/_dependencies.txt", "mixer"), ("mixer/Mixer.txt", "mixer"));
+        Press("sounds/sfx/effect");
+
+        CRSoundManager.PlaySfx("Sounds/Sfx/Effect", "Confusion", Vector3.zero);
+        CRSoundManager.PlaySfx("Sounds/Sfx/Effect", "Confusion", Vector3.zero);
+        EngineHost.Run(0.5f);
+        Assert.Empty(EngineHost.Exceptions);
+        CRSoundManager.PlaySfx("Sounds/Sfx/Effect", "Confusion", Vector3.zero);
+        Assert.True(Find("SoundManager/Sfx").GetComponent<AudioSource>().isPlaying);
+    }
+
+    [Fact]
     public void AnAssetThatIsNotInItsBundleIsNull()
     {
         if (Isolated())
