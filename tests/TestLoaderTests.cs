@@ -289,6 +289,20 @@ public class TestLoaderTests : GameTest
     }
 
     [Fact]
+    public void AnAssetLoadEndsDone()
+    {
+        if (Isolated())
+            return;
+        StartLoader();
+        Press("ui/common");
+        var typed = CRAssetBundleManager.LoadAssetAsync<GameObject>("ui/common", "Panel");
+        var untyped = CRAssetBundleManager.LoadAssetAsync("ui/common", "Panel", typeof(GameObject));
+
+        RunUntil(() => typed.IsDone && untyped.IsDone);
+        Assert.Same(typed.asset, untyped.asset);
+    }
+
+    [Fact]
     public void ABundleSoundAskedTwiceBeforeItLoadsPlaysOnceLoaded()
     {
         if (Isolated())

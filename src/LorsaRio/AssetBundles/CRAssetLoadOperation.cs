@@ -39,11 +39,13 @@ namespace LorsaRio.AssetBundles
             }
            
             // The asset is loaded synchronously. The callback receives null if the name or type
-            // does not match, and IsDone is never set here.
+            // does not match.
             asset = operation.assetBundle.LoadAsset(_assetName, _type);
 
             if (_loadCompleteCallback != null)
                 _loadCompleteCallback(asset);
+
+            IsDone = true;
         }
     }
 
@@ -83,6 +85,8 @@ namespace LorsaRio.AssetBundles
 
             if (_loadCompleteCallback != null)
                 _loadCompleteCallback(asset);
+
+            IsDone = true;
         }
     }
 }
