@@ -215,6 +215,21 @@ public class TestLoaderTests : GameTest
     }
 
     [Fact]
+    public void LoadSceneLoadsTheNamedSceneOfItsBundle()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("scenes@mainlobby/MainGameMode.unity", string.Empty), ("scenes@mainlobby/MainLobby.unity", string.Empty));
+        Run("field 2 MainLobby", "gui Load Scene Additive");
+        RunUntil(() => Rows.Contains("scenes@mainlobby, 1"));
+        EngineHost.Run(0.5f);
+        Run("key Alpha1");
+
+        RunUntil(() => Find("MainLobbyApplication") != null || Find("MainGameApplication") != null);
+        Assert.Null(Find("MainGameApplication"));
+    }
+
+    [Fact]
     public void CleanAllUnloadsEveryBundle()
     {
         if (Isolated())

@@ -419,7 +419,7 @@ namespace LorsaRio.AssetBundles
         public static CRLoadSceneOperation LoadSceneAsync(string bundleName, string sceneName, LoadSceneMode loadSceneMode = LoadSceneMode.Single, bool allowSceneActivation = true)
         {
             bundleName = ReplaceBundleNameSeperator(bundleName);
-            return StartOperation<CRLoadSceneOperation>(new CRLoadSceneOperation(bundleName, loadSceneMode, allowSceneActivation));
+            return StartOperation<CRLoadSceneOperation>(new CRLoadSceneOperation(bundleName, sceneName, loadSceneMode, allowSceneActivation));
         }
 
         private static string ReplaceBundleNameSeperator(string bundleName)

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 namespace LorsaRio.AssetBundles
 {
     /// <summary>
-    /// Loads a scene bundle and then the first scene inside it. Scene activation can be held back
+    /// Loads a scene bundle and then the named scene inside it. Scene activation can be held back
     /// and released later through AllowSceneActivation.
     /// </summary>
     public class CRLoadSceneOperation : CRAssetBundleOperation
@@ -31,11 +31,14 @@ namespace LorsaRio.AssetBundles
 
         string _bundleName;
 
+        string _sceneName;
+
         LoadSceneMode _loadSceneMode;
 
-        public CRLoadSceneOperation(string bundleName, LoadSceneMode loadSceneMode, bool allowSceneActivation)
+        public CRLoadSceneOperation(string bundleName, string sceneName, LoadSceneMode loadSceneMode, bool allowSceneActivation)
         {
             _bundleName = bundleName;
+            _sceneName = sceneName;
             _allowSceneActivation = allowSceneActivation;
             _loadSceneMode = loadSceneMode;
         }
@@ -63,9 +66,9 @@ namespace LorsaRio.AssetBundles
 
             string[] scenePaths = operation.assetBundle.GetAllScenePaths();
 
-            // Only the first scene path is used. A bundle holding no scene would make this index
-            // fail.
-            _sceneOperation = SceneManager.LoadSceneAsync(scenePaths[0], _loadSceneMode);
+            // The path of the named scene is used. A bundle not holding that scene would make this
+            // load fail.
+            _sceneOperation = SceneManager.LoadSceneAsync(Array.Find(scenePaths, path => string.Equals(System.IO.Path.GetFileNameWithoutExtension(path), _sceneName, StringComparison.OrdinalIgnoreCase)), _loadSceneMode);
 
             _sceneOperation.allowSceneActivation = AllowSceneActivation;
 
