@@ -158,6 +158,18 @@ public class TestLoaderTests : GameTest
     }
 
     [Fact]
+    public void WithNoActiveVariantsAVariantBundleStillLoads()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("icons.hd/Name.txt", "icons.hd"));
+        CRAssetBundleManager.ActiveVariants = null;
+        Press("icons");
+
+        Assert.Equal(new[] { "icons.hd, 1" }, Rows);
+    }
+
+    [Fact]
     public void GetAssetBundleLoadsTheBundleOfAPath()
     {
         if (Isolated())

@@ -455,7 +455,8 @@ namespace LorsaRio.AssetBundles
                 if (curSplit[0] != split[0])
                     continue;
 
-                int found = System.Array.IndexOf(ActiveVariants, curSplit[1]);
+                // No active variants (null) matches none, as with an unlisted variant.
+                int found = ActiveVariants == null ? -1 : System.Array.IndexOf(ActiveVariants, curSplit[1]);
 
                 // If there is no active variant found. We still want to use the first 
                 if (found == -1)
