@@ -12,8 +12,8 @@ namespace LorsaRio.AssetBundles
         public const string         ManifestFileNameFormat      = "DownloadManifest-{0}.json";
 
         /// <summary>
-        /// Unlisted platforms give null, which then appears as an empty segment in manifest and
-        /// bundle URLs.
+        /// The Mac editor takes the iOS bundles, as the lobby treats it as iOS. Unlisted platforms
+        /// give an empty name, so manifest and bundle URLs have no platform segment.
         /// </summary>
         public static string GetPlatformForAssetBundles(RuntimePlatform platform)
         {
@@ -21,12 +21,13 @@ namespace LorsaRio.AssetBundles
             {
                 case RuntimePlatform.Android:
                     return "Android";
+                case RuntimePlatform.OSXEditor:
                 case RuntimePlatform.IPhonePlayer:
                     return "iOS";
                 case RuntimePlatform.WindowsPlayer:
                     return "Windows";
             }
-            return null;
+            return string.Empty;
         }
 
         public static string       CurrentPlatformName
