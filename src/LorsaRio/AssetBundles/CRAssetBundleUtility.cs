@@ -143,9 +143,13 @@ namespace LorsaRio.AssetBundles
             for (int i = 0; i < tmUGUIs.Length; i++)
             {
                 string materialName = tmUGUIs[i].fontSharedMaterial != null ? tmUGUIs[i].fontSharedMaterial.name : string.Empty;
-                // The font is loaded from "Font/" but materials from "Fonts/Material/"; a missing
-                // font asset yields null.
-                tmUGUIs[i].font = Resources.Load<TMP_FontAsset>("Font/" + tmUGUIs[i].font.name);
+                // The font is loaded from "Font/" but materials from "Fonts/Material/"; a text
+                // without a font, or with no Resources copy of it, keeps its font.
+                TMP_FontAsset font = tmUGUIs[i].font != null ? Resources.Load<TMP_FontAsset>("Font/" + tmUGUIs[i].font.name) : null;
+                if (font != null)
+                {
+                    tmUGUIs[i].font = font;
+                }
                 if (!string.IsNullOrEmpty(materialName))
                 {
                     Material material = Resources.Load<Material>("Fonts/Material/" + materialName);
