@@ -197,6 +197,6 @@ public class LoadingManager : MonoBehaviour
         }
 
         CRLoadSceneOperation sceneOperation = CRAssetBundleManager.LoadSceneAsync("scenes/" + _nextSceneName.ToLower(), _nextSceneName);
-        yield return new WaitUntil(() => sceneOperation.Progress < 0.9f || sceneOperation.IsError);
+        yield return new WaitUntil(() => sceneOperation.Progress >= 0.9f || sceneOperation.IsError);
     }
 }
