@@ -30,8 +30,7 @@ public class CRObjectPoolManager
 				_instance = new CRObjectPoolManager();				
 				_instance.objPoolContainer = new Dictionary<string, ObjectPool>();
 				
-				// Subscribed once per instance. After OnDestroy clears _instance, the next access
-				// adds another handler.
+				// Subscribed once per instance; OnDestroy removes it before clearing _instance.
 				SceneManager.sceneUnloaded += SceneManager_sceneUnloaded;
 			}
 
@@ -163,6 +162,8 @@ public class CRObjectPoolManager
 		{
 			pool.Dispose();
 		}
+
+		SceneManager.sceneUnloaded -= SceneManager_sceneUnloaded;
 
 		// Clearing the singleton makes the next access build a fresh, empty container.
 		_instance = null;
