@@ -195,9 +195,10 @@ public class TestLoader : MonoBehaviour
             if (GUILayout.Button("Unload"))
             {
                 CRAssetBundleManager.UnloadAssetBundle(keyValuePair.Key, false);
-                // The GUI pass stops right after an unload, because the dictionary being
-                // enumerated has just changed.
-                return;
+                // The list stops right after an unload, because the dictionary being enumerated
+                // has just changed; its row is closed and the groups below close as usual.
+                GUILayout.EndHorizontal();
+                break;
             }
             GUILayout.EndHorizontal();
         }
