@@ -45,6 +45,26 @@ public class TestLoaderTests : GameTest
         CRAssetBundleManager.BaseDownloadURL = new System.Uri(server).AbsoluteUri;
     }
 
+    /// <summary>
+    /// Serves bundles made of these files ("bundle/file"; a bundle's "_dependencies.txt" names the
+    /// bundles it needs) in place of the game's, then starts the screen.
+    /// </summary>
+    protected void StartLoaderWith(params (string file, string text)[] files)
+    {
+        string assets = Path.Combine(DataPath, "Assets");
+        foreach (var (file, text) in files)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(assets, "AssetBundles", file)));
+            File.WriteAllText(Path.Combine(assets, "AssetBundles", file), text);
+        }
+        Directory.CreateDirectory(Path.Combine(assets, "Notice"));
+        EngineHost.AssetsPath = assets;
+        string server = Path.Combine(DataPath, "server");
+        GameHost.BuildServer(server);
+        UseServer(server);
+        StartLoader();
+    }
+
     [Fact]
     public void BootDownloadsEveryBundleWithItsProgress()
     {
@@ -123,6 +143,33 @@ public class TestLoaderTests : GameTest
     }
 
     [Fact]
+    public void ABundleLoadedAloneIsDoneWithItsDependenciesOnceTheyLoad()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("icons/_dependencies.txt", "atlas"), ("atlas/Atlas.txt", "atlas"));
+        var alone = CRAssetBundleManager.LoadAssetBundleAsync("icons", false);
+        RunUntil(() => alone.IsDone);
+
+        var withDependency = CRAssetBundleManager.LoadAssetBundleAsync("icons");
+        RunUntil(() => withDependency.IsDone);
+        Assert.True(CRAssetBundleManager.LoadedAssetBundles.ContainsKey("atlas"));
+        Assert.Equal(new[] { "atlas" }, CRAssetBundleManager.LoadedDependencies["icons"]);
+    }
+
+    [Fact]
+    public void WithNoActiveVariantsAVariantBundleStillLoads()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("icons.hd/Name.txt", "icons.hd"));
+        CRAssetBundleManager.ActiveVariants = null;
+        Press("icons");
+
+        Assert.Equal(new[] { "icons.hd, 1" }, Rows);
+    }
+
+    [Fact]
     public void GetAssetBundleLoadsTheBundleOfAPath()
     {
         if (Isolated())
@@ -177,6 +224,21 @@ public class TestLoaderTests : GameTest
         Assert.Equal("TestLoader", SceneName);
         Run("key Alpha1");
         RunUntil(() => SceneName == "MainGameMode");
+    }
+
+    [Fact]
+    public void LoadSceneLoadsTheNamedSceneOfItsBundle()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("scenes@mainlobby/MainGameMode.unity", string.Empty), ("scenes@mainlobby/MainLobby.unity", string.Empty));
+        Run("field 2 MainLobby", "gui Load Scene Additive");
+        RunUntil(() => Rows.Contains("scenes@mainlobby, 1"));
+        EngineHost.Run(0.5f);
+        Run("key Alpha1");
+
+        RunUntil(() => Find("MainLobbyApplication") != null || Find("MainGameApplication") != null);
+        Assert.Null(Find("MainGameApplication"));
     }
 
     [Fact]
@@ -251,6 +313,36 @@ public class TestLoaderTests : GameTest
         Assert.Contains("[Error] [CRAssetBundleManager] nothing을 찾을 수 없습니다.", Output.ToString());
         Assert.DoesNotContain("Asset Load Complete", Output.ToString());
         Assert.Empty(Rows);
+    }
+
+    [Fact]
+    public void AnAssetLoadEndsDone()
+    {
+        if (Isolated())
+            return;
+        StartLoader();
+        Press("ui/common");
+        var typed = CRAssetBundleManager.LoadAssetAsync<GameObject>("ui/common", "Panel");
+        var untyped = CRAssetBundleManager.LoadAssetAsync("ui/common", "Panel", typeof(GameObject));
+
+        RunUntil(() => typed.IsDone && untyped.IsDone);
+        Assert.Same(typed.asset, untyped.asset);
+    }
+
+    [Fact]
+    public void ABundleSoundAskedTwiceBeforeItLoadsPlaysOnceLoaded()
+    {
+        if (Isolated())
+            return;
+        StartLoaderWith(("sounds@sfx@effect/_dependencies.txt", "mixer"), ("mixer/Mixer.txt", "mixer"));
+        Press("sounds/sfx/effect");
+
+        CRSoundManager.PlaySfx("Sounds/Sfx/Effect", "Confusion", Vector3.zero);
+        CRSoundManager.PlaySfx("Sounds/Sfx/Effect", "Confusion", Vector3.zero);
+        EngineHost.Run(0.5f);
+        Assert.Empty(EngineHost.Exceptions);
+        CRSoundManager.PlaySfx("Sounds/Sfx/Effect", "Confusion", Vector3.zero);
+        Assert.True(Find("SoundManager/Sfx").GetComponent<AudioSource>().isPlaying);
     }
 
     [Fact]

@@ -419,7 +419,7 @@ namespace LorsaRio.AssetBundles
         public static CRLoadSceneOperation LoadSceneAsync(string bundleName, string sceneName, LoadSceneMode loadSceneMode = LoadSceneMode.Single, bool allowSceneActivation = true)
         {
             bundleName = ReplaceBundleNameSeperator(bundleName);
-            return StartOperation<CRLoadSceneOperation>(new CRLoadSceneOperation(bundleName, loadSceneMode, allowSceneActivation));
+            return StartOperation<CRLoadSceneOperation>(new CRLoadSceneOperation(bundleName, sceneName, loadSceneMode, allowSceneActivation));
         }
 
         private static string ReplaceBundleNameSeperator(string bundleName)
@@ -455,7 +455,8 @@ namespace LorsaRio.AssetBundles
                 if (curSplit[0] != split[0])
                     continue;
 
-                int found = System.Array.IndexOf(ActiveVariants, curSplit[1]);
+                // No active variants (null) matches none, as with an unlisted variant.
+                int found = ActiveVariants == null ? -1 : System.Array.IndexOf(ActiveVariants, curSplit[1]);
 
                 // If there is no active variant found. We still want to use the first 
                 if (found == -1)

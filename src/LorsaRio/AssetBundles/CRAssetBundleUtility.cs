@@ -12,8 +12,8 @@ namespace LorsaRio.AssetBundles
         public const string         ManifestFileNameFormat      = "DownloadManifest-{0}.json";
 
         /// <summary>
-        /// Unlisted platforms give null, which then appears as an empty segment in manifest and
-        /// bundle URLs.
+        /// The Mac editor takes the iOS bundles, as the lobby treats it as iOS. Unlisted platforms
+        /// give an empty name, so manifest and bundle URLs have no platform segment.
         /// </summary>
         public static string GetPlatformForAssetBundles(RuntimePlatform platform)
         {
@@ -21,12 +21,13 @@ namespace LorsaRio.AssetBundles
             {
                 case RuntimePlatform.Android:
                     return "Android";
+                case RuntimePlatform.OSXEditor:
                 case RuntimePlatform.IPhonePlayer:
                     return "iOS";
                 case RuntimePlatform.WindowsPlayer:
                     return "Windows";
             }
-            return null;
+            return string.Empty;
         }
 
         public static string       CurrentPlatformName
@@ -142,9 +143,13 @@ namespace LorsaRio.AssetBundles
             for (int i = 0; i < tmUGUIs.Length; i++)
             {
                 string materialName = tmUGUIs[i].fontSharedMaterial != null ? tmUGUIs[i].fontSharedMaterial.name : string.Empty;
-                // The font is loaded from "Font/" but materials from "Fonts/Material/"; a missing
-                // font asset yields null.
-                tmUGUIs[i].font = Resources.Load<TMP_FontAsset>("Font/" + tmUGUIs[i].font.name);
+                // The font is loaded from "Font/" but materials from "Fonts/Material/"; a text
+                // without a font, or with no Resources copy of it, keeps its font.
+                TMP_FontAsset font = tmUGUIs[i].font != null ? Resources.Load<TMP_FontAsset>("Font/" + tmUGUIs[i].font.name) : null;
+                if (font != null)
+                {
+                    tmUGUIs[i].font = font;
+                }
                 if (!string.IsNullOrEmpty(materialName))
                 {
                     Material material = Resources.Load<Material>("Fonts/Material/" + materialName);
