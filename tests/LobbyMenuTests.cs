@@ -39,6 +39,19 @@ public class LobbyMenuTests : GameTest
         EngineHost.Run(0.5f);
     }
 
+    /// <summary>
+    /// A first start signed in with Google, into the lobby.
+    /// </summary>
+    protected void ToLobbyWithGoogle()
+    {
+        StartIntro();
+        AgreePolicy();
+        SignIn("Google");
+        DownloadBundles();
+        EnterLobby();
+        EngineHost.Run(0.5f);
+    }
+
     protected void OpenMenu(string window = null)
     {
         Run("notify lobby.menu.button@click");
@@ -511,12 +524,7 @@ public class LobbyMenuTests : GameTest
     {
         if (Isolated())
             return;
-        StartIntro();
-        AgreePolicy();
-        SignIn("Google");
-        DownloadBundles();
-        EnterLobby();
-        EngineHost.Run(0.5f);
+        ToLobbyWithGoogle();
         GoogleLoginView.Instance.LogOut();
         PlayGamesPlatform.IdTokenLifetime = TimeSpan.FromSeconds(-1);
 
@@ -540,12 +548,7 @@ public class LobbyMenuTests : GameTest
     {
         if (Isolated())
             return;
-        StartIntro();
-        AgreePolicy();
-        SignIn("Google");
-        DownloadBundles();
-        EnterLobby();
-        EngineHost.Run(0.5f);
+        ToLobbyWithGoogle();
         string account = AwsManager.Instance.UserID;
         GoogleLoginView.Instance.LogOut();
         // The silent renewal and the first sign-in it asks for fail; the player signs in at the second.

@@ -45,6 +45,18 @@ public class MainGameTests : GameTest
         EngineHost.Run(0.1f);
     }
 
+    /// <summary>Enters the mode with the first pet owned and equipped, and returns its view.</summary>
+    protected MainGamePetView EnterMainGameWithAPet()
+    {
+        EnterMainGame(() =>
+        {
+            ulong petId = GameData.Instance.Pets.Keys.First();
+            User.Instance.SetPetLevel(petId, 1);
+            User.Instance.EquippedPetArray[(int)GameData.Instance.GetPet(petId).type] = petId;
+        });
+        return App.view.PetActor.Single(p => p.Data != null);
+    }
+
     /// <summary>Plays on until a common monster stands in the player's range and returns it.</summary>
     protected MainGameMonsterView MonsterInRange()
     {
@@ -227,13 +239,7 @@ public class MainGameTests : GameTest
     {
         if (Isolated())
             return;
-        EnterMainGame(() =>
-        {
-            ulong petId = GameData.Instance.Pets.Keys.First();
-            User.Instance.SetPetLevel(petId, 1);
-            User.Instance.EquippedPetArray[(int)GameData.Instance.GetPet(petId).type] = petId;
-        });
-        var pet = App.view.PetActor.Single(p => p.Data != null);
+        var pet = EnterMainGameWithAPet();
         MonsterInRange();
         float last = pet.FLastAttackedTime;
         MainGameMonsterView target;
@@ -254,13 +260,7 @@ public class MainGameTests : GameTest
     {
         if (Isolated())
             return;
-        EnterMainGame(() =>
-        {
-            ulong petId = GameData.Instance.Pets.Keys.First();
-            User.Instance.SetPetLevel(petId, 1);
-            User.Instance.EquippedPetArray[(int)GameData.Instance.GetPet(petId).type] = petId;
-        });
-        var pet = App.view.PetActor.Single(p => p.Data != null);
+        var pet = EnterMainGameWithAPet();
         // The pet stands level with the player, in the monsters' way.
         pet.transform.position = App.view.UserView.transform.position;
         pet.Data.currentHp = 1;

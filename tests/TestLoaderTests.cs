@@ -120,18 +120,7 @@ public class TestLoaderTests : GameTest
     {
         if (Isolated())
             return;
-        string assets = Path.Combine(DataPath, "Assets");
-        foreach (string variant in new[] { "icons.hd", "icons.sd" })
-        {
-            Directory.CreateDirectory(Path.Combine(assets, "AssetBundles", variant));
-            File.WriteAllText(Path.Combine(assets, "AssetBundles", variant, "Name.txt"), variant);
-        }
-        Directory.CreateDirectory(Path.Combine(assets, "Notice"));
-        EngineHost.AssetsPath = assets;
-        string server = Path.Combine(DataPath, "server");
-        GameHost.BuildServer(server);
-        UseServer(server);
-        StartLoader();
+        StartLoaderWith(("icons.hd/Name.txt", "icons.hd"), ("icons.sd/Name.txt", "icons.sd"));
         Assert.Contains(ProgressText + "Download Progress : 1 / 1", Screen);
 
         Run("gui SD");
