@@ -54,7 +54,7 @@ public class GameView : View
     /// <summary>
     /// Parent of the pooled effects, made in Awake as a scene root so it unloads with the scene.
     /// </summary>
-    public Transform EffectContainerTrasnform
+    public Transform EffectContainerTransform
     {
         get { return _effectContainer; }
     }
@@ -166,21 +166,21 @@ public class GameView : View
 
     public void CreateCommonEffectPool()
     {
-        CRObjectPoolManager.CreateObjectPool(5, LastBloodEffectPath, EffectContainerTrasnform);
-        CRObjectPoolManager.CreateObjectPool(2, RescueBloodEffectPath, EffectContainerTrasnform);
-        CRObjectPoolManager.CreateObjectPool(5, TakeDamageEffectPath, EffectContainerTrasnform);
+        CRObjectPoolManager.CreateObjectPool(5, LastBloodEffectPath, EffectContainerTransform);
+        CRObjectPoolManager.CreateObjectPool(2, RescueBloodEffectPath, EffectContainerTransform);
+        CRObjectPoolManager.CreateObjectPool(5, TakeDamageEffectPath, EffectContainerTransform);
     }
 
     public void CreateObjectDestroyEffectPool()
     {
-        CRObjectPoolManager.CreateObjectPool(5, ObjectDestroyEffectPath, EffectContainerTrasnform);
+        CRObjectPoolManager.CreateObjectPool(5, ObjectDestroyEffectPath, EffectContainerTransform);
     }
 
     public void CreateFloatTextPool()
     {
-        CRObjectPoolManager.CreateObjectPool(10, ComboTextPath, EffectContainerTrasnform);
-        CRObjectPoolManager.CreateObjectPool(5, CriticalTextPath, EffectContainerTrasnform);
-        CRObjectPoolManager.CreateObjectPool(10, TouchDamageTextPath, EffectContainerTrasnform);
+        CRObjectPoolManager.CreateObjectPool(10, ComboTextPath, EffectContainerTransform);
+        CRObjectPoolManager.CreateObjectPool(5, CriticalTextPath, EffectContainerTransform);
+        CRObjectPoolManager.CreateObjectPool(10, TouchDamageTextPath, EffectContainerTransform);
     }
 
     public void CreateLastBloodEffect(Vector3 position, float duration)

@@ -244,7 +244,7 @@ public class MainGameView : GameView<MainGameApplication>
         UncommonEnemyNameText = UncommonEnemyHealthGroup.GetComponentInChildren<TextMeshProUGUI>();
         UncommonEnemyHealthGroup.gameObject.SetActive(false);
         app.view.GrowthPanel.Initialize();
-        CRObjectPoolManager.CreateObjectPool(1, GrenadeEffectPath, EffectContainerTrasnform);
+        CRObjectPoolManager.CreateObjectPool(1, GrenadeEffectPath, EffectContainerTransform);
         CreateFloatTextPool();
         CreateCommonEffectPool();
         TouchFeverEffect = UICanvasRectTransform.Find("TouchFeverEffect").GetComponent<Animator>();
@@ -659,7 +659,7 @@ public class MainGameView : GameView<MainGameApplication>
         if (effectPath != _fireEffectPath)
         {
             _fireEffectPath = effectPath;
-            CRObjectPoolManager.CreateObjectPool(2, _fireEffectPath, EffectContainerTrasnform);
+            CRObjectPoolManager.CreateObjectPool(2, _fireEffectPath, EffectContainerTransform);
         }
     }
 
