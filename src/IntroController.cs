@@ -203,7 +203,7 @@ public class IntroController : Controller<IntroApplication>
         DateTime startDownloadTime = DateTime.Now;
         Debug.Log("Start Downloading Time : " + startDownloadTime);
 
-        CRAssetBundleManager.CustomSeperator = "@";
+        CRAssetBundleManager.CustomSeparator = "@";
         CRAssetBundleInitialDownloadOperation downloadOperation = CRAssetBundleManager.StartInitialDownload();
         // The progress is updated after the yield, so the first frame still shows the earlier
         // text.

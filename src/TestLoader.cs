@@ -39,7 +39,7 @@ public class TestLoader : MonoBehaviour
     {
         // Separator and variants are set before initialization starts, so the first name remapping
         // already uses them.
-        CRAssetBundleManager.CustomSeperator = "@";
+        CRAssetBundleManager.CustomSeparator = "@";
 
         CRAssetBundleManager.ActiveVariants = new string[] { "hd", "ko-kr" };
 

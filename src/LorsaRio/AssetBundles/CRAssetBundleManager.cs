@@ -28,8 +28,8 @@ namespace LorsaRio.AssetBundles
         public static int                                       PrefsMajorVersion;
 
         private static List<CRAssetBundleVersionInfo>           _initialDownloadList;
-        private static string                                   _customSeperator;
-        private static bool                                     _replaceBundleNameSeperator;
+        private static string                                   _customSeparator;
+        private static bool                                     _replaceBundleNameSeparator;
         private static string                                   _baseDownloadURL;
 
         [Flags]
@@ -69,21 +69,21 @@ namespace LorsaRio.AssetBundles
             }
         }
 
-        public static string CustomSeperator
+        public static string CustomSeparator
         {
-            get { return _customSeperator; }
+            get { return _customSeparator; }
             set
             {
-                _customSeperator = value;
+                _customSeparator = value;
                 // Any non-empty value turns on replacement of "/" in bundle names; null or empty
                 // turns it off.
-                _replaceBundleNameSeperator = !string.IsNullOrEmpty(_customSeperator);
+                _replaceBundleNameSeparator = !string.IsNullOrEmpty(_customSeparator);
             }
         }
 
         /// <summary>
         /// Keys are normalized names (lower case, custom separator applied), so lookups must go
-        /// through ReplaceBundleNameSeperator.
+        /// through ReplaceBundleNameSeparator.
         /// </summary>
         public static Dictionary<string, CRLoadedAssetBundle>     LoadedAssetBundles  = new Dictionary<string, CRLoadedAssetBundle>();
         public static Dictionary<string, string[]>                LoadedDependencies  = new Dictionary<string, string[]>();
@@ -167,7 +167,7 @@ namespace LorsaRio.AssetBundles
         /// </summary>
         public static AssetBundle GetLoadedAssetBundle(string bundleName)
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             CRLoadedAssetBundle bundle = null;
             LoadedAssetBundles.TryGetValue(bundleName, out bundle);
             if (bundle == null)
@@ -188,7 +188,7 @@ namespace LorsaRio.AssetBundles
         {
             CRLoadedAssetBundle loadedBundle = null;
 
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             // Needs assetBundleManifest set by Initialize, since variant remapping reads it.
             bundleName = RemapVariantName(bundleName);
 
@@ -219,7 +219,7 @@ namespace LorsaRio.AssetBundles
         {
             // A path "UI/Icons/sword" becomes bundle "ui/icons" and asset "sword".
             string bundleName = Path.GetDirectoryName(path).ToLower();
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             string assetName = Path.GetFileName(path);
             return LoadAssetPreloaded(bundleName, assetName, typeof(T)) as T;
         }
@@ -231,35 +231,35 @@ namespace LorsaRio.AssetBundles
 
         public static CRAssetBundleLoadOperation LoadAssetBundleAsync(string bundleName, bool withDependency = true)
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             return StartOperation<CRAssetBundleLoadOperation>(new CRAssetBundleLoadOperation(BaseDownloadURL, bundleName, withDependency));
         }
 
         public static CRAssetLoadOperation<ObejctType> LoadAssetAsync<ObejctType>(string path, Action<ObejctType> loadCompleteCallback = null) where ObejctType : UnityEngine.Object
         {
             string bundleName = Path.GetDirectoryName(path).ToLower();
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             string assetName = Path.GetFileName(path);
             return LoadAssetAsync(bundleName, assetName, loadCompleteCallback);
         }
 
         public static CRAssetLoadOperation<ObejctType> LoadAssetAsync<ObejctType>(string bundleName, string assetName, Action<ObejctType> loadCompleteCallback = null) where ObejctType : UnityEngine.Object
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             return StartOperation<CRAssetLoadOperation<ObejctType>>(new CRAssetLoadOperation<ObejctType>(bundleName, assetName, loadCompleteCallback));
         }
 
         public static CRAssetLoadOperation LoadAssetAsync(string path, Type type, Action<UnityEngine.Object> loadCompleteCallback = null)
         {
             string bundleName = Path.GetDirectoryName(path).ToLower();
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             string assetName = Path.GetFileName(path);
             return LoadAssetAsync(bundleName, assetName, type, loadCompleteCallback);
         }
 
         public static CRAssetLoadOperation LoadAssetAsync(string bundleName, string assetName, Type type, Action<UnityEngine.Object> loadCompleteCallback = null)
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             return StartOperation<CRAssetLoadOperation>(new CRAssetLoadOperation(bundleName, assetName, type, loadCompleteCallback));
         }
 
@@ -268,7 +268,7 @@ namespace LorsaRio.AssetBundles
         /// </summary>
         public static void UnloadAssetBundle(string bundleName, bool unloadAllLoadedObjects = false, bool unloadDependencies = true)
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             UnloadAssetBundleInternal(bundleName, unloadAllLoadedObjects);
             if (unloadDependencies)
             {
@@ -278,7 +278,7 @@ namespace LorsaRio.AssetBundles
 
         private static void UnloadAssetBundleInternal(string bundleName, bool unloadAllLoadedObjects)
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             CRLoadedAssetBundle bundle = null;
             LoadedAssetBundles.TryGetValue(bundleName, out bundle);
 
@@ -308,7 +308,7 @@ namespace LorsaRio.AssetBundles
         /// </summary>
         private static void UnloadDependencies(string bundleName, bool unloadAllLoadedObjects)
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             string[] dependencies = null;
             Dependencies.TryGetValue(bundleName, out dependencies);
             if (dependencies == null)
@@ -418,17 +418,17 @@ namespace LorsaRio.AssetBundles
 
         public static CRLoadSceneOperation LoadSceneAsync(string bundleName, string sceneName, LoadSceneMode loadSceneMode = LoadSceneMode.Single, bool allowSceneActivation = true)
         {
-            bundleName = ReplaceBundleNameSeperator(bundleName);
+            bundleName = ReplaceBundleNameSeparator(bundleName);
             return StartOperation<CRLoadSceneOperation>(new CRLoadSceneOperation(bundleName, sceneName, loadSceneMode, allowSceneActivation));
         }
 
-        private static string ReplaceBundleNameSeperator(string bundleName)
+        private static string ReplaceBundleNameSeparator(string bundleName)
         {
             // Lower-cases before replacing, so "UI/Icons" with separator "_" becomes "ui_icons".
             bundleName = bundleName.ToLower();
-            if (_replaceBundleNameSeperator)
+            if (_replaceBundleNameSeparator)
             {
-                bundleName = bundleName.Replace("/", _customSeperator);
+                bundleName = bundleName.Replace("/", _customSeparator);
             }
 
             return bundleName;
