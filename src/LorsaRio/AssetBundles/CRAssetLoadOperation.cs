@@ -18,12 +18,12 @@ namespace LorsaRio.AssetBundles
 
         Action<UnityEngine.Object> _loadCompleteCallback;
 
-        public CRAssetLoadOperation(string bundleName, string assetName, Type type, Action<UnityEngine.Object> loadCopmleteCallback)
+        public CRAssetLoadOperation(string bundleName, string assetName, Type type, Action<UnityEngine.Object> loadCompleteCallback)
         {
             _bundleName = bundleName;
             _assetName = assetName;
             _type = type;
-            _loadCompleteCallback = loadCopmleteCallback;
+            _loadCompleteCallback = loadCompleteCallback;
         }
 
         protected override IEnumerator Operation()
@@ -62,11 +62,11 @@ namespace LorsaRio.AssetBundles
 
         Action<T> _loadCompleteCallback;
 
-        public CRAssetLoadOperation(string bundleName, string assetName, Action<T> loadCopmleteCallback)
+        public CRAssetLoadOperation(string bundleName, string assetName, Action<T> loadCompleteCallback)
         {
             _bundleName = bundleName;
             _assetName = assetName;
-            _loadCompleteCallback = loadCopmleteCallback;
+            _loadCompleteCallback = loadCompleteCallback;
         }
 
         protected override IEnumerator Operation()
