@@ -78,7 +78,7 @@ namespace LorsaRio.AssetBundles
 
             IsDone                      = true;
             // Clears the shared list being iterated, so this must stay after the loop.
-            CRAssetBundleManager.OnCompleteIntialDownload();
+            CRAssetBundleManager.OnCompleteInitialDownload();
             CRAssetBundleManager.Log(CRAssetBundleManager.LogType.Log, "Initial Download Done.");
         }
     }

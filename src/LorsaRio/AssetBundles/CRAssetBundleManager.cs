@@ -155,7 +155,7 @@ namespace LorsaRio.AssetBundles
         /// <summary>
         /// Must only be called after GenerateDownloadList has created the list, or Clear throws.
         /// </summary>
-        public static void OnCompleteIntialDownload()
+        public static void OnCompleteInitialDownload()
         {
             InitialDownloadSize         = 0;
             _initialDownloadList.Clear();
