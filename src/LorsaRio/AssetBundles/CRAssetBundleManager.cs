@@ -235,7 +235,7 @@ namespace LorsaRio.AssetBundles
             return StartOperation<CRAssetBundleLoadOperation>(new CRAssetBundleLoadOperation(BaseDownloadURL, bundleName, withDependency));
         }
 
-        public static CRAssetLoadOperation<ObejctType> LoadAssetAsync<ObejctType>(string path, Action<ObejctType> loadCompleteCallback = null) where ObejctType : UnityEngine.Object
+        public static CRAssetLoadOperation<ObjectType> LoadAssetAsync<ObjectType>(string path, Action<ObjectType> loadCompleteCallback = null) where ObjectType : UnityEngine.Object
         {
             string bundleName = Path.GetDirectoryName(path).ToLower();
             bundleName = ReplaceBundleNameSeparator(bundleName);
@@ -243,10 +243,10 @@ namespace LorsaRio.AssetBundles
             return LoadAssetAsync(bundleName, assetName, loadCompleteCallback);
         }
 
-        public static CRAssetLoadOperation<ObejctType> LoadAssetAsync<ObejctType>(string bundleName, string assetName, Action<ObejctType> loadCompleteCallback = null) where ObejctType : UnityEngine.Object
+        public static CRAssetLoadOperation<ObjectType> LoadAssetAsync<ObjectType>(string bundleName, string assetName, Action<ObjectType> loadCompleteCallback = null) where ObjectType : UnityEngine.Object
         {
             bundleName = ReplaceBundleNameSeparator(bundleName);
-            return StartOperation<CRAssetLoadOperation<ObejctType>>(new CRAssetLoadOperation<ObejctType>(bundleName, assetName, loadCompleteCallback));
+            return StartOperation<CRAssetLoadOperation<ObjectType>>(new CRAssetLoadOperation<ObjectType>(bundleName, assetName, loadCompleteCallback));
         }
 
         public static CRAssetLoadOperation LoadAssetAsync(string path, Type type, Action<UnityEngine.Object> loadCompleteCallback = null)
