@@ -513,12 +513,12 @@ namespace LorsaRio.AssetBundles
         }
 
         /// <summary>
-        /// Each call creates a fresh enumerator through Corotuine, so the operation runs once per
+        /// Each call creates a fresh enumerator through Coroutine, so the operation runs once per
         /// StartOperation.
         /// </summary>
         private static T StartOperation<T>(T operation) where T : CRAssetBundleOperation
         {
-            _instance.StartCoroutine(operation.Corotuine);
+            _instance.StartCoroutine(operation.Coroutine);
             return operation;
         }
 

@@ -19,6 +19,6 @@ namespace LorsaRio.AssetBundles
         /// <summary>
         /// Returns a new iterator on every read, restarting the operation.
         /// </summary>
-        public IEnumerator Corotuine { get { return Operation(); } }
+        public IEnumerator Coroutine { get { return Operation(); } }
     }
 }
