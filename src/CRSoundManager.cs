@@ -276,7 +276,7 @@ public class CRSoundManager : MonoBehaviour {
 
         // With MaxOverlapCount 10, the first sound this frame gets 1.0, the third 0.8, and the
         // eleventh and later 0.
-        return Mathf.Clamp(1f - ((float)(Instance._iSfxPlayingCount - 1f) / (float)MaxOverlapCount), 0f ,1f);
+        return Mathf.Clamp(1f - ((Instance._iSfxPlayingCount - 1f) / MaxOverlapCount), 0f ,1f);
     }
 
     private static float GetDistanceVolume(Vector3 position)
