@@ -120,7 +120,7 @@ public class CRSoundManager : MonoBehaviour {
     public static void UpdateBgmVolume()
     {
         // Saved volume defaults to 1 when the player has never changed it.
-        Instance._bgmComponent.volume = PlayerPrefs.GetFloat("BgmVolume", 1f); ;
+        Instance._bgmComponent.volume = PlayerPrefs.GetFloat("BgmVolume", 1f);
 
         if(OnChangedBgmVolume != null)
         {
@@ -256,9 +256,7 @@ public class CRSoundManager : MonoBehaviour {
 
     private static float GetSfxVolume(AudioClip clip, Vector3 position, float multiplier = 1f)
     {
-        float volume = SfxVolume * GetOverlapVolume(clip) * GetDistanceVolume(position) * multiplier;
-
-        return volume;
+        return SfxVolume * GetOverlapVolume(clip) * GetDistanceVolume(position) * multiplier;
     }
 
     private static float GetOverlapVolume(AudioClip clip)
