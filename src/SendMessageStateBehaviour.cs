@@ -53,7 +53,7 @@ public class SendMessageStateBehaviour : StateMachineBehaviour {
     void Send(Animator animator) {
         // With sendToParent set, the animator object must have a parent transform.
         if (sendToParent)
-            ((Component)animator.transform.parent).SendMessage(methodName);
+            animator.transform.parent.SendMessage(methodName);
         else
             animator.SendMessage(methodName);
     }
