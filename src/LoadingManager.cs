@@ -47,8 +47,8 @@ public class LoadingManager : MonoBehaviour
 		if(_loadingStrings == null)
 		{
             var path = string.Format("Strings/{0}/LoadingStrings",OMTUtility.LocaleCode);
-            var jsonString = Resources.Load<TextAsset>(path);
-            var json = new JSONObject(jsonString.text);
+            var textAsset = Resources.Load<TextAsset>(path);
+            var json = new JSONObject(textAsset.text);
 
             if(!json.IsNull && json.IsArray)
 			{
@@ -78,11 +78,11 @@ public class LoadingManager : MonoBehaviour
             var tip = _loadingStrings[_currentIndex];
             // The greedy match takes from the first "[" to the last "]". That text goes to the sub
             // label without the brackets and is removed from the main tip.
-            var regex = Regex.Match(tip,@"\[(.*)\]");
-            if(regex.Success)
+            var match = Regex.Match(tip,@"\[(.*)\]");
+            if(match.Success)
 			{
                 _subLoadingText.gameObject.SetActive(true);
-                _subLoadingText.text = Regex.Replace(regex.Value, @"\[(.*)\]", "$1");
+                _subLoadingText.text = Regex.Replace(match.Value, @"\[(.*)\]", "$1");
                 tip = Regex.Replace(tip, @"\[(.*)\]", string.Empty);
             }
             else
