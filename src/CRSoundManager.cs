@@ -120,7 +120,7 @@ public class CRSoundManager : MonoBehaviour {
     public static void UpdateBgmVolume()
     {
         // Saved volume defaults to 1 when the player has never changed it.
-        Instance._bgmComponent.volume = PlayerPrefs.GetFloat("BgmVolume", 1f); ;
+        Instance._bgmComponent.volume = PlayerPrefs.GetFloat("BgmVolume", 1f);
 
         if(OnChangedBgmVolume != null)
         {
@@ -256,9 +256,7 @@ public class CRSoundManager : MonoBehaviour {
 
     private static float GetSfxVolume(AudioClip clip, Vector3 position, float multiplier = 1f)
     {
-        float volume = SfxVolume * GetOverlapVolume(clip) * GetDistanceVolume(position) * multiplier;
-
-        return volume;
+        return SfxVolume * GetOverlapVolume(clip) * GetDistanceVolume(position) * multiplier;
     }
 
     private static float GetOverlapVolume(AudioClip clip)
@@ -276,7 +274,7 @@ public class CRSoundManager : MonoBehaviour {
 
         // With MaxOverlapCount 10, the first sound this frame gets 1.0, the third 0.8, and the
         // eleventh and later 0.
-        return Mathf.Clamp(1f - ((float)(Instance._iSfxPlayingCount - 1f) / (float)MaxOverlapCount), 0f ,1f);
+        return Mathf.Clamp(1f - ((Instance._iSfxPlayingCount - 1f) / MaxOverlapCount), 0f ,1f);
     }
 
     private static float GetDistanceVolume(Vector3 position)
