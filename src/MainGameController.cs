@@ -2510,13 +2510,13 @@ public class MainGameController : GameController<MainGameApplication>
 
         app.model.CurrentFeverState = MainGameModel.FeverState.Fever;
         UpdateFeverState();
-        StartCoroutine(FeverProcessAsnyc());
+        StartCoroutine(FeverProcessAsync());
         OMTUtility.ShowToastMessage(OMTUtility.GetGameString(101060016), null);
 
         CRSoundManager.PlaySfx(CRSoundManager.GetSfxClipAsync("Sounds/Sfx/MainGameMode", "Fever_UI_Click"), 10);
     }
 
-    IEnumerator FeverProcessAsnyc()
+    IEnumerator FeverProcessAsync()
     {
         // The kill count is zeroed at the start of fever, and UpdateFever ignores the Fever state,
         // so the gauge refills only after fever ends.

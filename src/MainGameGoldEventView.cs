@@ -71,7 +71,7 @@ public class MainGameGoldEventView : View<MainGameApplication>, IPointerDownHand
         // The timeout applies in every live state, including Appearance and TakeDamage.
         if (_state != GoldEventState.Dead && _state != GoldEventState.Exit && Time.time >= _nextExitTime)
         {
-            StartCoroutine(ExitAsnyc(false));
+            StartCoroutine(ExitAsync(false));
         }
     }
 
@@ -147,7 +147,7 @@ public class MainGameGoldEventView : View<MainGameApplication>, IPointerDownHand
         }
     }
 
-    private IEnumerator ExitAsnyc(bool isDead)
+    private IEnumerator ExitAsync(bool isDead)
     {
         if (isDead)
         {
@@ -233,7 +233,7 @@ public class MainGameGoldEventView : View<MainGameApplication>, IPointerDownHand
                 _touchText.text = OMTUtility.GetGameString(100010153ul);
             }
 
-            StartCoroutine(ExitAsnyc(true));
+            StartCoroutine(ExitAsync(true));
         }
         else
         {

@@ -67,7 +67,7 @@ public class MainGameGoldMonsterView : View<MainGameApplication>, IPointerDownHa
 
         if (_state != GoldMonsterState.Dead && _state != GoldMonsterState.Exit && Time.time >= _nextExitTime)
         {
-            StartCoroutine(ExitAsnyc(false));
+            StartCoroutine(ExitAsync(false));
         }
     }
 
@@ -119,7 +119,7 @@ public class MainGameGoldMonsterView : View<MainGameApplication>, IPointerDownHa
         }
     }
 
-    private IEnumerator ExitAsnyc(bool isDead)
+    private IEnumerator ExitAsync(bool isDead)
     {
         if (isDead)
         {
@@ -175,7 +175,7 @@ public class MainGameGoldMonsterView : View<MainGameApplication>, IPointerDownHa
 
         if (_hp <= 0)
         {
-            StartCoroutine(ExitAsnyc(true));
+            StartCoroutine(ExitAsync(true));
         }
         else
         {
