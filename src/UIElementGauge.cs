@@ -58,7 +58,7 @@ public class UIElementGauge : MonoBehaviour
         set
         {
             _elementCount = value;
-            SetEelementCountsToMaxCount();
+            SetElementCountsToMaxCount();
             UpdateGauge();
         }
     }
@@ -69,7 +69,7 @@ public class UIElementGauge : MonoBehaviour
     {
         rectTransform = transform as RectTransform;
         LoadElementPrefab();
-        SetEelementCountsToMaxCount();
+        SetElementCountsToMaxCount();
     }
 
     private void OnDestroy()
@@ -152,7 +152,7 @@ public class UIElementGauge : MonoBehaviour
     /// Resizes the list to _elementCount, sets sibling order to list order, then rebuilds the image
     /// list to match.
     /// </summary>
-    private void SetEelementCountsToMaxCount()
+    private void SetElementCountsToMaxCount()
     {
 
         // 현재 원소의 개수가 설정된 원소의 개수와 같다면 리턴하고,
