@@ -41,8 +41,8 @@ public class MainGameGoldEventPanelView : View<MainGameApplication>
 
     private int _currentIndex;
 
-    private double _lastExcutedMonsterKillCount;
-    public double LastExcutedMonsterKillCount { set { _lastExcutedMonsterKillCount = value; } }
+    private double _lastExecutedMonsterKillCount;
+    public double LastExecutedMonsterKillCount { set { _lastExecutedMonsterKillCount = value; } }
 
     private void Awake()
     {
@@ -81,12 +81,12 @@ public class MainGameGoldEventPanelView : View<MainGameApplication>
 			// 15, and only from level 25 up.
 			if (MainGameModel.MonsterKillCount % _bonusInterval == 0
                 && MainGameModel.MonsterKillCount != 0
-                && _lastExcutedMonsterKillCount < MainGameModel.MonsterKillCount
+                && _lastExecutedMonsterKillCount < MainGameModel.MonsterKillCount
                 && User.Instance.Level >= 25)
 			{
                 // Recorded before starting so the same kill count cannot trigger again on later
                 // frames.
-                _lastExcutedMonsterKillCount = MainGameModel.MonsterKillCount;
+                _lastExecutedMonsterKillCount = MainGameModel.MonsterKillCount;
 
                 StartBonusTime();
 			}

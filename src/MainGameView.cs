@@ -485,7 +485,7 @@ public class MainGameView : GameView<MainGameApplication>
         _dEarnedTimeslipExp = 0;
 
         app.model.RescueEventCount = 0;
-        app.view.GoldEventPanelView.LastExcutedMonsterKillCount = 0;
+        app.view.GoldEventPanelView.LastExecutedMonsterKillCount = 0;
 
         UserView.ResetAnimation();
 

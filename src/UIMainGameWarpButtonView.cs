@@ -275,7 +275,7 @@ public class UIMainGameWarpButtonView : View<MainGameApplication>
         OMTUtility.Vibrate(500L);
 
         app.model.RescueEventCount = 0;
-        app.view.GoldEventPanelView.LastExcutedMonsterKillCount = 0d;
+        app.view.GoldEventPanelView.LastExecutedMonsterKillCount = 0d;
 
         app.view.MonsterSpawner.StopToSpawnMonster();
 
