@@ -1803,9 +1803,9 @@ public class MainGameController : GameController<MainGameApplication>
     public void UpdateWarpStageTouchUI()
     {
         bool isActive = app.view.EphemeralMonsterList.Count > 0;
-        if (app.view.TouchAttackToEphemeralMonstserUI.gameObject.activeSelf != isActive)
+        if (app.view.TouchAttackToEphemeralMonsterUI.gameObject.activeSelf != isActive)
         {
-            app.view.TouchAttackToEphemeralMonstserUI.gameObject.SetActive(isActive);
+            app.view.TouchAttackToEphemeralMonsterUI.gameObject.SetActive(isActive);
         }
     }
 

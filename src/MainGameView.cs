@@ -94,7 +94,7 @@ public class MainGameView : GameView<MainGameApplication>
     public UIBossWarningView BossWarningSign { get; private set; }
 
     public Transform TouchSign { get; private set; }
-    public Transform TouchAttackToEphemeralMonstserUI { get; private set; }
+    public Transform TouchAttackToEphemeralMonsterUI { get; private set; }
     public Transform UncommonEnemyHealthGroup { get; private set; }
     public UIElementGauge UncommonEnemyHealth { get; private set; }
     public TextMeshProUGUI UncommonEnemyNameText { get; private set; }
@@ -237,7 +237,7 @@ public class MainGameView : GameView<MainGameApplication>
 
         BackgroundTransform = transform.Find("Canvas/MainMap") as RectTransform;
         TouchSign = UICanvasRectTransform.Find("TouchAttack/TouchSign");
-        TouchAttackToEphemeralMonstserUI = UICanvasRectTransform.Find("TouchAttackToEphemeralMonster");
+        TouchAttackToEphemeralMonsterUI = UICanvasRectTransform.Find("TouchAttackToEphemeralMonster");
         GrenadeButton = UICanvasRectTransform.Find("UIGranadeButton").GetComponent<UIGrenadeButtonView>();
         UncommonEnemyHealthGroup = UICanvas.transform.Find("UIUncommonEnemyHealth");
         UncommonEnemyHealth = UncommonEnemyHealthGroup.GetComponentInChildren<UIElementGauge>();
