@@ -1411,11 +1411,11 @@ public class MainGameController : GameController<MainGameApplication>
         if (User.Instance.BodyId == 0)
         {
             uint ticks = OMTUtility.RandomRange(8, 14);
-            monsterView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            monsterView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
         else
         {
-            monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
 
         // The combo is raised before it is added to damage here, but after in the boss version, so
@@ -1505,11 +1505,11 @@ public class MainGameController : GameController<MainGameApplication>
         if (User.Instance.BodyId == 0)
         {
             uint ticks = OMTUtility.RandomRange(8, 14);
-            bossView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            bossView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
         else
         {
-            bossView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            bossView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
 
         double damage = app.model.MainGameAttackPower;
@@ -2426,7 +2426,7 @@ public class MainGameController : GameController<MainGameApplication>
             {
                 monsterData.currentHp -= damage;
                 monsterView.PlayHitFlash(false);
-                monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+                monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
 
                 if (monsterData.information.type == MonsterInformation.MonsterType.Named)
                 {

@@ -47,7 +47,7 @@ public class Monster : System.ICloneable
 	/// <summary>
 	/// 죽을 시 넉백 할때 저항
 	/// </summary>
-	public float knockbackRegistance;
+	public float knockbackResistance;
 	/// <summary>
 	/// 기본 몬스터 보상 금액
 	/// </summary>
@@ -61,7 +61,7 @@ public class Monster : System.ICloneable
 	/// A new monster starts with full hp and instance id 0; the model gives it a real id when
 	/// spawned.
 	/// </summary>
-	public Monster(ulong nameId, ulong prefabId, double maxHp, float moveSpeed, double attackPower, float attackSpeed, float attackRange, float knockbackRegistance, double baseGoldReward)
+	public Monster(ulong nameId, ulong prefabId, double maxHp, float moveSpeed, double attackPower, float attackSpeed, float attackRange, float knockbackResistance, double baseGoldReward)
 	{
 		this.nameId = nameId;
 		this.prefabId = prefabId;
@@ -72,7 +72,7 @@ public class Monster : System.ICloneable
 		this.attackPower = attackPower;
 		this.attackSpeed = attackSpeed;
 		this.attackRange = attackRange;
-		this.knockbackRegistance = knockbackRegistance;
+		this.knockbackResistance = knockbackResistance;
 		this.baseGoldReward = baseGoldReward;
 	}
 
@@ -83,7 +83,7 @@ public class Monster : System.ICloneable
 	public object Clone()
 	{
 		var newObject = new Monster(this.nameId, this.prefabId, maxHp, this.moveSpeed, this.attackPower, this.attackSpeed, 
-			this.attackRange, this.knockbackRegistance, this.baseGoldReward);
+			this.attackRange, this.knockbackResistance, this.baseGoldReward);
 		newObject.information = this.information;
 
 		return newObject;
