@@ -66,17 +66,17 @@ public class MonsterModel : Model
 			var idArr = _MonsterPresets[type];
 			// Range with int bounds excludes the upper end, so any preset id can be picked; an
 			// empty array throws.
-			var randomMonserId = idArr[	UnityEngine.Random.Range(0, idArr.Length)];
+			var randomMonsterId = idArr[	UnityEngine.Random.Range(0, idArr.Length)];
 
-			var temp = (Monster) GameData.Instance.Monsters[randomMonserId].Clone();
-			temp.information = type;
-			temp.instanceId = LastInstanceId;
+			var monster = (Monster) GameData.Instance.Monsters[randomMonsterId].Clone();
+			monster.information = type;
+			monster.instanceId = LastInstanceId;
 
 			// Add throws on a duplicate key, so LastInstanceId must not be set back while old
 			// instances remain.
-			_monsterContainer.Add(LastInstanceId, temp);
+			_monsterContainer.Add(LastInstanceId, monster);
 
-			return temp;
+			return monster;
 		}
 
 		return null; 
@@ -90,13 +90,13 @@ public class MonsterModel : Model
 		// Unlike the preset overload, this throws if monsterId is missing from GameData.Monsters.
 		this.LastInstanceId ++;
 
-		var temp = (Monster)GameData.Instance.Monsters[monsterId].Clone();
-		temp.information = type;
-		temp.instanceId = LastInstanceId;
+		var monster = (Monster)GameData.Instance.Monsters[monsterId].Clone();
+		monster.information = type;
+		monster.instanceId = LastInstanceId;
 
-		_monsterContainer.Add(LastInstanceId, temp);
+		_monsterContainer.Add(LastInstanceId, monster);
 
-		return temp;
+		return monster;
 	}
 
 	/// <summary>
