@@ -27,14 +27,14 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
     private SpriteFlash _flash;
     private MainGameMonsterView _targetMonster;
     private MainGameBossView _targetBoss;
-    private Animator _petAnimater;
+    private Animator _petAnimator;
 
     private Transform _attackEffect;
     
 
     public float FLastAttackedTime { get { return _fLastAttackedTime; } }
 
-    public Animator PetAnimator { get { return _petAnimater; } set { _petAnimater = value; } }
+    public Animator PetAnimator { get { return _petAnimator; } set { _petAnimator = value; } }
 
     public Pet Data
     {
@@ -113,9 +113,9 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
 
     public void SetPet(Pet data)
     {
-        if (_petAnimater == null)
+        if (_petAnimator == null)
         {
-            _petAnimater = GetComponent<Animator>();
+            _petAnimator = GetComponent<Animator>();
         }
 
         _data = data;
@@ -124,9 +124,9 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
 
         // petAnimator 적용
         AnimatorOverrideController aniController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Pet/MainGame/" + _data.petId.ToString("0000000000"));
-        _petAnimater.runtimeAnimatorController = (RuntimeAnimatorController)aniController;
+        _petAnimator.runtimeAnimatorController = (RuntimeAnimatorController)aniController;
         ResetAnimation();
-        _petAnimater.SetFloat("AttackSpeed", _data.AttackSpeed);
+        _petAnimator.SetFloat("AttackSpeed", _data.AttackSpeed);
 
         // attackEffect 적용
         if (_attackEffect != null)
@@ -154,7 +154,7 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
 
     public void ClearPet()
     {
-        _petAnimater.runtimeAnimatorController = null;
+        _petAnimator.runtimeAnimatorController = null;
         SpriteRenderer.sprite = null;
         _data = null;
     }
@@ -190,37 +190,37 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
 
     public void StopMoveAnimation()
     {
-        _petAnimater.SetBool("IsMove", false);
+        _petAnimator.SetBool("IsMove", false);
     }
 
     public void ResetAnimation()
     {
-        _petAnimater.SetBool("IsMove", false);
-        _petAnimater.SetBool("IsDead", false);
-        _petAnimater.ResetTrigger("Damaged");
-        _petAnimater.ResetTrigger("Attack");
+        _petAnimator.SetBool("IsMove", false);
+        _petAnimator.SetBool("IsDead", false);
+        _petAnimator.ResetTrigger("Damaged");
+        _petAnimator.ResetTrigger("Attack");
     }
 
     public void PlayMoveAnimation(Vector3 direction)
     {
-        _petAnimater.SetBool("IsMove", true);
+        _petAnimator.SetBool("IsMove", true);
     }
     
     public void PlayAttackAnimation()
     {
-        _petAnimater.SetTrigger("Attack");
+        _petAnimator.SetTrigger("Attack");
     }
 
     public void PlayHitReaction()
     {
         _flash.FlashAmount = 1f;
-        _petAnimater.SetTrigger("Damaged");
+        _petAnimator.SetTrigger("Damaged");
     }
 
     public void PlayDeadAnimation()
     {
         _flash.FlashAmount = 1f;
-        _petAnimater.SetBool("IsDead", true);
+        _petAnimator.SetBool("IsDead", true);
 
         Debug.Log("펫 사망!!!!!!!!!!!!!!!!!!!!!!!!!!!!!!");
 
