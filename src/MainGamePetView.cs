@@ -124,7 +124,7 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
 
         // petAnimator 적용
         AnimatorOverrideController aniController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Pet/MainGame/" + _data.petId.ToString("0000000000"));
-        _petAnimator.runtimeAnimatorController = (RuntimeAnimatorController)aniController;
+        _petAnimator.runtimeAnimatorController = aniController;
         ResetAnimation();
         _petAnimator.SetFloat("AttackSpeed", _data.AttackSpeed);
 

@@ -183,8 +183,8 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
                 
                 playerController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Player/" + controllerName);
                 weaponController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Weapon/" + commonWeapon.IconId.ToString("0000000000"));
-                PlayerAnimator.runtimeAnimatorController = (RuntimeAnimatorController)playerController;
-                WeaponAnimator.runtimeAnimatorController = (RuntimeAnimatorController)weaponController;
+                PlayerAnimator.runtimeAnimatorController = playerController;
+                WeaponAnimator.runtimeAnimatorController = weaponController;
                 PlayerAnimator.SetFloat("AttackSpeed", _speed);
                 break;
 
@@ -192,7 +192,7 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
                 controllerName = controllerName.Insert(4, "00");
                 playerController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Player/" + controllerName);
 
-                PlayerAnimator.runtimeAnimatorController = (RuntimeAnimatorController)playerController;
+                PlayerAnimator.runtimeAnimatorController = playerController;
                 // This class has no weapon animator; nulling it makes every later weapon call
                 // skip, and ResetAnimation can no longer re-enable it.
                 WeaponAnimator = null;
