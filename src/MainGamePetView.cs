@@ -139,7 +139,7 @@ public class MainGamePetView : View<MainGameApplication>, IActorView
         GameObject effect = CRAssetBundleManager.LoadAssetPreloaded<GameObject>(string.Format("Effects/Common/{0:0000000000}", _data.AttackEffectId));
         if (effect == null)
         {
-            effect = CRAssetBundleManager.LoadAssetPreloaded<GameObject>(string.Format("Effects/Common/{0:0000000000}", 1.00004e+09));
+            effect = CRAssetBundleManager.LoadAssetPreloaded<GameObject>(string.Format("Effects/Common/{0:0000000000}", Pet.DefaultAttackEffectId));
         }
 
         // Instantiate with a parent keeps world position, so the prefab's local offset is saved
