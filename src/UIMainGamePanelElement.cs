@@ -71,7 +71,7 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 	private bool _isCull;
 
 	//현재 진행중인 퀘스트의 남은 시간, 진행도 및 체크에 대한. 현재로서 활성화 된 퀘스트는 하나임
-	private float _fQuestProgressFillate;
+	private float _fQuestProgressFillRate;
 	private float _fQuestProgressRemainTime;
 
 	private ElementState _elementState;
@@ -174,7 +174,7 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 			return;
 		}
 
-		_fQuestProgressFillate = progress;
+		_fQuestProgressFillRate = progress;
 
 		if (_isCull)
 		{
@@ -212,7 +212,7 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 
 		if (_progressImage.gameObject.activeInHierarchy)
 		{
-			_progressImage.fillAmount = _fQuestProgressFillate;
+			_progressImage.fillAmount = _fQuestProgressFillRate;
 		}
 
 		if (_progressText.gameObject.activeInHierarchy)
