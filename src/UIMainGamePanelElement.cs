@@ -412,22 +412,22 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 			mainIconColor = new Color(0f,0.78f,1f);
 		_iconUI.color = mainIconColor;
 
-		Color slotDisabledColor;
+		Color slotColor;
 		switch (elementState)
 		{
 			case ElementState.Bought:
-				slotDisabledColor = Color.white;
+				slotColor = Color.white;
 				break;
 			case ElementState.CanBuy:
-				slotDisabledColor = new Color(0f,0.78f,1f);
+				slotColor = new Color(0f,0.78f,1f);
 				break;
 			default:
-				slotDisabledColor = SlotDisabledColor;
+				slotColor = SlotDisabledColor;
 				break;
 		}
 
-		_slotDescriptionText.color = slotDisabledColor;
-		_slotIcon.color = slotDisabledColor;
+		_slotDescriptionText.color = slotColor;
+		_slotIcon.color = slotColor;
 
 		//Require 슬롯들
 		SetSlotMax(elementState == ElementState.SlotMax);
