@@ -554,11 +554,11 @@ public class MainGameModel : GameModel<MainGameApplication>
 			MonsterPresets.Add(monsterInfo, monstersArray);
 		}
 
-		var monsterConstantTabelJson = settingsJson.GetField("MonsterConstantTable");
+		var monsterConstantTableJson = settingsJson.GetField("MonsterConstantTable");
 		MonsterConstantTable = new Dictionary<int, MonsterConstantValue>();
-		for (int i = 0; i < monsterConstantTabelJson.Count; ++i)
+		for (int i = 0; i < monsterConstantTableJson.Count; ++i)
 		{
-			var constantValueEntity = new MonsterConstantValue(monsterConstantTabelJson[i]);
+			var constantValueEntity = new MonsterConstantValue(monsterConstantTableJson[i]);
 			MonsterConstantTable.Add(constantValueEntity.chapter, constantValueEntity);
 		}
 	}
