@@ -632,7 +632,7 @@ public class MainGameModel : GameModel<MainGameApplication>
 	public void ResetRescueTime()
 	{
 		// Base of one hour plus the stat bonus, in seconds.
-		app.model.RescueTime = 3600 + (ulong)(3600f * GameData.Instance.GetStatValue(User.StatType.RescueTime));
+		app.model.RescueTime = GameData.DefaultMainGameRescueTime + (ulong)(3600f * GameData.Instance.GetStatValue(User.StatType.RescueTime));
 	}
 
 	public void CreateMonsterObjectPool()
