@@ -19,7 +19,7 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 
 	Monster _data;
 
-	Taget _target;
+	Target _target;
 	MonsterPrefabInfo _prefabInfo;
 
 	AudioClip _idleSoundClip;
@@ -74,7 +74,7 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 
 	public SpriteRenderer Renderer { get; private set; }
 
-	public enum Taget
+	public enum Target
 	{
 		AttackA,
 		AttackB,
@@ -195,9 +195,9 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 
 			if (Mathf.Abs(radition.z) < _data.attackRange)
 			{
-				// The loop index is cast to Taget, so pet slots must line up with the first enum
+				// The loop index is cast to Target, so pet slots must line up with the first enum
 				// values.
-				_target = (Taget)i;
+				_target = (Target)i;
 				PlayAttackAnimation();
 
 				return;
@@ -209,7 +209,7 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 
 		if (Mathf.Abs(radition.z) < _data.attackRange)
 		{
-			_target = Taget.Player;
+			_target = Target.Player;
 			PlayAttackAnimation();
 		}
 		else if (MoveSpeed > 0)
@@ -332,7 +332,7 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 
 	public void OnAttackHit()
 	{
-		if (_target == Taget.Player)
+		if (_target == Target.Player)
 		{
 			app.controller.OnMonsterAttackToPlayer(InstanceId);
 		}
