@@ -177,10 +177,10 @@ public class MainGameBossView : View<MainGameApplication>, IActorView, IMonsterA
                 _shadow.IsVisible = false;
             }
 
-            var positionz = transform.position;
+            var movedPosition = transform.position;
             // On landing y is snapped to 0 and the shadow shown again; the early return stops
             // moving and attacking mid-air.
-            if (positionz.y <= 0)
+            if (movedPosition.y <= 0)
             {
                 IsKnockedAirborne = false;
 
@@ -220,10 +220,10 @@ public class MainGameBossView : View<MainGameApplication>, IActorView, IMonsterA
         {
             if (app.view.PetActor[i].Data == null) { continue; }
 
-            Vector3 usersPosition = app.view.PetActor[i].transform.position;
-            Vector3 direction1 = usersPosition - transform.position;
+            Vector3 petPosition = app.view.PetActor[i].transform.position;
+            Vector3 petDirection = petPosition - transform.position;
             // Range is measured on z only; lateral distance is ignored.
-            if (Mathf.Abs(direction1.z) < _data.attackRange)
+            if (Mathf.Abs(petDirection.z) < _data.attackRange)
             {
                 _target = (Target)i;
                 PlayAttackAnimation();

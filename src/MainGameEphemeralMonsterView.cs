@@ -121,19 +121,19 @@ public class MainGameEphemeralMonsterView : View<MainGameApplication>, IActorVie
 		// Cleared every frame; Move sets it again this frame if the monster actually moved.
 		_isMoved = false;
 		
-		Vector3 Position = Vector3.zero;
-		Vector3 position = Vector3.zero;
-		Position = app.view.UserView.transform.position;
-		position = Position - transform.position;
+		Vector3 userPosition = Vector3.zero;
+		Vector3 direction = Vector3.zero;
+		userPosition = app.view.UserView.transform.position;
+		direction = userPosition - transform.position;
 		
 		// Only the z distance is compared with the attack range; x and y are ignored.
-		if(Mathf.Abs(position.z) < _data.attackRange)
+		if(Mathf.Abs(direction.z) < _data.attackRange)
 		{
 			PlayAttackAnimation();
 		}
 		else if(_data.moveSpeed > 0)
 		{
-			Move (position);
+			Move (direction);
 		}
 	}
 

@@ -180,7 +180,7 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 		_isMoved = false;
 
 		Vector3 targetPosition = new Vector3();
-		Vector3 radition = new Vector3();
+		Vector3 direction = new Vector3();
 
 		//몬스터는 펫v 먼저 체크
 		for (int i = 0; i < app.view.PetActor.Length; ++i)
@@ -191,9 +191,9 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 			}
 
 			targetPosition = app.view.PetActor[i].transform.position;
-			radition = targetPosition - transform.position;
+			direction = targetPosition - transform.position;
 
-			if (Mathf.Abs(radition.z) < _data.attackRange)
+			if (Mathf.Abs(direction.z) < _data.attackRange)
 			{
 				// The loop index is cast to Target, so pet slots must line up with the first enum
 				// values.
@@ -205,16 +205,16 @@ public class MainGameMonsterView : View<MainGameApplication>, IActorView, IMonst
 		}
 
 		targetPosition = app.view.UserView.transform.position;
-		radition = targetPosition - transform.position;
+		direction = targetPosition - transform.position;
 
-		if (Mathf.Abs(radition.z) < _data.attackRange)
+		if (Mathf.Abs(direction.z) < _data.attackRange)
 		{
 			_target = Target.Player;
 			PlayAttackAnimation();
 		}
 		else if (MoveSpeed > 0)
 		{
-			Move(radition);
+			Move(direction);
 		}
 	}
 
