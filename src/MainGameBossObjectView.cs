@@ -59,7 +59,7 @@ public class MainGameBossObjectView : View<MainGameApplication> {
         {
             _audio = GetComponent<AudioSource>();
         }
-        CRSoundManager.OnChangedSfxVolume += ChangeChangeSfxVolume;
+        CRSoundManager.OnChangedSfxVolume += ChangeSfxVolume;
     }
 
     /// <summary>
@@ -74,7 +74,7 @@ public class MainGameBossObjectView : View<MainGameApplication> {
 
     void OnDestroy()
     {
-        CRSoundManager.OnChangedSfxVolume -= ChangeChangeSfxVolume;
+        CRSoundManager.OnChangedSfxVolume -= ChangeSfxVolume;
     }
 
     /// <summary>
@@ -295,7 +295,7 @@ public class MainGameBossObjectView : View<MainGameApplication> {
 	
 	}
 
-    private void ChangeChangeSfxVolume(float volume)
+    private void ChangeSfxVolume(float volume)
     {
         if (_audio == null)
         {
