@@ -159,7 +159,7 @@ public class MainGameBossObjectView : View<MainGameApplication> {
         targetFirePosition += new Vector3(UnityEngine.Random.Range(-2.50f, 2.50f), targetFirePosition.y, UnityEngine.Random.Range(2.5f, 5));
 
         //미사일 발사주체
-        Vector3 user = app.view.BossActor.transform.position;
+        Vector3 bossPosition = app.view.BossActor.transform.position;
 
         switch (_movementType)
         {
@@ -179,7 +179,7 @@ public class MainGameBossObjectView : View<MainGameApplication> {
                 waypoints[0] += Vector3.up * handle.magnitude * 0.2f;
                 // Side bend follows which side of the boss the spawn point sits on, clamped to
                 // -1..1 so the bend never exceeds 0.2 of the handle length.
-                waypoints[0] += Mathf.Clamp((this.transform.position.x - user.x), -1.0f, 1.0f) * Vector3.right * handle.magnitude * 0.2f;
+                waypoints[0] += Mathf.Clamp((this.transform.position.x - bossPosition.x), -1.0f, 1.0f) * Vector3.right * handle.magnitude * 0.2f;
 
                 _projectileView.StartMovement(PathType.CatmullRom, _projectileView.ease, _projectileView.delay, _projectileView.duration, waypoints);
                 break;
