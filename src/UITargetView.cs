@@ -85,13 +85,13 @@ public class UITargetView : thelab.mvc.View
 
 	Vector2 WorldToUIPosition(Vector3 worldPosition)
 	{
-        Vector3 orcGuy_ScreenPoint = Camera.main.WorldToViewportPoint(worldPosition);
-        orcGuy_ScreenPoint.z = 0.0f;
+        Vector3 viewportPoint = Camera.main.WorldToViewportPoint(worldPosition);
+        viewportPoint.z = 0.0f;
 
         // Viewport 0..1 is mapped to canvas units centred on zero, plus half the marker size; on
         // an 800-wide canvas, x 0.5 with a 100-wide marker gives 50.
-        Vector2 calc = new Vector2(orcGuy_ScreenPoint.x * _canvasRect.sizeDelta.x - (_canvasRect.sizeDelta.x * 0.5f) + _rectTransform.sizeDelta.x * 0.5f,
-            orcGuy_ScreenPoint.y * _canvasRect.sizeDelta.y - (_canvasRect.sizeDelta.y * 0.5f) + _rectTransform.sizeDelta.y * 0.5f);
+        Vector2 calc = new Vector2(viewportPoint.x * _canvasRect.sizeDelta.x - (_canvasRect.sizeDelta.x * 0.5f) + _rectTransform.sizeDelta.x * 0.5f,
+            viewportPoint.y * _canvasRect.sizeDelta.y - (_canvasRect.sizeDelta.y * 0.5f) + _rectTransform.sizeDelta.y * 0.5f);
 
         return calc;
 	}
