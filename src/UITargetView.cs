@@ -90,9 +90,7 @@ public class UITargetView : thelab.mvc.View
 
         // Viewport 0..1 is mapped to canvas units centred on zero, plus half the marker size; on
         // an 800-wide canvas, x 0.5 with a 100-wide marker gives 50.
-        Vector2 calc = new Vector2(viewportPoint.x * _canvasRect.sizeDelta.x - (_canvasRect.sizeDelta.x * 0.5f) + _rectTransform.sizeDelta.x * 0.5f,
+        return new Vector2(viewportPoint.x * _canvasRect.sizeDelta.x - (_canvasRect.sizeDelta.x * 0.5f) + _rectTransform.sizeDelta.x * 0.5f,
             viewportPoint.y * _canvasRect.sizeDelta.y - (_canvasRect.sizeDelta.y * 0.5f) + _rectTransform.sizeDelta.y * 0.5f);
-
-        return calc;
 	}
 }
