@@ -101,8 +101,8 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 		get
 		{
 			// This is the corner after next, so the direction after turning the coming corner.
-			int num = (int)Mathf.Repeat(_nextPointIdx + 1, Points.Length);
-			return (Points[num] - NextPoint).normalized;
+			int afterNextPointIdx = (int)Mathf.Repeat(_nextPointIdx + 1, Points.Length);
+			return (Points[afterNextPointIdx] - NextPoint).normalized;
 		}
 	}
 
@@ -194,14 +194,14 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 		_train[0] = GetStartPoint();
 		// A positive value means the segment reaches past the next corner, and this is the length
 		// left over for the next edge.
-		float num = _trainLength - Vector2.Distance(NextAPoint, _train[0]);
-		if (num > 0f)
+		float leftoverLength = _trainLength - Vector2.Distance(NextAPoint, _train[0]);
+		if (leftoverLength > 0f)
 		{
 			// Points one unit either side of the corner make the bend sharp instead of a cut
 			// diagonal.
 			_train[1] = NextAPoint - CurrentDirection.normalized;
 			_train[2] = NextAPoint + NextDirection.normalized;
-			_train[3] = NextAPoint + NextDirection * num;
+			_train[3] = NextAPoint + NextDirection * leftoverLength;
 		}
 		else
 		{
