@@ -178,7 +178,7 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 	{
 		// Speed is measured in corners per second. With the default unscaled time, the line keeps
 		// moving while the game is paused with timeScale 0.
-		Value += (float)((!counterClockWise) ? 1 : (-1)) * speed * ((!ignoreTimeScale) ? Time.deltaTime : Time.unscaledDeltaTime);
+		Value += ((!counterClockWise) ? 1 : (-1)) * speed * ((!ignoreTimeScale) ? Time.deltaTime : Time.unscaledDeltaTime);
 		UpdateTrainPoints();
 	}
 
@@ -225,7 +225,7 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 	{
 		// The fractional part of Value is the progress along the current edge. For example, 2.25
 		// is a quarter of the way from corner 2 to corner 3.
-		float t = Value - (float)_currentPointIdx;
+		float t = Value - _currentPointIdx;
 		return Vector2.Lerp(CurrentAPoint, NextAPoint, t);
 	}
 }
