@@ -42,9 +42,9 @@ public class UIPauseWindow : View
 	{
 		if (_instance == null)
 		{
-			GameObject gameObject = CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/Common/PauseWindow");
-			gameObject = UnityEngine.Object.Instantiate(gameObject);
-			_instance = gameObject.GetComponent<UIPauseWindow>();
+			GameObject windowObject = CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/Common/PauseWindow");
+			windowObject = UnityEngine.Object.Instantiate(windowObject);
+			_instance = windowObject.GetComponent<UIPauseWindow>();
 			// References are looked up once at creation, and the window is reused after that.
 			_instance.Initialize();
 		}
@@ -174,13 +174,13 @@ public class UIPauseWindow : View
 	{
 		// In the main game, monster spawning is stopped before leaving. In other apps, only
 		// ExitMode runs once the alert is confirmed.
-		UnityAction unityAction = null;
+		UnityAction onConfirm = null;
 		if (app.GetType().ToString() == "MainGameApplication")
 		{
-			MainGameSpawnerView component = GameObject.Find("MonsterSpawner").GetComponent<MainGameSpawnerView>();
-			unityAction = component.StopToSpawnMonster;
+			MainGameSpawnerView spawner = GameObject.Find("MonsterSpawner").GetComponent<MainGameSpawnerView>();
+			onConfirm = spawner.StopToSpawnMonster;
 		}
-		unityAction += OMTUtility.ExitMode;
-		OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000115u), OMTUtility.GetGameString(105000116u), unityAction);
+		onConfirm += OMTUtility.ExitMode;
+		OMTUtility.ShowAlertWindow(OMTUtility.GetGameString(105000115u), OMTUtility.GetGameString(105000116u), onConfirm);
 	}
 }
