@@ -16,7 +16,7 @@ public struct MainGameSpawnSetting : ICloneable
 
     public object Clone()
     {
-        MainGameSpawnSetting temp = new MainGameSpawnSetting
+        return new MainGameSpawnSetting
         {
             spawnPositionLeftFront = this.spawnPositionLeftFront,
             spawnPositionRightBack = this.spawnPositionRightBack,
@@ -27,8 +27,6 @@ public struct MainGameSpawnSetting : ICloneable
             spawnCountPerGroup = this.spawnCountPerGroup,
             uncommonSpawnCondition = this.uncommonSpawnCondition
         };
-
-        return temp;
     }
 }
 
@@ -211,9 +209,7 @@ public class MainGameSpawnerView : View<MainGameApplication>
 
         float spawnPositionX = ReviseWarpStageSpawnPositionX(spawnPositionZ);
 
-        Vector3 warpStageMonsterSpawnPosition = new Vector3(spawnPositionX, 0, spawnPositionZ);
-
-        return warpStageMonsterSpawnPosition;
+        return new Vector3(spawnPositionX, 0, spawnPositionZ);
     }
 
     private float ReviseWarpStageSpawnPositionX(float positionZ)
