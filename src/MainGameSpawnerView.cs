@@ -182,13 +182,13 @@ public class MainGameSpawnerView : View<MainGameApplication>
         if (app.model.WarpStageSettings.ContainsKey(User.Instance.Chapter) == false)
             return;
 
-        int tempStage = app.view.UIWarpButtonView.Stage;
+        int stage = app.view.UIWarpButtonView.Stage;
 
-        MonsterInformation monsterInformation = new MonsterInformation(MonsterInformation.MonsterType.Object, tempStage, false);
+        MonsterInformation monsterInformation = new MonsterInformation(MonsterInformation.MonsterType.Object, stage, false);
 
         // Stage 1 fills the field with MaxObjects objects at once; other stages spawn one per
         // call.
-        if (tempStage == 1)
+        if (stage == 1)
         {
             for (int i = 0; i < app.model.warpStageSpawnSettings.MaxObjects; i++)
             {
