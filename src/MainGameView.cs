@@ -539,7 +539,7 @@ public class MainGameView : GameView<MainGameApplication>
     public MainGameMonsterView FindClosestMonster(float range)
     {
         float minDistance = float.MaxValue;
-        MainGameMonsterView closetMonster = null;
+        MainGameMonsterView closestMonster = null;
         foreach (var monster in app.view.MonsterViewContainer)
         {
             if (monster.Value == null)
@@ -550,12 +550,12 @@ public class MainGameView : GameView<MainGameApplication>
             if (distance > range) continue;
             if (minDistance > distance)
             { 
-                closetMonster = monster.Value;
+                closestMonster = monster.Value;
                 minDistance = distance;
             }
         }
 
-        return closetMonster;
+        return closestMonster;
     }
 
     /// <summary>
