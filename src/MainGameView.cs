@@ -286,7 +286,7 @@ public class MainGameView : GameView<MainGameApplication>
                 if (app.model.IsWarpStage && !UIWarpButtonView.IsSuccess)
                     UIWarpButtonView.FailWarpStage();
                 else
-                    (app).controller.StartTimeslipForced();
+                    app.controller.StartTimeslipForced();
             }
         }
     }
