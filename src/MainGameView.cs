@@ -313,7 +313,7 @@ public class MainGameView : GameView<MainGameApplication>
         // The health bar arrays are fixed at four slots while the loop below runs over
         // PetActor.Length, which follows the size of Pet.PetType; more than four pet types would
         // index past the end.
-        PetHpUIs = new Image[4];
+        PetHpUIs = new Image[Pet.TypeLength];
         PetHpUIBackgrounds = new Image[PetHpUIs.Length];
 
         for (int i = 0; i < PetActor.Length; ++i)
