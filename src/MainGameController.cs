@@ -876,15 +876,15 @@ public class MainGameController : GameController<MainGameApplication>
             switch (monsterInfo.type)
             {
                 case MonsterInformation.MonsterType.Elite:
-                    dropRate = 5;
+                    dropRate = MainGameModel.EventElitePetCoinRate;
                     break;
                 case MonsterInformation.MonsterType.Named:
-                    dropRate = 20;
+                    dropRate = MainGameModel.EventNamedPetCoinRate;
                     break;
                 case MonsterInformation.MonsterType.Boss:
                     // A rate of 101 is always above Random(100), which is assumed to return values
                     // below 100, so an event boss always drops.
-                    dropRate = 101;
+                    dropRate = MainGameModel.EventBossPetCoinRate;
                     break;
             }
             dropGoodsId = 1400000014;
@@ -896,19 +896,19 @@ public class MainGameController : GameController<MainGameApplication>
             switch (monsterInfo.type)
             {
                 case MonsterInformation.MonsterType.Elite:
-                    dropRate = 25;
+                    dropRate = MainGameModel.EliteCostumeCoinRate;
                     dropGoodsId = 1400000001;
                     addCoinIndex = 0;
                     break;
                 case MonsterInformation.MonsterType.Named:
-                    dropRate = 50;
+                    dropRate = MainGameModel.NamedCostumeCoinRate;
                     dropGoodsId = 1400000002;
                     addCoinIndex = 1;
                     break;
                 case MonsterInformation.MonsterType.Boss:
                     // The boss drops one of two coin kinds, each with an even chance.
                     bool even = (OMTUtility.Random(100) < 50);
-                    dropRate = 10;
+                    dropRate = MainGameModel.BossCostumeCoinRate;
                     dropGoodsId = even ? (ulong)1400000003 : (ulong)1400000004;
                     addCoinIndex = even ? 2 : 3;
                     break;
