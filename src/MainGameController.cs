@@ -887,7 +887,7 @@ public class MainGameController : GameController<MainGameApplication>
                     dropRate = MainGameModel.EventBossPetCoinRate;
                     break;
             }
-            dropGoodsId = 1400000014;
+            dropGoodsId = Item.PetCoinId;
             addCoinIndex = -1;
             dropMessageId = 100060009;
         }
@@ -897,19 +897,19 @@ public class MainGameController : GameController<MainGameApplication>
             {
                 case MonsterInformation.MonsterType.Elite:
                     dropRate = MainGameModel.EliteCostumeCoinRate;
-                    dropGoodsId = 1400000001;
+                    dropGoodsId = Item.WoodCoinId;
                     addCoinIndex = 0;
                     break;
                 case MonsterInformation.MonsterType.Named:
                     dropRate = MainGameModel.NamedCostumeCoinRate;
-                    dropGoodsId = 1400000002;
+                    dropGoodsId = Item.BronzeCoinId;
                     addCoinIndex = 1;
                     break;
                 case MonsterInformation.MonsterType.Boss:
                     // The boss drops one of two coin kinds, each with an even chance.
                     bool even = (OMTUtility.Random(100) < 50);
                     dropRate = MainGameModel.BossCostumeCoinRate;
-                    dropGoodsId = even ? (ulong)1400000003 : (ulong)1400000004;
+                    dropGoodsId = even ? Item.SilverCoinId : Item.GoldCoinId;
                     addCoinIndex = even ? 2 : 3;
                     break;
             }
@@ -932,7 +932,7 @@ public class MainGameController : GameController<MainGameApplication>
         if (app.model.IsEventStage)
         {
             //? 펫코인 출현
-            app.view.UIPetCoinView.UpdateValue(app.model.User.GetQuantityOfItem(1400000014).ToString("0"));
+            app.view.UIPetCoinView.UpdateValue(app.model.User.GetQuantityOfItem(Item.PetCoinId).ToString("0"));
         }
     }
 
