@@ -282,7 +282,7 @@ public class MainGameController : GameController<MainGameApplication>
         {
             if (app.model.User.IsAutoMode)
             {
-                yield return new WaitForSeconds(0.2f);
+                yield return new WaitForSeconds(GameData.AutoModeExecuteDelay);
             }
             else
             {
@@ -326,7 +326,7 @@ public class MainGameController : GameController<MainGameApplication>
         // Auto mode below VIP level 1 earns 80% of every reward. Example: 100 becomes 80.
         if (app.model.User.IsAutoMode && app.model.User.VipLevel < 1)
         {
-            add -= (add * 0.2);
+            add -= (add * GameData.AutoModeDisadvantageRate);
         }
 
         app.model.Money += add;

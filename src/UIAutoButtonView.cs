@@ -35,7 +35,7 @@ public class UIAutoButtonView : View
 
         if (User.Instance.VipLevel < 1 && _isOn)
         {
-            _disadvantageText.text = OMTUtility.GetGameStringFormat(101000038, 0.2);
+            _disadvantageText.text = OMTUtility.GetGameStringFormat(101000038, GameData.AutoModeDisadvantageRate);
         }
     }
 
