@@ -2060,7 +2060,7 @@ public class MainGameController : GameController<MainGameApplication>
 
             // The next weapon unlocks only once the previous one reaches level 5, which is also
             // the level cap below.
-            if (lastCommonWeapon != null && lastCommonWeapon.Level < 5)
+            if (lastCommonWeapon != null && lastCommonWeapon.Level < CommonWeapon.WeaponLevelLimit)
             {
                 return;
             }
@@ -2083,7 +2083,7 @@ public class MainGameController : GameController<MainGameApplication>
         }
         else
         {
-            if (commonWeapon.Level >= 5)
+            if (commonWeapon.Level >= CommonWeapon.WeaponLevelLimit)
             {
                 return;
             }

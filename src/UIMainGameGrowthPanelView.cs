@@ -498,14 +498,14 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 		var isEquipped = app.model.EquippedWeaponId == weapon.Id;
 		if (weapon.IsBought)
 		{
-			isActive = app.model.Money >= weapon.LevelUpCost && weapon.Level < 5;
+			isActive = app.model.Money >= weapon.LevelUpCost && weapon.Level < CommonWeapon.WeaponLevelLimit;
 		}
 		else
 		{
 			var lastWeapon = GameData.Instance.GetLastWeapon(weapon) as CommonWeapon;
 			if (lastWeapon != null)
 			{
-				isActive = app.model.Money >= weapon.BaseCost && lastWeapon.Level >= 5;
+				isActive = app.model.Money >= weapon.BaseCost && lastWeapon.Level >= CommonWeapon.WeaponLevelLimit;
 			}
 			else
 			{
@@ -513,7 +513,7 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 			}
 		}
 		// Max state wins over every other state, so a capped weapon never shows as buyable.
-		var state = (weapon.Level >= 5) ? UIMainGamePanelElement.ElementState.SlotMax : (isActive ? UIMainGamePanelElement.ElementState.CanBuy : (weapon.IsBought ? UIMainGamePanelElement.ElementState.Bought : UIMainGamePanelElement.ElementState.NotBought));
+		var state = (weapon.Level >= CommonWeapon.WeaponLevelLimit) ? UIMainGamePanelElement.ElementState.SlotMax : (isActive ? UIMainGamePanelElement.ElementState.CanBuy : (weapon.IsBought ? UIMainGamePanelElement.ElementState.Bought : UIMainGamePanelElement.ElementState.NotBought));
 		var level = weapon.Level + _weaponAwakeLevel;
 		element.UpdateElement(UIMainGamePanelElement.ElementType.Weapon,
 			weapon.Id,
