@@ -168,8 +168,8 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 
 		// Awake levels are added to the shown quest and weapon levels, so they are re-read on
 		// every switch.
-		_questAwakeLevel = GameData.Instance.GetStat(701000013).Level;
-		_weaponAwakeLevel = GameData.Instance.GetStat(701000014).Level;
+		_questAwakeLevel = GameData.Instance.GetStat(GameData.QuestAwakeStatId).Level;
+		_weaponAwakeLevel = GameData.Instance.GetStat(GameData.WeaponAwakeStatId).Level;
 		
 		var position = new Vector2();
 		var size = new Vector2();
@@ -324,8 +324,8 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 	/// </summary>
 	public void UpdatePanel()
 	{
-		_questAwakeLevel = GameData.Instance.GetStat(701000013).Level; //퀘스트 어웨이크 수치 계산
-		_weaponAwakeLevel = GameData.Instance.GetStat(701000014).Level; //웨폰 어웨이크 수치 계산
+		_questAwakeLevel = GameData.Instance.GetStat(GameData.QuestAwakeStatId).Level; //퀘스트 어웨이크 수치 계산
+		_weaponAwakeLevel = GameData.Instance.GetStat(GameData.WeaponAwakeStatId).Level; //웨폰 어웨이크 수치 계산
 		switch (ActivatedPanelType)
 		{
 			case GrowthPanelType.Stat:
