@@ -517,7 +517,7 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 		var level = weapon.Level + _weaponAwakeLevel;
 		element.UpdateElement(UIMainGamePanelElement.ElementType.Weapon,
 			weapon.Id,
-			(isEquipped ? OMTUtility.GetGameString(100010019) : string.Empty) + weapon.Name + "\n" + OMTUtility.GetGameStringFormat(101000016, level, weapon.Level, _weaponAwakeLevel),
+			(isEquipped ? OMTUtility.GetGameString(StringKey.STRING_ID_100010019) : string.Empty) + weapon.Name + "\n" + OMTUtility.GetGameStringFormat(101000016, level, weapon.Level, _weaponAwakeLevel),
 			OMTUtility.GetGameStringFormat(101000018, DoubleToString.ToSuffixString(weapon.AttackPower, 2)),
 			weapon.IsBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.Buy,
 			!weapon.IsBought ? weapon.BaseCost : weapon.LevelUpCost,
