@@ -778,7 +778,7 @@ public class MainGameController : GameController<MainGameApplication>
                                 }
                             });
 
-                    if (app.model.User.Level == 8)
+                    if (app.model.User.Level == GameData.RequireLevelCavin)
                     {
                         OMTUtility.ShowToastMessage(GameData.Instance.Strings[100060007], CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/portrait/portrait_body0"));
                     }
@@ -790,7 +790,7 @@ public class MainGameController : GameController<MainGameApplication>
                             // The tutorial event index is the level plus 10. A level with no
                             // matching event throws ArgumentException, which the catch below
                             // swallows.
-                            app.view.TutorialView.TutorialStart((TutorialView.TutorialEvent.Type)(app.model.User.Level + 10));
+                            app.view.TutorialView.TutorialStart((TutorialView.TutorialEvent.Type)(app.model.User.Level + TutorialView.LevelTutorialStartPoint));
 
                             if (GameData.Instance.IsValidCutsceneInfo(GrowthModeCutsceneInfo.EntryCondition.Level, (ulong)app.model.User.Level))
                             {
@@ -1399,7 +1399,7 @@ public class MainGameController : GameController<MainGameApplication>
 
         // Distance is measured from a fixed z of 3, not from the player's position as in the boss
         // version.
-        float distance = Mathf.Abs(monsterView.transform.position.z - 3);
+        float distance = Mathf.Abs(monsterView.transform.position.z - MainGameModel.AdjustedUserZ);
 
         if (distance > GameData.AttackRange)
         {
