@@ -1048,7 +1048,7 @@ public class MainGameController : GameController<MainGameApplication>
         }
     }
 
-    void CreateBossMezzObject(MainGameBossView.Target targetIndex, BossAttackInfo attackInfo, Transform targetPosition)
+    void CreateBossMezzObject(MainGameBossView.Target targetIndex, BossAttackInfo attackInfo, Transform targetTransform)
     {
         if (attackInfo.completeObjectIds == null)
         {
@@ -1078,7 +1078,7 @@ public class MainGameController : GameController<MainGameApplication>
                 else
                 {
                     attackEffect = Instantiate(attackEffect);
-                    attackEffect.transform.parent = targetPosition;
+                    attackEffect.transform.parent = targetTransform;
                     attackEffect.transform.localPosition = Vector3.zero;
                     attackEffect.transform.localEulerAngles = Vector3.zero;
                     attackEffect.transform.localScale = Vector3.one;
@@ -1331,10 +1331,10 @@ public class MainGameController : GameController<MainGameApplication>
         {
             if (app.model.PlayerTargetBoss != null)
             {
-                var monsterTransform = app.view.MonsterList[0].gameObject.transform.position;
+                var monsterPosition = app.view.MonsterList[0].gameObject.transform.position;
                 // Greater z means farther away, so the boss is aimed at when it is closer than the
                 // front monster.
-                if (monsterTransform.z > app.view.BossActor.gameObject.transform.position.z)
+                if (monsterPosition.z > app.view.BossActor.gameObject.transform.position.z)
                 {
                     app.view.MoveCrossHair(app.view.BossActor.CenterPosition);
                     return;
@@ -1368,8 +1368,8 @@ public class MainGameController : GameController<MainGameApplication>
             }
             if (app.model.PlayerTargetBoss != null)
             {
-                var monsterTransform = app.model.PlayerTargets[i].transform.position;
-                if (monsterTransform.z > app.model.PlayerTargetBoss.transform.position.z)
+                var monsterPosition = app.model.PlayerTargets[i].transform.position;
+                if (monsterPosition.z > app.model.PlayerTargetBoss.transform.position.z)
                 {
                     OnPlayerAttackToBoss(app.model.PlayerTargetBoss.InstanceId);
                     continue;
@@ -1934,8 +1934,8 @@ public class MainGameController : GameController<MainGameApplication>
 
             float completeTime = quest.CompleteTime;
             // This holds the recorded start time, so elapsed time is Time.time minus it.
-            float elapsedTime = app.model.GetRecordedQuestTime(activeQuests[i]);
-            float passedTime = Time.time - elapsedTime;
+            float startTime = app.model.GetRecordedQuestTime(activeQuests[i]);
+            float passedTime = Time.time - startTime;
             float progress = passedTime / completeTime;
 
             if (passedTime >= completeTime)
