@@ -1411,7 +1411,7 @@ public class MainGameController : GameController<MainGameApplication>
         if (User.Instance.BodyId == 0)
         {
             uint ticks = OMTUtility.RandomRange(8, 14);
-            monsterView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
+            monsterView.OnKnockBackStart(ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
         else
         {
@@ -1505,7 +1505,7 @@ public class MainGameController : GameController<MainGameApplication>
         if (User.Instance.BodyId == 0)
         {
             uint ticks = OMTUtility.RandomRange(8, 14);
-            bossView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
+            bossView.OnKnockBackStart(ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
         else
         {
