@@ -34,8 +34,8 @@ public class UIMainGameEventButtonView : thelab.mvc.View<MainGameApplication>
 		gameObject.SetActive(app.model.IsMainStage && GameData.EventCode != "normal");
 		// Stops before touching the text and cover, so a hidden button never updates its children.
 		if (!gameObject.activeSelf) return;
-		_conditionText.text = OMTUtility.GetGameStringFormat(100010025, app.model.EliteMonsterKillCount, 10);
-		_disabledCover.gameObject.SetActive(app.model.EliteMonsterKillCount < 10);
+		_conditionText.text = OMTUtility.GetGameStringFormat(100010025, app.model.EliteMonsterKillCount, MainGameModel.RequireEliteKillEventStage);
+		_disabledCover.gameObject.SetActive(app.model.EliteMonsterKillCount < MainGameModel.RequireEliteKillEventStage);
 	}
 
 	/// <summary>
