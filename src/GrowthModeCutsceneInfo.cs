@@ -114,22 +114,22 @@ public class GrowthModeCutsceneInfo
     /// </summary>
     public void RecordCutsceneKey()
     {
-        string temp = PlayerPrefs.GetString("CutsceneShowRecord", string.Empty);
+        string record = PlayerPrefs.GetString("CutsceneShowRecord", string.Empty);
         // Looks for the key with its bars, as ContainsRecord does, so "Level/12" does not hide
         // "Level/1".
-        if(!temp.Contains(string.Format("|{0}|", this.Key)))
+        if(!record.Contains(string.Format("|{0}|", this.Key)))
         {
-            temp += string.Format("|{0}|", this.Key);
+            record += string.Format("|{0}|", this.Key);
         }
-        Debug.Log(temp);
-        PlayerPrefs.SetString("CutsceneShowRecord", temp);
+        Debug.Log(record);
+        PlayerPrefs.SetString("CutsceneShowRecord", record);
     }
 
     public bool ContainsRecord()
     {
-        string temp = PlayerPrefs.GetString("CutsceneShowRecord", string.Empty);
-        Debug.Log(temp);
+        string record = PlayerPrefs.GetString("CutsceneShowRecord", string.Empty);
+        Debug.Log(record);
         // Matching "|key|" with the bars keeps "Level/1" from matching inside "|Level/12|".
-        return temp.Contains(string.Format("|{0}|", this.Key));
+        return record.Contains(string.Format("|{0}|", this.Key));
     }
 }

@@ -168,10 +168,10 @@ public struct MonsterInformation
 	    // MonsterType starts at 1, so a stored 0 gives a value that is not named in the enum.
 	    this.type = (MonsterType) (int) json.GetField("MonsterType").i;
 	    this.chapter = (int) json.GetField("Chapter").i;
-	    var temp = json.GetField("IsEvent");
+	    var isEventField = json.GetField("IsEvent");
 	    // The explicit bool cast tests that the field is present first, so a missing IsEvent reads
 	    // as false.
-	    this.isEvent = (bool)temp && temp.b;
+	    this.isEvent = (bool)isEventField && isEventField.b;
 	}
 
 	public override string ToString()
