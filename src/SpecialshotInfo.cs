@@ -35,11 +35,8 @@ public struct SpecialshotInfo
 	public static bool SpecialshotHitCast(SpecialshotType type, Vector3 damagePosition, Bounds bounds, SpecialshotInfo shotInfo)
 	{		
 		float boundMin, boundMax;
-		Vector3 v;
-		v = bounds.min;
-		boundMin = v.y;
-		v = bounds.max;
-		boundMax = v.y;
+		boundMin = bounds.min.y;
+		boundMax = bounds.max.y;
 		float height = damagePosition.y;
 		
 		// Normalises hit height to the 0..1 range of the bounds; a hit at y 1.8 on bounds 0..2
