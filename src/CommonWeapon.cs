@@ -42,7 +42,7 @@ public class CommonWeapon : IWeapon
 	private double _dBaseCost;
 	private float _knockbackPower;
 	private int _iLevel;
-	private float _iAttackSpeed = 1;
+	private float _fAttackSpeed = 1;
 
 	/// <summary>
 	/// Reduced by the BuyCostReduce stat fraction: a base of 100 with 0.2 gives 80.
@@ -73,7 +73,7 @@ public class CommonWeapon : IWeapon
 
 	public float AttackSpeed
 	{
-		get { return _iAttackSpeed + _iAttackSpeed * GameData.Instance.GetStatValue(User.StatType.AttackSpeed); }
+		get { return _fAttackSpeed + _fAttackSpeed * GameData.Instance.GetStatValue(User.StatType.AttackSpeed); }
 	}
 
 	/// <summary>
@@ -128,7 +128,7 @@ public class CommonWeapon : IWeapon
 
 		_dBaseCost = cost;
 		_dAttackPower = attackPower;
-		_iAttackSpeed = attackSpeed;
+		_fAttackSpeed = attackSpeed;
 	}
 
 	public CommonWeapon()
