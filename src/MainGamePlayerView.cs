@@ -159,7 +159,7 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
         AnimatorOverrideController weaponController = null;
         
         // Attack speed per shot; e.g. speed 2 with AttackCount 4 plays animations at 0.5.
-        float _speed = app.model.AttackSpeed / commonWeapon.AttackCount;
+        float speed = app.model.AttackSpeed / commonWeapon.AttackCount;
         
         switch (CurrentCharacterType)
         {
@@ -185,7 +185,7 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
                 weaponController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Weapon/" + commonWeapon.IconId.ToString("0000000000"));
                 PlayerAnimator.runtimeAnimatorController = playerController;
                 WeaponAnimator.runtimeAnimatorController = weaponController;
-                PlayerAnimator.SetFloat("AttackSpeed", _speed);
+                PlayerAnimator.SetFloat("AttackSpeed", speed);
                 break;
 
             case User.ClassType.Kevine:
@@ -208,7 +208,7 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
 
         if (WeaponAnimator != null)
         {
-            WeaponAnimator.SetFloat("AttackSpeed", _speed);
+            WeaponAnimator.SetFloat("AttackSpeed", speed);
         }
     }
 
