@@ -282,7 +282,7 @@ public class MainGameController : GameController<MainGameApplication>
         {
             if (app.model.User.IsAutoMode)
             {
-                yield return new WaitForSeconds(0.2f);
+                yield return new WaitForSeconds(GameData.AutoModeExecuteDelay);
             }
             else
             {
@@ -326,7 +326,7 @@ public class MainGameController : GameController<MainGameApplication>
         // Auto mode below VIP level 1 earns 80% of every reward. Example: 100 becomes 80.
         if (app.model.User.IsAutoMode && app.model.User.VipLevel < 1)
         {
-            add -= (add * 0.2);
+            add -= (add * GameData.AutoModeDisadvantageRate);
         }
 
         app.model.Money += add;
@@ -778,7 +778,7 @@ public class MainGameController : GameController<MainGameApplication>
                                 }
                             });
 
-                    if (app.model.User.Level == 8)
+                    if (app.model.User.Level == GameData.RequireLevelCavin)
                     {
                         OMTUtility.ShowToastMessage(GameData.Instance.Strings[100060007], CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/portrait/portrait_body0"));
                     }
@@ -790,7 +790,7 @@ public class MainGameController : GameController<MainGameApplication>
                             // The tutorial event index is the level plus 10. A level with no
                             // matching event throws ArgumentException, which the catch below
                             // swallows.
-                            app.view.TutorialView.TutorialStart((TutorialView.TutorialEvent.Type)(app.model.User.Level + 10));
+                            app.view.TutorialView.TutorialStart((TutorialView.TutorialEvent.Type)(app.model.User.Level + TutorialView.LevelTutorialStartPoint));
 
                             if (GameData.Instance.IsValidCutsceneInfo(GrowthModeCutsceneInfo.EntryCondition.Level, (ulong)app.model.User.Level))
                             {
@@ -876,18 +876,18 @@ public class MainGameController : GameController<MainGameApplication>
             switch (monsterInfo.type)
             {
                 case MonsterInformation.MonsterType.Elite:
-                    dropRate = 5;
+                    dropRate = MainGameModel.EventElitePetCoinRate;
                     break;
                 case MonsterInformation.MonsterType.Named:
-                    dropRate = 20;
+                    dropRate = MainGameModel.EventNamedPetCoinRate;
                     break;
                 case MonsterInformation.MonsterType.Boss:
                     // A rate of 101 is always above Random(100), which is assumed to return values
                     // below 100, so an event boss always drops.
-                    dropRate = 101;
+                    dropRate = MainGameModel.EventBossPetCoinRate;
                     break;
             }
-            dropGoodsId = 1400000014;
+            dropGoodsId = Item.PetCoinId;
             addCoinIndex = -1;
             dropMessageId = 100060009;
         }
@@ -896,20 +896,20 @@ public class MainGameController : GameController<MainGameApplication>
             switch (monsterInfo.type)
             {
                 case MonsterInformation.MonsterType.Elite:
-                    dropRate = 25;
-                    dropGoodsId = 1400000001;
+                    dropRate = MainGameModel.EliteCostumeCoinRate;
+                    dropGoodsId = Item.WoodCoinId;
                     addCoinIndex = 0;
                     break;
                 case MonsterInformation.MonsterType.Named:
-                    dropRate = 50;
-                    dropGoodsId = 1400000002;
+                    dropRate = MainGameModel.NamedCostumeCoinRate;
+                    dropGoodsId = Item.BronzeCoinId;
                     addCoinIndex = 1;
                     break;
                 case MonsterInformation.MonsterType.Boss:
                     // The boss drops one of two coin kinds, each with an even chance.
                     bool even = (OMTUtility.Random(100) < 50);
-                    dropRate = 10;
-                    dropGoodsId = even ? (ulong)1400000003 : (ulong)1400000004;
+                    dropRate = MainGameModel.BossCostumeCoinRate;
+                    dropGoodsId = even ? Item.SilverCoinId : Item.GoldCoinId;
                     addCoinIndex = even ? 2 : 3;
                     break;
             }
@@ -932,7 +932,7 @@ public class MainGameController : GameController<MainGameApplication>
         if (app.model.IsEventStage)
         {
             //? 펫코인 출현
-            app.view.UIPetCoinView.UpdateValue(app.model.User.GetQuantityOfItem(1400000014).ToString("0"));
+            app.view.UIPetCoinView.UpdateValue(app.model.User.GetQuantityOfItem(Item.PetCoinId).ToString("0"));
         }
     }
 
@@ -1048,7 +1048,7 @@ public class MainGameController : GameController<MainGameApplication>
         }
     }
 
-    void CreateBossMezzObject(MainGameBossView.Target targetIndex, BossAttackInfo attackInfo, Transform targetPosition)
+    void CreateBossMezzObject(MainGameBossView.Target targetIndex, BossAttackInfo attackInfo, Transform targetTransform)
     {
         if (attackInfo.completeObjectIds == null)
         {
@@ -1078,7 +1078,7 @@ public class MainGameController : GameController<MainGameApplication>
                 else
                 {
                     attackEffect = Instantiate(attackEffect);
-                    attackEffect.transform.parent = targetPosition;
+                    attackEffect.transform.parent = targetTransform;
                     attackEffect.transform.localPosition = Vector3.zero;
                     attackEffect.transform.localEulerAngles = Vector3.zero;
                     attackEffect.transform.localScale = Vector3.one;
@@ -1331,10 +1331,10 @@ public class MainGameController : GameController<MainGameApplication>
         {
             if (app.model.PlayerTargetBoss != null)
             {
-                var monsterTransform = app.view.MonsterList[0].gameObject.transform.position;
+                var monsterPosition = app.view.MonsterList[0].gameObject.transform.position;
                 // Greater z means farther away, so the boss is aimed at when it is closer than the
                 // front monster.
-                if (monsterTransform.z > app.view.BossActor.gameObject.transform.position.z)
+                if (monsterPosition.z > app.view.BossActor.gameObject.transform.position.z)
                 {
                     app.view.MoveCrossHair(app.view.BossActor.CenterPosition);
                     return;
@@ -1368,8 +1368,8 @@ public class MainGameController : GameController<MainGameApplication>
             }
             if (app.model.PlayerTargetBoss != null)
             {
-                var monsterTransform = app.model.PlayerTargets[i].transform.position;
-                if (monsterTransform.z > app.model.PlayerTargetBoss.transform.position.z)
+                var monsterPosition = app.model.PlayerTargets[i].transform.position;
+                if (monsterPosition.z > app.model.PlayerTargetBoss.transform.position.z)
                 {
                     OnPlayerAttackToBoss(app.model.PlayerTargetBoss.InstanceId);
                     continue;
@@ -1399,7 +1399,7 @@ public class MainGameController : GameController<MainGameApplication>
 
         // Distance is measured from a fixed z of 3, not from the player's position as in the boss
         // version.
-        float distance = Mathf.Abs(monsterView.transform.position.z - 3);
+        float distance = Mathf.Abs(monsterView.transform.position.z - MainGameModel.AdjustedUserZ);
 
         if (distance > GameData.AttackRange)
         {
@@ -1411,11 +1411,11 @@ public class MainGameController : GameController<MainGameApplication>
         if (User.Instance.BodyId == 0)
         {
             uint ticks = OMTUtility.RandomRange(8, 14);
-            monsterView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            monsterView.OnKnockBackStart(ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
         else
         {
-            monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
 
         // The combo is raised before it is added to damage here, but after in the boss version, so
@@ -1505,11 +1505,11 @@ public class MainGameController : GameController<MainGameApplication>
         if (User.Instance.BodyId == 0)
         {
             uint ticks = OMTUtility.RandomRange(8, 14);
-            bossView.OnKnockBackStart((float)ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            bossView.OnKnockBackStart(ticks * 0.1f, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
         else
         {
-            bossView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+            bossView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
         }
 
         double damage = app.model.MainGameAttackPower;
@@ -1803,9 +1803,9 @@ public class MainGameController : GameController<MainGameApplication>
     public void UpdateWarpStageTouchUI()
     {
         bool isActive = app.view.EphemeralMonsterList.Count > 0;
-        if (app.view.TouchAttackToEphemeralMonstserUI.gameObject.activeSelf != isActive)
+        if (app.view.TouchAttackToEphemeralMonsterUI.gameObject.activeSelf != isActive)
         {
-            app.view.TouchAttackToEphemeralMonstserUI.gameObject.SetActive(isActive);
+            app.view.TouchAttackToEphemeralMonsterUI.gameObject.SetActive(isActive);
         }
     }
 
@@ -1934,8 +1934,8 @@ public class MainGameController : GameController<MainGameApplication>
 
             float completeTime = quest.CompleteTime;
             // This holds the recorded start time, so elapsed time is Time.time minus it.
-            float elapsedTime = app.model.GetRecordedQuestTime(activeQuests[i]);
-            float passedTime = Time.time - elapsedTime;
+            float startTime = app.model.GetRecordedQuestTime(activeQuests[i]);
+            float passedTime = Time.time - startTime;
             float progress = passedTime / completeTime;
 
             if (passedTime >= completeTime)
@@ -2060,7 +2060,7 @@ public class MainGameController : GameController<MainGameApplication>
 
             // The next weapon unlocks only once the previous one reaches level 5, which is also
             // the level cap below.
-            if (lastCommonWeapon != null && lastCommonWeapon.Level < 5)
+            if (lastCommonWeapon != null && lastCommonWeapon.Level < CommonWeapon.WeaponLevelLimit)
             {
                 return;
             }
@@ -2083,7 +2083,7 @@ public class MainGameController : GameController<MainGameApplication>
         }
         else
         {
-            if (commonWeapon.Level >= 5)
+            if (commonWeapon.Level >= CommonWeapon.WeaponLevelLimit)
             {
                 return;
             }
@@ -2426,7 +2426,7 @@ public class MainGameController : GameController<MainGameApplication>
             {
                 monsterData.currentHp -= damage;
                 monsterView.PlayHitFlash(false);
-                monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackRegistance, 0f, float.MaxValue));
+                monsterView.OnKnockBackStart(0, Mathf.Clamp(app.model.KnockbackPower - monsterData.knockbackResistance, 0f, float.MaxValue));
 
                 if (monsterData.information.type == MonsterInformation.MonsterType.Named)
                 {
@@ -2510,13 +2510,13 @@ public class MainGameController : GameController<MainGameApplication>
 
         app.model.CurrentFeverState = MainGameModel.FeverState.Fever;
         UpdateFeverState();
-        StartCoroutine(FeverProcessAsnyc());
+        StartCoroutine(FeverProcessAsync());
         OMTUtility.ShowToastMessage(OMTUtility.GetGameString(101060016), null);
 
         CRSoundManager.PlaySfx(CRSoundManager.GetSfxClipAsync("Sounds/Sfx/MainGameMode", "Fever_UI_Click"), 10);
     }
 
-    IEnumerator FeverProcessAsnyc()
+    IEnumerator FeverProcessAsync()
     {
         // The kill count is zeroed at the start of fever, and UpdateFever ignores the Fever state,
         // so the gauge refills only after fever ends.

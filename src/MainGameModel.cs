@@ -554,11 +554,11 @@ public class MainGameModel : GameModel<MainGameApplication>
 			MonsterPresets.Add(monsterInfo, monstersArray);
 		}
 
-		var monsterConstantTabelJson = settingsJson.GetField("MonsterConstantTable");
+		var monsterConstantTableJson = settingsJson.GetField("MonsterConstantTable");
 		MonsterConstantTable = new Dictionary<int, MonsterConstantValue>();
-		for (int i = 0; i < monsterConstantTabelJson.Count; ++i)
+		for (int i = 0; i < monsterConstantTableJson.Count; ++i)
 		{
-			var constantValueEntity = new MonsterConstantValue(monsterConstantTabelJson[i]);
+			var constantValueEntity = new MonsterConstantValue(monsterConstantTableJson[i]);
 			MonsterConstantTable.Add(constantValueEntity.chapter, constantValueEntity);
 		}
 	}
@@ -632,7 +632,7 @@ public class MainGameModel : GameModel<MainGameApplication>
 	public void ResetRescueTime()
 	{
 		// Base of one hour plus the stat bonus, in seconds.
-		app.model.RescueTime = 3600 + (ulong)(3600f * GameData.Instance.GetStatValue(User.StatType.RescueTime));
+		app.model.RescueTime = GameData.DefaultMainGameRescueTime + (ulong)(3600f * GameData.Instance.GetStatValue(User.StatType.RescueTime));
 	}
 
 	public void CreateMonsterObjectPool()

@@ -159,7 +159,7 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
         AnimatorOverrideController weaponController = null;
         
         // Attack speed per shot; e.g. speed 2 with AttackCount 4 plays animations at 0.5.
-        float _speed = app.model.AttackSpeed / commonWeapon.AttackCount;
+        float speed = app.model.AttackSpeed / commonWeapon.AttackCount;
         
         switch (CurrentCharacterType)
         {
@@ -183,16 +183,16 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
                 
                 playerController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Player/" + controllerName);
                 weaponController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Weapon/" + commonWeapon.IconId.ToString("0000000000"));
-                PlayerAnimator.runtimeAnimatorController = (RuntimeAnimatorController)playerController;
-                WeaponAnimator.runtimeAnimatorController = (RuntimeAnimatorController)weaponController;
-                PlayerAnimator.SetFloat("AttackSpeed", _speed);
+                PlayerAnimator.runtimeAnimatorController = playerController;
+                WeaponAnimator.runtimeAnimatorController = weaponController;
+                PlayerAnimator.SetFloat("AttackSpeed", speed);
                 break;
 
             case User.ClassType.Kevine:
                 controllerName = controllerName.Insert(4, "00");
                 playerController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>("Animators/Player/" + controllerName);
 
-                PlayerAnimator.runtimeAnimatorController = (RuntimeAnimatorController)playerController;
+                PlayerAnimator.runtimeAnimatorController = playerController;
                 // This class has no weapon animator; nulling it makes every later weapon call
                 // skip, and ResetAnimation can no longer re-enable it.
                 WeaponAnimator = null;
@@ -208,7 +208,7 @@ public class MainGamePlayerView : View<MainGameApplication>, IActorView
 
         if (WeaponAnimator != null)
         {
-            WeaponAnimator.SetFloat("AttackSpeed", _speed);
+            WeaponAnimator.SetFloat("AttackSpeed", speed);
         }
     }
 

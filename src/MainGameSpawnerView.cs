@@ -16,7 +16,7 @@ public struct MainGameSpawnSetting : ICloneable
 
     public object Clone()
     {
-        MainGameSpawnSetting temp = new MainGameSpawnSetting
+        return new MainGameSpawnSetting
         {
             spawnPositionLeftFront = this.spawnPositionLeftFront,
             spawnPositionRightBack = this.spawnPositionRightBack,
@@ -27,8 +27,6 @@ public struct MainGameSpawnSetting : ICloneable
             spawnCountPerGroup = this.spawnCountPerGroup,
             uncommonSpawnCondition = this.uncommonSpawnCondition
         };
-
-        return temp;
     }
 }
 
@@ -184,13 +182,13 @@ public class MainGameSpawnerView : View<MainGameApplication>
         if (app.model.WarpStageSettings.ContainsKey(User.Instance.Chapter) == false)
             return;
 
-        int tempStage = app.view.UIWarpButtonView.Stage;
+        int stage = app.view.UIWarpButtonView.Stage;
 
-        MonsterInformation monsterInformation = new MonsterInformation(MonsterInformation.MonsterType.Object, tempStage, false);
+        MonsterInformation monsterInformation = new MonsterInformation(MonsterInformation.MonsterType.Object, stage, false);
 
         // Stage 1 fills the field with MaxObjects objects at once; other stages spawn one per
         // call.
-        if (tempStage == 1)
+        if (stage == 1)
         {
             for (int i = 0; i < app.model.warpStageSpawnSettings.MaxObjects; i++)
             {
@@ -211,9 +209,7 @@ public class MainGameSpawnerView : View<MainGameApplication>
 
         float spawnPositionX = ReviseWarpStageSpawnPositionX(spawnPositionZ);
 
-        Vector3 warpStageMonsterSpawnPosition = new Vector3(spawnPositionX, 0, spawnPositionZ);
-
-        return warpStageMonsterSpawnPosition;
+        return new Vector3(spawnPositionX, 0, spawnPositionZ);
     }
 
     private float ReviseWarpStageSpawnPositionX(float positionZ)

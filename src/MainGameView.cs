@@ -94,7 +94,7 @@ public class MainGameView : GameView<MainGameApplication>
     public UIBossWarningView BossWarningSign { get; private set; }
 
     public Transform TouchSign { get; private set; }
-    public Transform TouchAttackToEphemeralMonstserUI { get; private set; }
+    public Transform TouchAttackToEphemeralMonsterUI { get; private set; }
     public Transform UncommonEnemyHealthGroup { get; private set; }
     public UIElementGauge UncommonEnemyHealth { get; private set; }
     public TextMeshProUGUI UncommonEnemyNameText { get; private set; }
@@ -237,7 +237,7 @@ public class MainGameView : GameView<MainGameApplication>
 
         BackgroundTransform = transform.Find("Canvas/MainMap") as RectTransform;
         TouchSign = UICanvasRectTransform.Find("TouchAttack/TouchSign");
-        TouchAttackToEphemeralMonstserUI = UICanvasRectTransform.Find("TouchAttackToEphemeralMonster");
+        TouchAttackToEphemeralMonsterUI = UICanvasRectTransform.Find("TouchAttackToEphemeralMonster");
         GrenadeButton = UICanvasRectTransform.Find("UIGranadeButton").GetComponent<UIGrenadeButtonView>();
         UncommonEnemyHealthGroup = UICanvas.transform.Find("UIUncommonEnemyHealth");
         UncommonEnemyHealth = UncommonEnemyHealthGroup.GetComponentInChildren<UIElementGauge>();
@@ -286,7 +286,7 @@ public class MainGameView : GameView<MainGameApplication>
                 if (app.model.IsWarpStage && !UIWarpButtonView.IsSuccess)
                     UIWarpButtonView.FailWarpStage();
                 else
-                    (app).controller.StartTimeslipForced();
+                    app.controller.StartTimeslipForced();
             }
         }
     }
@@ -313,7 +313,7 @@ public class MainGameView : GameView<MainGameApplication>
         // The health bar arrays are fixed at four slots while the loop below runs over
         // PetActor.Length, which follows the size of Pet.PetType; more than four pet types would
         // index past the end.
-        PetHpUIs = new Image[4];
+        PetHpUIs = new Image[Pet.TypeLength];
         PetHpUIBackgrounds = new Image[PetHpUIs.Length];
 
         for (int i = 0; i < PetActor.Length; ++i)
@@ -485,7 +485,7 @@ public class MainGameView : GameView<MainGameApplication>
         _dEarnedTimeslipExp = 0;
 
         app.model.RescueEventCount = 0;
-        app.view.GoldEventPanelView.LastExcutedMonsterKillCount = 0;
+        app.view.GoldEventPanelView.LastExecutedMonsterKillCount = 0;
 
         UserView.ResetAnimation();
 
@@ -539,7 +539,7 @@ public class MainGameView : GameView<MainGameApplication>
     public MainGameMonsterView FindClosestMonster(float range)
     {
         float minDistance = float.MaxValue;
-        MainGameMonsterView closetMonster = null;
+        MainGameMonsterView closestMonster = null;
         foreach (var monster in app.view.MonsterViewContainer)
         {
             if (monster.Value == null)
@@ -550,12 +550,12 @@ public class MainGameView : GameView<MainGameApplication>
             if (distance > range) continue;
             if (minDistance > distance)
             { 
-                closetMonster = monster.Value;
+                closestMonster = monster.Value;
                 minDistance = distance;
             }
         }
 
-        return closetMonster;
+        return closestMonster;
     }
 
     /// <summary>

@@ -47,7 +47,7 @@ public class Monster : System.ICloneable
 	/// <summary>
 	/// 죽을 시 넉백 할때 저항
 	/// </summary>
-	public float knockbackRegistance;
+	public float knockbackResistance;
 	/// <summary>
 	/// 기본 몬스터 보상 금액
 	/// </summary>
@@ -61,7 +61,7 @@ public class Monster : System.ICloneable
 	/// A new monster starts with full hp and instance id 0; the model gives it a real id when
 	/// spawned.
 	/// </summary>
-	public Monster(ulong nameId, ulong prefabId, double maxHp, float moveSpeed, double attackPower, float attackSpeed, float attackRange, float knockbackRegistance, double baseGoldReward)
+	public Monster(ulong nameId, ulong prefabId, double maxHp, float moveSpeed, double attackPower, float attackSpeed, float attackRange, float knockbackResistance, double baseGoldReward)
 	{
 		this.nameId = nameId;
 		this.prefabId = prefabId;
@@ -72,7 +72,7 @@ public class Monster : System.ICloneable
 		this.attackPower = attackPower;
 		this.attackSpeed = attackSpeed;
 		this.attackRange = attackRange;
-		this.knockbackRegistance = knockbackRegistance;
+		this.knockbackResistance = knockbackResistance;
 		this.baseGoldReward = baseGoldReward;
 	}
 
@@ -83,7 +83,7 @@ public class Monster : System.ICloneable
 	public object Clone()
 	{
 		var newObject = new Monster(this.nameId, this.prefabId, maxHp, this.moveSpeed, this.attackPower, this.attackSpeed, 
-			this.attackRange, this.knockbackRegistance, this.baseGoldReward);
+			this.attackRange, this.knockbackResistance, this.baseGoldReward);
 		newObject.information = this.information;
 
 		return newObject;
@@ -168,10 +168,10 @@ public struct MonsterInformation
 	    // MonsterType starts at 1, so a stored 0 gives a value that is not named in the enum.
 	    this.type = (MonsterType) (int) json.GetField("MonsterType").i;
 	    this.chapter = (int) json.GetField("Chapter").i;
-	    var temp = json.GetField("IsEvent");
+	    var isEventField = json.GetField("IsEvent");
 	    // The explicit bool cast tests that the field is present first, so a missing IsEvent reads
 	    // as false.
-	    this.isEvent = (bool)temp && temp.b;
+	    this.isEvent = (bool)isEventField && isEventField.b;
 	}
 
 	public override string ToString()

@@ -101,8 +101,8 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 		get
 		{
 			// This is the corner after next, so the direction after turning the coming corner.
-			int num = (int)Mathf.Repeat(_nextPointIdx + 1, Points.Length);
-			return (Points[num] - NextPoint).normalized;
+			int afterNextPointIdx = (int)Mathf.Repeat(_nextPointIdx + 1, Points.Length);
+			return (Points[afterNextPointIdx] - NextPoint).normalized;
 		}
 	}
 
@@ -178,7 +178,7 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 	{
 		// Speed is measured in corners per second. With the default unscaled time, the line keeps
 		// moving while the game is paused with timeScale 0.
-		Value += (float)((!counterClockWise) ? 1 : (-1)) * speed * ((!ignoreTimeScale) ? Time.deltaTime : Time.unscaledDeltaTime);
+		Value += ((!counterClockWise) ? 1 : (-1)) * speed * ((!ignoreTimeScale) ? Time.deltaTime : Time.unscaledDeltaTime);
 		UpdateTrainPoints();
 	}
 
@@ -194,14 +194,14 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 		_train[0] = GetStartPoint();
 		// A positive value means the segment reaches past the next corner, and this is the length
 		// left over for the next edge.
-		float num = _trainLength - Vector2.Distance(NextAPoint, _train[0]);
-		if (num > 0f)
+		float leftoverLength = _trainLength - Vector2.Distance(NextAPoint, _train[0]);
+		if (leftoverLength > 0f)
 		{
 			// Points one unit either side of the corner make the bend sharp instead of a cut
 			// diagonal.
 			_train[1] = NextAPoint - CurrentDirection.normalized;
 			_train[2] = NextAPoint + NextDirection.normalized;
-			_train[3] = NextAPoint + NextDirection * num;
+			_train[3] = NextAPoint + NextDirection * leftoverLength;
 		}
 		else
 		{
@@ -225,7 +225,7 @@ public class UILineRendererTrainOnRect : MonoBehaviour
 	{
 		// The fractional part of Value is the progress along the current edge. For example, 2.25
 		// is a quarter of the way from corner 2 to corner 3.
-		float t = Value - (float)_currentPointIdx;
+		float t = Value - _currentPointIdx;
 		return Vector2.Lerp(CurrentAPoint, NextAPoint, t);
 	}
 }

@@ -168,8 +168,8 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 
 		// Awake levels are added to the shown quest and weapon levels, so they are re-read on
 		// every switch.
-		_questAwakeLevel = GameData.Instance.GetStat(701000013).Level;
-		_weaponAwakeLevel = GameData.Instance.GetStat(701000014).Level;
+		_questAwakeLevel = GameData.Instance.GetStat(GameData.QuestAwakeStatId).Level;
+		_weaponAwakeLevel = GameData.Instance.GetStat(GameData.WeaponAwakeStatId).Level;
 		
 		var position = new Vector2();
 		var size = new Vector2();
@@ -324,8 +324,8 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 	/// </summary>
 	public void UpdatePanel()
 	{
-		_questAwakeLevel = GameData.Instance.GetStat(701000013).Level; //퀘스트 어웨이크 수치 계산
-		_weaponAwakeLevel = GameData.Instance.GetStat(701000014).Level; //웨폰 어웨이크 수치 계산
+		_questAwakeLevel = GameData.Instance.GetStat(GameData.QuestAwakeStatId).Level; //퀘스트 어웨이크 수치 계산
+		_weaponAwakeLevel = GameData.Instance.GetStat(GameData.WeaponAwakeStatId).Level; //웨폰 어웨이크 수치 계산
 		switch (ActivatedPanelType)
 		{
 			case GrowthPanelType.Stat:
@@ -498,14 +498,14 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 		var isEquipped = app.model.EquippedWeaponId == weapon.Id;
 		if (weapon.IsBought)
 		{
-			isActive = app.model.Money >= weapon.LevelUpCost && weapon.Level < 5;
+			isActive = app.model.Money >= weapon.LevelUpCost && weapon.Level < CommonWeapon.WeaponLevelLimit;
 		}
 		else
 		{
 			var lastWeapon = GameData.Instance.GetLastWeapon(weapon) as CommonWeapon;
 			if (lastWeapon != null)
 			{
-				isActive = app.model.Money >= weapon.BaseCost && lastWeapon.Level >= 5;
+				isActive = app.model.Money >= weapon.BaseCost && lastWeapon.Level >= CommonWeapon.WeaponLevelLimit;
 			}
 			else
 			{
@@ -513,11 +513,11 @@ public class UIMainGameGrowthPanelView : thelab.mvc.View<MainGameApplication>
 			}
 		}
 		// Max state wins over every other state, so a capped weapon never shows as buyable.
-		var state = (weapon.Level >= 5) ? UIMainGamePanelElement.ElementState.SlotMax : (isActive ? UIMainGamePanelElement.ElementState.CanBuy : (weapon.IsBought ? UIMainGamePanelElement.ElementState.Bought : UIMainGamePanelElement.ElementState.NotBought));
+		var state = (weapon.Level >= CommonWeapon.WeaponLevelLimit) ? UIMainGamePanelElement.ElementState.SlotMax : (isActive ? UIMainGamePanelElement.ElementState.CanBuy : (weapon.IsBought ? UIMainGamePanelElement.ElementState.Bought : UIMainGamePanelElement.ElementState.NotBought));
 		var level = weapon.Level + _weaponAwakeLevel;
 		element.UpdateElement(UIMainGamePanelElement.ElementType.Weapon,
 			weapon.Id,
-			(isEquipped ? OMTUtility.GetGameString(100010019) : string.Empty) + weapon.Name + "\n" + OMTUtility.GetGameStringFormat(101000016, level, weapon.Level, _weaponAwakeLevel),
+			(isEquipped ? OMTUtility.GetGameString(StringKey.STRING_ID_100010019) : string.Empty) + weapon.Name + "\n" + OMTUtility.GetGameStringFormat(101000016, level, weapon.Level, _weaponAwakeLevel),
 			OMTUtility.GetGameStringFormat(101000018, DoubleToString.ToSuffixString(weapon.AttackPower, 2)),
 			weapon.IsBought ? UIMainGamePanelElement.EventType.LevelUp : UIMainGamePanelElement.EventType.Buy,
 			!weapon.IsBought ? weapon.BaseCost : weapon.LevelUpCost,

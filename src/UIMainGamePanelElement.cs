@@ -71,7 +71,7 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 	private bool _isCull;
 
 	//현재 진행중인 퀘스트의 남은 시간, 진행도 및 체크에 대한. 현재로서 활성화 된 퀘스트는 하나임
-	private float _fQuestProgressFillate;
+	private float _fQuestProgressFillRate;
 	private float _fQuestProgressRemainTime;
 
 	private ElementState _elementState;
@@ -174,7 +174,7 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 			return;
 		}
 
-		_fQuestProgressFillate = progress;
+		_fQuestProgressFillRate = progress;
 
 		if (_isCull)
 		{
@@ -212,7 +212,7 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 
 		if (_progressImage.gameObject.activeInHierarchy)
 		{
-			_progressImage.fillAmount = _fQuestProgressFillate;
+			_progressImage.fillAmount = _fQuestProgressFillRate;
 		}
 
 		if (_progressText.gameObject.activeInHierarchy)
@@ -412,22 +412,22 @@ public class UIMainGamePanelElement : thelab.mvc.View<MainGameApplication>
 			mainIconColor = new Color(0f,0.78f,1f);
 		_iconUI.color = mainIconColor;
 
-		Color slotDisabledColor;
+		Color slotColor;
 		switch (elementState)
 		{
 			case ElementState.Bought:
-				slotDisabledColor = Color.white;
+				slotColor = Color.white;
 				break;
 			case ElementState.CanBuy:
-				slotDisabledColor = new Color(0f,0.78f,1f);
+				slotColor = new Color(0f,0.78f,1f);
 				break;
 			default:
-				slotDisabledColor = SlotDisabledColor;
+				slotColor = SlotDisabledColor;
 				break;
 		}
 
-		_slotDescriptionText.color = slotDisabledColor;
-		_slotIcon.color = slotDisabledColor;
+		_slotDescriptionText.color = slotColor;
+		_slotIcon.color = slotColor;
 
 		//Require 슬롯들
 		SetSlotMax(elementState == ElementState.SlotMax);
