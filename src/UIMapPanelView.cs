@@ -37,29 +37,29 @@ public class UIMapPanelView : MonoBehaviour
 	/// </summary>
 	private void Reset()
 	{
-		Transform transform = base.transform.Find("Background/LineImages");
-		_linesGraphics = new CanvasGroup[transform.childCount];
+		Transform lineImages = transform.Find("Background/LineImages");
+		_linesGraphics = new CanvasGroup[lineImages.childCount];
 		for (int i = 0; i < _linesGraphics.Length; i++)
 		{
-			_linesGraphics[i] = transform.GetChild(i).GetComponent<CanvasGroup>();
+			_linesGraphics[i] = lineImages.GetChild(i).GetComponent<CanvasGroup>();
 		}
-		Transform transform2 = base.transform.Find("Background/BossElements");
-		_bossChapterTexts = (_bossChapterTexts = new List<TextMeshProUGUI>());
-		_elementPositions = new RectTransform[transform2.childCount];
-		for (int j = 0; j < transform2.childCount; j++)
+		Transform bossElements = transform.Find("Background/BossElements");
+		_bossChapterTexts = new List<TextMeshProUGUI>();
+		_elementPositions = new RectTransform[bossElements.childCount];
+		for (int j = 0; j < bossElements.childCount; j++)
 		{
-			Transform transform3 = transform2.GetChild(j);
-			Transform transform4 = transform3.Find("Description");
-			if (transform4 != null)
+			Transform bossElement = bossElements.GetChild(j);
+			Transform description = bossElement.Find("Description");
+			if (description != null)
 			{
-				_bossChapterTexts.Add(transform4.GetComponent<TextMeshProUGUI>());
+				_bossChapterTexts.Add(description.GetComponent<TextMeshProUGUI>());
 			}
-			_elementPositions[j] = transform3.Find("StartPoint") as RectTransform;
+			_elementPositions[j] = bossElement.Find("StartPoint") as RectTransform;
 		}
-		_currentPositionMarker = (base.transform.Find("Background/CurrentPosition") as RectTransform);
-		_currentChapterText = base.transform.Find("ProgressInfoPanel/CurrentChapterText").GetComponent<TextMeshProUGUI>();
-		_progressGauge = base.transform.Find("ProgressInfoPanel/ProgressCircle/ProgressGauge").GetComponent<Image>();
-		_progressText = base.transform.Find("ProgressInfoPanel/ProgressCircle/ProgressText").GetComponent<TextMeshProUGUI>();
+		_currentPositionMarker = transform.Find("Background/CurrentPosition") as RectTransform;
+		_currentChapterText = transform.Find("ProgressInfoPanel/CurrentChapterText").GetComponent<TextMeshProUGUI>();
+		_progressGauge = transform.Find("ProgressInfoPanel/ProgressCircle/ProgressGauge").GetComponent<Image>();
+		_progressText = transform.Find("ProgressInfoPanel/ProgressCircle/ProgressText").GetComponent<TextMeshProUGUI>();
 	}
 
 	private void Start()
@@ -85,17 +85,17 @@ public class UIMapPanelView : MonoBehaviour
 		int maxLevel = classNameInfo.maxLevel;
 		// Index of the line being travelled now, clamped so chapter 0 or a chapter past the map
 		// end still has a valid line.
-		int num = Mathf.Clamp(chapter - 1, 0, _linesGraphics.Length - 1);
-		int num2 = Mathf.Clamp(chapter, 0, _elementPositions.Length - 1);
+		int currentIndex = Mathf.Clamp(chapter - 1, 0, _linesGraphics.Length - 1);
+		int nextIndex = Mathf.Clamp(chapter, 0, _elementPositions.Length - 1);
 		// Overall progress is measured against the max level of class info 7. For example, level
 		// 35 with a max of 70 gives 0.5, shown as "50.00%".
-		float num3 = level / (float)maxLevel;
-		_progressGauge.fillAmount = num3;
-		_progressText.text = (num3 * 100f).ToString("F2") + "<size=0.5em>%";
+		float progress = level / (float)maxLevel;
+		_progressGauge.fillAmount = progress;
+		_progressText.text = (progress * 100f).ToString("F2") + "<size=0.5em>%";
 		_currentChapterText.text = OMTUtility.GetGameStringFormat(101000041u, chapter);
 		for (int i = 0; i < _linesGraphics.Length; i++)
 		{
-			if (i == num)
+			if (i == currentIndex)
 			{
 				_linesGraphics[i].alpha = 1f;
 				_linesGraphics[i].DOKill();
@@ -103,7 +103,7 @@ public class UIMapPanelView : MonoBehaviour
 				// does not stack tweens.
 				_linesGraphics[i].DOFade(0.5f, 0.5f).SetLoops(-1).SetAutoKill();
 			}
-			else if (i < num)
+			else if (i < currentIndex)
 			{
 				_linesGraphics[i].DOKill();
 				_linesGraphics[i].alpha = 1f;
@@ -114,21 +114,21 @@ public class UIMapPanelView : MonoBehaviour
 				_linesGraphics[i].alpha = 0.5f;
 			}
 		}
-		ClassNameInfo classNameInfo2 = GameData.Instance.GetClassNameInfo(chapter - 1);
-		ClassNameInfo classNameInfo3 = GameData.Instance.GetClassNameInfo(chapter);
-		int num4 = 0;
+		ClassNameInfo previousClassNameInfo = GameData.Instance.GetClassNameInfo(chapter - 1);
+		ClassNameInfo currentClassNameInfo = GameData.Instance.GetClassNameInfo(chapter);
+		int startLevel = 0;
 		// Chapter 1 starts at level 0, and later chapters start at the previous chapter's max
 		// level.
 		if (chapter > 1)
 		{
-			num4 = classNameInfo2.maxLevel;
+			startLevel = previousClassNameInfo.maxLevel;
 		}
-		int num5 = classNameInfo3.maxLevel;
-		Vector2 vector = (_elementPositions[num].parent as RectTransform).anchoredPosition + _elementPositions[num].anchoredPosition;
-		Vector2 vector2 = (_elementPositions[num2].parent as RectTransform).anchoredPosition + _elementPositions[num2].anchoredPosition;
+		int endLevel = currentClassNameInfo.maxLevel;
+		Vector2 startPosition = (_elementPositions[currentIndex].parent as RectTransform).anchoredPosition + _elementPositions[currentIndex].anchoredPosition;
+		Vector2 endPosition = (_elementPositions[nextIndex].parent as RectTransform).anchoredPosition + _elementPositions[nextIndex].anchoredPosition;
 		// This is the fraction of the way through the current chapter's level range. For example,
 		// a range of 20 to 40 at level 30 gives 0.5, halfway between the two start points.
-		float t = (level - (float)num4) / (float)(num5 - num4);
-		_currentPositionMarker.anchoredPosition = Vector2.Lerp(vector, vector2, t);
+		float t = (level - (float)startLevel) / (float)(endLevel - startLevel);
+		_currentPositionMarker.anchoredPosition = Vector2.Lerp(startPosition, endPosition, t);
 	}
 }
