@@ -89,7 +89,7 @@ public class UIMapPanelView : MonoBehaviour
 		int nextIndex = Mathf.Clamp(chapter, 0, _elementPositions.Length - 1);
 		// Overall progress is measured against the max level of class info 7. For example, level
 		// 35 with a max of 70 gives 0.5, shown as "50.00%".
-		float progress = level / (float)maxLevel;
+		float progress = level / maxLevel;
 		_progressGauge.fillAmount = progress;
 		_progressText.text = (progress * 100f).ToString("F2") + "<size=0.5em>%";
 		_currentChapterText.text = OMTUtility.GetGameStringFormat(101000041u, chapter);
@@ -128,7 +128,7 @@ public class UIMapPanelView : MonoBehaviour
 		Vector2 endPosition = (_elementPositions[nextIndex].parent as RectTransform).anchoredPosition + _elementPositions[nextIndex].anchoredPosition;
 		// This is the fraction of the way through the current chapter's level range. For example,
 		// a range of 20 to 40 at level 30 gives 0.5, halfway between the two start points.
-		float t = (level - (float)startLevel) / (float)(endLevel - startLevel);
+		float t = (level - startLevel) / (endLevel - startLevel);
 		_currentPositionMarker.anchoredPosition = Vector2.Lerp(startPosition, endPosition, t);
 	}
 }
