@@ -133,7 +133,7 @@ public class UIInventoryItemElement : thelab.mvc.View<MainLobbyApplication>
 
         if (_equipUI)
         {
-            _equipUI.text = (isEquip) ? OMTUtility.GetGameString(100010019) : string.Empty;
+            _equipUI.text = (isEquip) ? OMTUtility.GetGameString(StringKey.STRING_ID_100010019) : string.Empty;
         }
 
         if (_typeText)
@@ -236,7 +236,7 @@ public class UIInventoryItemElement : thelab.mvc.View<MainLobbyApplication>
 
         if (_equipUI)
         {
-            _equipUI.text = (isEquip) ? OMTUtility.GetGameString(100010019) : string.Empty;
+            _equipUI.text = (isEquip) ? OMTUtility.GetGameString(StringKey.STRING_ID_100010019) : string.Empty;
         }
 
         if (_typeText)

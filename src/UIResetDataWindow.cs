@@ -71,7 +71,7 @@ public class UIResetDataWindow : View
         _inputText = transform.Find("Window/InputButton/TextMeshPro - InputField/Text Area/Text").GetComponent<TextMeshProUGUI>();
         _confirmText = transform.Find("Window/Buttons/Confirm/Text").GetComponent<TextMeshProUGUI>();
         _confirmButton = transform.Find("Window/Buttons/Confirm").GetComponent<Button>();
-        _compareStr = OMTUtility.GetGameString(100010124, null);
+        _compareStr = OMTUtility.GetGameString(StringKey.STRING_ID_100010124, null);
 
         _userName.text = OMTUtility.GetGameStringFormat(105000190, User.Instance.UserName);
     }
