@@ -986,7 +986,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 					}
 					else if (pet.costType == Pet.CostType.PetCoin)
 					{
-						User.Instance.SubQuantityOfItem(1400000014, (int)pet.Cost);
+						User.Instance.SubQuantityOfItem(Item.PetCoinId, (int)pet.Cost);
 					}
 
 					User.Instance.SetPetLevel(pet.petId, 1);
@@ -1044,7 +1044,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 						}
 						else if (pet.costType == Pet.CostType.PetCoin)
 						{
-							User.Instance.SubQuantityOfItem(1400000014, (int)pet.Cost);
+							User.Instance.SubQuantityOfItem(Item.PetCoinId, (int)pet.Cost);
 						}
 
 						User.Instance.SetPetLevel(pet.petId, pet.Level + 1);

@@ -55,7 +55,7 @@ public class PetLobby : View<MainLobbyApplication>
 		_petPanel.UpdatePanel();
 		_gemValue.text = User.Instance.Gem.ToString("0");
 		// This item id holds the pet-coin balance. The same id is used again in UpdatePanel.
-		_petCoinValue.text = User.Instance.GetQuantityOfItem(1400000014ul).ToString("0");
+		_petCoinValue.text = User.Instance.GetQuantityOfItem(Item.PetCoinId).ToString("0");
 	}
 
 	public void SelectPetElement(ulong id)
@@ -144,7 +144,7 @@ public class PetLobby : View<MainLobbyApplication>
 		_petPanel.UpdatePanel();
 		_petInfo.UpdateInfo(_petPanel.selectId);
 		_gemValue.text = User.Instance.Gem.ToString("0");
-		_petCoinValue.text = User.Instance.GetQuantityOfItem(1400000014ul).ToString("0");
+		_petCoinValue.text = User.Instance.GetQuantityOfItem(Item.PetCoinId).ToString("0");
 	}
 
 	public void BuyPet()

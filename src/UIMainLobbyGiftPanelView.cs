@@ -69,10 +69,10 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
     {
         // Coin balances are read again on every refresh so that box availability reflects the
         // latest purchase.
-        _currentCoins[0] = app.model.User.GetQuantityOfItem(1400000001ul);
-        _currentCoins[1] = app.model.User.GetQuantityOfItem(1400000002ul);
-        _currentCoins[2] = app.model.User.GetQuantityOfItem(1400000003ul);
-        _currentCoins[3] = app.model.User.GetQuantityOfItem(1400000004ul);
+        _currentCoins[0] = app.model.User.GetQuantityOfItem(Item.WoodCoinId);
+        _currentCoins[1] = app.model.User.GetQuantityOfItem(Item.BronzeCoinId);
+        _currentCoins[2] = app.model.User.GetQuantityOfItem(Item.SilverCoinId);
+        _currentCoins[3] = app.model.User.GetQuantityOfItem(Item.GoldCoinId);
         _currentCoinTexts[0].text = _currentCoins[0].ToString();
         _currentCoinTexts[1].text = _currentCoins[1].ToString();
         _currentCoinTexts[2].text = _currentCoins[2].ToString();
