@@ -298,8 +298,8 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
         // The alert appears only when the user's costume has isChanged set. It never appears for
         // the two ids excluded here.
         bool IsChanged = true;
-        IsChanged = IsChanged && costume.Id != 1300000000ul;
-        IsChanged = IsChanged && costume.Id != 801000023ul;
+        IsChanged = IsChanged && costume.Id != GameData.DefaultKevineCostumeId;
+        IsChanged = IsChanged && costume.Id != GameData.DefaultSiyeonCostumeId;
         IsChanged = IsChanged && userCostume != null && userCostume.isChanged;
 
         element.UpdateElement(UIInventoryItemElement.ElementType.Costume, costume.Id, isSelect, isEquip, 

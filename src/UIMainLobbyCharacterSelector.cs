@@ -166,16 +166,16 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
                 switch ((User.ClassType)_slots[i].BodyId)
                 {
                     case User.ClassType.Kevine:
-                        costumeId = 1300000000;
+                        costumeId = GameData.DefaultKevineCostumeId;
                         break;
                     case User.ClassType.Siyeon:
-                        costumeId = 801000023;
+                        costumeId = GameData.DefaultSiyeonCostumeId;
                         break;
                     case User.ClassType.William:
-                        costumeId = 1200000000;
+                        costumeId = GameData.DefaultWilliamCostumeId;
                         break;
                     case User.ClassType.Marco:
-                        costumeId = 1100000000;
+                        costumeId = GameData.DefaultMarcoCostumeId;
                         break;
                 }
             }
@@ -186,7 +186,7 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
                 {
                     case User.ClassType.Kevine:
                         var costumeGlow = _slots[i].transform.Find(string.Format("Glow_{0}(Clone)", _slots[i].BodyId.ToString("00")));
-                        if (costumeId == 1300000000)
+                        if (costumeId == GameData.DefaultKevineCostumeId)
                         {
                             if (costumeGlow != null)
                                 costumeGlow.gameObject.SetActive(true);
