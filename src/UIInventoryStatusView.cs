@@ -90,7 +90,7 @@ public class UIInventoryStatusView : thelab.mvc.View<MainLobbyApplication>
         if (equippedForceMetalId == 0)
         {
             equippedMetalUI.UpdateElement(false);
-            ConsumeMetalUI.text = "X " + GameData.Instance.ForceMetals[1400000005ul].Consumptions[User.Instance.BodyId].ToString();
+            ConsumeMetalUI.text = "X " + GameData.Instance.ForceMetals[GameData.DefaultForceMetalId].Consumptions[User.Instance.BodyId].ToString();
         }
         else
         {

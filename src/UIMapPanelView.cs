@@ -81,7 +81,7 @@ public class UIMapPanelView : MonoBehaviour
 	{
 		int chapter = User.Instance.Chapter;
 		float level = User.Instance.Level;
-		ClassNameInfo classNameInfo = GameData.Instance.GetClassNameInfo(7);
+		ClassNameInfo classNameInfo = GameData.Instance.GetClassNameInfo(GameData.MaxChapter);
 		int maxLevel = classNameInfo.maxLevel;
 		// Index of the line being travelled now, clamped so chapter 0 or a chapter past the map
 		// end still has a valid line.
