@@ -215,7 +215,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 				// The pet id is sent zero-padded to ten digits, e.g. 42 -> "0000000042".
 				AwsManager.Instance.InvokeLambda("EquipWithPet", string.Format("{{\"AccountId\":\"{0}\", \"Type\":\"{1}\", \"Id\":\"{2}\"}}", AwsManager.Instance.UserID, (int)(p_data[0] as Pet).type, (p_data[0] as Pet).petId.ToString("0000000000")), () => { return; });
 				app.view.petLobby.UpdatePanel();
-				app.view.InventoryView.UpdataView();
+				app.view.InventoryView.UpdateView();
 			}
 			break;
 			case "lobby.pet.clear" :
@@ -223,13 +223,13 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 				User.Instance.EquippedPetArray[(int)(p_data[0] as Pet).type] = 0;
 				AwsManager.Instance.InvokeLambda("EquipWithPet", string.Format("{{\"AccountId\":\"{0}\", \"Type\":\"{1}\", \"Id\":\"{2}\"}}", AwsManager.Instance.UserID, (int)(p_data[0] as Pet).type, "0"), () => { return; });
 				app.view.petLobby.UpdatePanel();
-				app.view.InventoryView.UpdataView();
+				app.view.InventoryView.UpdateView();
 			}
 			break;
 			case "lobby.pet.update" :
 			{
 				app.view.petLobby.UpdatePanel();
-				app.view.InventoryView.UpdataView();
+				app.view.InventoryView.UpdateView();
 			}
 			break;
 			case "lobby.album.button@click" :
@@ -317,7 +317,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 			break;
 			case "lobby.inventory.normal.element@click" :
 			{
-				System.Action productClickAction = app.view.InventoryView.UpdataView;
+				System.Action productClickAction = app.view.InventoryView.UpdateView;
 				Item item = GameData.Instance.GetItem((ulong)p_data[0]);
 				item.ElementClick(productClickAction);
 			}
@@ -519,7 +519,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 		// Only open panels are refreshed.
 		if (true == app.view.InventoryView.gameObject.activeInHierarchy)
 		{
-			app.view.InventoryView.UpdataView();
+			app.view.InventoryView.UpdateView();
 		}
 
 		if (true == app.view.ShopPanel.gameObject.activeInHierarchy)
@@ -1091,7 +1091,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 
 		app.view.characterSelectView.UpdateCurrentPage();
 		app.view.albumLobby.UpdatePanel();
-		app.view.InventoryView.UpdataView();
+		app.view.InventoryView.UpdateView();
 	}
 
 	void OnLevelUpCostume(Costume costume)

@@ -11,17 +11,17 @@ public class UIInventoryView : View<MainLobbyApplication>
 {
     Toggle _normalToggleType;
     Toggle _costumeToggleType;
-    Toggle _petlToggleType;
+    Toggle _petToggleType;
     Toggle _eventToggleType;
     public UIInventoryPropertyView PropertyView { get; set; }
-    public UIInventoryStatusView StuatusView { get; set; }
+    public UIInventoryStatusView StatusView { get; set; }
     public UIInventoryPanelView PanelView { get; set; }
     public UIMainLobbyPetEquipPopView PetEquipView { get; set; }      // 펫 장착 팝업
     public UIMainLobbyCostumeEquipPopView CostumeEquipView { get; set; }      // 코스튬 장착 팝업
     public UIInventoryStatView StatView { get; set; }
     void Awake()
     {
-        StuatusView = transform.Find("CharacterStatus").GetComponent<UIInventoryStatusView>();
+        StatusView = transform.Find("CharacterStatus").GetComponent<UIInventoryStatusView>();
         PropertyView = transform.Find("Property").GetComponent<UIInventoryPropertyView>();
         PanelView = transform.Find("ContentPanel").GetComponent<UIInventoryPanelView>();
 
@@ -31,7 +31,7 @@ public class UIInventoryView : View<MainLobbyApplication>
 
         _normalToggleType = transform.Find("ContentPanel/ToggleGroupTypeTab/ToggleNormal").GetComponent<Toggle>();
         _costumeToggleType = transform.Find("ContentPanel/ToggleGroupTypeTab/ToggleCostume").GetComponent<Toggle>();
-        _petlToggleType = transform.Find("ContentPanel/ToggleGroupTypeTab/TogglePet").GetComponent<Toggle>();
+        _petToggleType = transform.Find("ContentPanel/ToggleGroupTypeTab/TogglePet").GetComponent<Toggle>();
         _eventToggleType = transform.Find("ContentPanel/ToggleGroupTypeTab/ToggleEvent").GetComponent<Toggle>();
 
         // Both popups start hidden and are shown only through EquipPet, ClearPet or EquipCostume.
@@ -44,7 +44,7 @@ public class UIInventoryView : View<MainLobbyApplication>
         // Each time the screen opens it returns to the normal item tab.
         _normalToggleType.isOn = true;
         _costumeToggleType.isOn = false;
-        _petlToggleType.isOn = false;
+        _petToggleType.isOn = false;
         _eventToggleType.isOn = false;
 
         // Pushed on enable and popped on disable, so back always closes this screen while it is
@@ -60,8 +60,8 @@ public class UIInventoryView : View<MainLobbyApplication>
     }
     void Start()
     {
-        // Runs once; later refreshes must call UpdataView directly.
-        UpdataView();
+        // Runs once; later refreshes must call UpdateView directly.
+        UpdateView();
 
         if(User.Instance.IsTutorialClear[(int)TutorialView.TutorialEvent.Type.Inventory] == false)
         {
@@ -69,14 +69,14 @@ public class UIInventoryView : View<MainLobbyApplication>
         }
     }
 
-    public void UpdataView()
+    public void UpdateView()
     {
         // Skipped while hidden; OnEnable does not refresh, so data changed meanwhile shows stale
         // until called again.
         if (!gameObject.activeSelf)
             return;
 
-        StuatusView.UpdateView();
+        StatusView.UpdateView();
         PropertyView.UpdateView();
         PanelView.UpdatePanel();
         StatView.UpdateView();
