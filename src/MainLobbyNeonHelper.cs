@@ -12,7 +12,7 @@ public class MainLobbyNeonHelper : MonoBehaviour {
     public int maxCount = 3;
 
     private Graphic _targetGraphic = null;
-    private float _fLastExcutedTime = 0f;
+    private float _fLastExecutedTime = 0f;
     private bool _isFlickering = false;
 
     void Reset()
@@ -29,7 +29,7 @@ public class MainLobbyNeonHelper : MonoBehaviour {
     void OnEnable()
     {
         // Each enable starts a new random wait, so the sign does not blink as soon as it appears.
-        _fLastExcutedTime = Time.time + Random.Range(minDelay, maxDelay);
+        _fLastExecutedTime = Time.time + Random.Range(minDelay, maxDelay);
     }
 
     void OnDisable()
@@ -46,7 +46,7 @@ public class MainLobbyNeonHelper : MonoBehaviour {
 
     void Update()
     {
-        if (Time.time > _fLastExcutedTime && !_isFlickering)
+        if (Time.time > _fLastExecutedTime && !_isFlickering)
         {
             // The _isFlickering flag keeps Update from starting a second coroutine while one is
             // still running.
@@ -76,7 +76,7 @@ public class MainLobbyNeonHelper : MonoBehaviour {
             yield return new WaitForSeconds(onDelay);
         }
 
-        _fLastExcutedTime = Time.time + Random.Range(minDelay, maxDelay);
+        _fLastExecutedTime = Time.time + Random.Range(minDelay, maxDelay);
         _isFlickering = false;
 
         yield break;

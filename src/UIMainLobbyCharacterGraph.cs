@@ -12,7 +12,7 @@ public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
     [SerializeField] private UIPolygon _backgroundGraph;
     [SerializeField] private UIPolygon _statGraph;
 
-    private bool _backgroundInitialzed;
+    private bool _backgroundInitialized;
     
     private BodyInformation _bodyInfo;
 
@@ -34,7 +34,7 @@ public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
 
     private IEnumerator AnimateGraph()
     {
-        if (!_backgroundInitialzed)
+        if (!_backgroundInitialized)
         {
             _backgroundGraph.DrawPolygon(6, new float[7], 270);
             _backgroundGraph.SetAllDirty();
@@ -45,7 +45,7 @@ public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
             _backgroundGraph.SetAllDirty();
             _backgroundGraph.Rebuild(UnityEngine.UI.CanvasUpdate.PreRender);
             
-            _backgroundInitialzed = true;
+            _backgroundInitialized = true;
         }
 
         var _originalValues = (float[])_statGraph.VerticesDistances.Clone();

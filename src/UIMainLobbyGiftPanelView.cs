@@ -11,7 +11,7 @@ using LorsaRio.AssetBundles;
 public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
 {
     private Transform _windowTransform;
-    private Transform _backButtonTrasnform;
+    private Transform _backButtonTransform;
     private Transform _openEffectTransform;
     private Image _openEffectItemImage;
 
@@ -25,7 +25,7 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
     private void Awake()
     {
         _windowTransform = transform.Find("Window");
-        _backButtonTrasnform = transform.Find("BackButton");
+        _backButtonTransform = transform.Find("BackButton");
         _openEffectTransform = transform.Find("OpenEffect");
         _openEffectTransform.gameObject.SetActive(false);
         _openEffectItemImage = _openEffectTransform.Find("ItemImage").GetComponent<Image>();
@@ -57,7 +57,7 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
         // The open effect hides the window and the back button, so both are restored every time
         // the panel reopens.
         _windowTransform.gameObject.SetActive(true);
-        _backButtonTrasnform.gameObject.SetActive(true);
+        _backButtonTransform.gameObject.SetActive(true);
         UpdatePanel();
     }
     private void OnDisable()
@@ -110,7 +110,7 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
         var itemSprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/Icon/" + costumeId.ToString("D10"));
         _openEffectItemImage.sprite = itemSprite;
         _windowTransform.gameObject.SetActive(false);
-        _backButtonTrasnform.gameObject.SetActive(false);
+        _backButtonTransform.gameObject.SetActive(false);
         _openEffectTransform.gameObject.SetActive(true);
     }
 }

@@ -30,7 +30,7 @@ public class UIPromotionWindow : View
 
 	private Text _buttonLabel;
 
-	private string _notifycation;
+	private string _notification;
 
 	public static void CreatePromotionWindow()
 	{
@@ -130,7 +130,7 @@ public class UIPromotionWindow : View
 	/// </summary>
 	private void CloseWindow()
 	{
-		_notifycation = string.Empty;
+		_notification = string.Empty;
 		_titleText.text = string.Empty;
 		_contentMainText.text = string.Empty;
 		_contentSubText.text = string.Empty;

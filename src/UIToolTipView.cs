@@ -38,7 +38,7 @@ public class UIToolTipView : View {
 	public float top;
 	public float bottom;
 
-	bool _actived;
+	bool _activated;
 
 	RectTransform _rectTransform;
 
@@ -56,7 +56,7 @@ public class UIToolTipView : View {
 		if (type == Type.A)
 		{
 			Initialize();
-			_actived = true;
+			_activated = true;
 		}
 	}
 
@@ -75,16 +75,16 @@ public class UIToolTipView : View {
 			{
 				Initialize();
 			}
-			_actived = true;
+			_activated = true;
 
 			_prefab.SetActive(true);
 		}
 
-		// _actived is only true once _prefab exists, which keeps this SetActive off a null prefab.
-		if (_buttonView.hold < 0.01f && _actived)
+		// _activated is only true once _prefab exists, which keeps this SetActive off a null prefab.
+		if (_buttonView.hold < 0.01f && _activated)
 		{
 			_prefab.SetActive(false);
-			_actived = false;
+			_activated = false;
 		}
 	}
 
@@ -92,7 +92,7 @@ public class UIToolTipView : View {
 	{
 		_rectTransform = transform as RectTransform;
 		_buttonView = transform.GetComponent<ButtonView>();
-		_actived = false;
+		_activated = false;
 	}
 
 	void Initialize()
