@@ -364,8 +364,8 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 			break;
 			case "coupon.confirm.button@click" :
 			{
-				string _input = app.view.transform.Find("UI Canvas/MainLobby/UIMenuPanel/SubWindow/CouponWindow(Clone)/Window/InputButton/Text").GetComponent<TextMeshProUGUI>().text;
-				print(_input);
+				string input = app.view.transform.Find("UI Canvas/MainLobby/UIMenuPanel/SubWindow/CouponWindow(Clone)/Window/InputButton/Text").GetComponent<TextMeshProUGUI>().text;
+				print(input);
 			}
 			break;
 			case "menu.post.button@click" :
@@ -425,11 +425,11 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 			break;
 			case "settings.sfxvolume@change" :
 			{
-				var _s = p_target as thelab.mvc.SliderView;
-				float fSfxVolume = _s.slider.value * 0.01f;
+				var sliderView = p_target as thelab.mvc.SliderView;
+				float sfxVolume = sliderView.slider.value * 0.01f;
 
-				PlayerPrefs.SetFloat("SfxVolume", fSfxVolume);
-				Notify("option.volume.sfx@change", fSfxVolume);
+				PlayerPrefs.SetFloat("SfxVolume", sfxVolume);
+				Notify("option.volume.sfx@change", sfxVolume);
 			}
 			break;
 			case "settings.vibration@change":
@@ -449,10 +449,10 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 			break;
 			case "settings.environment@change" :
 			{
-				var _v = p_target as thelab.mvc.ToggleView;
+				var toggleView = p_target as thelab.mvc.ToggleView;
 				// Only the toggle turned on applies its environment, so one change is not applied
 				// twice.
-				if (true == _v.toggle.isOn)
+				if (true == toggleView.toggle.isOn)
 				{
 					Notify("option.environment@change", OnChangeEnvironmentToggle(p_target as thelab.mvc.ToggleView));
 				}
@@ -645,11 +645,11 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 
 	public void OnMissionToggleChanged(UnityEngine.Object target)
 	{
-		Toggle _t = ((thelab.mvc.ToggleView)target).toggle;
+		Toggle toggle = ((thelab.mvc.ToggleView)target).toggle;
 
 		// Toggle groups fire for both the toggle turned off and the one turned on; only the one
 		// turned on switches the panel.
-		if (false == _t.isOn)
+		if (false == toggle.isOn)
 		{
 			return;
 		}
@@ -866,7 +866,7 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 		AwsManager.Instance.InvokeLambda("OnRewardMission", string.Format("{{\"AccountId\":\"{0}\", \"Id\":\"{1}\"}}", AwsManager.Instance.UserID, element.ElementId.ToString("0000000000")), () => { return; });
 		app.view.missionPanelView.UpdatePanel();
 
-		string Info = string.Empty;
+		string info = string.Empty;
 
 		Sprite rewardSprite = null;
 		double rewardAmount = 0;
@@ -894,14 +894,14 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 			case RewardType.Gem:
 			{
 				rewardSprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/Icon/icon_gem");
-				Info = OMTUtility.GetGameStringFormat(105000194ul, OMTUtility.GetGameString(100010075ul), rewardAmount);
+				info = OMTUtility.GetGameStringFormat(105000194ul, OMTUtility.GetGameString(100010075ul), rewardAmount);
 			}
 			break;
 			case RewardType.Relic:
 			{
 				rewardSprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/Icon/icon_relic");
 				// Relic amounts are shown rounded down.
-				Info = OMTUtility.GetGameStringFormat(105000194ul, OMTUtility.GetGameString(100010037ul), Math.Floor(rewardAmount));
+				info = OMTUtility.GetGameStringFormat(105000194ul, OMTUtility.GetGameString(100010037ul), Math.Floor(rewardAmount));
 			}
 			break;
 			case RewardType.Pet:
@@ -910,35 +910,35 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 					"UI/Icon/" + mission.RewardAmount.ToString("D10"));
 				// For pet rewards the amount is the pet id.
 				var pet = app.model.GameData.GetPet((ulong)rewardAmount);
-				Info = OMTUtility.GetGameStringFormat(105000195ul, pet.name);
+				info = OMTUtility.GetGameStringFormat(105000195ul, pet.name);
 			}
 			break;
 			case RewardType.ForceMetal:
 			{
 				rewardSprite = LorsaRio.AssetBundles.CRAssetBundleManager.LoadAssetPreloaded<Sprite>(
 					"UI/Icon/1600000002");
-				Info = OMTUtility.GetGameStringFormat(105000194ul, app.model.GameData.GetItem(1600000002).Name, rewardAmount);
+				info = OMTUtility.GetGameStringFormat(105000194ul, app.model.GameData.GetItem(1600000002).Name, rewardAmount);
 			}
 			break;
 			case RewardType.InchantForceMetal:
 			{
 				rewardSprite = LorsaRio.AssetBundles.CRAssetBundleManager.LoadAssetPreloaded<Sprite>(
 					"UI/Icon/1600000003");
-				Info = OMTUtility.GetGameStringFormat(105000194ul, app.model.GameData.GetItem(1600000003).Name, rewardAmount);
+				info = OMTUtility.GetGameStringFormat(105000194ul, app.model.GameData.GetItem(1600000003).Name, rewardAmount);
 			}
 			break;
 			case RewardType.GraetFoceMetal:
 			{
 				rewardSprite = LorsaRio.AssetBundles.CRAssetBundleManager.LoadAssetPreloaded<Sprite>(
 					"UI/Icon/1600000004");
-				Info = OMTUtility.GetGameStringFormat(105000194ul, app.model.GameData.GetItem(1600000004).Name, rewardAmount);
+				info = OMTUtility.GetGameStringFormat(105000194ul, app.model.GameData.GetItem(1600000004).Name, rewardAmount);
 			}
 			break;
 		}
 
-		print(mission.RewardType + " :: " + mission.RewardAmount + " :: " + rewardAmount + " :: " + Info);
+		print(mission.RewardType + " :: " + mission.RewardAmount + " :: " + rewardAmount + " :: " + info);
 
-		app.view.missionPanelView.completeInfoPanel.ShowPanel(rewardSprite, Info);
+		app.view.missionPanelView.completeInfoPanel.ShowPanel(rewardSprite, info);
 	}
 
 	void OnBuyPet(Pet pet)
@@ -1290,13 +1290,13 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 
 	public void VipButtonUpdate()
 	{
-		string VipButtonText = string.Empty;
+		string vipButtonText = string.Empty;
 		// Level 0 shows no number on the button.
 		if (User.Instance.VipLevel > 0)
 		{
-			VipButtonText = User.Instance.VipLevel.ToString();
+			vipButtonText = User.Instance.VipLevel.ToString();
 		}
-		app.view.VipButtonText.text = VipButtonText;
+		app.view.VipButtonText.text = vipButtonText;
 	}
 
 	void OnVipRateUpRewards(int rate)
@@ -1310,27 +1310,27 @@ public class MainLobbyController : GameController<MainLobbyApplication>
 		// Sent before the local rewards and not awaited, so the local state does not depend on the
 		// server reply.
 		AwsManager.Instance.InvokeLambda("OnVipRankUpReward", string.Format("{{\"AccountId\":\"{0}\", \"Level\":\"{1}\"}}", AwsManager.Instance.UserID, rate), () => { return; });
-		var VipInfo = GameData.Instance.VipInfos[rate];
+		var vipInfo = GameData.Instance.VipInfos[rate];
 		// Reward keys: 0 is gems, 1 is relic, 2 is a ship item quantity.
-		if (VipInfo.LevelUpReward.ContainsKey(0))
+		if (vipInfo.LevelUpReward.ContainsKey(0))
 		{
-			User.Instance.Gem += VipInfo.LevelUpReward[0];
+			User.Instance.Gem += vipInfo.LevelUpReward[0];
 		}
-		if (VipInfo.LevelUpReward.ContainsKey(1))
+		if (vipInfo.LevelUpReward.ContainsKey(1))
 		{
-			User.Instance.Relic += VipInfo.LevelUpReward[1];
+			User.Instance.Relic += vipInfo.LevelUpReward[1];
 		}
-		if (VipInfo.LevelUpReward.ContainsKey(2))
+		if (vipInfo.LevelUpReward.ContainsKey(2))
 		{
 			ulong myShipId = 1400000001;
 			// Every three rates move to the next ship item, e.g. rate 7 -> grade 1 -> 1400000002;
 			// rates 0 to 5 give grade -1 or 0 and keep 1400000001.
-			var Grade = (rate / 3) - 1;
-			if (0 <= Grade)
+			var grade = (rate / 3) - 1;
+			if (0 <= grade)
 			{
-				myShipId += (ulong)Grade;
+				myShipId += (ulong)grade;
 			}
-			User.Instance.AddQuantityOfItem(myShipId, (int)VipInfo.LevelUpReward[2]);
+			User.Instance.AddQuantityOfItem(myShipId, (int)vipInfo.LevelUpReward[2]);
 		}
 
 		User.Instance.IsVipRateUpRewards[rate] = true;
