@@ -38,8 +38,8 @@ public class ToggleColorHelper : MonoBehaviour
     /// <summary>
     /// Only fires on value changes, so the initial colour comes from calling UpdateToggleColor.
     /// </summary>
-    private void OnToggleChanged(bool flag)
+    private void OnToggleChanged(bool isOn)
     {
-        this.targetGraphic.color = (flag) ? this.onColor : this.offColor;
+        this.targetGraphic.color = (isOn) ? this.onColor : this.offColor;
     }
 }

@@ -85,10 +85,10 @@ public class UIInventoryView : View<MainLobbyApplication>
     public void OnPanelToggleChanged(UnityEngine.Object target)
     {
         // Only toggles on a ToggleView work; any other target throws here.
-        Toggle check = (target as ToggleView).toggle;
+        Toggle toggle = (target as ToggleView).toggle;
         // Each tab change fires for the toggle turned off too, so only the one turned on switches
         // the panel.
-        if (check.isOn == true)
+        if (toggle.isOn == true)
         {
             switch (target.name)
             {

@@ -11,15 +11,15 @@ public class UIMainLobbyCreatorsView : View<MainLobbyApplication>
     /// <summary>
     /// The toggle state shows or hides the special thanks list.
     /// </summary>
-    public void OnSpecialThanks(bool _isOn)
+    public void OnSpecialThanks(bool isOn)
     {
-        _specialThanksScrollView.SetActive(_isOn);
+        _specialThanksScrollView.SetActive(isOn);
     }
     /// <summary>
     /// The toggle state shows or hides the honorary member list.
     /// </summary>
-    public void OnHonoraryMembers(bool _isOn)
+    public void OnHonoraryMembers(bool isOn)
     {
-        _honoraryMemberScrollView.SetActive(_isOn);
+        _honoraryMemberScrollView.SetActive(isOn);
     }
 }

@@ -56,15 +56,15 @@ public class UIMainLobbyGiftboxView : View<MainLobbyApplication>
     /// <summary>
     /// This relies on UpdateGiftboxPanel having loaded the components first.
     /// </summary>
-    public void SetPurchasable(bool flag)
+    public void SetPurchasable(bool isPurchasable)
     {
-        _enabledGiftboxTransform.gameObject.SetActive(flag);
-        _disabledGiftboxTransform.gameObject.SetActive(!flag);
-        _openGiftboxButton.interactable = flag;
-        _openGiftBoxButtonText.color = (flag) ? new Color(0f, 0.78f, 1f) : Color.white;
+        _enabledGiftboxTransform.gameObject.SetActive(isPurchasable);
+        _disabledGiftboxTransform.gameObject.SetActive(!isPurchasable);
+        _openGiftboxButton.interactable = isPurchasable;
+        _openGiftBoxButtonText.color = (isPurchasable) ? new Color(0f, 0.78f, 1f) : Color.white;
         // The disabled label is set only for the locked state; the enabled state leaves it
         // untouched.
-        if(!flag)
+        if(!isPurchasable)
         {
             _disabledText.text = OMTUtility.GetGameString(105000152);
         }

@@ -40,9 +40,9 @@ public class UIMainLobbyMenuPanelView : View<MainLobbyApplication>
         app.model.ExitFunctionStack.Push(new UnityEngine.Events.UnityAction(OnClickBackButton));
     }
 
-    public void SetVisibleMenuWindow(bool flag)
+    public void SetVisibleMenuWindow(bool visible)
     {
-        _window.gameObject.SetActive(flag);
+        _window.gameObject.SetActive(visible);
     }
 
     public void ShowSubMenuWindow(string windowName)
