@@ -48,24 +48,24 @@ public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
             _backgroundInitialized = true;
         }
 
-        var _originalValues = (float[])_statGraph.VerticesDistances.Clone();
-        float[] _targetValues = new float[7];
+        var originalValues = (float[])_statGraph.VerticesDistances.Clone();
+        float[] targetValues = new float[7];
 
-        _targetValues[0] = _bodyInfo.GraphAttackPower;
-        _targetValues[1] = _bodyInfo.GraphAttackRange;
-        _targetValues[2] = _bodyInfo.GraphAttackSpeed;
-        _targetValues[3] = _bodyInfo.GraphAttackExtent;
-        _targetValues[4] = _bodyInfo.GraphKnockback;
-        _targetValues[5] = _bodyInfo.GraphCollisionSize;
-        _targetValues[6] = _targetValues[0];
+        targetValues[0] = _bodyInfo.GraphAttackPower;
+        targetValues[1] = _bodyInfo.GraphAttackRange;
+        targetValues[2] = _bodyInfo.GraphAttackSpeed;
+        targetValues[3] = _bodyInfo.GraphAttackExtent;
+        targetValues[4] = _bodyInfo.GraphKnockback;
+        targetValues[5] = _bodyInfo.GraphCollisionSize;
+        targetValues[6] = targetValues[0];
 
 
         float duration = 0.5f;
         for (float t = 0f; t < duration; t += Time.deltaTime)
         {
-            for (int i = 0; i < _targetValues.Length; i++)
+            for (int i = 0; i < targetValues.Length; i++)
             {
-                _statGraph.VerticesDistances[i] = Mathf.Lerp(_originalValues[i], _targetValues[i], t / duration);
+                _statGraph.VerticesDistances[i] = Mathf.Lerp(originalValues[i], targetValues[i], t / duration);
             }
 
             _statGraph.SetAllDirty();
@@ -74,7 +74,7 @@ public class UIMainLobbyCharacterGraph : thelab.mvc.View<MainLobbyApplication>
         }
 
         // The last frame of the loop stops short of the duration, so the targets are set at the end.
-        _targetValues.CopyTo(_statGraph.VerticesDistances, 0);
+        targetValues.CopyTo(_statGraph.VerticesDistances, 0);
         _statGraph.SetAllDirty();
         _statGraph.Rebuild(UnityEngine.UI.CanvasUpdate.PreRender);
     }

@@ -122,11 +122,11 @@ public class UIMainLobbyPetPanelView : View
 
     private UIMainLobbyPetElement SpawnPetElement(Transform parent)
     {
-        var _petElementObject = LorsaRio.AssetBundles.CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/MainLobby/ElementPrefabs/UIMainLobbyPetElement");
+        var petElementPrefab = LorsaRio.AssetBundles.CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/MainLobby/ElementPrefabs/UIMainLobbyPetElement");
 
         // Each element is a new instance; the lists are never cleared, so calling Initialize again
         // would add duplicates.
-        var tempObject = Instantiate(_petElementObject);
+        var tempObject = Instantiate(petElementPrefab);
 
         var tempElement = tempObject.GetComponent<UIMainLobbyPetElement>();
 

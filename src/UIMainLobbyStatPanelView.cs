@@ -29,8 +29,8 @@ public class UIMainLobbyStatPanelView : View
 
 	private void Initialize()
 	{
-		Vector2 cursorPos2 = new Vector2();
-		Vector2 size2 = new Vector2();
+		Vector2 cursor = new Vector2();
+		Vector2 size = new Vector2();
 
 		Dictionary<ulong, Stat> stats = GameData.Instance.Stats;
 		foreach (var stat in stats)
@@ -42,16 +42,16 @@ public class UIMainLobbyStatPanelView : View
 			RectTransform statTransform = (RectTransform)statElement.transform;
 			// Width is the widest row and height is the sum of row heights, so rows 80 and 100
 			// tall give a content height of 180.
-			size2 = new Vector2(Mathf.Max(size2.x, statTransform.sizeDelta.x), size2.y + statTransform.sizeDelta.y);
-			statTransform.anchoredPosition = cursorPos2;
+			size = new Vector2(Mathf.Max(size.x, statTransform.sizeDelta.x), size.y + statTransform.sizeDelta.y);
+			statTransform.anchoredPosition = cursor;
 			// Each row is placed directly below the previous one by its own height.
-			cursorPos2.y -= statTransform.sizeDelta.y;
+			cursor.y -= statTransform.sizeDelta.y;
 			UpdateStatElement(statElement, stat.Value);
 			_statElementList.Add(statElement);
 
 		}
 
-		_statContentPanel.sizeDelta = size2;
+		_statContentPanel.sizeDelta = size;
 
 	}
 
