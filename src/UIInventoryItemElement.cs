@@ -100,11 +100,11 @@ public class UIInventoryItemElement : thelab.mvc.View<MainLobbyApplication>
     /// slot and overwrites its id, so a slot cleared earlier through UpdateElement(false) becomes
     /// clickable again.
     /// </summary>
-    public void UpdateElement(ElementType elementType, ulong id, bool isSelect, bool isEquip, string level, Sprite icon, bool IsAlert)
+    public void UpdateElement(ElementType elementType, ulong id, bool isSelect, bool isEquip, string level, Sprite icon, bool isAlert)
     {
         if(_alertIcon)
         {
-            _alertIcon.gameObject.SetActive(IsAlert);
+            _alertIcon.gameObject.SetActive(isAlert);
         }
 
         isEnable = true;

@@ -268,10 +268,10 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
         bool isEquip = pet.petId == User.Instance.EquippedPetArray[(int)pet.type];
 
         var userPet = User.Instance.GetUserPet(pet.petId);
-        bool IsChanged = (userPet != null)? userPet.isChanged : false;
+        bool isChanged = (userPet != null)? userPet.isChanged : false;
 
         element.UpdateElement(UIInventoryItemElement.ElementType.Pet, pet.petId, isSelect, isEquip, "lv " + pet.Level.ToString(),
-            CRAssetBundleManager.LoadAssetPreloaded<Sprite>(string.Format("UI/Icon/{0:D10}", pet.petId)), IsChanged);
+            CRAssetBundleManager.LoadAssetPreloaded<Sprite>(string.Format("UI/Icon/{0:D10}", pet.petId)), isChanged);
     }
 
     private void UpdateItemElement(UIInventoryItemElement element, Costume costume)
@@ -286,25 +286,25 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
         }
 
         var userCostume = app.model.User.GetUserCostume(costume.Id);
-        string extranumberTEXT = string.Empty;
+        string extraQuantityText = string.Empty;
 
         if (userCostume != null && userCostume.extraQuantity > 0)
         {
             // Extra copies appear after the level as a cyan TMP rich-text suffix. For example,
             // level 3 with 2 extras gives "Lv 3<color=#00FFFF>(2)</color>".
-            extranumberTEXT = "<color=#00FFFF>(" + userCostume.extraQuantity.ToString() +")</color>";
+            extraQuantityText = "<color=#00FFFF>(" + userCostume.extraQuantity.ToString() +")</color>";
         }
 
         // The alert appears only when the user's costume has isChanged set. It never appears for
         // the two ids excluded here.
-        bool IsChanged = true;
-        IsChanged = IsChanged && costume.Id != GameData.DefaultKevineCostumeId;
-        IsChanged = IsChanged && costume.Id != GameData.DefaultSiyeonCostumeId;
-        IsChanged = IsChanged && userCostume != null && userCostume.isChanged;
+        bool isChanged = true;
+        isChanged = isChanged && costume.Id != GameData.DefaultKevineCostumeId;
+        isChanged = isChanged && costume.Id != GameData.DefaultSiyeonCostumeId;
+        isChanged = isChanged && userCostume != null && userCostume.isChanged;
 
         element.UpdateElement(UIInventoryItemElement.ElementType.Costume, costume.Id, isSelect, isEquip, 
-            string.Format("Lv {0}", userCostume.level) + extranumberTEXT,
-            CRAssetBundleManager.LoadAssetPreloaded<Sprite>(string.Format("UI/Icon/{0:D10}", costume.Id)), IsChanged);
+            string.Format("Lv {0}", userCostume.level) + extraQuantityText,
+            CRAssetBundleManager.LoadAssetPreloaded<Sprite>(string.Format("UI/Icon/{0:D10}", costume.Id)), isChanged);
     }
 
     /// <summary>
@@ -315,17 +315,17 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
     {
         string spritePath = string.Format("UI/Icon/{0:D10}", GameData.Instance.GetItem(item.ItemId).IconId);
 
-        UIInventoryItemElement.ElementType ElementType = UIInventoryItemElement.ElementType.Normal;
+        UIInventoryItemElement.ElementType elementType = UIInventoryItemElement.ElementType.Normal;
         if (item.Category == Item.ItemCategory.Normal)
         {
-            ElementType = UIInventoryItemElement.ElementType.Normal;
+            elementType = UIInventoryItemElement.ElementType.Normal;
         }
         else if (item.Category == Item.ItemCategory.Event || item.Category == Item.ItemCategory.Key)
         {
-            ElementType = UIInventoryItemElement.ElementType.Event;
+            elementType = UIInventoryItemElement.ElementType.Event;
         }
 
-        element.UpdateElement(ElementType, item.ItemId, item.GUID, false, false,
+        element.UpdateElement(elementType, item.ItemId, item.GUID, false, false,
             item.Quantity.ToString(),
             CRAssetBundleManager.LoadAssetPreloaded<Sprite>(spritePath));
     }
