@@ -143,11 +143,11 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
     {
         for (int i = 0; i < _slots.Length; i++)
         {
-            float slotLocalX = _contentPanelRectTransform.anchoredPosition.x - _slots[i].rectTransform.sizeDelta.x * 0.5f;
-            float contentLocalX = _slots[i].rectTransform.anchoredPosition.x;
+            float contentLocalX = _contentPanelRectTransform.anchoredPosition.x - _slots[i].rectTransform.sizeDelta.x * 0.5f;
+            float slotLocalX = _slots[i].rectTransform.anchoredPosition.x;
 
             float amount =
-                1f - Mathf.Abs(slotLocalX + contentLocalX) /
+                1f - Mathf.Abs(contentLocalX + slotLocalX) /
                 (_slots[_scrollSnap.CurrentPage].rectTransform.sizeDelta.x * _focusRange);
 
             _slots[i].FocusAmount = amount;

@@ -43,7 +43,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
     private TextMeshProUGUI _descriptionPanelText;
     private Transform _levelUpButton;
     private Transform _levelUpButtonAlert;
-    private Toggle _abilityToggle;
+    private Toggle _statToggle;
     #endregion
 
     #region Initializer
@@ -58,7 +58,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
         _eventButtonText = transform.Find("EventButton/TextValue").GetComponent<TextMeshProUGUI>();
         PetImageAnimator = transform.Find("MainImage/Image").GetComponent<Animator>();
         _descriptionPanelText = transform.Find("Description/Panel").GetComponent<TextMeshProUGUI>();
-        _abilityToggle = transform.Find("SubTitleText/ToggleGroupTab/Toggle0").GetComponent<Toggle>();
+        _statToggle = transform.Find("SubTitleText/ToggleGroupTab/Toggle0").GetComponent<Toggle>();
 
         InitString();
     }
@@ -83,7 +83,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
         _selectId = id;
         // Switching the tab back to stats on each new pet keeps the toggle and _activatedPanel in
         // agreement.
-        _abilityToggle.isOn = true;
+        _statToggle.isOn = true;
         _activatedPanel = PanelType.Stat;
 
         Pet pet = GameData.Instance.GetPet(_selectId);

@@ -33,10 +33,10 @@ public class UIUserInfoHudView : View
             _hpGauge = transformHpBar.GetComponent<UIElementGauge>();
         }
 
-        var transformName = transform.Find ("TextHp");
-        if (transformName != null)
+        var transformTextHp = transform.Find ("TextHp");
+        if (transformTextHp != null)
         {
-            _textHp = transformName.GetComponent<TMPro.TextMeshProUGUI>();
+            _textHp = transformTextHp.GetComponent<TMPro.TextMeshProUGUI>();
         }
 
         var transformPortrait = transform.Find ("ImagePortrait");
