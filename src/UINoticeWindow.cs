@@ -25,9 +25,9 @@ public class UINoticeWindow : View
 	{
 		if (_instance == null)
 		{
-			GameObject gameObject = Resources.Load<GameObject>("UI/Common/NoticeWindow");
-			gameObject = UnityEngine.Object.Instantiate(gameObject);
-			_instance = gameObject.GetComponent<UINoticeWindow>();
+			GameObject windowObject = Resources.Load<GameObject>("UI/Common/NoticeWindow");
+			windowObject = UnityEngine.Object.Instantiate(windowObject);
+			_instance = windowObject.GetComponent<UINoticeWindow>();
 		}
 		_instance.transform.localPosition = Vector3.zero;
 		_instance.transform.localScale = Vector3.one;
@@ -46,18 +46,18 @@ public class UINoticeWindow : View
 	public static bool CanShowNotice(string content, bool ignoreDontShowForDay)
 	{
 		// When the hide flag is not set, or the caller forces the window, the notice always shows.
-		bool @bool = PlayerPrefs.GetInt("DontShowNotice", 0) == 1;
-		if (!@bool || ignoreDontShowForDay)
+		bool dontShowNotice = PlayerPrefs.GetInt("DontShowNotice", 0) == 1;
+		if (!dontShowNotice || ignoreDontShowForDay)
 		{
 			return true;
 		}
 		// The text's hash is compared with the one stored when the notice was last shown.
-		bool flag = (content ?? string.Empty).Aggregate(0, (hash, c) => hash * 31 + c) != PlayerPrefs.GetInt("NoticeHashCode", 0);
+		bool contentChanged = (content ?? string.Empty).Aggregate(0, (hash, c) => hash * 31 + c) != PlayerPrefs.GetInt("NoticeHashCode", 0);
 		DateTime now = DateTime.Now;
 		// A missing timestamp defaults to DateTime's minimum value. The whole date is compared,
 		// so the notice stays hidden for the rest of that day only.
-		DateTime dateTime = DateTime.Parse(PlayerPrefs.GetString("NoticeHideTimeStamp", new DateTime().ToString()));
-		return dateTime.Date != now.Date || flag;
+		DateTime hideTimeStamp = DateTime.Parse(PlayerPrefs.GetString("NoticeHideTimeStamp", new DateTime().ToString()));
+		return hideTimeStamp.Date != now.Date || contentChanged;
 	}
 
 	public static void Show(string content, bool ignoreDontShowForDay = false)

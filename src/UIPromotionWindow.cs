@@ -36,9 +36,9 @@ public class UIPromotionWindow : View
 	{
 		if (_instance == null)
 		{
-			GameObject gameObject = CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/Common/PromotionWindow");
-			gameObject = UnityEngine.Object.Instantiate(gameObject);
-			_instance = gameObject.GetComponent<UIPromotionWindow>();
+			GameObject windowObject = CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/Common/PromotionWindow");
+			windowObject = UnityEngine.Object.Instantiate(windowObject);
+			_instance = windowObject.GetComponent<UIPromotionWindow>();
 		}
 		_instance.transform.localPosition = Vector3.zero;
 		_instance.transform.localScale = Vector3.one;
@@ -110,16 +110,16 @@ public class UIPromotionWindow : View
 
 	private void Awake()
 	{
-		_dimTransform = base.transform.Find("Dim");
-		_windowTransform = base.transform.Find("Window");
-		_titleText = base.transform.Find("Window/TitleText").GetComponent<Text>();
-		_contentMainText = base.transform.Find("Window/ContentGroup/Text").GetComponent<Text>();
-		_contentSubText = base.transform.Find("Window/ContentGroup/SubText").GetComponent<Text>();
-		_contentImage = base.transform.Find("Window/ContentGroup/Image").GetComponent<Image>();
-		Transform transform = base.transform.Find("Window/Button");
-		_button = transform.GetComponent<Button>();
+		_dimTransform = transform.Find("Dim");
+		_windowTransform = transform.Find("Window");
+		_titleText = transform.Find("Window/TitleText").GetComponent<Text>();
+		_contentMainText = transform.Find("Window/ContentGroup/Text").GetComponent<Text>();
+		_contentSubText = transform.Find("Window/ContentGroup/SubText").GetComponent<Text>();
+		_contentImage = transform.Find("Window/ContentGroup/Image").GetComponent<Image>();
+		Transform buttonTransform = transform.Find("Window/Button");
+		_button = buttonTransform.GetComponent<Button>();
 		_button.colors = OMTUtility.UISceneColorBlock;
-		_buttonLabel = transform.Find("Text").GetComponent<Text>();
+		_buttonLabel = buttonTransform.Find("Text").GetComponent<Text>();
 		// Starts hidden. Only Show reveals it.
 		_dimTransform.gameObject.SetActive(false);
 		_windowTransform.gameObject.SetActive(false);
