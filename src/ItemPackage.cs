@@ -69,7 +69,6 @@ public struct ItemPackage
 	{
 		get
 		{
-			ulong itemId = this.itemId;
 			// Ids 1 to 6 map straight onto the enum values Exp through BlueGem, for example id 2
 			// gives Gem.
 			if (itemId >= 1 && itemId <= 6)

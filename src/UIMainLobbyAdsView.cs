@@ -194,7 +194,7 @@ public class UIMainLobbyAdsView : thelab.mvc.View<MainLobbyApplication>
         switch(reward.providerType)
         {
             case AdsReward.ProviderType.UnityAds:
-                var result = _unityAdsHelper.ShowRewardedAd();
+                _unityAdsHelper.ShowRewardedAd();
                 break;
             case AdsReward.ProviderType.AdMob:
                 break;

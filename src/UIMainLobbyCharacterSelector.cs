@@ -51,7 +51,7 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
             var prefab = Resources.Load<GameObject>("UI/MainLobby/Costume_Glow/Glow_" + _slots[i].BodyId.ToString("00"));
             if (prefab != null)
             {
-                var sp = Instantiate<GameObject>(prefab, _slots[i].rectTransform);
+                Instantiate<GameObject>(prefab, _slots[i].rectTransform);
             }
         }
 

@@ -77,8 +77,7 @@ public class UIMainLobbyPetElement : View
 		_dim.gameObject.SetActive(isDim);
         if (needPetCoin)
         {
-            Sprite sprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("ui@icon", "1605000030");
-            _requireIconUI.sprite = sprite;
+            _requireIconUI.sprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("ui@icon", "1605000030");
         }
         else
         {

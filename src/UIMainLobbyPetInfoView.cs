@@ -93,8 +93,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
         SetDescriptionText(pet);
 
         // 펫 애니메이션 변경
-        var animator = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>(string.Format("Animators/Pet/MainLobby/{0:D10}", pet.petId + 5000000));
-        PetImageAnimator.runtimeAnimatorController = animator;
+        PetImageAnimator.runtimeAnimatorController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>(string.Format("Animators/Pet/MainLobby/{0:D10}", pet.petId + 5000000));
         // Plays a random touch reaction as soon as the new animator is assigned.
         OnClickPetImage();
 

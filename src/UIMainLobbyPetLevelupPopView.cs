@@ -119,26 +119,18 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
 
     private string SetDescriptionText(Pet pet)
     {
-        string textString = null;
-
-        textString = OMTUtility.GetGameStringFormat(100010001, pet.MaxHp.ToString("0")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000020, pet.AttackPower.ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000021, pet.AttackSpeed.ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
-
-        return textString;
+        return OMTUtility.GetGameStringFormat(100010001, pet.MaxHp.ToString("0")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000020, pet.AttackPower.ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000021, pet.AttackSpeed.ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
     }
 
     private string SetDescriptionText(Pet pet, int level)
     {
-        string textString = null;
-
-        textString = OMTUtility.GetGameStringFormat(100010001, pet.GetMaxHpToLevel(level).ToString("0")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000020, pet.GetAttackPowerToLevel(level).ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000021, pet.GetAttackSpeedToLevel(level).ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
-
-        return textString;
+        return OMTUtility.GetGameStringFormat(100010001, pet.GetMaxHpToLevel(level).ToString("0")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000020, pet.GetAttackPowerToLevel(level).ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000021, pet.GetAttackSpeedToLevel(level).ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
     }
     #endregion
 }
