@@ -144,7 +144,7 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
             case PanelType.Normal:
             {
                 _activatedPanel = PanelType.Normal;
-                this._scrollRect.content = this._normalContentPanel;
+                _scrollRect.content = _normalContentPanel;
 
                 if (_normalElementList.Count > 0)
                 {
@@ -163,7 +163,7 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
             case PanelType.Costume:
             {
                 _activatedPanel = PanelType.Costume;
-                this._scrollRect.content = this._costumeContentPanel;
+                _scrollRect.content = _costumeContentPanel;
 
                 if (_costumeElementList.Count > 0)
                 {
@@ -185,7 +185,7 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
             case PanelType.Pet:
             {
                 _activatedPanel = PanelType.Pet;
-                this._scrollRect.content = this._petContentPanel;
+                _scrollRect.content = _petContentPanel;
 
                 if (_petElementList.Count > 0)
                 {
@@ -203,7 +203,7 @@ public class UIInventoryPanelView : thelab.mvc.View<MainLobbyApplication>
             case PanelType.Event:
             {
                 _activatedPanel = PanelType.Event;
-                this._scrollRect.content = this._eventContentPanel;
+                _scrollRect.content = _eventContentPanel;
 
                 if (_eventElementList.Count > 0)
                 {

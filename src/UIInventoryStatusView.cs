@@ -31,7 +31,7 @@ public class UIInventoryStatusView : thelab.mvc.View<MainLobbyApplication>
     {
         if (!frontImage)
         {
-            frontImage = this.transform.Find("Character").GetComponent<Image>();
+            frontImage = transform.Find("Character").GetComponent<Image>();
         }
 
         if (!equippedCostumeUI)

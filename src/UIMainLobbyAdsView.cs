@@ -265,7 +265,7 @@ public class UIMainLobbyAdsView : thelab.mvc.View<MainLobbyApplication>
 
                 // 보상 처리
                 _coverPanel.gameObject.SetActive(false);
-                this.UpdatePanel();
+                UpdatePanel();
 
                 OMTUtility.ShowAlertWindow(
                     OMTUtility.GetGameString(StringDataIndex.REWARDED_SUCCESS),

@@ -162,6 +162,6 @@ public class UIMainLobbyAttendanceView : View<MainLobbyApplication>
     {
         app.controller.ReceiveAttendanceReward(element.index);
 
-        this.UpdatePanel();
+        UpdatePanel();
     }
 }

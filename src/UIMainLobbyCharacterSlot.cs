@@ -70,7 +70,7 @@ public class UIMainLobbyCharacterSlot : MonoBehaviour
         // every slot using the same material.
         Material instancedMaterial = Instantiate(_image.material);
         _image.material = instancedMaterial;
-        this._material = _image.material;
+        _material = _image.material;
     }
     
     private void OnValidate()

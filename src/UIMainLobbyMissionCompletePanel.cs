@@ -15,6 +15,6 @@ public class UIMainLobbyMissionCompletePanel : MonoBehaviour
     {
         _rewardIconImage.sprite = rewardIcon;
         _rewardDescriptionText.text = rewardDescription;
-        this.gameObject.SetActive(true);
+        gameObject.SetActive(true);
     }
 }

@@ -66,11 +66,11 @@ public class UIMainLobbyPetEquipPopView : View<MainLobbyApplication>
         if (_state == EventState.Equip)
         {
             // The event name is spelled "eqiup"; a listener must match this exact string.
-            this.Notify("lobby.pet.eqiup", _pet);
+            Notify("lobby.pet.eqiup", _pet);
         }
         else
         {
-            this.Notify("lobby.pet.clear", _pet);
+            Notify("lobby.pet.clear", _pet);
         }
 
         gameObject.SetActive(false);
@@ -81,7 +81,7 @@ public class UIMainLobbyPetEquipPopView : View<MainLobbyApplication>
         gameObject.SetActive(false);
 
         // Cancel asks the lobby to refresh pet views even though nothing changed.
-        this.Notify("lobby.pet.update");
+        Notify("lobby.pet.update");
     }
     #endregion
 

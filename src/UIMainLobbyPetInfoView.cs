@@ -142,7 +142,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
     {
         // Sends the current action; listeners must handle Null, which stays set until a pet is
         // first shown.
-        this.Notify("lobby.pet.slot@click", _activatedEvent);
+        Notify("lobby.pet.slot@click", _activatedEvent);
     }
     #endregion
 

@@ -66,7 +66,7 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
     {
         // Sends the pet last set by UpdatePopUpWindow; closing afterwards runs OnDisable and pops
         // the exit handler.
-        this.Notify("lobby.pet.levelup", _pet);
+        Notify("lobby.pet.levelup", _pet);
         gameObject.SetActive(false);
     }
 
@@ -74,7 +74,7 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
     {
         gameObject.SetActive(false);
 
-        this.Notify("lobby.pet.update");
+        Notify("lobby.pet.update");
     }
     #endregion
 
