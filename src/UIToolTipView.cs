@@ -100,7 +100,7 @@ public class UIToolTipView : View {
 		// The prefab name carries the enum's integer value, so reordering Direction changes which
 		// asset loads.
 		GameObject original = LorsaRio.AssetBundles.CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/Common/ToolTip_" + ((int)direction).ToString());
-		_prefab = Instantiate (original, transform) as GameObject;
+		_prefab = Instantiate (original, transform);
 		_prefab.transform.localScale = Vector3.one;
 		_prefab.transform.localPosition = Vector3.zero;
 		var rect = _prefab.transform.GetComponent<RectTransform> ();
