@@ -121,14 +121,14 @@ public class UIMainLobbyCostumeLevelupPopView : thelab.mvc.View<MainLobbyApplica
 
         _extraCostumeImage.sprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>(string.Format("UI/Icon/{0:D10}", _costume.Id));
 
-        _beforeCostumeStatText.text = SetDescriptionText(_costume, _costume.Level);
-        _afterCostumeStatText.text = SetDescriptionText(_costume, _costume.Level+1);
+        _beforeCostumeStatText.text = GetDescriptionText(_costume, _costume.Level);
+        _afterCostumeStatText.text = GetDescriptionText(_costume, _costume.Level+1);
     }
     
     /// <summary>
     /// 텍스트 설정
     /// </summary>
-    string SetDescriptionText(Costume costume)
+    string GetDescriptionText(Costume costume)
     {
         string statText = null;
 
@@ -151,7 +151,7 @@ public class UIMainLobbyCostumeLevelupPopView : thelab.mvc.View<MainLobbyApplica
     /// <summary>
     /// 해당 레벨 스텟 문자열 가져오기
     /// </summary>
-    string SetDescriptionText(Costume costume, int level)
+    string GetDescriptionText(Costume costume, int level)
     {
         // Starting from null works because string concatenation treats null as empty.
         string statText = null;

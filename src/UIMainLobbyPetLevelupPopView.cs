@@ -96,10 +96,10 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
         // The "after" side always shows Level + 1; no check against levelLimit is done here.
         _AfterPetLevelText.text = OMTUtility.GetGameStringFormat(100010042, _pet.Level + 1);
 
-        _BeforePetStatText.text = SetDescriptionText(_pet);
+        _BeforePetStatText.text = GetDescriptionText(_pet);
         // The next-level stats come from the per-level getters, while attack range is shown
         // unchanged at both levels.
-        _AfterPetStatText.text = SetDescriptionText(_pet, _pet.Level + 1);
+        _AfterPetStatText.text = GetDescriptionText(_pet, _pet.Level + 1);
 
         // The icon is reset on every update because the popup is reused across pets with different
         // cost types.
@@ -117,7 +117,7 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
     }
 
 
-    private string SetDescriptionText(Pet pet)
+    private string GetDescriptionText(Pet pet)
     {
         return OMTUtility.GetGameStringFormat(100010001, pet.MaxHp.ToString("0")) + "\n" +
                OMTUtility.GetGameStringFormat(101000020, pet.AttackPower.ToString("0.00")) + "\n" +
@@ -125,7 +125,7 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
                OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
     }
 
-    private string SetDescriptionText(Pet pet, int level)
+    private string GetDescriptionText(Pet pet, int level)
     {
         return OMTUtility.GetGameStringFormat(100010001, pet.GetMaxHpToLevel(level).ToString("0")) + "\n" +
                OMTUtility.GetGameStringFormat(101000020, pet.GetAttackPowerToLevel(level).ToString("0.00")) + "\n" +
