@@ -61,14 +61,14 @@ public class UIMainLobbyAdsElementView : View<MainLobbyApplication>
         if(ad.rewardId == 2ul)
         {
             name = OMTUtility.GetGameString(100010075);
-            _iconImage.sprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>($"UI/Icon/" + 1605000001.ToString("D10"));
+            _iconImage.sprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/Icon/" + 1605000001.ToString("D10"));
         }
         else
         {
             item = GameData.Instance.GetItem(ad.rewardId);
             name = item.Name;
 
-            _iconImage.sprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>($"UI/Icon/" + item.IconId.ToString("D10"));
+            _iconImage.sprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/Icon/" + item.IconId.ToString("D10"));
         }
 
         // The string is filled with reward name, reward count and remaining uses, in that order.

@@ -84,7 +84,7 @@ public class UIMainLobbyRankWindowView : View<MainLobbyApplication>
             }
         }
 
-        GameObject prefabObject = CRAssetBundleManager.LoadAssetPreloaded<GameObject>($"UI/MainLobby/MenuChild/UIRankElement");
+        GameObject prefabObject = CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/MainLobby/MenuChild/UIRankElement");
         {
             _elements = new UIMainLobbyRankElementView[10];
             // Starting at -1 instantiates one extra row first; it becomes the player's own row, so
