@@ -194,7 +194,7 @@ public class UIMainLobbyAdsView : thelab.mvc.View<MainLobbyApplication>
         switch(reward.providerType)
         {
             case AdsReward.ProviderType.UnityAds:
-                var result = _unityAdsHelper.ShowRewardedAd();
+                _unityAdsHelper.ShowRewardedAd();
                 break;
             case AdsReward.ProviderType.AdMob:
                 break;
@@ -265,7 +265,7 @@ public class UIMainLobbyAdsView : thelab.mvc.View<MainLobbyApplication>
 
                 // 보상 처리
                 _coverPanel.gameObject.SetActive(false);
-                this.UpdatePanel();
+                UpdatePanel();
 
                 OMTUtility.ShowAlertWindow(
                     OMTUtility.GetGameString(StringDataIndex.REWARDED_SUCCESS),

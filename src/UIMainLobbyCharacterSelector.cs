@@ -51,7 +51,7 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
             var prefab = Resources.Load<GameObject>("UI/MainLobby/Costume_Glow/Glow_" + _slots[i].BodyId.ToString("00"));
             if (prefab != null)
             {
-                var sp = Instantiate<GameObject>(prefab, _slots[i].rectTransform);
+                Instantiate<GameObject>(prefab, _slots[i].rectTransform);
             }
         }
 
@@ -143,11 +143,11 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
     {
         for (int i = 0; i < _slots.Length; i++)
         {
-            float slotLocalX = _contentPanelRectTransform.anchoredPosition.x - _slots[i].rectTransform.sizeDelta.x * 0.5f;
-            float contentLocalX = _slots[i].rectTransform.anchoredPosition.x;
+            float contentLocalX = _contentPanelRectTransform.anchoredPosition.x - _slots[i].rectTransform.sizeDelta.x * 0.5f;
+            float slotLocalX = _slots[i].rectTransform.anchoredPosition.x;
 
             float amount =
-                1f - Mathf.Abs(slotLocalX + contentLocalX) /
+                1f - Mathf.Abs(contentLocalX + slotLocalX) /
                 (_slots[_scrollSnap.CurrentPage].rectTransform.sizeDelta.x * _focusRange);
 
             _slots[i].FocusAmount = amount;
@@ -166,16 +166,16 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
                 switch ((User.ClassType)_slots[i].BodyId)
                 {
                     case User.ClassType.Kevine:
-                        costumeId = 1300000000;
+                        costumeId = GameData.DefaultKevineCostumeId;
                         break;
                     case User.ClassType.Siyeon:
-                        costumeId = 801000023;
+                        costumeId = GameData.DefaultSiyeonCostumeId;
                         break;
                     case User.ClassType.William:
-                        costumeId = 1200000000;
+                        costumeId = GameData.DefaultWilliamCostumeId;
                         break;
                     case User.ClassType.Marco:
-                        costumeId = 1100000000;
+                        costumeId = GameData.DefaultMarcoCostumeId;
                         break;
                 }
             }
@@ -186,7 +186,7 @@ public class UIMainLobbyCharacterSelector : thelab.mvc.View<MainLobbyApplication
                 {
                     case User.ClassType.Kevine:
                         var costumeGlow = _slots[i].transform.Find(string.Format("Glow_{0}(Clone)", _slots[i].BodyId.ToString("00")));
-                        if (costumeId == 1300000000)
+                        if (costumeId == GameData.DefaultKevineCostumeId)
                         {
                             if (costumeGlow != null)
                                 costumeGlow.gameObject.SetActive(true);

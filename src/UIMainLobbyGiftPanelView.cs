@@ -11,7 +11,7 @@ using LorsaRio.AssetBundles;
 public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
 {
     private Transform _windowTransform;
-    private Transform _backButtonTrasnform;
+    private Transform _backButtonTransform;
     private Transform _openEffectTransform;
     private Image _openEffectItemImage;
 
@@ -25,7 +25,7 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
     private void Awake()
     {
         _windowTransform = transform.Find("Window");
-        _backButtonTrasnform = transform.Find("BackButton");
+        _backButtonTransform = transform.Find("BackButton");
         _openEffectTransform = transform.Find("OpenEffect");
         _openEffectTransform.gameObject.SetActive(false);
         _openEffectItemImage = _openEffectTransform.Find("ItemImage").GetComponent<Image>();
@@ -57,7 +57,7 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
         // The open effect hides the window and the back button, so both are restored every time
         // the panel reopens.
         _windowTransform.gameObject.SetActive(true);
-        _backButtonTrasnform.gameObject.SetActive(true);
+        _backButtonTransform.gameObject.SetActive(true);
         UpdatePanel();
     }
     private void OnDisable()
@@ -69,10 +69,10 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
     {
         // Coin balances are read again on every refresh so that box availability reflects the
         // latest purchase.
-        _currentCoins[0] = app.model.User.GetQuantityOfItem(1400000001ul);
-        _currentCoins[1] = app.model.User.GetQuantityOfItem(1400000002ul);
-        _currentCoins[2] = app.model.User.GetQuantityOfItem(1400000003ul);
-        _currentCoins[3] = app.model.User.GetQuantityOfItem(1400000004ul);
+        _currentCoins[0] = app.model.User.GetQuantityOfItem(Item.WoodCoinId);
+        _currentCoins[1] = app.model.User.GetQuantityOfItem(Item.BronzeCoinId);
+        _currentCoins[2] = app.model.User.GetQuantityOfItem(Item.SilverCoinId);
+        _currentCoins[3] = app.model.User.GetQuantityOfItem(Item.GoldCoinId);
         _currentCoinTexts[0].text = _currentCoins[0].ToString();
         _currentCoinTexts[1].text = _currentCoins[1].ToString();
         _currentCoinTexts[2].text = _currentCoins[2].ToString();
@@ -110,7 +110,7 @@ public class UIMainLobbyGiftPanelView : View<MainLobbyApplication>
         var itemSprite = CRAssetBundleManager.LoadAssetPreloaded<Sprite>("UI/Icon/" + costumeId.ToString("D10"));
         _openEffectItemImage.sprite = itemSprite;
         _windowTransform.gameObject.SetActive(false);
-        _backButtonTrasnform.gameObject.SetActive(false);
+        _backButtonTransform.gameObject.SetActive(false);
         _openEffectTransform.gameObject.SetActive(true);
     }
 }

@@ -43,7 +43,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
     private TextMeshProUGUI _descriptionPanelText;
     private Transform _levelUpButton;
     private Transform _levelUpButtonAlert;
-    private Toggle _abilityToggle;
+    private Toggle _statToggle;
     #endregion
 
     #region Initializer
@@ -58,7 +58,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
         _eventButtonText = transform.Find("EventButton/TextValue").GetComponent<TextMeshProUGUI>();
         PetImageAnimator = transform.Find("MainImage/Image").GetComponent<Animator>();
         _descriptionPanelText = transform.Find("Description/Panel").GetComponent<TextMeshProUGUI>();
-        _abilityToggle = transform.Find("SubTitleText/ToggleGroupTab/Toggle0").GetComponent<Toggle>();
+        _statToggle = transform.Find("SubTitleText/ToggleGroupTab/Toggle0").GetComponent<Toggle>();
 
         InitString();
     }
@@ -83,7 +83,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
         _selectId = id;
         // Switching the tab back to stats on each new pet keeps the toggle and _activatedPanel in
         // agreement.
-        _abilityToggle.isOn = true;
+        _statToggle.isOn = true;
         _activatedPanel = PanelType.Stat;
 
         Pet pet = GameData.Instance.GetPet(_selectId);
@@ -93,8 +93,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
         SetDescriptionText(pet);
 
         // 펫 애니메이션 변경
-        var animator = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>(string.Format("Animators/Pet/MainLobby/{0:D10}", pet.petId + 5000000));
-        PetImageAnimator.runtimeAnimatorController = animator;
+        PetImageAnimator.runtimeAnimatorController = CRAssetBundleManager.LoadAssetPreloaded<AnimatorOverrideController>(string.Format("Animators/Pet/MainLobby/{0:D10}", pet.petId + 5000000));
         // Plays a random touch reaction as soon as the new animator is assigned.
         OnClickPetImage();
 
@@ -143,7 +142,7 @@ public class UIMainLobbyPetInfoView : View<MainLobbyApplication>
     {
         // Sends the current action; listeners must handle Null, which stays set until a pet is
         // first shown.
-        this.Notify("lobby.pet.slot@click", _activatedEvent);
+        Notify("lobby.pet.slot@click", _activatedEvent);
     }
     #endregion
 

@@ -66,7 +66,7 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
     {
         // Sends the pet last set by UpdatePopUpWindow; closing afterwards runs OnDisable and pops
         // the exit handler.
-        this.Notify("lobby.pet.levelup", _pet);
+        Notify("lobby.pet.levelup", _pet);
         gameObject.SetActive(false);
     }
 
@@ -74,7 +74,7 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
     {
         gameObject.SetActive(false);
 
-        this.Notify("lobby.pet.update");
+        Notify("lobby.pet.update");
     }
     #endregion
 
@@ -96,10 +96,10 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
         // The "after" side always shows Level + 1; no check against levelLimit is done here.
         _AfterPetLevelText.text = OMTUtility.GetGameStringFormat(100010042, _pet.Level + 1);
 
-        _BeforePetStatText.text = SetDescriptionText(_pet);
+        _BeforePetStatText.text = GetDescriptionText(_pet);
         // The next-level stats come from the per-level getters, while attack range is shown
         // unchanged at both levels.
-        _AfterPetStatText.text = SetDescriptionText(_pet, _pet.Level + 1);
+        _AfterPetStatText.text = GetDescriptionText(_pet, _pet.Level + 1);
 
         // The icon is reset on every update because the popup is reused across pets with different
         // cost types.
@@ -117,28 +117,20 @@ public class UIMainLobbyPetLevelupPopView : View<MainLobbyApplication>
     }
 
 
-    private string SetDescriptionText(Pet pet)
+    private string GetDescriptionText(Pet pet)
     {
-        string textString = null;
-
-        textString = OMTUtility.GetGameStringFormat(100010001, pet.MaxHp.ToString("0")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000020, pet.AttackPower.ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000021, pet.AttackSpeed.ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
-
-        return textString;
+        return OMTUtility.GetGameStringFormat(100010001, pet.MaxHp.ToString("0")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000020, pet.AttackPower.ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000021, pet.AttackSpeed.ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
     }
 
-    private string SetDescriptionText(Pet pet, int level)
+    private string GetDescriptionText(Pet pet, int level)
     {
-        string textString = null;
-
-        textString = OMTUtility.GetGameStringFormat(100010001, pet.GetMaxHpToLevel(level).ToString("0")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000020, pet.GetAttackPowerToLevel(level).ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000021, pet.GetAttackSpeedToLevel(level).ToString("0.00")) + "\n" +
-                     OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
-
-        return textString;
+        return OMTUtility.GetGameStringFormat(100010001, pet.GetMaxHpToLevel(level).ToString("0")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000020, pet.GetAttackPowerToLevel(level).ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000021, pet.GetAttackSpeedToLevel(level).ToString("0.00")) + "\n" +
+               OMTUtility.GetGameStringFormat(101000022, pet.AttackRange.ToString()) + "\n";
     }
     #endregion
 }
