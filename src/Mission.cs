@@ -203,7 +203,7 @@ public class BossMission : IMission
 	/// <summary>
 	/// 보스 미션을 체크한다
 	/// </summary>
-    private bool ChaeckBossMissions()
+    private bool CheckBossMissions()
     {
 		var container = GameData.Instance.MissionContainer;
         foreach (var item in container)
@@ -432,7 +432,7 @@ public class DailyMission : IMission
 	/// <summary>
 	/// 일일 미션을 체크한다
 	/// </summary>
-    private bool ChaeckDailyMissions()
+    private bool CheckDailyMissions()
     {
         var container = GameData.Instance.MissionContainer;
         foreach (var item in container)
@@ -667,7 +667,7 @@ public class MonthlyMission : IMission
 	/// <summary>
 	/// 월간미션을 체크한다
 	/// </summary>
-    private bool ChaeckMonthlyMissions()
+    private bool CheckMonthlyMissions()
     {
         var container = GameData.Instance.MissionContainer;
         foreach (var item in container)
@@ -865,7 +865,7 @@ public class TutorialMission : IMission
 	/// <summary>
 	/// 튜토리얼 미션을 체크한다
 	/// </summary>
-    private bool ChaeckTutorialMissions()
+    private bool CheckTutorialMissions()
     {
         var container = GameData.Instance.MissionContainer;
         foreach (var item in container)
