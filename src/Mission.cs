@@ -178,14 +178,14 @@ public class BossMission : IMission
 			return;
 		}
 
-		double inputVelue = num;
+		double inputValue = num;
         // The stored value is capped at the completion target.
-        if (inputVelue > this.CompletionCount)
+        if (inputValue > this.CompletionCount)
         {
-            inputVelue = this.CompletionCount;
+            inputValue = this.CompletionCount;
         }
 
-        User.Instance.SetMissionCount(this.Id, inputVelue);
+        User.Instance.SetMissionCount(this.Id, inputValue);
         this.CheckComplete();
     }
     
@@ -194,10 +194,10 @@ public class BossMission : IMission
 	/// </summary>
     private void GetMissionCount()
     {
-        UserMission temp = User.Instance.GetUserMission(this.Id);
-        this._count = temp.count;
-        this._isComplete = temp.isComplete;
-        this._isReward = temp.isReward;
+        UserMission userMission = User.Instance.GetUserMission(this.Id);
+        this._count = userMission.count;
+        this._isComplete = userMission.isComplete;
+        this._isReward = userMission.isReward;
     }
     
 	/// <summary>
@@ -379,8 +379,7 @@ public class DailyMission : IMission
             // index 0; AllClear is skipped so it cannot count itself.
             if (this.Type != MissionType.AllClear)
             {
-                var temp = GameData.Instance.GetMission(GameData.Instance.BasicMissions[0]);
-                temp.AddCount(1);
+                GameData.Instance.GetMission(GameData.Instance.BasicMissions[0]).AddCount(1);
             }
             return true;
         }
@@ -400,14 +399,14 @@ public class DailyMission : IMission
         }
 
 		// Daily progress adds to the stored count, unlike boss missions which keep the best value.
-		double inputVelue = this.Count + num;
+		double inputValue = this.Count + num;
 
-		if (inputVelue > this.CompletionCount)
+		if (inputValue > this.CompletionCount)
 		{
-			inputVelue = this.CompletionCount;
+			inputValue = this.CompletionCount;
 		}
 
-        User.Instance.SetMissionCount(this.Id, inputVelue);
+        User.Instance.SetMissionCount(this.Id, inputValue);
 
         // CheckComplete runs first so its side effects happen before a finished AllClear adds one
         // to the DailyMission count.
@@ -423,10 +422,10 @@ public class DailyMission : IMission
 	/// </summary>
     private void GetMissionCount()
     {
-        UserMission temp = User.Instance.GetUserMission(this.Id);
-        this._count = temp.count;
-        this._isComplete = temp.isComplete;
-        this._isReward = temp.isReward;
+        UserMission userMission = User.Instance.GetUserMission(this.Id);
+        this._count = userMission.count;
+        this._isComplete = userMission.isComplete;
+        this._isReward = userMission.isReward;
     }
 
 	/// <summary>
@@ -622,8 +621,7 @@ public class MonthlyMission : IMission
             {
                 // Finished non-AllClear monthly missions feed the mission at BasicMissions index
                 // 2.
-                var temp = GameData.Instance.GetMission(GameData.Instance.BasicMissions[2]);
-                temp.AddCount(1);
+                GameData.Instance.GetMission(GameData.Instance.BasicMissions[2]).AddCount(1);
             }
             return true;
         }
@@ -642,13 +640,13 @@ public class MonthlyMission : IMission
             return;
         }
 
-		double inputVelue = this.Count + num;
-		if (inputVelue > this.CompletionCount)
+		double inputValue = this.Count + num;
+		if (inputValue > this.CompletionCount)
 		{
-			inputVelue = this.CompletionCount;
+			inputValue = this.CompletionCount;
 		}
 
-		User.Instance.SetMissionCount(this.Id, inputVelue);
+		User.Instance.SetMissionCount(this.Id, inputValue);
 
         this.CheckComplete();
     }
@@ -658,10 +656,10 @@ public class MonthlyMission : IMission
 	/// </summary>
     private void GetMissionCount()
     {
-        UserMission temp = User.Instance.GetUserMission(this.Id);
-        this._count = temp.count;
-        this._isComplete = temp.isComplete;
-        this._isReward = temp.isReward;
+        UserMission userMission = User.Instance.GetUserMission(this.Id);
+        this._count = userMission.count;
+        this._isComplete = userMission.isComplete;
+        this._isReward = userMission.isReward;
     }
 
 	/// <summary>
@@ -856,10 +854,10 @@ public class TutorialMission : IMission
 	/// </summary>
     private void GetMissionCount()
     {
-        UserMission temp = User.Instance.GetUserMission(this.Id);
-        this._count = temp.count;
-        this._isComplete = temp.isComplete;
-        this._isReward = temp.isReward;
+        UserMission userMission = User.Instance.GetUserMission(this.Id);
+        this._count = userMission.count;
+        this._isComplete = userMission.isComplete;
+        this._isReward = userMission.isReward;
     }
 
 	/// <summary>
