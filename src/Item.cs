@@ -56,7 +56,7 @@ public class Item
     /// <summary>
     /// 고급 강화메탈 아이템 ID
     /// </summary>
-    public const ulong GreateForceMetalId = 1400000007;
+    public const ulong GreatForceMetalId = 1400000007;
 
 	/// <summary>
 	/// 코스트코인 아이템 아이디 모듬
@@ -128,7 +128,7 @@ public class Item
 	{
 		ulong itemID = this.ItemId;
 
-		if (itemID >= Item.WoodCoinId && itemID <= Item.GreateForceMetalId)
+		if (itemID >= Item.WoodCoinId && itemID <= Item.GreatForceMetalId)
 		{
 			// The three force metal ids follow the four coin ids, so this splits metals from
 			// coins.

@@ -596,7 +596,7 @@ public class MonthlyMission : IMission
         {
             // This is the great force metal item id; the double reward is cut down to an int
             // quantity.
-            User.Instance.AddQuantityOfItem(1400000007, (int)GetReward());
+            User.Instance.AddQuantityOfItem(Item.GreatForceMetalId, (int)GetReward());
         }
         else
         {

@@ -52,7 +52,7 @@ public class WeeklyMission : IMission
     {
         if (this.RewardType == RewardType.GraetFoceMetal)
         {
-            User.Instance.AddQuantityOfItem(1400000007, (int)GetReward());
+            User.Instance.AddQuantityOfItem(Item.GreatForceMetalId, (int)GetReward());
         }
         else
         {
