@@ -328,7 +328,7 @@ public class GameData
 
 	public Dictionary<int, BodyInformation> BodyInfoContainer = new Dictionary<int, BodyInformation>();
 
-	public Dictionary<string, GrowthModeCutsceneInfo> GrwothCutsceneInfoContainer = new Dictionary<string, GrowthModeCutsceneInfo>();
+	public Dictionary<string, GrowthModeCutsceneInfo> GrowthCutsceneInfoContainer = new Dictionary<string, GrowthModeCutsceneInfo>();
 
 	#endregion
 
@@ -878,14 +878,14 @@ public class GameData
     {
 		string key = GrowthModeCutsceneInfo.GetKey(condition, conditionValue);
 		GrowthModeCutsceneInfo result = null;
-		GrwothCutsceneInfoContainer.TryGetValue(key, out result);
+		GrowthCutsceneInfoContainer.TryGetValue(key, out result);
 		return result;
     }
 
 	public bool IsValidCutsceneInfo(GrowthModeCutsceneInfo.EntryCondition condition, ulong conditionValue)
     {
 		string key = GrowthModeCutsceneInfo.GetKey(condition, conditionValue);
-        return GrwothCutsceneInfoContainer.ContainsKey(key);
+        return GrowthCutsceneInfoContainer.ContainsKey(key);
     }
 
 	private void LoadJson()
@@ -1474,7 +1474,7 @@ public class GameData
 
 	private void LoadGrowthModeCutsceneImageJson()
     {
-		GrwothCutsceneInfoContainer = new Dictionary<string, GrowthModeCutsceneInfo>();
+		GrowthCutsceneInfoContainer = new Dictionary<string, GrowthModeCutsceneInfo>();
 		var infos = OMTUtility.LoadJsonAsset("jsondata", "GrowthModeCutsceneInfo");
 		for (int i = 0; i < infos.Count; i++)
 		{
@@ -1483,7 +1483,7 @@ public class GameData
 			try
 			{
 				GrowthModeCutsceneInfo info = new GrowthModeCutsceneInfo(infos[i]);
-				GrwothCutsceneInfoContainer.Add(info.Key, info);
+				GrowthCutsceneInfoContainer.Add(info.Key, info);
 			}
 			catch (Exception e)
 			{
