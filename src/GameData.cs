@@ -363,8 +363,7 @@ public class GameData
 	public static void LoadGuestAccountId()
 	{
 		// With no saved value, GuestAccountId becomes null.
-		string key = PlayerPrefs.GetString(GuestAccountIdPrefsKey, null);
-		GuestAccountId = key;
+		GuestAccountId = PlayerPrefs.GetString(GuestAccountIdPrefsKey, null);
 	}
 
 	public static void SaveLoginMode()
@@ -563,12 +562,12 @@ public class GameData
 				if(weapon.Level >= 5) { 
 					continue;
 				}
-				CommonWeapon lw = GetLastWeapon<CommonWeapon>(weapon);
-				if(lw == null) {
+				CommonWeapon lastWeapon = GetLastWeapon<CommonWeapon>(weapon);
+				if(lastWeapon == null) {
 					if(weapon.Level < 5)
 						return weapon.Id;
 				}
-				else if(lw.Level >= 5) {
+				else if(lastWeapon.Level >= 5) {
 					return weapon.Id;
 				}
 			}
@@ -1026,8 +1025,8 @@ public class GameData
 				stats.Add(statID, statIncrements[j].ToFloat());
 			}
 
-			float castingThreshold = costumes[i].GetField("Increment").str.ToFloat();
-			Costumes.Add(id, new Costume(id, name, rarity, price, stats, castingThreshold)); 
+			float increment = costumes[i].GetField("Increment").str.ToFloat();
+			Costumes.Add(id, new Costume(id, name, rarity, price, stats, increment)); 
 
 			if(Costumes[id] == null) {
 				Debug.LogError("Cannot Find Costumes ::" + id);
@@ -1322,10 +1321,10 @@ public class GameData
 			data.purchaseLimitResetType = (ShopPackageItem.PurchaseLimitResetType)shops[i].GetField("PurchaseLimitResetType").str.ToInt();
 			string[] contentIds = shops[i].GetField("ContentIds").str.Replace(" " , string.Empty).Split(',');
 			string[] dateDurations = shops[i].GetField("DateDurationByIds").str.Replace(" " , string.Empty).Split(',');
-			string[] quantitys = shops[i].GetField("QuantityByIds").str.Replace(" " , string.Empty).Split(',');
+			string[] quantities = shops[i].GetField("QuantityByIds").str.Replace(" " , string.Empty).Split(',');
 
-			ShopPackageContentItem[] data2 = new ShopPackageContentItem[contentIds.Length];
-			for(int j = 0; j < data2.Length; j++)
+			ShopPackageContentItem[] contentItems = new ShopPackageContentItem[contentIds.Length];
+			for(int j = 0; j < contentItems.Length; j++)
 			{
 				ulong packageId = data.Id;
 				ulong contentId = contentIds[j].ToUnsignedLong();
@@ -1339,25 +1338,25 @@ public class GameData
 					dateDuration = 0;
 				}
 				int quantity = 0;
-				if(quantitys.Length > j) 
+				if(quantities.Length > j) 
 				{
-					quantity = quantitys[j].ToInt();
+					quantity = quantities[j].ToInt();
 				}
 				else
 				{
 					quantity = 0;
 				}
-				data2[j] = new ShopPackageContentItem(packageId, contentId, dateDuration, quantity);
+				contentItems[j] = new ShopPackageContentItem(packageId, contentId, dateDuration, quantity);
 				// A blank ContentIds field turns ContentItems into null rather than a one-element
 				// array. Missing durations or quantities default to 0 when their lists are shorter
 				// than the id list.
 				if(contentIds[0] == string.Empty)
 				{
-					data2 = null;
+					contentItems = null;
 					break;
 				}
 			}
-			data.ContentItems = data2;
+			data.ContentItems = contentItems;
 			ShopPackages.Add(data.Id, data); 
 		}
 
