@@ -1052,7 +1052,7 @@ public class User
     {
         foreach (var item in _userCostumes)
         {
-            if (item.Value.id == 1300000000 || item.Value.id == 801000023)
+            if (item.Value.id == GameData.DefaultKevineCostumeId || item.Value.id == GameData.DefaultSiyeonCostumeId)
                 continue;
             
             var costumeValue = GameData.Instance.GetCostume(item.Value.id);
@@ -1390,7 +1390,7 @@ public class User
         if (isReset)
         {
             //광고 총 횟수 초기화
-            _adsTotalRemainCount = 25;
+            _adsTotalRemainCount = GameData.MaxTotalAdsLimit;
 
             List<AdsReward> list = GameData.Instance.AdsRewards;
 
@@ -2156,9 +2156,9 @@ public class User
 
         if (_userCostumes.Count <= 0)
         {
-            _userCostumes.Add(1300000000, new UserCostume(1300000000, 1, 0, true));
-            _userCostumes.Add(801000023, new UserCostume(801000023, 1, 0, true));
-            _ulEquippedCostumeIdArray = new ulong[] { 1300000000, 801000023, 0, 0 };
+            _userCostumes.Add(GameData.DefaultKevineCostumeId, new UserCostume(GameData.DefaultKevineCostumeId, 1, 0, true));
+            _userCostumes.Add(GameData.DefaultSiyeonCostumeId, new UserCostume(GameData.DefaultSiyeonCostumeId, 1, 0, true));
+            _ulEquippedCostumeIdArray = new ulong[] { GameData.DefaultKevineCostumeId, GameData.DefaultSiyeonCostumeId, 0, 0 };
         }
     }
     public void LoadUserPetJson(JSONObject json)
