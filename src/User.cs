@@ -152,7 +152,7 @@ public class User
 
     private ulong _ulMainGameEquippedWeaponId = 0;
 
-    // Trasform.GetSiblingIndex를 사용하여 인덱스로 변환해서 사용하면 리스트에 대로 바로 연동
+    // Transform.GetSiblingIndex를 사용하여 인덱스로 변환해서 사용하면 리스트에 대로 바로 연동
     // EnumAdsList 값을 이용해야 함!!
     private List<int> _adsRemainCounts = new List<int>();
 
@@ -630,8 +630,7 @@ public class User
         {
             _userPets.Add(petId, new UserPet(petId, level, true));
         }
-        var userPet = _userPets[petId];
-        userPet.isChanged = true;
+        _userPets[petId].isChanged = true;
 
         var petData = GameData.Instance.GetPet(petId);
         var abilityData = petData.Abilitys.Find(x => x.Id / 100000000 == 7); // Count up 특성
@@ -1031,8 +1030,7 @@ public class User
         {
             _userCostumes.Add(costumeId, new UserCostume(costumeId, level, 0, true));
         }
-        var userCos = _userCostumes[costumeId];
-        userCos.isChanged = true;
+        _userCostumes[costumeId].isChanged = true;
         NotifyValuesChanged();
     }
 
@@ -1253,8 +1251,8 @@ public class User
 
     public bool IsCheckedUserPosts(UserPost.Category category)
     {
-        foreach (var t in _userPostList)
-            if (t.isReceived == false && category == t.category)
+        foreach (var post in _userPostList)
+            if (post.isReceived == false && category == post.category)
                 return false;
         return true;
     }
@@ -1584,7 +1582,7 @@ public class User
 
     public int GetQuantityOfItem(ulong itemId)
     {
-        int num = 0;
+        int quantity = 0;
         if (itemId / 100000000 == 4)
         {
             return GetUserPet(itemId)?.level ?? 0;
@@ -1598,10 +1596,10 @@ public class User
         {
             if (item.ItemId == itemId)
             {
-                num += item.Quantity;
+                quantity += item.Quantity;
             }
         }
-        return num;
+        return quantity;
     }
 
     public bool AddQuantityOfItem(ulong itemId, int addNum)
@@ -1811,7 +1809,7 @@ public class User
         _iBlueGem = info.BlueGem;
         _dRelic = info.Relic;
 
-        _iVipLevel = Mathf.Clamp((int)info.VipLevel, 0, VipLevelMax);
+        _iVipLevel = Mathf.Clamp(info.VipLevel, 0, VipLevelMax);
         _ulVipPoint = info.VipPoint;
 
         _isUseForceMetal = info.IsUseForceMetal;
