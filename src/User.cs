@@ -1740,7 +1740,7 @@ public class User
     }
     #endregion
     
-    public void SendPostForSystem(UserPost.Category category, UserPost.SystemSenderId systemSenderId, string title, ulong[] items, int[] quantites, DateTime expireTime)
+    public void SendPostForSystem(UserPost.Category category, UserPost.SystemSenderId systemSenderId, string title, ulong[] items, int[] quantities, DateTime expireTime)
     {
         string name = string.Empty;
         switch (systemSenderId)
@@ -1749,7 +1749,7 @@ public class User
             case UserPost.SystemSenderId.AttendanceReward: name = "출석 보상"; break;
             case UserPost.SystemSenderId.GuildReward: name = "길드 보상"; break;
         }
-        UserPost post = new UserPost(category, (int)systemSenderId, name, title, items, quantites, expireTime);
+        UserPost post = new UserPost(category, (int)systemSenderId, name, title, items, quantities, expireTime);
         OnPostReceive(post);
         Save();
         for (int i = 0; i < items.Length; i++)
@@ -1766,9 +1766,9 @@ public class User
         }
     }
 
-    public void OnPostReceive(UserPost.Category category, int senderId, string senderName, string title, ulong[] items, int[] quantites, DateTime expireTime)
+    public void OnPostReceive(UserPost.Category category, int senderId, string senderName, string title, ulong[] items, int[] quantities, DateTime expireTime)
     {
-        UserPost post = new UserPost(category, senderId, senderName, title, items, quantites, expireTime);
+        UserPost post = new UserPost(category, senderId, senderName, title, items, quantities, expireTime);
         OnPostReceive(post);
     }
 

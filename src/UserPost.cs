@@ -28,9 +28,9 @@ public class UserPost
     public bool isReceived;
 
     /// <summary>
-    /// quantites must be at least as long as items, or indexing throws. New posts start unreceived.
+    /// quantities must be at least as long as items, or indexing throws. New posts start unreceived.
     /// </summary>
-    public UserPost(Category category, int senderId, string senderName, string title, ulong[] items, int[] quantites, DateTime expireTime)
+    public UserPost(Category category, int senderId, string senderName, string title, ulong[] items, int[] quantities, DateTime expireTime)
     {
         this.senderId = senderId;
         this.title = title;
@@ -40,7 +40,7 @@ public class UserPost
         itemPackages = new ItemPackage[items.Length];
         for (int i = 0; i < items.Length; i++)
         {
-            itemPackages[i] = new ItemPackage(items[i], quantites[i]);
+            itemPackages[i] = new ItemPackage(items[i], quantities[i]);
         }
         this.expireTime = expireTime;
         isReceived = false;
