@@ -39,7 +39,7 @@ public class Pet
     public double currentHp;
     public double AttackEffectId { get; private set; }
 
-    public List<Ability> Abilitys { get; set; }
+    public List<Ability> Abilities { get; set; }
 
     /// <summary>
     /// Read from the user's owned pets on every access; a pet the user does not own reports level
@@ -140,7 +140,7 @@ public class Pet
 
     public Pet() { }
 
-    public Pet(ulong petId, string name, int type, int level, double maxHp, double attackPower, float attackSpeed, float attackRange, double gemCost, int costType, int maxLevel, double attackEffectId, List<Ability> abilitys)
+    public Pet(ulong petId, string name, int type, int level, double maxHp, double attackPower, float attackSpeed, float attackRange, double gemCost, int costType, int maxLevel, double attackEffectId, List<Ability> abilities)
     {
         this.petId = petId;
         this.name = name;
@@ -155,7 +155,7 @@ public class Pet
         this._attackSpeed = attackSpeed;
         this._attackRange = attackRange;
         this.levelLimit = maxLevel;
-        this.Abilitys = abilitys;
+        this.Abilities = abilities;
         this.AttackEffectId = attackEffectId;
     }
 

@@ -283,7 +283,7 @@ public class Stat
         {
             if (items.Current.Value.Level > 0)
             {
-                Pet.Ability ability = items.Current.Value.Abilitys.Find(x => x.Id == this.Id);
+                Pet.Ability ability = items.Current.Value.Abilities.Find(x => x.Id == this.Id);
                 if (ability != null)
                 {
                     result += (ability.BaseValue + (items.Current.Value.Level - 1) * (ability.IncrementRate));

@@ -633,7 +633,7 @@ public class User
         _userPets[petId].isChanged = true;
 
         var petData = GameData.Instance.GetPet(petId);
-        var abilityData = petData.Abilitys.Find(x => x.Id / 100000000 == 7); // Count up 특성
+        var abilityData = petData.Abilities.Find(x => x.Id / 100000000 == 7); // Count up 특성
         if (abilityData != null)
         {
             var stat = GameData.Instance.GetStat(abilityData.Id);
