@@ -252,22 +252,22 @@ public class Stat
         {
 		    case User.StatType.AttackPower:
                 // Each point is worth 0.01: one legend costume (20 points) gives 0.2.
-                result = (User.Instance.CommonCostumeCount * 1 + User.Instance.PremiumCostumeCount * 3 + User.Instance.RareCostumeCount * 5 + User.Instance.LegendCostumeCount * 20) * (float)(1000.0f / 100000.0f);
+                result = (User.Instance.CommonCostumeCount * 1 + User.Instance.PremiumCostumeCount * 3 + User.Instance.RareCostumeCount * 5 + User.Instance.LegendCostumeCount * 20) * (1000.0f / 100000.0f);
 			    break;
             case User.StatType.AttackSpeed:
-                result = (User.Instance.RareCostumeCount + User.Instance.LegendCostumeCount) * 2 * (float)(1000.0f / 100000.0f);
+                result = (User.Instance.RareCostumeCount + User.Instance.LegendCostumeCount) * 2 * (1000.0f / 100000.0f);
 			    break;
 		    case User.StatType.CriticalDamage:
-                result = (User.Instance.CommonCostumeCount * 1 + User.Instance.PremiumCostumeCount * 2 + User.Instance.RareCostumeCount * 4 + User.Instance.LegendCostumeCount * 15) * (float)(1000.0f / 100000.0f);
+                result = (User.Instance.CommonCostumeCount * 1 + User.Instance.PremiumCostumeCount * 2 + User.Instance.RareCostumeCount * 4 + User.Instance.LegendCostumeCount * 15) * (1000.0f / 100000.0f);
 			    break;
 		    case User.StatType.CriticalRate:
-                result = (User.Instance.RareCostumeCount + User.Instance.LegendCostumeCount) * 1.5f * (float)(1000.0f / 100000.0f);
+                result = (User.Instance.RareCostumeCount + User.Instance.LegendCostumeCount) * 1.5f * (1000.0f / 100000.0f);
 			    break;
 		    case User.StatType.KnockbackPower:
-			    result = User.Instance.TotalCostumeLevel * (float)(1000.0f / 100000.0f);
+			    result = User.Instance.TotalCostumeLevel * (1000.0f / 100000.0f);
 			    break;
             case User.StatType.HealthPercent:
-                result = (User.Instance.CommonCostumeCount * 2 + User.Instance.PremiumCostumeCount * 4 + User.Instance.RareCostumeCount * 8 + User.Instance.LegendCostumeCount * 20) * (float)(1000.0f / 100000.0f);
+                result = (User.Instance.CommonCostumeCount * 2 + User.Instance.PremiumCostumeCount * 4 + User.Instance.RareCostumeCount * 8 + User.Instance.LegendCostumeCount * 20) * (1000.0f / 100000.0f);
 			    break;
         }		
 		return result;
