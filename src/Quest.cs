@@ -54,7 +54,7 @@ public class Quest
 		{			
 			// Stat 701000013 adds 10% per level on top of the BaseQuestReward fraction; both add
 			// to 1 and multiply the base.
-			return _dBaseReward + _dBaseReward * (0.1 * GameData.Instance.GetStat( 701000013 ).Level + GameData.Instance.GetStatValue( User.StatType.BaseQuestReward ));
+			return _dBaseReward + _dBaseReward * (0.1 * GameData.Instance.GetStat( GameData.QuestAwakeStatId ).Level + GameData.Instance.GetStatValue( User.StatType.BaseQuestReward ));
 		}
 	}
 	public double Reward 
