@@ -131,7 +131,7 @@ public class TutorialView : thelab.mvc.View
     private int _proceedingNum;
     private Stopwatch sw;
     private bool _isTimer;
-    private float _timerLimite;
+    private float _timerLimit;
 
     private Toggle _toggle;
 
@@ -152,7 +152,7 @@ public class TutorialView : thelab.mvc.View
     {
         // The stopwatch measures real time, so timeouts are not affected by Time.timeScale changes
         // made per step.
-        if (this._isTimer && this.sw.ElapsedMilliseconds > this._timerLimite)
+        if (this._isTimer && this.sw.ElapsedMilliseconds > this._timerLimit)
         {
             this._isTimer = false;
             this.sw.Stop();
@@ -309,30 +309,30 @@ public class TutorialView : thelab.mvc.View
             {
                 // Rebuilt per step, stretched over the target's canvas, so copied objects and
                 // arrows keep their world position when moved onto the copy canvas.
-                GameObject _uiRoot = new GameObject("TutorialUIGroup");
-                RectTransform _uiRootRect = _uiRoot.AddComponent<RectTransform>();
-                _uiRoot.transform.SetParent(_targetObject.GetComponentInParent<Canvas>().transform);
-                _uiRootRect.localPosition = Vector3.zero;
-                _uiRootRect.localScale = Vector3.one;
-                _uiRootRect.anchorMin = Vector2.zero;
-                _uiRootRect.anchorMax = Vector2.one;
-                _uiRootRect.anchoredPosition = Vector2.zero;
-                _uiRootRect.sizeDelta = Vector2.zero;
+                GameObject uiRoot = new GameObject("TutorialUIGroup");
+                RectTransform uiRootRect = uiRoot.AddComponent<RectTransform>();
+                uiRoot.transform.SetParent(_targetObject.GetComponentInParent<Canvas>().transform);
+                uiRootRect.localPosition = Vector3.zero;
+                uiRootRect.localScale = Vector3.one;
+                uiRootRect.anchorMin = Vector2.zero;
+                uiRootRect.anchorMax = Vector2.one;
+                uiRootRect.anchoredPosition = Vector2.zero;
+                uiRootRect.sizeDelta = Vector2.zero;
 
                 for (int j = 0; j < _objectList.Count; ++j)
                 {
                     // worldPositionStays true keeps the on-screen position through the reparent.
-                    _objectList[j].transform.SetParent(_uiRoot.transform, true);
-                    UITutorialArrow _arrowTmp = _objectList[j].GetComponent<UITutorialArrow>();
-                    if(_arrowTmp)
+                    _objectList[j].transform.SetParent(uiRoot.transform, true);
+                    UITutorialArrow arrow = _objectList[j].GetComponent<UITutorialArrow>();
+                    if(arrow)
                     {
                         // The arrow tween starts only after reparenting so it animates from its
                         // final position.
-                        _arrowTmp.SetTween();
+                        arrow.SetTween();
                     }
                 }
 
-                _uiRootRect.SetParent(_copyCanvas.transform, false);
+                uiRootRect.SetParent(_copyCanvas.transform, false);
                 _objectList.Clear();
             }
 
@@ -348,7 +348,7 @@ public class TutorialView : thelab.mvc.View
             if (list[i].endCondition == TutorialEvent.Condition.Click)
             {
                 _isTimer = true;
-                _timerLimite = 1000f;
+                _timerLimit = 1000f;
                 sw.Reset();
                 sw.Start();
 
@@ -363,7 +363,7 @@ public class TutorialView : thelab.mvc.View
             else if (list[i].endCondition == TutorialEvent.Condition.SkippableTimeOut)
             {
                 _isTimer = true;
-                _timerLimite = 1000f;
+                _timerLimit = 1000f;
                 sw.Reset();
                 sw.Start();
 
@@ -424,7 +424,7 @@ public class TutorialView : thelab.mvc.View
                 break;
             case TutorialEvent.Condition.TimeOut:
                 _isTimer = true;
-                _timerLimite = amount;
+                _timerLimit = amount;
                 sw.Reset();
                 sw.Start();
                 while (_isTimer) yield return null;
@@ -433,7 +433,7 @@ public class TutorialView : thelab.mvc.View
                 while (_isTimer) yield return null;
                 yield return null;
                 _isTimer = true;
-                _timerLimite = amount;
+                _timerLimit = amount;
                 sw.Reset();
                 sw.Start();
                 while (_isTimer)
@@ -570,7 +570,7 @@ public class TutorialView : thelab.mvc.View
         // is further scaled by height over width.
         if (fixScale != DefaultCanvasMatchWidthOrHeight)
         {
-            fixScale *= (float)Screen.height / (float)Screen.width;
+            fixScale *= (float)Screen.height / Screen.width;
         }
 
         image.rectTransform.sizeDelta *= fixScale;
@@ -624,8 +624,8 @@ public class TutorialView : thelab.mvc.View
 
     private void CreateObject(string objectName)
     {
-        var ObjectPrefab = CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/Tutorial/" + objectName);
-        GameObject createObj = Instantiate<GameObject>(ObjectPrefab, this._copyCanvas.transform);
+        var objectPrefab = CRAssetBundleManager.LoadAssetPreloaded<GameObject>("UI/Tutorial/" + objectName);
+        GameObject createObj = Instantiate<GameObject>(objectPrefab, this._copyCanvas.transform);
         createObj.transform.localScale = Vector3.one;
         createObj.transform.localPosition = Vector3.zero;
         var rectTransform = createObj.transform.GetComponent<RectTransform>();
