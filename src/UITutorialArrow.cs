@@ -21,10 +21,10 @@ public class UITutorialArrow : MonoBehaviour
 	/// <summary>
 	/// Must be called before SetTween, which reads parentRect and rect.
 	/// </summary>
-	public void OnInitialized(TutorialEvent.Direction dic, RectTransform rect)
+	public void OnInitialized(TutorialEvent.Direction dic, RectTransform parentRect)
 	{
 		this.dic = dic;
-		this.parentRect = rect;
+		this.parentRect = parentRect;
 		this.rect = gameObject.GetComponent<RectTransform> ();
 
 	}
