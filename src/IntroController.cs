@@ -22,11 +22,7 @@ public class IntroController : Controller<IntroApplication>
         {
             app.view.PolicyPanel.gameObject.SetActive(true);
             // Wait Policy Agree
-            yield return new WaitUntil(() =>
-            {
-                bool b = true;
-                return (app.model.policyAgreementPassed == b);
-            });
+            yield return new WaitUntil(() => app.model.policyAgreementPassed);
         }
 
         // Select Login Mode
@@ -151,7 +147,7 @@ public class IntroController : Controller<IntroApplication>
         }
     }
 
-    private void OnGameCenterAutenticated(bool success, string error)
+    private void OnGameCenterAuthenticated(bool success, string error)
     {
         if (success == true)
         {
@@ -212,7 +208,7 @@ public class IntroController : Controller<IntroApplication>
             yield return null;
 
             // Update download progress.
-            app.view.LoadingView.SetProgress(((float)downloadOperation.currentBundleIndex / (float)downloadOperation.bundleCount), downloadOperation.Progress, GameData.StringsWithoutAssetBundle[1900030006],
+            app.view.LoadingView.SetProgress(((float)downloadOperation.currentBundleIndex / downloadOperation.bundleCount), downloadOperation.Progress, GameData.StringsWithoutAssetBundle[1900030006],
                 string.Format("{0} / {1}", downloadOperation.currentBundleIndex, downloadOperation.bundleCount));
         }
 
