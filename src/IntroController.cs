@@ -237,6 +237,6 @@ public class IntroController : Controller<IntroApplication>
         app.model.policyAgreementPassed = true;
         // The stored value matches the check in IntroModel.LoadAgreementPolicy, where 1 means
         // agreed.
-        PlayerPrefs.SetInt("PolicyAgreementPassed", (app.model.policyAgreementPassed == false) ? 0 : 1);
+        PlayerPrefs.SetInt(GameData.PolicyAgreementPassedPrefsKey, (app.model.policyAgreementPassed == false) ? 0 : 1);
     }
 }

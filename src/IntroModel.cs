@@ -35,7 +35,7 @@ public class IntroModel : Model<IntroApplication>
 
     public void LoadLoginMode()
     {
-        string savedModeString = PlayerPrefs.GetString("LoginMode");
+        string savedModeString = PlayerPrefs.GetString(GameData.LoginModePrefsKey);
         if (!string.IsNullOrEmpty(savedModeString))
         {
             // Enum.Parse throws if the saved text is not a LoginMode name. An empty value leaves
@@ -48,7 +48,7 @@ public class IntroModel : Model<IntroApplication>
     {
         // Counts as agreed only when the stored value is exactly 1; a missing key means not
         // agreed.
-        policyAgreementPassed = PlayerPrefs.GetInt("PolicyAgreementPassed", 0) == 1;
+        policyAgreementPassed = PlayerPrefs.GetInt(GameData.PolicyAgreementPassedPrefsKey, 0) == 1;
     }
 
     public void OnNeonsignAudio()
