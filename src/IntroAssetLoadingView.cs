@@ -115,10 +115,10 @@ public class IntroAssetLoadingView : View<IntroApplication>
     /// Unlike the four-argument overload, this neither shows the gauge group nor touches the sub
     /// gauge.
     /// </summary>
-    public void SetProgress(float mainProgressGague, string titleText, string infoText)
+    public void SetProgress(float mainProgressGauge, string titleText, string infoText)
     {
         _progressTitleText.text = titleText;
         _progressInfoText.text = infoText;
-        _mainProgressGauge.fillAmount = mainProgressGague;
+        _mainProgressGauge.fillAmount = mainProgressGauge;
     }
 }
