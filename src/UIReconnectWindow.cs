@@ -149,8 +149,7 @@ public class UIReconnectWindow : MonoBehaviour
         ++ReconnectTryCount;
 
 
-        string stMsg = $"[Reconnection] Start Reconnect Process... ( try: {ReconnectTryCount})";
-        Debug.Log(stMsg);
+        Debug.Log($"[Reconnection] Start Reconnect Process... ( try: {ReconnectTryCount})");
 
 
         _awsManager = AwsManager.Instance;
