@@ -13,23 +13,23 @@ public class BodyInformation
 	/// </summary>
 	public BodyInformation(JSONObject json)
 	{
-		string strBodyId = string.Empty;
+		string strValue = string.Empty;
 		// One string is reused for every field; each parse must follow its own GetField call.
-		json.GetField(out strBodyId, "BodyId", "-1");
+		json.GetField(out strValue, "BodyId", "-1");
 		// Text that is present but not numeric still throws in int.Parse or float.Parse.
-		_bodyId = int.Parse(strBodyId);
-		json.GetField(out strBodyId, "GraphAttackPower", "0");
-		_graphAttackPower = float.Parse(strBodyId);
-		json.GetField(out strBodyId, "GraphAttackRange", "0");
-		_graphAttackRange = float.Parse(strBodyId);
-		json.GetField(out strBodyId, "GraphAttackSpeed", "0");
-		_graphAttackSpeed = float.Parse(strBodyId);
-		json.GetField(out strBodyId, "GraphAttackExtent", "0");
-		_graphAttackExtent = float.Parse(strBodyId);
-		json.GetField(out strBodyId, "GraphKnockback", "0");
-		_graphKnockback = float.Parse(strBodyId);
-		json.GetField(out strBodyId, "GraphCollisionSize", "0");
-		_graphCollisionSize = float.Parse(strBodyId);
+		_bodyId = int.Parse(strValue);
+		json.GetField(out strValue, "GraphAttackPower", "0");
+		_graphAttackPower = float.Parse(strValue);
+		json.GetField(out strValue, "GraphAttackRange", "0");
+		_graphAttackRange = float.Parse(strValue);
+		json.GetField(out strValue, "GraphAttackSpeed", "0");
+		_graphAttackSpeed = float.Parse(strValue);
+		json.GetField(out strValue, "GraphAttackExtent", "0");
+		_graphAttackExtent = float.Parse(strValue);
+		json.GetField(out strValue, "GraphKnockback", "0");
+		_graphKnockback = float.Parse(strValue);
+		json.GetField(out strValue, "GraphCollisionSize", "0");
+		_graphCollisionSize = float.Parse(strValue);
 	}
 
 	public int BodyId { get { return _bodyId; } }
