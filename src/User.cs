@@ -152,7 +152,7 @@ public class User
 
     private ulong _ulMainGameEquippedWeaponId = 0;
 
-    // Trasform.GetSiblingIndex를 사용하여 인덱스로 변환해서 사용하면 리스트에 대로 바로 연동
+    // Transform.GetSiblingIndex를 사용하여 인덱스로 변환해서 사용하면 리스트에 대로 바로 연동
     // EnumAdsList 값을 이용해야 함!!
     private List<int> _adsRemainCounts = new List<int>();
 
@@ -630,11 +630,10 @@ public class User
         {
             _userPets.Add(petId, new UserPet(petId, level, true));
         }
-        var userPet = _userPets[petId];
-        userPet.isChanged = true;
+        _userPets[petId].isChanged = true;
 
         var petData = GameData.Instance.GetPet(petId);
-        var abilityData = petData.Abilitys.Find(x => x.Id / 100000000 == 7); // Count up 특성
+        var abilityData = petData.Abilities.Find(x => x.Id / 100000000 == 7); // Count up 특성
         if (abilityData != null)
         {
             var stat = GameData.Instance.GetStat(abilityData.Id);
@@ -1031,8 +1030,7 @@ public class User
         {
             _userCostumes.Add(costumeId, new UserCostume(costumeId, level, 0, true));
         }
-        var userCos = _userCostumes[costumeId];
-        userCos.isChanged = true;
+        _userCostumes[costumeId].isChanged = true;
         NotifyValuesChanged();
     }
 
@@ -1052,7 +1050,7 @@ public class User
     {
         foreach (var item in _userCostumes)
         {
-            if (item.Value.id == 1300000000 || item.Value.id == 801000023)
+            if (item.Value.id == GameData.DefaultKevineCostumeId || item.Value.id == GameData.DefaultSiyeonCostumeId)
                 continue;
             
             var costumeValue = GameData.Instance.GetCostume(item.Value.id);
@@ -1253,8 +1251,8 @@ public class User
 
     public bool IsCheckedUserPosts(UserPost.Category category)
     {
-        foreach (var t in _userPostList)
-            if (t.isReceived == false && category == t.category)
+        foreach (var post in _userPostList)
+            if (post.isReceived == false && category == post.category)
                 return false;
         return true;
     }
@@ -1390,7 +1388,7 @@ public class User
         if (isReset)
         {
             //광고 총 횟수 초기화
-            _adsTotalRemainCount = 25;
+            _adsTotalRemainCount = GameData.MaxTotalAdsLimit;
 
             List<AdsReward> list = GameData.Instance.AdsRewards;
 
@@ -1584,7 +1582,7 @@ public class User
 
     public int GetQuantityOfItem(ulong itemId)
     {
-        int num = 0;
+        int quantity = 0;
         if (itemId / 100000000 == 4)
         {
             return GetUserPet(itemId)?.level ?? 0;
@@ -1598,10 +1596,10 @@ public class User
         {
             if (item.ItemId == itemId)
             {
-                num += item.Quantity;
+                quantity += item.Quantity;
             }
         }
-        return num;
+        return quantity;
     }
 
     public bool AddQuantityOfItem(ulong itemId, int addNum)
@@ -1742,7 +1740,7 @@ public class User
     }
     #endregion
     
-    public void SendPostForSystem(UserPost.Category category, UserPost.SystemSenderId systemSenderId, string title, ulong[] items, int[] quantites, DateTime expireTime)
+    public void SendPostForSystem(UserPost.Category category, UserPost.SystemSenderId systemSenderId, string title, ulong[] items, int[] quantities, DateTime expireTime)
     {
         string name = string.Empty;
         switch (systemSenderId)
@@ -1751,7 +1749,7 @@ public class User
             case UserPost.SystemSenderId.AttendanceReward: name = "출석 보상"; break;
             case UserPost.SystemSenderId.GuildReward: name = "길드 보상"; break;
         }
-        UserPost post = new UserPost(category, (int)systemSenderId, name, title, items, quantites, expireTime);
+        UserPost post = new UserPost(category, (int)systemSenderId, name, title, items, quantities, expireTime);
         OnPostReceive(post);
         Save();
         for (int i = 0; i < items.Length; i++)
@@ -1768,9 +1766,9 @@ public class User
         }
     }
 
-    public void OnPostReceive(UserPost.Category category, int senderId, string senderName, string title, ulong[] items, int[] quantites, DateTime expireTime)
+    public void OnPostReceive(UserPost.Category category, int senderId, string senderName, string title, ulong[] items, int[] quantities, DateTime expireTime)
     {
-        UserPost post = new UserPost(category, senderId, senderName, title, items, quantites, expireTime);
+        UserPost post = new UserPost(category, senderId, senderName, title, items, quantities, expireTime);
         OnPostReceive(post);
     }
 
@@ -1811,7 +1809,7 @@ public class User
         _iBlueGem = info.BlueGem;
         _dRelic = info.Relic;
 
-        _iVipLevel = Mathf.Clamp((int)info.VipLevel, 0, VipLevelMax);
+        _iVipLevel = Mathf.Clamp(info.VipLevel, 0, VipLevelMax);
         _ulVipPoint = info.VipPoint;
 
         _isUseForceMetal = info.IsUseForceMetal;
@@ -2156,9 +2154,9 @@ public class User
 
         if (_userCostumes.Count <= 0)
         {
-            _userCostumes.Add(1300000000, new UserCostume(1300000000, 1, 0, true));
-            _userCostumes.Add(801000023, new UserCostume(801000023, 1, 0, true));
-            _ulEquippedCostumeIdArray = new ulong[] { 1300000000, 801000023, 0, 0 };
+            _userCostumes.Add(GameData.DefaultKevineCostumeId, new UserCostume(GameData.DefaultKevineCostumeId, 1, 0, true));
+            _userCostumes.Add(GameData.DefaultSiyeonCostumeId, new UserCostume(GameData.DefaultSiyeonCostumeId, 1, 0, true));
+            _ulEquippedCostumeIdArray = new ulong[] { GameData.DefaultKevineCostumeId, GameData.DefaultSiyeonCostumeId, 0, 0 };
         }
     }
     public void LoadUserPetJson(JSONObject json)
