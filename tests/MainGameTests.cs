@@ -153,18 +153,20 @@ public class MainGameTests : GameTest
         EnterMainGame();
         RunUntil(() => Time.time >= 600, 700);
         var player = App.view.UserView;
-        int shots = 0, movingFrames = 0;
+        // A move of 1/1.5 s lasts to the first frame at or past that time; none ends without a shot.
+        // The last move of a stretch of moving is cut short when the field empties, and fires none.
+        int framesPerMove = (int)Math.Ceiling(1 / 1.5f / EngineHost.FrameTime);
+        int shots = 0, movingFrames = 0, moves = 0;
         for (int frame = 0; frame < 30 / EngineHost.FrameTime; frame++)
         {
             float lastShot = player.FLastAttackedTime;
             EngineHost.Step();
-            movingFrames += Model.IsCrossHairMoving ? 1 : 0;
+            movingFrames = Model.IsCrossHairMoving ? movingFrames + 1 : 0;
+            moves += movingFrames > 0 && movingFrames % framesPerMove == 0 ? 1 : 0;
             shots += player.FLastAttackedTime != lastShot ? 1 : 0;
         }
 
-        // A move of 1/1.5 s lasts to the first frame at or past that time; none ends without a shot.
         Assert.Equal(1.5f, Model.AttackSpeed);
-        double moves = movingFrames / Math.Ceiling(1 / 1.5f / EngineHost.FrameTime);
         Assert.InRange(shots, moves - 1, moves + 1);
     }
 
